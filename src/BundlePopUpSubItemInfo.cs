@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class BundlePopUpSubItemInfo {
+
+    #region public properties
+
+    public Sprite image;
+    public int amount;
+    public string formattedAmount;
+
+    #endregion
+
+
+}

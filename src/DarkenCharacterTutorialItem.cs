@@ -1,0 +1,30 @@
+using UnityEngine;
+using ObnoNex;
+using ObnoNex.Game.Match3Engine.LevelControllers;
+
+/// <summary>
+/// One-shot item that undoes highlighting on all highlighted characters or on a single named
+/// character.
+/// </summary>
+public class DarkenCharacterTutorialItem : AbstractTutorialItem
+{
+    public string characterName;
+    public bool darkenAllCharacters = true;
+
+    public override void PlayTutorial()
+    {
+        if (darkenAllCharacters)
+        {
+            TutorialWorldRepresentationController.Instance.DarkenAllHighlightedCharacters();
+        }
+        else
+        {
+            TutorialWorldRepresentationController.Instance.DarkenCharacter(characterName);
+        }
+    }
+
+    public override bool IsPlayingTutorial()
+    {
+        return false;
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// An unassigned field reads as PERCENTAGE, the zero value.
+/// </summary>
+public enum FillType
+{
+    PERCENTAGE,
+    COLLECT_TILE
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+
+	public class FlowManagerController : MonoBehaviour 
+	{
+
+		public FlowManager mapFlowManager;
+		public FlowManager eventFlowManager;
+
+		public void InitComponent()
+		{
+
+		}
+	}

@@ -1,0 +1,38 @@
+using System;
+using TMPro;
+using UnityEngine.UI;
+
+using ElmeNex.Core.Utils;
+using ElmeNex.GUI.Controls;
+using ElmeNex.GUI.Controls.Tween.Extensions;
+
+using Core.Json.Levels;
+
+using ObnoNex.AppManager;
+using ObnoNex.GUI.Controls;
+using ObnoNex.Maps;
+using ObnoNex.Maps.Planet;
+using ObnoNex.SceneManagement;
+using ObnoNex.Screens;
+using ObnoNex.UI.Planet;
+using ObnoNex.Utils;
+using UnityEngine;
+
+namespace ObnoNex.UI.Windows
+{
+    /// <summary>
+    /// Each panel has both label variants, matching the romanic or non-romanic script choice used
+    /// elsewhere.
+    /// </summary>
+    [Serializable]
+    public class LevelInfoPanelReferences
+    {
+        public string id;
+        public GameObject panelGO;
+        public TextMeshProUGUI levelLabel;
+        public Text levelLabelNonRomanic;
+        public TargetGoalUIWrapper goalsWrapper;
+        public LevelInfoRewardContainer[] rewardContainers;
+
+    }
+}

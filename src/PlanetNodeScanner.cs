@@ -1,0 +1,9 @@
+using RoutesSystem;
+using UnityEngine;
+
+/// <summary>
+/// Declares no members beyond those inherited from AbstractNodeScanner.
+/// </summary>
+public class PlanetNodeScanner : AbstractNodeScanner
+{
+}

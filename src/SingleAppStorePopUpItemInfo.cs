@@ -1,0 +1,10 @@
+public class SingleAppStorePopUpItemInfo : AppStorePopUpItemInfo {
+
+    #region public properties
+
+    public int amount;
+
+    #endregion
+
+
+}
