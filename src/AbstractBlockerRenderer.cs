@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using ElmeNex.Core.Utils;
-using Spine.Unity.Examples;
 using UnityEngine.UI;
 
 

@@ -3,7 +3,6 @@
 using System;
 using ElmeNex.Core.Utils;
 using ElmeNex.Es3x.Helpers;
-using Spine.Unity.Examples;
 using UnityEngine;
 
 #endregion

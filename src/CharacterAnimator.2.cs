@@ -8,7 +8,7 @@ using UnityEngine;
 /// Base for per-character animators. A subclass must set wasRendererInitializated once its own
 /// setup is done, which may be later than InitController returns when assets load asynchronously.
 /// </summary>
-public abstract class CharacterAnimator : CharacterController
+public abstract partial class CharacterAnimator : CharacterController
 {
     #region Variables
 
@@ -42,6 +42,7 @@ public abstract class CharacterAnimator : CharacterController
     public override void InitController(Character _character)
     {
         base.InitController(_character);
+        InitUpdateController(_character);
 
         // With no prefab name there is nothing to load, so the renderer counts as ready at once
         // and only the subclass setup runs.

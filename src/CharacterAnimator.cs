@@ -2,33 +2,16 @@ using UnityEngine;
 using ElmeNex.Core.Utils;
 
 /// <summary>
-/// Wraps the Animator on this GameObject and adds one if none exists, so MyAnimator is never null
-/// while the object is alive.
+/// The update subscription and teardown of CharacterAnimator; the rest of the class, MyAnimator
+/// among it, is in CharacterAnimator.2.cs.
 /// </summary>
-public class CharacterAnimator : MonoBehaviour
+public abstract partial class CharacterAnimator
 {
-	public Animator MyAnimator
-	{
-		get
-		{
-			if(myAnimator == null)
-			{
-				myAnimator = GetComponent<Animator> ();
-				if(myAnimator == null)
-				{
-					myAnimator = gameObject.AddComponent<Animator> ();
-				}
-			}
-			return myAnimator;
-		}
-	}
-
 	bool initiated = false;
-	private Animator myAnimator;
 	/// <summary>
 	/// The initiated guard stops repeated init calls from subscribing OnUpdate more than once.
 	/// </summary>
-	public virtual void InitController(Character _root)
+	void InitUpdateController(Character _root)
 	{
 		if (!initiated) 
 		{
@@ -49,7 +32,7 @@ public class CharacterAnimator : MonoBehaviour
 	/// Unsubscribes, then destroys its own GameObject. The null check covers calls made after Unity
 	/// has already destroyed this component.
 	/// </summary>
-	public virtual void DestroyController()
+	public override void DestroyController()
 	{
 		UpdateManager.OnUpdateCharacterAnimators -= OnUpdate;
         if(this != null)

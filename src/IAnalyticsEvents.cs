@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
-using P31RestKit;
 
 /// <summary>
 /// Base for analytics backends: each one implements every event, and Init must run before any event

@@ -6,7 +6,6 @@ using ElmeNex.StateMachine;
 using JsonFx.Json;
 using Prime31;
 using SaveGame.Slots;
-using SimpleJSON;
 using ObnoNex.AppManager;
 using ObnoNex.RewardsSystem;
 using ObnoNex.StoreSystem;

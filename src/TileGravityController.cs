@@ -8,7 +8,6 @@ using DG.Tweening;
 using ElmeNex.Core.Utils;
 using UnityEngine;
 using ElmeNex.Es3x.Helpers;
-using Ootii.MathUtils;
 
 #endregion
 

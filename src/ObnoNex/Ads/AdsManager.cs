@@ -1,6 +1,5 @@
 #region Using Declarations
 using DebugTools;
-using Fabric.Core.Analytics;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using UnityEngine;

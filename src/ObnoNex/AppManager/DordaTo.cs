@@ -26,12 +26,8 @@ using AssetBundles;
 using ObnoNex.Puzzles;
 using ExternalAssets;
 using ObnoNex.Scenes;
-using P31RestKit;
 using JsonFx.Json;
 using Core.Json;
-using JsonFx.Bson;
-using CJTools;
-using ParseFB;
 
 namespace ObnoNex.AppManager
 {

@@ -1,4 +1,3 @@
-using Cola;
 using System.Collections.Generic;
 using UnityEngine;
 

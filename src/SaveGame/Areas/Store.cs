@@ -82,7 +82,7 @@ namespace SaveGame.Areas
 				// load time.
 				ShownPromotionInfo slot = new ShownPromotionInfo (
 					StarWarsUtils.TryGetValue (promotionItem, "uid", string.Empty),
-					StarWarsUtils.TryGetValue (promotionItem, "lastTimeShowed", ObnoNex.Utils.UnbiasedTime.Instance.Now())
+					StarWarsUtils.TryGetValue (promotionItem, "lastTimeShowed", UnbiasedTime.Instance.Now())
 				);
 				showedPromotionsInfo.Add (slot);
 			}
@@ -195,12 +195,12 @@ namespace SaveGame.Areas
 			for (int i = 0, j = slot.store.showedPromotionsInfo.Count; i< j; i++)
 			{
 				if (slot.store.showedPromotionsInfo[i].uid == uid) {
-					slot.store.showedPromotionsInfo[i].lastTimeShowed = ObnoNex.Utils.UnbiasedTime.Instance.Now();
+					slot.store.showedPromotionsInfo[i].lastTimeShowed = UnbiasedTime.Instance.Now();
 					return;
 				}
 			}
 
-			slot.store.showedPromotionsInfo.Add(new ShownPromotionInfo(uid, ObnoNex.Utils.UnbiasedTime.Instance.Now()));
+			slot.store.showedPromotionsInfo.Add(new ShownPromotionInfo(uid, UnbiasedTime.Instance.Now()));
 		}
 
 		public System.DateTime NextDateConversionOffer {

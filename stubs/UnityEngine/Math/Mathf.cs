@@ -166,25 +166,5 @@ namespace UnityEngine
             int prev = next >> 1;
             return value - prev < next - value ? prev : next;
         }
-
-        public static float PerlinNoise(float x, float y)
-        {
-            // Small gradient noise in [0,1]: enough for visual jitter; deterministic.
-            int xi = (int)Math.Floor(x), yi = (int)Math.Floor(y);
-            float xf = x - xi, yf = y - yi;
-            float u = xf * xf * (3f - 2f * xf), v = yf * yf * (3f - 2f * yf);
-            float n00 = Grad(xi, yi, xf, yf), n10 = Grad(xi + 1, yi, xf - 1f, yf);
-            float n01 = Grad(xi, yi + 1, xf, yf - 1f), n11 = Grad(xi + 1, yi + 1, xf - 1f, yf - 1f);
-            float n = LerpUnclamped(LerpUnclamped(n00, n10, u), LerpUnclamped(n01, n11, u), v);
-            return Clamp01(0.5f + n * 0.7071f);
-        }
-
-        private static float Grad(int ix, int iy, float dx, float dy)
-        {
-            uint h = (uint)(ix * 374761393 + iy * 668265263);
-            h = (h ^ (h >> 13)) * 1274126177u;
-            double a = (h & 0xFFFF) / 65536.0 * Math.PI * 2.0;
-            return (float)(Math.Cos(a) * dx + Math.Sin(a) * dy);
-        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
-using HutongGames.PlayMaker;
 using ObnoNex.blackBoard;
 using ObnoNex.TSO;
 

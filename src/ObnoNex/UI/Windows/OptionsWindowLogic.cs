@@ -13,7 +13,6 @@ using ObnoNex.Game.Match3Engine.Match3Game.Match3Puzzle.Cell.CellObject.BasicUni
 using ObnoNex.Menu;
 using Random = UnityEngine.Random;
 using ObnoNex.Service;
-using P31RestKit;
 
 using JsonFx.Json;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using ElmeNex.AudioLibrary;
 using ElmeNex.Collections;
 using ElmeNex.Core.Utils;
-using Google2u;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
 using ObnoNex.Constants;

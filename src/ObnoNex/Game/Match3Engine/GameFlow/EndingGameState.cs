@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ElmeNex.Core.Localization;
 using ElmeNex.Core.Utils;
 using ElmeNex.Localization;
-using ElmeNex.StatesMachine.FSM;
+using static ElmeNex.StatesMachine.FSM;
 using ObnoNex.AppManager;
 using ObnoNex.AppManager.Memory;
 using ObnoNex.Audio;

@@ -4,7 +4,6 @@ using ObnoNex.Utils;
 using DG.Tweening;
 using Templates.Input;
 using ObnoNex.Game.Character;
-using DarkTonic.MasterAudio;
 using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
 
