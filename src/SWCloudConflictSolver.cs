@@ -8,7 +8,6 @@ using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
 using ObnoNex.UI.PopUps;
 using ObnoNex.UI.Windows;
-using UnityCloudFile;
 using UnityEngine;
 
 /// <summary>

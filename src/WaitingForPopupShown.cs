@@ -58,7 +58,7 @@ public class WaitingForPopupShown : AbstractTutorialItem
 	{
 		// Only the Enter animation of the matching window counts; its other animations are
 		// ignored.
-		if(window.WindowId == windowId && animation == GUIAnimationContext.Enter)
+		if(window.WindowId == windowId && animation == GUIAnimationContext.Entry)
 		{
 			if(WindowManager.IsInstanceValid)
 			{

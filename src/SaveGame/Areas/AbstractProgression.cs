@@ -10,7 +10,7 @@ namespace SaveGame.Areas {
 
         abstract public void Deserialize(Dictionary<string, object> planets);
         abstract public bool ExistProgression(string chapter, string progressionKey);
-        abstract public int FarthestLevelFinished(string chapter, string progressionKey);
+        abstract public int FarthestLevelFinished(string chapter, string progressionKey = "coreMemories");
         /// <summary>
         /// The bool result tells callers whether the stored record was created or changed.
         /// </summary>

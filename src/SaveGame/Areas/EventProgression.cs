@@ -111,7 +111,7 @@ namespace SaveGame.Areas
 			return false;
 		}
 
-		public EventProgressionSlot GetEventProgression(string chapter, string progressionKey)
+		public EventProgressionSlot GetEventProgression(string chapter, string progressionKey = "coreMemories")
 		{
 			EventChapter eventChapter = LevelDataController.GetAbstractChapter(chapter) as EventChapter;
 
@@ -141,7 +141,7 @@ namespace SaveGame.Areas
 			return null;
 		}
 
-		public override int FarthestLevelFinished(string chapter, string progressionKey)
+		public override int FarthestLevelFinished(string chapter, string progressionKey = "coreMemories")
 		{
 			if (ExistProgression(chapter, progressionKey))
 			{
@@ -312,7 +312,7 @@ namespace SaveGame.Areas
 			Singleton<DordaTo>.Instance.SaveGame();
 		}
 
-		public void ResetProgressionByPassExpired(string chapter, string progressionKey)
+		public void ResetProgressionByPassExpired(string chapter, string progressionKey = "coreMemories")
 		{
 			// Reset Progression if expired without resetting times completed
 			EventProgressionSlot planet = GetEventProgression(chapter, progressionKey);
@@ -325,7 +325,7 @@ namespace SaveGame.Areas
 			Singleton<DordaTo>.Instance.SaveGame();
 		}
 
-		public void ResetEventProgressionToNewVariation(string chapter, string progressionKey)
+		public void ResetEventProgressionToNewVariation(string chapter, string progressionKey = "coreMemories")
 		{
 			// Reset Progression if Variation changes
 			EventProgressionSlot planet = GetEventProgression(chapter, progressionKey);
@@ -355,7 +355,7 @@ namespace SaveGame.Areas
 			return eventProgressionSlot.timesCompleted;
 		}
 
-		public int GetVariation(string chapter, string progressionKey)
+		public int GetVariation(string chapter, string progressionKey = "coreMemories")
 		{
 			// These guards run only when apteligentController is set; without it execution goes
 			// straight to the lookup below.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ObnoNex.AppManager;
 using SaveGame.Slots;
-using ObnoNex.Events;
 using Core.Json.Levels;
 using ObnoNex.Utils;
 using Core.Json;
@@ -115,7 +114,7 @@ namespace SaveGame.Areas
 		/// <summary>
 		/// -1 means there is no record for this chapter and key, so no level has been finished.
 		/// </summary>
-		public override int FarthestLevelFinished(string chapter, string progressionKey) {
+		public override int FarthestLevelFinished(string chapter, string progressionKey = "coreMemories") {
 			if (ExistProgression (chapter, progressionKey))
 				return GetProgression(chapter, progressionKey).farthestLevelFinished;
 			return -1;

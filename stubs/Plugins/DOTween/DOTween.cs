@@ -33,12 +33,6 @@ namespace DG.Tweening
         public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
             => Make(new FloatPlug(), getter, setter, endValue, duration);
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-            => Make(new Vector3Plug(), getter, setter, endValue, duration);
-
-        public static TweenerCore<Color, Color, ColorOptions> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-            => Make(new ColorPlug(), getter, setter, endValue, duration);
-
         public static Sequence Sequence()
         {
             var s = new Sequence();

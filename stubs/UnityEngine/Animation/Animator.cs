@@ -88,7 +88,7 @@ namespace UnityEngine
         private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
         private readonly Dictionary<string, int> m_Ints = new Dictionary<string, int>();
         private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        private readonly HashSet<string> m_PendingTriggers = new HashSet<string>();
+        private readonly List<string> m_PendingTriggers = new List<string>();
         private readonly List<Layer> m_Layers = new List<Layer>();
         private StateMachineBehaviour[] m_Behaviours;
 
@@ -115,7 +115,7 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            m_PendingTriggers.Add(name);
+            if (!m_PendingTriggers.Contains(name)) m_PendingTriggers.Add(name);
             FiredTriggers.Add(name);
         }
 
@@ -188,13 +188,12 @@ namespace UnityEngine
             if (rules.Length == 0)
             {
                 // No transitions given: a trigger takes layer 0 to the state of its name.
-                string[] triggers = new string[m_PendingTriggers.Count];
-                m_PendingTriggers.CopyTo(triggers);
+                string[] triggers = m_PendingTriggers.ToArray();
                 m_PendingTriggers.Clear();
                 foreach (string trigger in triggers) Enter(0, trigger, 0f);
             }
             int layers = m_Layers.Count;
-            foreach (AnimatorTransitionRule r in rules) layers = Math.Max(layers, r.layer + 1);
+            foreach (AnimatorTransitionRule r in rules) if (r != null) layers = Math.Max(layers, r.layer + 1);
             for (int i = 0; i < layers; i++)
             {
                 Layer l = LayerAt(i);

@@ -11,14 +11,14 @@ namespace ElmeNex.Core.Utils
     public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         private static T instance;
-        private static bool applicationIsQuitting = false;
+        private static int quitFrame = -1;
         private static bool creating = false;
 
         public static T Instance
         {
             get
             {
-                if (applicationIsQuitting)
+                if (ApplicationIsQuitting)
                 {
                     Debug.LogWarning(string.Format("[Singleton] Instance '{0}' already destroyed on application quit. Won't create again - returning null.", typeof(T)));
                     return null;
@@ -37,7 +37,23 @@ namespace ElmeNex.Core.Utils
         /// </summary>
         public static bool IsInstanceValid
         {
-            get { return !applicationIsQuitting && (instance != null || Find()); }
+            get { return !ApplicationIsQuitting && (instance != null || Find()); }
+        }
+
+        /// <summary>
+        /// Set by OnApplicationQuit; a world that starts over (frame count back below the quit
+        /// frame) clears it.
+        /// </summary>
+        private static bool ApplicationIsQuitting
+        {
+            get
+            {
+                if (quitFrame >= 0 && Time.frameCount < quitFrame)
+                {
+                    quitFrame = -1;
+                }
+                return quitFrame >= 0;
+            }
         }
 
         private static bool Find()
@@ -115,7 +131,7 @@ namespace ElmeNex.Core.Utils
 
         protected virtual void OnApplicationQuit()
         {
-            applicationIsQuitting = true;
+            quitFrame = Time.frameCount;
         }
     }
 }

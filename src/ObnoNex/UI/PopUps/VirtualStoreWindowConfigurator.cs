@@ -1,7 +1,6 @@
 namespace ObnoNex.UI.PopUps
 {
 	using ElmeNex.Core.Utils;
-	using Lang;
 	using System.Collections.Generic;
 	using TMPro;
 	using UnityEngine;

@@ -5,14 +5,11 @@ namespace ObnoNex.UI.Windows
 {
     using Planet;
     using Core.Json;
-    using MapTopCanvas;
     using DroidBay;
-    using DroidBayCanvas;
     using ElmeNex.Core.Utils;
     using AppManager;
     using TMPro;
     using UnityEngine.EventSystems;
-    using Game.Level;
     /// <summary>
     /// Shows the name and description of the memory currently selected in the DroidBayFSM.
     /// </summary>

@@ -83,7 +83,7 @@ namespace ObnoNex.UI.Windows
         /// </summary>
         protected override void WindowAnimationEnded(Window window, GUIAnimationContext guiAnimationContext)
         {
-            if (guiAnimationContext == GUIAnimationContext.Show)
+            if (guiAnimationContext == GUIAnimationContext.Entry)
             {
                 StartCoroutine(DelayedBack());
             }

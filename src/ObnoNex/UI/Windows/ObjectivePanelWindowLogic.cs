@@ -104,7 +104,7 @@ namespace ObnoNex.UI.Windows
         {
             // Only the end of the showing animation starts the timed close, so the hiding
             // animation does not restart it.
-            if (guiAnimationContext == GUIAnimationContext.Showing)
+            if (guiAnimationContext == GUIAnimationContext.Entry)
             {
                 StartCoroutine(DelayedBack());
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ObnoNex.CustomFieldSystem;
 using ObnoNex.RewardsSystem;
 
 namespace SaveGame.Slots.None

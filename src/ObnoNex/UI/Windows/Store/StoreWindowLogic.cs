@@ -78,7 +78,7 @@ namespace ObnoNex.UI.Windows.Store
                 if (guiAnimationContext == GUIAnimationContext.Exit)
                 {
                 }
-                else if (guiAnimationContext == GUIAnimationContext.Entrance)
+                else if (guiAnimationContext == GUIAnimationContext.Entry)
                 {
                     // A Continue requested during the entrance animation closes the store as soon
                     // as the animation ends.

@@ -1,0 +1,38 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Builds and lays out the pieces of one board. OnBoardFinishedSetup is raised once every piece,
+/// tile and board controller of the board is initialised.
+/// </summary>
+public abstract class AbstractBoardRenderer : MonoBehaviour
+{
+	public static event Action<AbstractBoardRenderer> OnBoardFinishedSetup;
+
+	protected Board board;
+	protected bool isSetupFinished;
+
+	public Board Board
+	{
+		get { return board; }
+	}
+
+	public bool IsSetupFinished
+	{
+		get { return isSetupFinished; }
+	}
+
+	/// <summary>
+	/// Builds the board data of the given board from the pieces under it.
+	/// </summary>
+	public abstract BoardData SetupBoard(Board _board);
+
+	protected void RaiseOnBoardFinishedSetup()
+	{
+		isSetupFinished = true;
+		if (OnBoardFinishedSetup != null)
+		{
+			OnBoardFinishedSetup(this);
+		}
+	}
+}

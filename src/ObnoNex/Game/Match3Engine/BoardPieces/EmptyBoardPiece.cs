@@ -1,0 +1,28 @@
+/// <summary>
+/// A hole of the board: it never holds a playable tile and nothing falls into it, unless a subclass
+/// (a portal) lets tiles through.
+/// </summary>
+public class EmptyBoardPiece : Match3BoardPiece
+{
+	public override void Awake()
+	{
+		base.Awake();
+		isEmpty = true;
+		allowTileFalling = false;
+	}
+
+	public override bool IsEmpty
+	{
+		get { return true; }
+		set { }
+	}
+}
+
+/// <summary>
+/// The invisible piece a character stands on when it takes part in the board (it holds the
+/// character's auxiliary tile, so effects and searches can aim at the character). It is not part
+/// of the board data.
+/// </summary>
+public class CharacterEmptyBoardPiece : EmptyBoardPiece
+{
+}

@@ -1,0 +1,152 @@
+using UnityEngine;
+
+/// <summary>
+/// Drop goal: drop tiles are collected when they reach a despawner cell at the bottom of the board
+/// (DropTileDespawnerBehaviour). Each collected tile that matches a pair adds one to its current.
+/// Met when every pair is complete.
+/// </summary>
+public class DropWinCondition : AbstractWinCondition
+{
+	public DestroyTilesPair[] destroyTiles = new DestroyTilesPair[0];
+
+	public override string messageError
+	{
+		get { return CheckErrors() ? "DropWinCondition: no tiles to drop" : string.Empty; }
+	}
+
+	public override void InitComponent()
+	{
+		base.InitComponent();
+		foreach (DestroyTilesPair pair in destroyTiles)
+		{
+			pair.current = 0;
+		}
+		DropTileDespawnerBehaviour.OnDropTileCollected += HandleOnDropTileCollected;
+	}
+
+	protected virtual void OnDestroy()
+	{
+		DropTileDespawnerBehaviour.OnDropTileCollected -= HandleOnDropTileCollected;
+	}
+
+	/// <summary>
+	/// Whether the collected tiles fly to the goal frames.
+	/// </summary>
+	protected virtual bool TilesFlyToUI
+	{
+		get { return false; }
+	}
+
+	protected override void InitializeGoalInfo()
+	{
+		base.InitializeGoalInfo();
+		foreach (DestroyTilesPair pair in destroyTiles)
+		{
+			CreateAndInitializeGoalInfo(pair.specificTileThumbnail, Remaining(pair).ToString(), TilesFlyToUI, pair);
+		}
+	}
+
+	private void HandleOnDropTileCollected(AbstractTile tile)
+	{
+		if (IsReached || tile == null)
+		{
+			return;
+		}
+
+		foreach (DestroyTilesPair pair in destroyTiles)
+		{
+			// A pair without a type takes any drop tile.
+			if (pair.current < pair.number && (TileMatchesPair(tile, pair) || (!pair.isByColor && !pair.isByFamily && pair.tileType == 0)))
+			{
+				pair.current++;
+				UpdateGoalInfo(this, Remaining(pair).ToString(), "-1", tile);
+				CheckWin();
+				return;
+			}
+		}
+	}
+
+	public override object[] GetCondition()
+	{
+		return new object[] { destroyTiles };
+	}
+
+	public override AbstractWinCondition[] GetWinConditions()
+	{
+		return new AbstractWinCondition[] { this };
+	}
+
+	public override bool CheckErrors()
+	{
+		return destroyTiles == null || destroyTiles.Length == 0;
+	}
+
+	public override bool Check()
+	{
+		foreach (DestroyTilesPair pair in destroyTiles)
+		{
+			if (pair.current < pair.number)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	protected override void UpdateMinimumWinRequirement()
+	{
+	}
+
+	/// <summary>
+	/// Drop tiles still to collect, minus those already on the board.
+	/// </summary>
+	public int GetPendingToSpawn()
+	{
+		int pending = 0;
+		foreach (DestroyTilesPair pair in destroyTiles)
+		{
+			pending += Remaining(pair);
+		}
+		return Mathf.Max(0, pending - DropTile.aliveDropTiles);
+	}
+
+	public override float CalculateObjectiveProgress()
+	{
+		float total = 0f;
+		float done = 0f;
+		foreach (DestroyTilesPair pair in destroyTiles)
+		{
+			total += pair.number;
+			done += Mathf.Min(pair.current, pair.number);
+		}
+		return total > 0f ? done / total : 1f;
+	}
+
+	public override int GetObjectivesLeft()
+	{
+		int left = 0;
+		foreach (DestroyTilesPair pair in destroyTiles)
+		{
+			left += Remaining(pair);
+		}
+		return left;
+	}
+
+	public override Sprite GetThumbnail(int index = 0)
+	{
+		return (index >= 0 && index < destroyTiles.Length) ? destroyTiles[index].specificTileThumbnail : null;
+	}
+
+	public override WinConditionStatusData GetWinConditionStatus()
+	{
+		WinConditionStatusData data = new WinConditionStatusData(destroyTiles.Length);
+		for (int i = 0; i < destroyTiles.Length; i++)
+		{
+			data.isTile[i] = true;
+			data.isByColor[i] = destroyTiles[i].isByColor;
+			data.tileData[i] = destroyTiles[i].isByColor ? destroyTiles[i].tileColor : destroyTiles[i].tileType;
+			data.remaining[i] = Remaining(destroyTiles[i]);
+		}
+		return data;
+	}
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using Core.Json.Levels.WinConditionsSerializer;
+
+/// <summary>
+/// One goal of a level as the menus show it before and after playing (level info, objective and
+/// remaining-goal panels): its texts and one quantity with its thumbnail per objective. Built from
+/// the level data's goal (AbstractWinConditionSerializer.GetData).
+/// </summary>
+public class GoalWinConditionData
+{
+	public string title;
+	public string text;
+	public string icon;
+	public bool showQuantity;
+	public List<QuantitySprite> goals;
+
+	public GoalWinConditionData()
+	{
+		title = string.Empty;
+		text = string.Empty;
+		icon = string.Empty;
+		goals = new List<QuantitySprite>();
+	}
+
+	public GoalWinConditionData(WinConditionData data) : this()
+	{
+		if (data == null)
+		{
+			return;
+		}
+
+		title = data.title;
+		text = data.text;
+		icon = data.icon;
+		showQuantity = data.showQuantity;
+		int count = data.quantity != null ? data.quantity.Length : 0;
+		for (int i = 0; i < count; i++)
+		{
+			goals.Add(new QuantitySprite(data.quantity[i].ToString(), (data.thumbnails != null && i < data.thumbnails.Length) ? data.thumbnails[i] : null));
+		}
+	}
+}

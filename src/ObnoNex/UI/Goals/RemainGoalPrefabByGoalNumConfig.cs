@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// The remaining-goal item to use when the level has goalNum goals.
+/// </summary>
+[System.Serializable]
+public class RemainGoalPrefabByGoalNumConfig
+{
+	public int goalNum;
+	public GameObject goalPrefab;
+}

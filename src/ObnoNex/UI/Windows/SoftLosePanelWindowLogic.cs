@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+
+namespace ObnoNex.UI.Windows
+{
+    /// <summary>
+    /// Out-of-moves panel offering the extra moves the player already owns. OnSoftLoseGame is raised
+    /// when it is shown; using a consumable spends one ExtraMoves and adds the moves; declining raises
+    /// OnLoseGame, goes back and opens the lose popup with the current level.
+    /// </summary>
+    public class SoftLosePanelWindowLogic : GamePanelWindowLogic
+    {
+        public static event Action OnSoftLoseGame;
+        public static event Action OnLoseGame;
+
+        protected override void WindowShown(Window window)
+        {
+            base.WindowShown(window);
+            if (OnSoftLoseGame != null)
+            {
+                OnSoftLoseGame();
+            }
+        }
+
+        public void UseExtraMoves()
+        {
+            if (DordaTo.Instance.itemController.GetConsumibleQuantiy(DordaTo.EXTRAMOVES_KEY) <= 0)
+            {
+                return;
+            }
+            DisableButtons();
+            DordaTo.Instance.itemController.RemoveConsumible(DordaTo.EXTRAMOVES_KEY, 1);
+            DordaTo.Instance.paymentsManager.AddMoreMoves();
+            Singleton<WindowManager>.Instance.Back(true, NavigationActionPriority.ExecuteWhenReady);
+        }
+
+        public void Decline()
+        {
+            DisableButtons();
+            Singleton<WindowManager>.Instance.Back(true, NavigationActionPriority.ExecuteWhenReady);
+            List<object> parameters = new List<object>();
+            parameters.Add(ObnoNex.blackBoard.BlackBoard.Instance.Level);
+            Singleton<WindowManager>.Instance.NavigateTo(WindowId.LosePopup, new WindowViewConfiguration(WindowContext.Lose_OutOfMoves, parameters), NavigationActionPriority.ExecuteWhenReady);
+            if (OnLoseGame != null)
+            {
+                OnLoseGame();
+            }
+        }
+    }
+}
