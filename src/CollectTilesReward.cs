@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using DG.Tweening;
 using UI.DisplayMessage;
-using ElmeNex.Core.Localization;
 using ObnoNex.Maps;
 using ObnoNex.Maps.Bases.Abstract;
 using ObnoNex.UI.Windows;

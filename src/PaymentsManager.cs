@@ -1,16 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
-using ElmeNex.Components.SceneLoader.Scripts.Model;
 using ElmeNex.Core.Extensions;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
-using ObnoNex.Data.Sound;
 using ObnoNex.Maps;
 using ObnoNex.Utils;
-using ObnoNex.VirtualEconomy;
-using ObnoNex.VirtualEconomy.ABTesting;
-using ObnoNex.VirtualEconomy.Dialogs;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System;
@@ -20,7 +15,6 @@ using Core.Json.Levels;
 
 using Store = Core.Json.Areas.Store;
 
-using ObnoNex.AppManager.ABTesting;
 
 public class PaymentsManager : MonoBehaviour
 {
@@ -342,7 +336,7 @@ public class PaymentsManager : MonoBehaviour
 		StartCoroutine(ShowAppStorePopUpLogic(POPUP_ID_MAIN));
     }
     
-    public void PurchaseStoreProduct(string paymentId, bool isFree)
+    public void PurchaseStoreProduct(string paymentId, bool isFree = false)
     {
         StartCoroutine(PurchaseAppStoreProductLogic(paymentId, isFree));
     }

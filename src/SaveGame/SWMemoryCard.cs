@@ -144,19 +144,28 @@ namespace SaveGame
 
 			try
 			{
+				// Every save has a version, or a user from before versions existed.
 				Dictionary<string, object> json = JsonReader.Deserialize(fileContent) as Dictionary<string, object>;
-				if (json == null)
+				if (json == null || (!json.ContainsKey("version") && !json.ContainsKey("user")))
 					return null;
 
-				SWSlot read;
-				if (SlotConverter.HasCurrentForm(json))
+				SWSlot read = null;
+				if (!SlotConverter.HasCurrentForm(json))
+				{
+					try
+					{
+						read = SlotConverter.FromOldForm(json);
+					}
+					catch (Exception exception)
+					{
+						// An incomplete old save is read section by section as far as it goes.
+						Debug.LogWarning("[SWMemoryCard] Old save game not converted: " + exception.Message);
+					}
+				}
+				if (read == null)
 				{
 					read = new SWSlot();
 					Fill(read, json);
-				}
-				else
-				{
-					read = SlotConverter.FromOldForm(json);
 				}
 
 				if (SlotConverter.HasOldLevelNumbers(json))
@@ -171,7 +180,7 @@ namespace SaveGame
 			}
 			catch (Exception exception)
 			{
-				UnityEngine.Debug.LogError("[SWMemoryCard] Save game not readable: " + exception.Message);
+				Debug.LogError("[SWMemoryCard] Save game not readable: " + exception.Message);
 				return null;
 			}
 		}

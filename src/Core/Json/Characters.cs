@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using JsonFx.Json;
-using GameEvents;
 using ElmeNex.Core.Utils;
 
 namespace Core.Json

@@ -140,7 +140,7 @@ namespace Core.Json
             }
             catch (Exception)
             {
-                UnityEngine.Debug.LogWarning("[DataConf] Value not applied: " + name + " = " + text);
+                Debug.LogWarning("[DataConf] Value not applied: " + name + " = " + text);
                 return false;
             }
         }

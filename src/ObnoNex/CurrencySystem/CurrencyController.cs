@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using ElmeNex.Core.Events;
 using ObnoNex.Utils;
 
 namespace ObnoNex.CurrencySystem

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 
 using ElmeNex.Core.Utils;
-using ElmeNex.Tools.Debug;
 using JsonFx.Json;
 using Core.Json;
 using Core.Json.Missions;

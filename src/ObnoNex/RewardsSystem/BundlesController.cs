@@ -20,10 +20,7 @@ using JsonFx.Json;
 using Core.Json;
 using Core.Json.Levels;
 using ObnoNex.AppManager;
-using ObnoNex.SWConst;
 
-using ObnoNex.GameplayLogic.EndlessModeMissions;
-using ObnoNex.Localization;
 using ElmeNex.Core.Utils;
 
 namespace ObnoNex.RewardsSystem

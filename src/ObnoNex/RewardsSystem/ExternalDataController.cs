@@ -7,7 +7,6 @@ using UnityEngine;
 using Core.Json.Levels;
 using JsonFx.Json;
 using ObnoNex.AppManager;
-using ObnoNex.Core;
 
 namespace ObnoNex.RewardsSystem
 {

@@ -5,7 +5,6 @@ using System;
 using UnityEngine;
 using JsonFx.Json;
 using ObnoNex.AppManager;
-using ObnoNex.Core;
 using SwrveUnity.ResourceManager;
 using Core.Json;
 

@@ -38,7 +38,7 @@ namespace SaveGame.Areas
 
 		public int GetSoftCoins ()
 		{
-			return 999999888;
+			return slot.currencies.softCoins;
 		}
 
 		/// <summary>
@@ -56,7 +56,7 @@ namespace SaveGame.Areas
 
 		public int GetHardCoins ()
 		{
-			return 999999888;
+			return slot.currencies.hardCoins;
 		}
 
 		public void AddHardCoins (int ammount)

@@ -1,8 +1,28 @@
 // Stand-in for UnityEngine.Camera: nothing is drawn, but the point conversions do the real orthographic or perspective maths from the camera's transform and Screen.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
+        // Enabled cameras on active objects, in the order they were enabled.
+        private static readonly List<Camera> s_Enabled = new List<Camera>();
+
+        static Camera() { EngineHost.OnReset += () => s_Enabled.Clear(); }
+
+        // The first enabled camera tagged MainCamera, else the first enabled camera.
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera c in s_Enabled)
+                    if (c != null && c.CompareTag("MainCamera")) return c;
+                foreach (Camera c in s_Enabled)
+                    if (c != null) return c;
+                return null;
+            }
+        }
+
         [SerializeField] private bool m_Orthographic;
         [SerializeField] private float m_OrthographicSize = 5f;
         [SerializeField] private float m_FieldOfView = 60f;
@@ -21,6 +41,10 @@ namespace UnityEngine
         public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
         public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
+
+        private void OnEnable() { s_Enabled.Add(this); }
+
+        private void OnDisable() { s_Enabled.Remove(this); }
 
         private float PixelWidth { get { return m_TargetTexture != null ? m_TargetTexture.width : m_Rect.width * Screen.width; } }
         private float PixelHeight { get { return m_TargetTexture != null ? m_TargetTexture.height : m_Rect.height * Screen.height; } }

@@ -5,8 +5,6 @@ using UnityEngine;
 
 using Core.Json;
 
-using ObnoNex.Resources;
-using ObnoNex.Json;
 
 namespace Core.Json.Areas
 {

@@ -8,7 +8,6 @@ using TMPro;
 using ObnoNex.Maps;
 using ObnoNex.AppManager;
 using ObnoNex.Ads;
-using ObnoNex.Maps.Parts;
 using ObnoNex.Maps.Bases.Abstract;
 using ObnoNex.blackBoard;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using ObnoNex.AppManager;
 using ElmeNex.Core.Utils;
 using ObnoNex.Ads;
-using ObnoNex.Analytics;
 
 namespace ObnoNex.RewardsSystem.Rewards
 {

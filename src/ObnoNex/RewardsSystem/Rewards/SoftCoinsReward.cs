@@ -10,7 +10,6 @@ using ObnoNex.blackBoard;
 using ObnoNex.Maps;
 using ObnoNex.Maps.Bases;
 using ObnoNex.Maps.Bases.Abstract;
-using ObnoNex.objects;
 using ObnoNex.UI.Windows;
 using System;
 using System.Collections;

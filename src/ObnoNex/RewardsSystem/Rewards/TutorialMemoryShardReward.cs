@@ -2,10 +2,9 @@ using DG.Tweening;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
-using ObnoNex.Core.Json.Levels;
+using Core.Json.Levels;
 using ObnoNex.Maps;
 using System.Collections;
-using TutorialDialog;
 using UnityEngine;
 
 namespace ObnoNex.RewardsSystem.Rewards

@@ -1,6 +1,6 @@
 using DG.Tweening;
 using ObnoNex.AppManager;
-using ObnoNex.Core.Json.Missions;
+using Core.Json.Missions;
 using ObnoNex.DroidBay;
 using ObnoNex.Maps;
 using ObnoNex.UI.Windows;

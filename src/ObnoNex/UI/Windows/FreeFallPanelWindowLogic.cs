@@ -55,10 +55,10 @@ namespace ObnoNex.UI.Windows
             string result = string.Empty;
             switch (ElmeNex.Core.Utils.Singleton<ObnoNex.AppManager.DordaTo>.Instance.gameChapters[ElmeNex.Core.Utils.Singleton<ObnoNex.AppManager.DordaTo>.Instance.memoryCard.user.GetCurrentMap()].droid)
             {
-                case ObnoNex.Core.Json.DroidEnum.BB8:
+                case (int)global::Core.Json.DroidEnum.BB8:
                     result = bb8WinAnimationPath;
                     break;
-                case ObnoNex.Core.Json.DroidEnum.R2D2:
+                case (int)global::Core.Json.DroidEnum.R2D2:
                     result = r2d2WinAnimationPath;
                     break;
             }

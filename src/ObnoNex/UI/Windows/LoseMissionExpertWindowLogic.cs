@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ObnoNex.Core.Json.MissionsV2.CustomMissions;
+using Core.Json.MissionsV2.CustomMissions;
 using ObnoNex.Analytics;
 using UnityEngine;
 using UnityEngine.UI;

@@ -60,10 +60,10 @@ namespace ObnoNex.UI.Windows
             string result = string.Empty;
             switch (ElmeNex.Core.Utils.Singleton<DordaTo>.Instance.gameChapters[ElmeNex.Core.Utils.Singleton<DordaTo>.Instance.memoryCard.user.GetCurrentMap()].droid)
             {
-                case ObnoNex.Core.Json.DroidEnum.BB8:
+                case (int)global::Core.Json.DroidEnum.BB8:
                     result = bb8LosePath;
                     break;
-                case ObnoNex.Core.Json.DroidEnum.R2D2:
+                case (int)global::Core.Json.DroidEnum.R2D2:
                     result = r2d2LosePath;
                     break;
             }

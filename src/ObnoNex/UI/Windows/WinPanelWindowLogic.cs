@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ElmeNex.AudioLibrary;
 using ElmeNex.Collections;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;

@@ -200,6 +200,15 @@ public class Match3BoardRenderer : AbstractBoardRenderer
 			}
 		}
 
+		// Every tile is on its piece and every piece is linked.
+		data.ApplyActionToAll(piece =>
+		{
+			if (piece.Tile != null)
+			{
+				piece.Tile.InitAfterAttachedToBoard();
+			}
+		});
+
 		return data;
 	}
 
@@ -342,6 +351,10 @@ public class Match3BoardRenderer : AbstractBoardRenderer
 		newTile.transform.localPosition = piece.LocalPosition;
 		piece.Tile = newTile;
 		InitTileOnPiece(newTile, piece);
+		if (isSetupFinished)
+		{
+			newTile.InitAfterAttachedToBoard();
+		}
 
 		if (Match3Manager.IsInstanceValid && Match3Manager.Instance.logic != null && Match3Manager.Instance.logic.isMatch3EngineGameStarted)
 		{

@@ -1,65 +1,43 @@
-using System;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
 
 /// <summary>
-/// Base of the way a board is lost. CheckLose raises OnLoseConditionReached once when Check is
-/// true, nothing locks the condition and the board's goals are not met. Lock holds the loss back
-/// while someone still acts on the board (an enemy turn, a character action); the last Unlock
-/// checks again.
+/// Base of the way a board is lost. The game asks CheckLoseCondition at every stable board: true
+/// when Check is true, nothing locks the condition and the board's goals are not met. Lock holds
+/// the loss back while someone still acts on the board (an enemy turn, a character action); the
+/// last Unlock has the board checked again.
 /// </summary>
 public abstract class AbstractLoseCondition : UnityEngine.MonoBehaviour
 {
-	public static event Action<AbstractLoseCondition> OnLoseConditionReached;
-
 	private readonly List<object> lockers = new List<object>();
 	private bool isInit;
-	private bool isReached;
 
 	public bool IsInit { get { return isInit; } }
-
-	public bool IsReached { get { return isReached; } }
 
 	public bool IsLocked { get { return lockers.Count > 0; } }
 
 	public virtual void InitComponent()
 	{
 		isInit = true;
-		isReached = false;
 	}
 
 	public abstract bool Check();
 
-	/// <summary>
-	/// Lets the condition be reached again (after the player got more of what ran out).
-	/// </summary>
-	protected void ResetReached()
+	public bool CheckLoseCondition()
 	{
-		isReached = false;
-	}
-
-	public void CheckLose()
-	{
-		if (isReached || !isInit || IsLocked || !enabled)
+		if (!isInit || IsLocked || !enabled)
 		{
-			return;
+			return false;
 		}
 
 		// A board whose goals are met is won, not lost.
 		if (Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.WinConditions != null
-			&& Singleton<Match3Manager>.Instance.WinConditions.IsReached)
+			&& (Singleton<Match3Manager>.Instance.WinConditions.IsReached || Singleton<Match3Manager>.Instance.WinConditions.Check()))
 		{
-			return;
+			return false;
 		}
 
-		if (Check())
-		{
-			isReached = true;
-			if (OnLoseConditionReached != null)
-			{
-				OnLoseConditionReached(this);
-			}
-		}
+		return Check();
 	}
 
 	public void Lock(object locker)
@@ -72,9 +50,13 @@ public abstract class AbstractLoseCondition : UnityEngine.MonoBehaviour
 
 	public void Unlock(object locker)
 	{
-		if (lockers.Remove(locker) && lockers.Count == 0)
+		if (lockers.Remove(locker) && lockers.Count == 0 && Check())
 		{
-			CheckLose();
+			// The board may already be stable: have it checked again so the loss is seen.
+			if (Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.logic != null)
+			{
+				Singleton<Match3Manager>.Instance.logic.TryCheckStableBoard();
+			}
 		}
 	}
 }

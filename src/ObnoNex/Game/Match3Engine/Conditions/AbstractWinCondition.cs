@@ -48,6 +48,27 @@ public abstract class AbstractWinCondition : MonoBehaviour
 
 	public abstract string messageError { get; }
 
+	/// <summary>
+	/// Whether this goal belongs to the board being played (goals of the other boards of a level
+	/// ignore the board events).
+	/// </summary>
+	public bool IsOnActiveBoard
+	{
+		get
+		{
+			AbstractWinCondition top = this;
+			while (top.ownerCondition != null && top.ownerCondition != top)
+			{
+				top = top.ownerCondition;
+			}
+			if (!Singleton<Match3Manager>.IsInstanceValid || Singleton<Match3Manager>.Instance.WinConditions == null)
+			{
+				return true;
+			}
+			return Singleton<Match3Manager>.Instance.WinConditions == top;
+		}
+	}
+
 	#region Life cycle
 
 	/// <summary>

@@ -48,7 +48,7 @@ public class DropWinCondition : AbstractWinCondition
 
 	private void HandleOnDropTileCollected(AbstractTile tile)
 	{
-		if (IsReached || tile == null)
+		if (IsReached || tile == null || !IsOnActiveBoard)
 		{
 			return;
 		}

@@ -36,7 +36,7 @@ public class GoalWinConditionData
 		int count = data.quantity != null ? data.quantity.Length : 0;
 		for (int i = 0; i < count; i++)
 		{
-			goals.Add(new QuantitySprite(data.quantity[i].ToString(), (data.thumbnails != null && i < data.thumbnails.Length) ? data.thumbnails[i] : null));
+			goals.Add(new QuantitySprite((data.thumbnails != null && i < data.thumbnails.Length) ? data.thumbnails[i] : null, data.quantity[i].ToString()));
 		}
 	}
 }

@@ -2,8 +2,8 @@ using System;
 
 /// <summary>
 /// The board is lost when the moves run out: every move of the player spends one (moves made in
-/// the enemy's turn of a battle do not), and the loss is checked when the board settles with none
-/// left. Giving moves back (RemainingMoves up) lets the player go on.
+/// the enemy's turn of a battle do not). The game checks CheckLoseCondition when the board settles;
+/// giving moves back (RemainingMoves up) lets the player go on.
 /// </summary>
 public class LoseMoves : AbstractLoseCondition
 {
@@ -33,13 +33,7 @@ public class LoseMoves : AbstractLoseCondition
 		get { return remainingMoves < 0 ? startMoves : remainingMoves; }
 		set
 		{
-			int newValue = Math.Max(0, value);
-			bool gotMoves = newValue > RemainingMoves;
-			remainingMoves = newValue;
-			if (gotMoves && newValue > 0)
-			{
-				ResetReached();
-			}
+			remainingMoves = Math.Max(0, value);
 			if (OnMovesChanged != null)
 			{
 				OnMovesChanged(remainingMoves);
@@ -59,8 +53,8 @@ public class LoseMoves : AbstractLoseCondition
 		{
 			remainingMoves = startMoves;
 		}
+		Match3TurnDirector.OnNewMove -= HandleOnNewMove;
 		Match3TurnDirector.OnNewMove += HandleOnNewMove;
-		Match3Logic.OnStableBoard += HandleOnStableBoard;
 		if (OnMovesChanged != null)
 		{
 			OnMovesChanged(remainingMoves);
@@ -70,7 +64,6 @@ public class LoseMoves : AbstractLoseCondition
 	private void OnDestroy()
 	{
 		Match3TurnDirector.OnNewMove -= HandleOnNewMove;
-		Match3Logic.OnStableBoard -= HandleOnStableBoard;
 	}
 
 	public override bool Check()
@@ -80,15 +73,15 @@ public class LoseMoves : AbstractLoseCondition
 
 	private void HandleOnNewMove(AbstractTile firstTile, AbstractTile secondTile)
 	{
-		if (isEnemyTurn || RemainingMoves <= 0)
+		if (!IsInit || isEnemyTurn || RemainingMoves <= 0)
+		{
+			return;
+		}
+		// Only the board being played spends moves.
+		if (Match3Manager.IsInstanceValid && Match3Manager.Instance.LoseCondition != null && Match3Manager.Instance.LoseCondition != this)
 		{
 			return;
 		}
 		RemainingMoves = RemainingMoves - 1;
-	}
-
-	private void HandleOnStableBoard()
-	{
-		CheckLose();
 	}
 }

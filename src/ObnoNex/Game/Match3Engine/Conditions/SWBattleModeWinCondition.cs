@@ -64,7 +64,7 @@ public class SWBattleModeWinCondition : AbstractWinCondition
 
 	private void HandleOnBattleBoardPieceOwnerChanged(BattleBoardPiece piece)
 	{
-		if (IsReached)
+		if (IsReached || !IsOnActiveBoard)
 		{
 			return;
 		}

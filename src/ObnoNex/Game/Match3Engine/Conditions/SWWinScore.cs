@@ -49,6 +49,10 @@ public class SWWinScore : AbstractWinCondition
 
 	private void HandleOnScoreUpdated()
 	{
+		if (IsReached || !IsOnActiveBoard)
+		{
+			return;
+		}
 		int score = CurrentScore;
 		if (score > bestScore)
 		{

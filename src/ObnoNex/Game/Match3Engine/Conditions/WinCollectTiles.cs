@@ -57,7 +57,7 @@ public class WinCollectTiles : AbstractWinCondition
 
 	private void HandleOnAnyTileDestroyed(AbstractTile tile)
 	{
-		if (IsReached || tile == null)
+		if (IsReached || tile == null || !IsOnActiveBoard)
 		{
 			return;
 		}

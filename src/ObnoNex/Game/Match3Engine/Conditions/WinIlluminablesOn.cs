@@ -105,7 +105,7 @@ public class WinIlluminablesOn : AbstractWinCondition
 
 	private void Refresh()
 	{
-		if (IsReached)
+		if (IsReached || !IsOnActiveBoard)
 		{
 			return;
 		}

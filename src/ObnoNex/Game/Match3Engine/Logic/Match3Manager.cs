@@ -34,7 +34,10 @@ public class Match3Configuration
 	/// Seconds of a stable board without moves before a hint shows.
 	/// </summary>
 	public float hintDelay = 5f;
-	public int pointsPerMatchedTile = 60;
+	/// <summary>
+	/// Points for each move left when a level is won.
+	/// </summary>
+	public int freeFallPointsPerMove = 300;
 }
 
 /// <summary>

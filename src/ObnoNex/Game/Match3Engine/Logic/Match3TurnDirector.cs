@@ -308,7 +308,7 @@ public class Match3TurnDirector : MonoBehaviour
 		}
 		catch (Exception e)
 		{
-			Debug.LogException(e);
+			Debug.LogError(e);
 		}
 	}
 

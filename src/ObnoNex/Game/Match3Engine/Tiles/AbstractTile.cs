@@ -26,13 +26,6 @@ public abstract class AbstractTile : MonoBehaviour
     /// </summary>
     public static event Action<AbstractTile> OnAnyTileGameObjDestroyed;
 
-    /// <summary>
-    /// Raised when a tile's destruction is carried out, while the tile still knows its board piece.
-    /// The flag says whether the destruction scores the tile's points. The turn director relays it
-    /// as Match3TurnDirector.OnAnyTileDestroyed.
-    /// </summary>
-    public static event Action<AbstractTile, bool> OnTileDestroyed;
-
     #endregion
 
     #region Public properties
@@ -116,7 +109,7 @@ public abstract class AbstractTile : MonoBehaviour
     /// </summary>
     public BoardData board
     {
-        get { return boardPiece != null ? boardPiece.BoardData : null; }
+        get { return boardPiece != null && boardPiece.Board != null ? boardPiece.Board.boardData : null; }
     }
 
     public TileGravityController gravity
@@ -198,6 +191,11 @@ public abstract class AbstractTile : MonoBehaviour
     public bool IsInmune { get; set; }
 
     public bool IsBeingModificated { get; set; }
+
+    /// <summary>
+    /// Whether the destruction being carried out scores the tile's points.
+    /// </summary>
+    public bool DestroyGivesPoints { get; private set; }
 
     public bool IsAheadOfMask
     {
@@ -463,15 +461,15 @@ public abstract class AbstractTile : MonoBehaviour
             PlayDestroySound(useBulkFxSound);
         }
 
-        if (OnTileDestroyed != null)
-        {
-            OnTileDestroyed(this, usePoints);
-        }
-
         if (useEffect && tileGraphicController != null)
         {
             tileGraphicController.SpawnDestroyRenderer();
         }
+
+        // The turn director frees the piece, hits it and tells every listener (goals, score,
+        // panels, neighbours); the tile still knows its piece while they run.
+        DestroyGivesPoints = usePoints;
+        Match3TurnDirector.RaiseTileDestroyed(this);
 
         RemoveFromBoard();
     }
@@ -482,6 +480,11 @@ public abstract class AbstractTile : MonoBehaviour
     /// </summary>
     public virtual void DestroyGameObject()
     {
+        if (isRemoved)
+        {
+            return;
+        }
+
         isDestroying = true;
         RemoveFromBoard();
     }

@@ -1,5 +1,10 @@
-using UnityEngine;
-
+/// <summary>
+/// Line clearer of its column.
+/// </summary>
 public class ColumnDestroyTile : DirectionalDestroyTile
 {
+    public ColumnDestroyTile()
+    {
+        direction = Direction.Vertical;
+    }
 }

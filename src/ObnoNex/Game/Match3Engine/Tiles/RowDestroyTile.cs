@@ -1,5 +1,10 @@
-using UnityEngine;
-
+/// <summary>
+/// Line clearer of its row.
+/// </summary>
 public class RowDestroyTile : DirectionalDestroyTile
 {
+    public RowDestroyTile()
+    {
+        direction = Direction.Horizontal;
+    }
 }

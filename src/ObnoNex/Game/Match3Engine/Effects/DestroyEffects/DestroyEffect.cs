@@ -1,5 +1,110 @@
+using System;
 using UnityEngine;
 
+/// <summary>
+/// Base of the effects tiles launch when destroyed (bombs, line clears, colour bombs, crystal bombs,
+/// character and power-up attacks). InitAndLaunchEffect hands the effect its owner tile; the effect
+/// calls OnEffectFinished when its work is done and then removes itself. The static events tell the
+/// game about every effect that finished (its object went away) or was cancelled.
+/// </summary>
 public abstract class DestroyEffect : MonoBehaviour
 {
+    /// <summary>
+    /// Tile type numbers the effects compare tiles with.
+    /// </summary>
+    protected enum tileType : uint
+    {
+        None = TileType.None,
+        RegularTile = TileType.Normal,
+        HorizontalDirectionalTile = TileType.HorizontalDirectional,
+        VerticalDirectionalTile = TileType.VerticalDirectional,
+        BombTile = TileType.Bomb,
+        ColorBombTile = TileType.ColorBomb,
+        CrystalBombTile = TileType.CrystalBomb
+    }
+
+    public static event Action<DestroyEffect> OnDestroyEffectLaunched;
+    public static event Action<DestroyEffect> OnDestroyEffectFinished;
+    public static event Action<DestroyEffect> OnDestroyEffectCanceled;
+
+    /// <summary>
+    /// Called by the effect itself when its work is done.
+    /// </summary>
+    public Action<DestroyEffect> OnEffectFinished;
+
+    [Header("Sound")]
+    /// <summary>
+    /// Audio events the effect asks for by index (0 when it starts, 1 when it hits or ends).
+    /// </summary>
+    public string[] sfxEvents = new string[0];
+
+    [HideInInspector]
+    public int destroyColor;
+
+    private AbstractTile owner;
+    private bool isLaunched;
+    private bool isCanceled;
+
+    public AbstractTile ownerTile
+    {
+        get { return owner; }
+        set
+        {
+            owner = value;
+            if (value != null && !isLaunched)
+            {
+                isLaunched = true;
+                if (OnDestroyEffectLaunched != null)
+                {
+                    OnDestroyEffectLaunched(this);
+                }
+            }
+        }
+    }
+
+    public bool IsLaunched
+    {
+        get { return isLaunched; }
+    }
+
+    protected virtual void Awake()
+    {
+    }
+
+    protected virtual void OnDestroy()
+    {
+        if (isLaunched && !isCanceled && OnDestroyEffectFinished != null)
+        {
+            OnDestroyEffectFinished(this);
+        }
+    }
+
+    public abstract void InitAndLaunchEffect(AbstractTile owner, params object[] parameters);
+
+    /// <summary>
+    /// Stops the effect without its work being done.
+    /// </summary>
+    public virtual void CancelEffect()
+    {
+        if (isCanceled)
+        {
+            return;
+        }
+
+        isCanceled = true;
+        StopAllCoroutines();
+        if (OnDestroyEffectCanceled != null)
+        {
+            OnDestroyEffectCanceled(this);
+        }
+        Destroy(gameObject);
+    }
+
+    protected void RequestSFX(int index)
+    {
+        if (sfxEvents != null && index >= 0 && index < sfxEvents.Length && !string.IsNullOrEmpty(sfxEvents[index]))
+        {
+            AudioEventsBroadcaster.SendAudioEvent(sfxEvents[index]);
+        }
+    }
 }

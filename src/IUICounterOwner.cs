@@ -1,0 +1,7 @@
+/// <summary>
+/// A character action that shows its progress in a HUD counter.
+/// </summary>
+public interface IUICounterOwner
+{
+    UICounter GetUICounter();
+}

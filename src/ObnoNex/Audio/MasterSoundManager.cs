@@ -1,0 +1,456 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using ElmeNex.Core.Utils;
+using UnityEngine;
+using UnityEngine.Audio;
+
+/// <summary>
+/// Front of the game's audio: every sound, music and voice event goes through here to the active
+/// sound manager (Fabric or plain Unity), while the AudioMixerManager holds the channel volumes
+/// and the snapshots. Music, sfx and voice mutes are remembered in PlayerPrefs and applied again
+/// on Init.
+/// </summary>
+public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
+{
+	#region Enums
+
+	public enum EventOption
+	{
+		PLAY = 0,
+		STOP = 1,
+		SWITCH = 2
+	}
+
+	public enum SoundLocationType
+	{
+		MAP = 0,
+		GAME = 1
+	}
+
+	#endregion
+
+	#region Inspector
+
+	[Header("References")]
+	public AudioMixerManager audioMixerManager;
+	public SoundManagerBase soundManager;
+
+	[Header("Settings")]
+	[Tooltip("Seconds a reload of sound assets may take before the caller is told it is done anyway.")]
+	public float reloadTimeout = 10f;
+
+	#endregion
+
+	#region Members
+
+	public const string MUSIC_ENABLED_KEY = "Sound_Music_Enabled";
+	public const string SFX_ENABLED_KEY = "Sound_SFX_Enabled";
+
+	private bool initialized = false;
+	private bool musicMuted = false;
+	private bool sfxMuted = false;
+	private bool voMuted = false;
+
+	public bool Initialized { get { return initialized; } }
+
+	#endregion
+
+	#region Unity Callbacks
+
+	private void Awake()
+	{
+		SetUpComponents();
+	}
+
+	#endregion
+
+	#region Initialization
+
+	/// <summary>
+	/// Initializes the sound manager and applies the mutes saved by the player.
+	/// </summary>
+	public void Init()
+	{
+		SetUpComponents();
+		soundManager.Init();
+		initialized = true;
+
+		musicMuted = PlayerPrefs.GetInt(MUSIC_ENABLED_KEY, 1) == 0;
+		sfxMuted = PlayerPrefs.GetInt(SFX_ENABLED_KEY, 1) == 0;
+		ApplyMutes();
+	}
+
+	/// <summary>
+	/// A manager created without its prefab builds what it needs: a mixer manager with a mixer and
+	/// named snapshots, and a Fabric sound manager with its channel components and a listener.
+	/// </summary>
+	private void SetUpComponents()
+	{
+		if (audioMixerManager == null)
+		{
+			audioMixerManager = GetComponentInChildren<AudioMixerManager>();
+		}
+		if (audioMixerManager == null)
+		{
+			audioMixerManager = gameObject.AddComponent<AudioMixerManager>();
+		}
+		if (audioMixerManager.audioMixer == null)
+		{
+			audioMixerManager.audioMixer = new AudioMixer();
+			audioMixerManager.audioMixer.name = "MasterMixer";
+		}
+		SetDefaultSnapshotNames(audioMixerManager);
+		SetDefaultChannels(audioMixerManager);
+
+		if (soundManager == null)
+		{
+			soundManager = GetComponentInChildren<SoundManagerBase>();
+		}
+		if (soundManager == null)
+		{
+			GameObject holder = new GameObject("SoundManagerFabric");
+			holder.transform.SetParent(transform, false);
+			soundManager = holder.AddComponent<SoundManagerFabric>();
+			new GameObject("AudioListener", typeof(AudioListener)).transform.SetParent(holder.transform, false);
+
+			GameObject audioRoot = new GameObject("Audio", typeof(Fabric.Component));
+			audioRoot.transform.SetParent(holder.transform, false);
+			foreach (SoundManagerFabric.FabricChannels channel in Enum.GetValues(typeof(SoundManagerFabric.FabricChannels)))
+			{
+				new GameObject(channel.ToString(), typeof(Fabric.Component)).transform.SetParent(audioRoot.transform, false);
+			}
+		}
+	}
+
+	private static void SetDefaultSnapshotNames(AudioMixerManager mixerManager)
+	{
+		if (string.IsNullOrEmpty(mixerManager.defaultSnapshotName)) mixerManager.defaultSnapshotName = "Default";
+		if (string.IsNullOrEmpty(mixerManager.pauseSnapshotName)) mixerManager.pauseSnapshotName = "Pause";
+		if (string.IsNullOrEmpty(mixerManager.slowMotionSnapshotName)) mixerManager.slowMotionSnapshotName = "SlowMotion";
+		if (string.IsNullOrEmpty(mixerManager.voSnapshotName)) mixerManager.voSnapshotName = "VO";
+		if (string.IsNullOrEmpty(mixerManager.uiSnapshotName)) mixerManager.uiSnapshotName = "UI";
+	}
+
+	private static void SetDefaultChannels(AudioMixerManager mixerManager)
+	{
+		mixerManager.masterChannel = DefaultChannel(mixerManager.masterChannel, AudioMixerManager.ChannelType.Master);
+		mixerManager.masterSfxChannel = DefaultChannel(mixerManager.masterSfxChannel, AudioMixerManager.ChannelType.MasterSfx);
+		mixerManager.masterMusicChannel = DefaultChannel(mixerManager.masterMusicChannel, AudioMixerManager.ChannelType.MasterMusic);
+		mixerManager.musicChannel = DefaultChannel(mixerManager.musicChannel, AudioMixerManager.ChannelType.Music);
+		mixerManager.boardSfxChannel = DefaultChannel(mixerManager.boardSfxChannel, AudioMixerManager.ChannelType.BoardSfx);
+		mixerManager.slowMoChannel = DefaultChannel(mixerManager.slowMoChannel, AudioMixerManager.ChannelType.slowMo);
+		mixerManager.uiChannel = DefaultChannel(mixerManager.uiChannel, AudioMixerManager.ChannelType.UI);
+		mixerManager.sfxChannel = DefaultChannel(mixerManager.sfxChannel, AudioMixerManager.ChannelType.SFX);
+		mixerManager.masterVoChannel = DefaultChannel(mixerManager.masterVoChannel, AudioMixerManager.ChannelType.MasterVO);
+		mixerManager.voChannel = DefaultChannel(mixerManager.voChannel, AudioMixerManager.ChannelType.VO);
+	}
+
+	private static AudioMixerManager.AudioChannel DefaultChannel(AudioMixerManager.AudioChannel channel, AudioMixerManager.ChannelType type)
+	{
+		if (channel == null)
+		{
+			channel = new AudioMixerManager.AudioChannel();
+			channel.type = type;
+		}
+		if (string.IsNullOrEmpty(channel.volumeParameter))
+		{
+			channel.volumeParameter = type.ToString() + "Volume";
+		}
+		return channel;
+	}
+
+	#endregion
+
+	#region Events
+
+	/// <summary>
+	/// A finish callback of an event that no sound answers runs on the next frame, so flows that
+	/// wait for it go on.
+	/// </summary>
+	public void SendSoundEvent(string eventName, EventOption option, Action onFinish = null)
+	{
+		if (string.IsNullOrEmpty(eventName))
+		{
+			return;
+		}
+		if (onFinish != null && !soundManager.ExistAudioEvent(eventName))
+		{
+			soundManager.SendSoundEvent(eventName, option, null);
+			StartCoroutine(CallNextFrame(onFinish));
+			return;
+		}
+		soundManager.SendSoundEvent(eventName, option, onFinish);
+	}
+
+	public void SendSoundEvent(string eventName, float delay, EventOption option)
+	{
+		if (delay <= 0f)
+		{
+			SendSoundEvent(eventName, option, null);
+		}
+		else
+		{
+			StartCoroutine(SendDelayed(eventName, delay, option));
+		}
+	}
+
+	/// <summary>
+	/// Voice lines are not sent at all while the voice is muted; their finish callback still runs.
+	/// </summary>
+	public void SendVOEvent(string eventName, EventOption option, Action onFinish = null)
+	{
+		if (voMuted && option == EventOption.PLAY)
+		{
+			if (onFinish != null)
+			{
+				StartCoroutine(CallNextFrame(onFinish));
+			}
+			return;
+		}
+		SendSoundEvent(eventName, option, onFinish);
+	}
+
+	public void SendSoundEvent3D(string eventName, GameObject source, EventOption option)
+	{
+		if (string.IsNullOrEmpty(eventName))
+		{
+			return;
+		}
+		soundManager.SendSoundEvent3D(eventName, source, option);
+	}
+
+	public void SendSoundEvent3D(string eventName, AudioSource source, EventOption option)
+	{
+		if (string.IsNullOrEmpty(eventName) || source == null)
+		{
+			return;
+		}
+		soundManager.SendSoundEvent3D(eventName, source, option);
+	}
+
+	public void ChangeMusicState(string stateName, EventOption option, Action onFinish = null)
+	{
+		if (string.IsNullOrEmpty(stateName))
+		{
+			return;
+		}
+		soundManager.ChangeMusicState(stateName, option, onFinish);
+	}
+
+	public bool ExistAudioEvent(string eventName)
+	{
+		return !string.IsNullOrEmpty(eventName) && soundManager.ExistAudioEvent(eventName);
+	}
+
+	public bool IsPlaying(string eventName)
+	{
+		return soundManager.IsPlaying(eventName);
+	}
+
+	public float GetAudioTime(string eventName)
+	{
+		return soundManager.GetAudioTime(eventName);
+	}
+
+	private IEnumerator SendDelayed(string eventName, float delay, EventOption option)
+	{
+		yield return new WaitForSeconds(delay);
+		SendSoundEvent(eventName, option, null);
+	}
+
+	private IEnumerator CallNextFrame(Action action)
+	{
+		yield return null;
+		action();
+	}
+
+	#endregion
+
+	#region Assets
+
+	public bool IsAssetLoaded(string assetName, out bool isCurrentlyLoaded)
+	{
+		isCurrentlyLoaded = false;
+		if (string.IsNullOrEmpty(assetName))
+		{
+			return false;
+		}
+		return soundManager.wasAssetLoaded(assetName, out isCurrentlyLoaded);
+	}
+
+	public void LoadAsset(string assetName, Action onLoaded = null)
+	{
+		soundManager.LoadAsset(assetName, onLoaded);
+	}
+
+	public void UnloadAsset(string assetName)
+	{
+		soundManager.UnloadAsset(assetName);
+	}
+
+	/// <summary>
+	/// Unloads and loads again every listed asset; onReloaded runs once all of them answered, or
+	/// after reloadTimeout seconds when some never do (an unknown asset is never answered).
+	/// </summary>
+	public void ForceReloadSoundAssets(IList<string> assets, Action onReloaded = null)
+	{
+		if (assets == null || assets.Count == 0)
+		{
+			if (onReloaded != null)
+			{
+				onReloaded();
+			}
+			return;
+		}
+		StartCoroutine(ReloadAssets(new List<string>(assets), onReloaded));
+	}
+
+	private IEnumerator ReloadAssets(List<string> assets, Action onReloaded)
+	{
+		int pending = assets.Count;
+		foreach (string asset in assets)
+		{
+			bool isCurrentlyLoaded;
+			if (soundManager.wasAssetLoaded(asset, out isCurrentlyLoaded) && isCurrentlyLoaded)
+			{
+				soundManager.UnloadAsset(asset);
+			}
+			soundManager.LoadAsset(asset, () => pending--);
+		}
+		float elapsed = 0f;
+		while (pending > 0 && elapsed < reloadTimeout)
+		{
+			elapsed += Time.unscaledDeltaTime;
+			yield return null;
+		}
+		if (onReloaded != null)
+		{
+			onReloaded();
+		}
+	}
+
+	public string[] GetLoadedAssetsNames()
+	{
+		return soundManager.GetLoadedAssetsNames();
+	}
+
+	public IEnumerator PreLoadSoundEventLists(params string[] lists)
+	{
+		return soundManager.PreLoadSoundEventLists(lists);
+	}
+
+	public void CleanUnusedLists()
+	{
+		soundManager.CleanUnusedLists();
+	}
+
+	#endregion
+
+	#region Mutes
+
+	public void SetMusicMute(bool muted)
+	{
+		musicMuted = muted;
+		PlayerPrefs.SetInt(MUSIC_ENABLED_KEY, muted ? 0 : 1);
+		if (CanApplyMutes())
+		{
+			soundManager.SetMusicMute(muted);
+		}
+	}
+
+	/// <summary>
+	/// Muting sfx mutes the voice too (the Fabric manager does so on the mixer).
+	/// </summary>
+	public void SetSFXMute(bool muted)
+	{
+		sfxMuted = muted;
+		PlayerPrefs.SetInt(SFX_ENABLED_KEY, muted ? 0 : 1);
+		if (CanApplyMutes())
+		{
+			soundManager.SetSFXMute(muted);
+		}
+	}
+
+	public void SetVOMute(bool muted)
+	{
+		voMuted = muted;
+		if (CanApplyMutes())
+		{
+			soundManager.SetVOMute(muted);
+		}
+	}
+
+	public void SetMasterMute(bool muted)
+	{
+		SetMusicMute(muted);
+		SetSFXMute(muted);
+	}
+
+	public bool IsMusicMute()
+	{
+		return CanApplyMutes() ? soundManager.IsMusicMute() : musicMuted;
+	}
+
+	public bool IsSFXMute()
+	{
+		return CanApplyMutes() ? soundManager.IsSFXMute() : sfxMuted;
+	}
+
+	public bool IsVOMute()
+	{
+		return CanApplyMutes() ? soundManager.IsVOMute() : voMuted;
+	}
+
+	private void ApplyMutes()
+	{
+		if (!CanApplyMutes())
+		{
+			return;
+		}
+		soundManager.SetMusicMute(musicMuted);
+		soundManager.SetSFXMute(sfxMuted);
+		if (!sfxMuted)
+		{
+			soundManager.SetVOMute(voMuted);
+		}
+	}
+
+	/// <summary>
+	/// The Fabric manager mutes through the mixer groups of the master channels; without them
+	/// (no mixer asset wired) the mutes are only remembered here.
+	/// </summary>
+	private bool CanApplyMutes()
+	{
+		if (!(soundManager is SoundManagerFabric))
+		{
+			return true;
+		}
+		return IsChannelWired(AudioMixerManager.ChannelType.MasterMusic)
+			&& IsChannelWired(AudioMixerManager.ChannelType.MasterSfx)
+			&& IsChannelWired(AudioMixerManager.ChannelType.MasterVO);
+	}
+
+	private bool IsChannelWired(AudioMixerManager.ChannelType type)
+	{
+		AudioMixerManager.AudioChannel channel = audioMixerManager.getChannel(type);
+		return channel != null && channel.audioMixerGroup != null && channel.audioMixerGroup.audioMixer != null
+			&& audioMixerManager.audioMixer != null;
+	}
+
+	#endregion
+
+	#region 3D Audio
+
+	public bool Enable3DAudio(GameObject listener)
+	{
+		return soundManager.Enable3DAudio(listener);
+	}
+
+	public void Disable3DAudio(GameObject listener)
+	{
+		soundManager.Disable3DAudio(listener);
+	}
+
+	#endregion
+}

@@ -1,0 +1,296 @@
+using System.Collections;
+using System.Collections.Generic;
+using ElmeNex.Core.Utils;
+using UnityEngine;
+
+namespace ObnoNex.Game.Match3Engine.GameFlow
+{
+	/// <summary>
+	/// Moments of a level at which the game runs actions registered with AddActionSpecified.
+	/// </summary>
+	public enum ActionMoments
+	{
+		AfterTheTilesAreOnTheBoard = 0,
+		BeforeFreeFall = 1,
+		LoseConditionReached = 2
+	}
+
+	/// <summary>
+	/// The game's own flow on top of the engine logic: actions run at given moments (after the tiles
+	/// are on the board, before the free fall, when the lose condition is reached), the ending state
+	/// of a won level, the level music and the life the level costs once the player has moved.
+	/// An action returns true when it is done at once; otherwise it reports later (for the lose
+	/// condition, with FinishOneActionLoseConditionReached).
+	/// </summary>
+	public class GameFlowLogic : Match3Logic
+	{
+		public delegate bool GameFlowAction();
+
+		private class SpecifiedAction
+		{
+			public GameFlowAction action;
+			public int priority;
+			public int sequence;
+		}
+
+		[Header("Game flow")]
+		public EndingGameState endingGameState = new EndingGameState();
+		public bool showLogs = false;
+
+		private readonly Dictionary<ActionMoments, List<SpecifiedAction>> specifiedActions = new Dictionary<ActionMoments, List<SpecifiedAction>>();
+		private int actionSequence;
+
+		private readonly List<GameFlowAction> actionsLoseConditionReached = new List<GameFlowAction>();
+		private int pendingLoseConditionActions;
+		private bool isLoseConditionReached;
+
+		private string stableBoardSpecialCase = string.Empty;
+		private string musicKey = string.Empty;
+		private string playingMusicKey = string.Empty;
+
+		#region Properties
+		/// <summary>
+		/// True once the player has moved: leaving the level costs its life from then on.
+		/// </summary>
+		public bool LifeConsumed { get; private set; }
+
+		/// <summary>
+		/// Name of the special case of the stable-board priorities used by the level (empty for none).
+		/// </summary>
+		public string StableBoardSpecialCase
+		{
+			get { return stableBoardSpecialCase; }
+			set { stableBoardSpecialCase = value ?? string.Empty; }
+		}
+
+		public string MusicKey
+		{
+			get { return musicKey; }
+			set { musicKey = value ?? string.Empty; }
+		}
+		#endregion
+
+		#region MonoBehaviour
+		protected override void Awake()
+		{
+			base.Awake();
+			fsm.AddFSMState(endingGameState);
+			Match3TurnDirector.OnNewMove += HandleOnNewMove;
+		}
+
+		protected override void OnDestroy()
+		{
+			Match3TurnDirector.OnNewMove -= HandleOnNewMove;
+			if (!string.IsNullOrEmpty(playingMusicKey))
+			{
+				AudioEventsBroadcaster.SendAudioEvent(playingMusicKey, MasterSoundManager.EventOption.STOP);
+			}
+			base.OnDestroy();
+		}
+
+		private void HandleOnNewMove(AbstractTile firstTile, AbstractTile secondTile)
+		{
+			LifeConsumed = true;
+		}
+		#endregion
+
+		#region Actions
+		/// <summary>
+		/// Registers an action for a moment; lower priorities run first.
+		/// </summary>
+		public void AddActionSpecified(ActionMoments moment, GameFlowAction action, int priority = 0)
+		{
+			if (action == null)
+			{
+				return;
+			}
+			if (moment == ActionMoments.BeforeFreeFall)
+			{
+				endingGameState.AddActionBeforeFreeFall(action);
+				return;
+			}
+			if (moment == ActionMoments.LoseConditionReached)
+			{
+				AddActionLoseConditionReached(action);
+				return;
+			}
+
+			List<SpecifiedAction> actions;
+			if (!specifiedActions.TryGetValue(moment, out actions))
+			{
+				actions = new List<SpecifiedAction>();
+				specifiedActions[moment] = actions;
+			}
+			actions.Add(new SpecifiedAction { action = action, priority = priority, sequence = actionSequence++ });
+		}
+
+		/// <summary>
+		/// Runs the actions of a moment once, in priority order.
+		/// </summary>
+		private void RunSpecifiedActions(ActionMoments moment)
+		{
+			List<SpecifiedAction> actions;
+			if (!specifiedActions.TryGetValue(moment, out actions) || actions.Count == 0)
+			{
+				return;
+			}
+			specifiedActions.Remove(moment);
+			actions.Sort((a, b) => a.priority != b.priority ? a.priority.CompareTo(b.priority) : a.sequence.CompareTo(b.sequence));
+			foreach (SpecifiedAction specified in actions)
+			{
+				ShowLog("ACTION " + moment);
+				specified.action();
+			}
+		}
+
+		/// <summary>
+		/// Registers an action for the lose condition (a lose panel, an offer of extra moves).
+		/// </summary>
+		public void AddActionLoseConditionReached(GameFlowAction action)
+		{
+			if (action == null || actionsLoseConditionReached.Contains(action))
+			{
+				return;
+			}
+			actionsLoseConditionReached.Add(action);
+			if (isLoseConditionReached)
+			{
+				// Registered while the condition is already reached: it runs now.
+				pendingLoseConditionActions++;
+				if (action())
+				{
+					FinishOneActionLoseConditionReached(false);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A lose action is over: solved (moves were added) the game goes on, otherwise the level
+		/// is lost once every action is over.
+		/// </summary>
+		public void FinishOneActionLoseConditionReached(bool solved)
+		{
+			if (!isLoseConditionReached)
+			{
+				return;
+			}
+			if (solved)
+			{
+				ShowLog("LOSE CONDITION SOLVED");
+				isLoseConditionReached = false;
+				pendingLoseConditionActions = 0;
+				actionsLoseConditionReached.Clear();
+				SolveLoseCondition();
+				return;
+			}
+
+			pendingLoseConditionActions = Mathf.Max(0, pendingLoseConditionActions - 1);
+			if (pendingLoseConditionActions == 0)
+			{
+				ShowLog("LOSE GAME");
+				isLoseConditionReached = false;
+				actionsLoseConditionReached.Clear();
+				LoseGame();
+			}
+		}
+
+		protected internal override IEnumerator LoseConditionReachedRoutine()
+		{
+			isLoseConditionReached = true;
+			ShowLog("LOSE CONDITION REACHED");
+			yield return base.LoseConditionReachedRoutine();
+
+			List<GameFlowAction> actions = new List<GameFlowAction>(actionsLoseConditionReached);
+			pendingLoseConditionActions = actions.Count;
+			foreach (GameFlowAction action in actions)
+			{
+				if (!isLoseConditionReached)
+				{
+					yield break;
+				}
+				if (action())
+				{
+					FinishOneActionLoseConditionReached(false);
+				}
+			}
+
+			// Without a game UI nobody offers anything: the level is lost.
+			if (isLoseConditionReached && pendingLoseConditionActions == 0)
+			{
+				bool hasUI = Singleton<SWGame>.IsInstanceValid && Singleton<SWGame>.Instance.UI != null;
+				if (!hasUI)
+				{
+					isLoseConditionReached = false;
+					LoseGame();
+				}
+			}
+		}
+		#endregion
+
+		#region Flow
+		protected override void HandleLevelLoaded()
+		{
+			base.HandleLevelLoaded();
+			LifeConsumed = false;
+			if (Singleton<SWGame>.IsInstanceValid)
+			{
+				Singleton<SWGame>.Instance.layoutLoaded = true;
+			}
+		}
+
+		protected override IEnumerator BeforeStartGame()
+		{
+			RunSpecifiedActions(ActionMoments.AfterTheTilesAreOnTheBoard);
+			yield return base.BeforeStartGame();
+		}
+
+		protected override void EnterWinState()
+		{
+			ShowLog("WIN");
+			ChangeState(endingGameState, null);
+		}
+
+		/// <summary>
+		/// From the ending state the free fall runs inside it, so the ending state hears its end.
+		/// </summary>
+		public override void ChangeStateToFreeFall(Hashtable parameters)
+		{
+			if (fsm.GetCurrentState() == endingGameState)
+			{
+				ShowLog("FREE FALL");
+				SetInputAllowed(false);
+				StartCoroutine(FreeFallRoutine());
+				return;
+			}
+			base.ChangeStateToFreeFall(parameters);
+		}
+		#endregion
+
+		#region Music
+		/// <summary>
+		/// Plays the level music named by MusicKey (stopping the one playing).
+		/// </summary>
+		public void ReproduceLevelMusicClip()
+		{
+			if (!string.IsNullOrEmpty(playingMusicKey) && playingMusicKey != musicKey)
+			{
+				AudioEventsBroadcaster.SendAudioEvent(playingMusicKey, MasterSoundManager.EventOption.STOP);
+			}
+			if (string.IsNullOrEmpty(musicKey))
+			{
+				return;
+			}
+			playingMusicKey = musicKey;
+			AudioEventsBroadcaster.SendAudioEvent(musicKey, MasterSoundManager.EventOption.PLAY);
+		}
+		#endregion
+
+		public void ShowLog(string message)
+		{
+			if (showLogs)
+			{
+				UnityEngine.Debug.Log("[GameFlowLogic] " + message);
+			}
+		}
+	}
+}
