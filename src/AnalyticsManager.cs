@@ -4,10 +4,6 @@ using ElmeNex.Core.Utils;
 using ObnoNex.blackBoard;
 using System.Collections.Generic;
 
-using ObnoNex.Core.Connection;
-using ObnoNex.Core.Connection.Messages;
-using ElmeNex.Core.Connection;
-using ElmeNex.Core.Connection.Messages;
 
 /// <summary>
 /// Passes each analytics call on to every module created in Init, in the order they were created.

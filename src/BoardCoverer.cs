@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ObnoNex.Match3;
 
 /// <summary>
 /// A cover over board pieces that is aimed at instead of the pieces below it.

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ElmeNex.Core.Utils;
 using Core.Json.Missions;
+using Core.Json.MissionsV2.CustomMissions;
 using ObnoNex.AppManager;
 using ObnoNex.Maps;
 using ObnoNex.UI.PopUps;
@@ -112,6 +113,15 @@ public class MissionButtonController : MonoBehaviour
             && DordaTo.Instance.atlasLoader != null)
         {
             characterIcon.sprite = DordaTo.Instance.atlasLoader.GetGameSpriteFromAtlas(mission.Character.coinIcon);
+        }
+
+        // A collect-tiles mission shows the tile to collect as its goal icon.
+        MissionCollectTiles collectTiles = mission as MissionCollectTiles;
+        if (progressGoalIconImage != null && collectTiles != null && collectTiles.tileTypesToCollect != null
+            && collectTiles.tileTypesToCollect.Count > 0 && !string.IsNullOrEmpty(collectTiles.tileTypesToCollect[0].icon)
+            && DordaTo.Instance.atlasLoader != null)
+        {
+            progressGoalIconImage.sprite = DordaTo.Instance.atlasLoader.GetGameSpriteFromAtlas(collectTiles.tileTypesToCollect[0].icon + ".png");
         }
 
         // The bar starts where it was last shown; the entry animation brings it to the current

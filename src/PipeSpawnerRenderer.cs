@@ -1,6 +1,5 @@
 using DG.Tweening;
 using ElmeNex.Core.Utils;
-using Match3.Game;
 using ObnoNex.Utils;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using DG.Tweening;
 using ObnoNex.Maps;
 using ElmeNex.Core.Utils;
-using ObnoNex.Analytics;
 
 public class RewardUIController : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using ObnoNex.Game.Match3Engine.GameFlow;
 using ElmeNex.Core.Utils;
 using ObnoNex.Utils;
 using UnityEngine;
-using ObnoNex.Game.Match3Engine.Boards.BoardPieces;
 using System;
 
 /// <summary>

@@ -1,10 +1,8 @@
 using ObnoNex.Game.Match3Engine.GameFlow;
 using UnityEngine;
-using ObnoNex.Game.Match3Engine.Boards.BoardPieces;
 using ElmeNex.Core.Utils;
 using ObnoNex.Utils;
 
-using ObnoNex.Game.Match3Engine.Boards;
 using System.Collections.Generic;
 
 /// <summary>

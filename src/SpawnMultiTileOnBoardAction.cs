@@ -1,11 +1,9 @@
 using ObnoNex.Game.Match3Engine.GameFlow;
 using UnityEngine;
-using ObnoNex.Game.Match3Engine.Boards.BoardPieces;
 using System.Collections.Generic;
 using System;
 using ObnoNex.Utils;
 using ElmeNex.Core.Utils;
-using ObnoNex.Game.Match3Engine.Boards;
 
 using JsonFx.Json;
 

@@ -4,9 +4,7 @@ using ObnoNex.Utils;
 using ElmeNex.Core.Utils;
 using ObnoNex.Fabric;
 using UnityEngine;
-using ObnoNex.Game.Match3Engine.Boards.BoardPieces;
 using System;
-using ObnoNex.Game.Match3Engine.Boards;
 
 /// <summary>
 /// Drops a tile on a target cell after the board settles, optionally thrown from the character

@@ -7,7 +7,6 @@ using System.Linq;
 using DG.Tweening;
 using ElmeNex.Core.Utils;
 using UnityEngine;
-using ElmeNex.Es3x.Helpers;
 
 #endregion
 

@@ -368,16 +368,14 @@ public class VirtualPaymentsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The power-up a PU_ item gives: the config id of the item in the virtual items database, or
-    /// the configured power-up whose name matches the id without "PU_" (case-insensitive).
+    /// The power-up a PU_ item gives: the configured power-up named like the item's id in the
+    /// virtual items database or like the enum name without "PU_" (case-insensitive); else that
+    /// id, or that name.
     /// </summary>
     private string GetPowerUpName(VirtualItemData.VirtualItemIds virtualItemId)
     {
         VirtualItemConfig config = GetVirtualItemConfigByVirtualItemId(virtualItemId);
-        if (config != null && !string.IsNullOrEmpty(config.id))
-        {
-            return config.id;
-        }
+        string configId = config != null ? config.id : null;
 
         string idName = virtualItemId.ToString();
         if (idName.StartsWith(POWER_UP_ID_PREFIX))
@@ -385,16 +383,19 @@ public class VirtualPaymentsManager : MonoBehaviour
             idName = idName.Substring(POWER_UP_ID_PREFIX.Length);
         }
 
-        string[] powerUpNames = Singleton<DordaTo>.Instance.itemController.GetAllPowerUpsNames();
+        DordaTo dordaTo = Singleton<DordaTo>.Instance;
+        string[] powerUpNames = (dordaTo.configuration != null && dordaTo.configuration.items != null && dordaTo.configuration.items.PowerUps != null)
+            ? dordaTo.itemController.GetAllPowerUpsNames() : new string[0];
         for (int i = 0; i < powerUpNames.Length; i++)
         {
-            if (string.Equals(powerUpNames[i], idName, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(powerUpNames[i], configId, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(powerUpNames[i], idName, StringComparison.OrdinalIgnoreCase))
             {
                 return powerUpNames[i];
             }
         }
 
-        return idName;
+        return string.IsNullOrEmpty(configId) ? idName : configId;
     }
 
     private int GetExtraIntValue(VirtualItemData.VirtualItemIds virtualItemId, string param, int defaultValue)

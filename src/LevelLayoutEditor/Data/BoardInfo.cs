@@ -214,9 +214,9 @@ namespace LevelLayoutEditor.Data
          foreach (GameObject _prefab in _prefabs.Values)
          {
             AbstractTile _tile = _prefab != null ? _prefab.GetComponent<AbstractTile>() : null;
-            if (_tile != null && !_renderer.tilePrefabs.Contains(_tile))
+            if (_tile != null && !_renderer.tilesPrefabs.Contains(_prefab))
             {
-               _renderer.tilePrefabs.Add(_tile);
+               _renderer.tilesPrefabs.Add(_prefab);
             }
          }
       }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JsonFx.Json;
-using Match3;
 using UnityEngine;
 
 namespace LevelLayoutEditor.Data

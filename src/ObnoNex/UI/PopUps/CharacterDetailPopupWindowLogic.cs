@@ -67,7 +67,7 @@ namespace ObnoNex.UI.PopUps
         {
             Vector3 position2D = WindowManager.Instance.Canvas.worldCamera.WorldToViewportPoint(basePosition2D.position);
             float prevY = basePosition2D.position.y;
-            Debug.Log(prevY, position2D.y);
+            Debug.Log(prevY + ", " + position2D.y);
             Vector3 position3D = camera3D.ViewportToWorldPoint(position2D);
             // The vertical offset between the 3D point and the anchor is added to the character
             // reference, while the base reference keeps the anchor's y.

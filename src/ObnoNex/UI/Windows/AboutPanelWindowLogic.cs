@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ObnoNex.AppManager;
 using UnityEngine;
 using UnityEngine.UI;
-using Localization;
 
 namespace ObnoNex.UI.Windows
 {

@@ -12,7 +12,7 @@ using ObnoNex.Menu.Loading;
 using ObnoNex.Input;
 using UnityEngine.SceneManagement;
 using ObnoNex.blackBoard;
-using ObnoNex.Core;
+using Core.Performance.Scalability;
 
 
 namespace ObnoNex.UI.Windows

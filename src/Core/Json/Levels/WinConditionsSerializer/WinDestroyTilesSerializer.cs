@@ -1,7 +1,6 @@
 using Core.Json.Levels.WinConditionsSerializer;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Tiles;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

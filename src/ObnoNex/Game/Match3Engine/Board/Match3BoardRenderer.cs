@@ -54,9 +54,9 @@ public class Match3BoardRenderer : AbstractBoardRenderer
 	public int maximumNumBoardColors = 5;
 
 	/// <summary>
-	/// Prefabs spawned by type; Match3Manager.tilePrefabs is searched when none matches here.
+	/// Tile prefabs spawned by type; Match3Manager.tilesPrefabs is searched when none matches here.
 	/// </summary>
-	public List<AbstractTile> tilePrefabs = new List<AbstractTile>();
+	public List<GameObject> tilesPrefabs = new List<GameObject>();
 
 	/// <summary>
 	/// Tiles appear with a random delay up to this many seconds once the board shows.
@@ -280,25 +280,26 @@ public class Match3BoardRenderer : AbstractBoardRenderer
 	/// </summary>
 	public AbstractTile GetTilePrefab(int tileType)
 	{
-		AbstractTile prefab = FindPrefab(tilePrefabs, tileType);
+		AbstractTile prefab = FindPrefab(tilesPrefabs, tileType);
 		if (prefab == null && Match3Manager.IsInstanceValid)
 		{
-			prefab = FindPrefab(Match3Manager.Instance.tilePrefabs, tileType);
+			prefab = FindPrefab(Match3Manager.Instance.tilesPrefabs, tileType);
 		}
 		return prefab;
 	}
 
-	private static AbstractTile FindPrefab(List<AbstractTile> prefabs, int tileType)
+	private static AbstractTile FindPrefab(List<GameObject> prefabs, int tileType)
 	{
 		if (prefabs == null)
 		{
 			return null;
 		}
-		foreach (AbstractTile prefab in prefabs)
+		foreach (GameObject prefab in prefabs)
 		{
-			if (prefab != null && prefab.tileType == tileType)
+			AbstractTile tile = prefab != null ? prefab.GetComponent<AbstractTile>() : null;
+			if (tile != null && tile.tileType == tileType)
 			{
-				return prefab;
+				return tile;
 			}
 		}
 		return null;

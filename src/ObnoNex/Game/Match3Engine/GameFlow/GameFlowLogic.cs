@@ -194,6 +194,18 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 			}
 		}
 
+		protected internal override void HandleLoseConditionSolved()
+		{
+			if (isLoseConditionReached)
+			{
+				FinishOneActionLoseConditionReached(true);
+			}
+			else
+			{
+				base.HandleLoseConditionSolved();
+			}
+		}
+
 		protected internal override IEnumerator LoseConditionReachedRoutine()
 		{
 			isLoseConditionReached = true;

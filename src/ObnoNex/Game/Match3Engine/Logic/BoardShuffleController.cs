@@ -16,11 +16,16 @@ public class BoardShuffleController : MonoBehaviour
 
 	public float shuffleMoveDuration = 0.4f;
 	public int maxShuffleAttempts = 100;
+	/// <summary>
+	/// Shuffles in a row without a move made before giving up (the board has no move to make).
+	/// </summary>
+	public int maxConsecutiveShuffles = 3;
 
 	private readonly List<object> blockers = new List<object>();
 	private bool isBoardReshuffling;
 	private bool isBoardPostShuffleStabilizing;
 	private bool isShufflePending;
+	private int consecutiveShuffles;
 
 	public bool IsBoardReshuffling
 	{
@@ -57,11 +62,18 @@ public class BoardShuffleController : MonoBehaviour
 	private void OnEnable()
 	{
 		Match3Logic.OnStableBoard += HandleOnStableBoard;
+		Match3TurnDirector.OnNewMove += HandleOnNewMove;
 	}
 
 	private void OnDisable()
 	{
 		Match3Logic.OnStableBoard -= HandleOnStableBoard;
+		Match3TurnDirector.OnNewMove -= HandleOnNewMove;
+	}
+
+	private void HandleOnNewMove(AbstractTile firstTile, AbstractTile secondTile)
+	{
+		consecutiveShuffles = 0;
 	}
 
 	private void HandleOnStableBoard()
@@ -70,7 +82,8 @@ public class BoardShuffleController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Asked by the logic on a stable board without moves. False when the shuffle must wait.
+	/// Asked by the logic on a stable board without moves. False when the shuffle must wait or no
+	/// shuffle can give the board a move.
 	/// </summary>
 	public bool RequestShuffle()
 	{
@@ -78,12 +91,22 @@ public class BoardShuffleController : MonoBehaviour
 		{
 			return true;
 		}
+		if (consecutiveShuffles >= maxConsecutiveShuffles)
+		{
+			Debug.LogWarning("[BoardShuffleController] No shuffle gives the board a move");
+			return false;
+		}
 		if (IsBlocked)
 		{
 			isShufflePending = true;
 			return false;
 		}
 		isShufflePending = false;
+		if (CountShuffleableTiles() < 2)
+		{
+			return false;
+		}
+		consecutiveShuffles++;
 		if (OnBoardShuffleRequired != null)
 		{
 			OnBoardShuffleRequired();
@@ -168,6 +191,23 @@ public class BoardShuffleController : MonoBehaviour
 		isBoardReshuffling = false;
 		isBoardPostShuffleStabilizing = true;
 		Match3Manager.Instance.logic.TryCheckStableBoard();
+	}
+
+	private static int CountShuffleableTiles()
+	{
+		BoardData data = Match3Manager.IsInstanceValid ? Match3Manager.Instance.boardData : null;
+		int count = 0;
+		if (data != null)
+		{
+			data.ApplyActionToAll(piece =>
+			{
+				if (piece is Match3BoardPiece && IsShuffleable(piece.Tile))
+				{
+					count++;
+				}
+			});
+		}
+		return count;
 	}
 
 	private static void Assign(List<Match3BoardPiece> pieces, List<AbstractTile> order)

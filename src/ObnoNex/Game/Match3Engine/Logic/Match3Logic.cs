@@ -132,6 +132,19 @@ public class Match3Logic : MonoBehaviour
 			logic.SetInputAllowed(false);
 			logic.StartCoroutine(logic.LoseConditionReachedRoutine());
 		}
+
+		/// <summary>
+		/// Moves added meanwhile (bought, given) solve the condition.
+		/// </summary>
+		public override void Update()
+		{
+			base.Update();
+			LoseMoves loseCondition = Match3Manager.IsInstanceValid ? Match3Manager.Instance.LoseCondition : null;
+			if (loseCondition != null && !loseCondition.CheckLoseCondition())
+			{
+				logic.HandleLoseConditionSolved();
+			}
+		}
 	}
 
 	[Serializable]
@@ -678,6 +691,11 @@ public class Match3Logic : MonoBehaviour
 				if (tile != null && !tile.isDestroying)
 				{
 					tile.Destroy();
+					// A tile that refused the hit stays on the board, out of the match.
+					if (tile != null && !tile.isDestroying && !tile.isBroken)
+					{
+						tile.IsMatched = false;
+					}
 				}
 			}
 		}
@@ -1111,6 +1129,14 @@ public class Match3Logic : MonoBehaviour
 			OnLoseConditionReached();
 		}
 		yield break;
+	}
+
+	/// <summary>
+	/// The lose condition no longer holds while it was waiting (moves were added).
+	/// </summary>
+	protected internal virtual void HandleLoseConditionSolved()
+	{
+		SolveLoseCondition();
 	}
 
 	/// <summary>

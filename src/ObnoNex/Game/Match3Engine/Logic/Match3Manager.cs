@@ -68,7 +68,7 @@ public class Match3Manager : Singleton<Match3Manager>
 	/// <summary>
 	/// Tile prefabs any board of the level may spawn (each board's renderer list is searched first).
 	/// </summary>
-	public List<AbstractTile> tilePrefabs = new List<AbstractTile>();
+	public List<GameObject> tilesPrefabs = new List<GameObject>();
 
 	[Header("Scene")]
 	public Transform boardVisualContainer;

@@ -80,7 +80,7 @@ public class MatchesFinder
 	/// </summary>
 	public static bool IsMatchableTile(AbstractTile tile, bool ignoreSwitching = false)
 	{
-		if (tile == null || !tile.CanBeMatched || tile.isDestroying || tile.IsMatched || tile.tileColor <= 0)
+		if (tile == null || !tile.CanBeMatched || !tile.isDestructible || tile.isDestroying || tile.IsMatched || tile.tileColor <= 0)
 		{
 			return false;
 		}

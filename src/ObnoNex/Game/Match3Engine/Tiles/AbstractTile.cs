@@ -412,8 +412,14 @@ public abstract class AbstractTile : MonoBehaviour
     /// </summary>
     public void Destroy(bool useEffect = true, bool usePoints = true, bool useSound = true, bool useBulkFxSound = true)
     {
-        if (isDestroying || !isDestructible)
+        if (!isDestructible)
         {
+            return;
+        }
+
+        if (isDestroying)
+        {
+            DestroyWhileDestroying();
             return;
         }
 
@@ -434,6 +440,13 @@ public abstract class AbstractTile : MonoBehaviour
         isDestructible = true;
         PrepareDestroy();
         TileDestroy(useEffect, usePoints, useSound, useBulkFxSound);
+    }
+
+    /// <summary>
+    /// A destroy call reaching a tile already on its way out; ignored by default.
+    /// </summary>
+    protected virtual void DestroyWhileDestroying()
+    {
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ public class BombTile : TriggerTile
     {
         base.OnDestructionFinished();
 
-        if (!spawnTimeBomb || BoardPiece == null || BoardPiece.Board == null || BoardPiece.Board.boardRenderer == null)
+        if (!spawnTimeBomb || isTriggerCombined || BoardPiece == null || BoardPiece.Board == null || BoardPiece.Board.boardRenderer == null)
         {
             return;
         }

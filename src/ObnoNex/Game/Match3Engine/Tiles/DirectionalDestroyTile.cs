@@ -9,7 +9,7 @@ public class DirectionalDestroyTile : TriggerTile
     public Direction direction = Direction.Horizontal;
 
     /// <summary>
-    /// Set when a sweep already covers this tile's line: the tile then goes without its own effect.
+    /// Set when a sweep already covers this tile's line: the tile then goes without any effect.
     /// </summary>
     [HideInInspector]
     public bool dontLaunchEffect;

@@ -5,9 +5,10 @@ using UnityEngine;
 /// <summary>
 /// A special tile that launches a destroy effect when it is destroyed (bombs, line clearers, colour
 /// and crystal bombs). Destroying it launches triggerEffect with this tile as owner and keeps the
-/// tile on the board as destroying; the effect calls FinishDestruction when it is the moment to
-/// take the tile away. Combined triggers (swapped with another trigger) and tiles told not to use
-/// their effect are destroyed straight away: the combination launches its own effect.
+/// tile on the board as destroying; the effect calls FinishDestruction (or, for a combined owner,
+/// Destroy) when it is the moment to take the tile away. Of two triggers combined by a switch, the
+/// one switched first launches the combination effect; tiles told not to use their effect go
+/// straight away.
 /// </summary>
 public class TriggerTile : SpecialTile
 {
@@ -56,11 +57,11 @@ public class TriggerTile : SpecialTile
     }
 
     /// <summary>
-    /// False when the tile must go without launching its effect.
+    /// False when the tile must go without launching any effect.
     /// </summary>
     protected virtual bool CanLaunchEffect()
     {
-        return useDestroyEffect && !isTriggerCombined && triggerEffect != null;
+        return useDestroyEffect;
     }
 
     protected override void TileDestroy(bool useEffect, bool usePoints = true, bool useSound = true, bool useBulkFxSound = true)
@@ -71,7 +72,8 @@ public class TriggerTile : SpecialTile
             return;
         }
 
-        if (!CanLaunchEffect())
+        GameObject effectPrefab = CanLaunchEffect() ? GetEffectToLaunch() : null;
+        if (effectPrefab == null)
         {
             isFinished = true;
             base.TileDestroy(useEffect, usePoints, useSound, useBulkFxSound);
@@ -87,26 +89,83 @@ public class TriggerTile : SpecialTile
         isEffectLaunched = true;
         isDestroying = true;
         cantBeTarget = true;
+        CanBeMatched = false;
 
         if (destroyColor <= 0)
         {
             destroyColor = GetDefaultDestroyColor();
         }
 
-        LaunchEffect();
+        LaunchEffect(effectPrefab);
     }
 
     /// <summary>
-    /// Spawns the trigger effect and hands it this tile. Without an effect component the tile is
-    /// finished at once.
+    /// The effect this destruction launches. A trigger combined by a switch: the tile switched
+    /// first launches the combination effect its AbstractCombinationLauncher gives for the partner;
+    /// without one, both tiles go off with their own effects. The partner launches nothing: the
+    /// combination takes it along.
     /// </summary>
-    protected virtual void LaunchEffect()
+    protected virtual GameObject GetEffectToLaunch()
     {
-        GameObject effectObject = Instantiate(triggerEffect);
+        if (!isTriggerCombined)
+        {
+            return triggerEffect;
+        }
+
+        TriggerTile partner = theOtherTileSwitched as TriggerTile;
+        if (!wasTappedFirst || partner == null || partner.isDestroying)
+        {
+            return null;
+        }
+
+        AbstractCombinationLauncher launcher = GetComponent<AbstractCombinationLauncher>();
+        DestroyEffect combination = launcher != null ? GetCombinationEffect(launcher, partner) : null;
+        if (combination != null)
+        {
+            return combination.gameObject;
+        }
+
+        // No combination for this pair: each tile goes off on its own.
+        isTriggerCombined = false;
+        partner.isTriggerCombined = false;
+        partner.theOtherTileSwitched = null;
+        theOtherTileSwitched = null;
+        partner.Destroy(true, true, true, true);
+        return triggerEffect;
+    }
+
+    private static DestroyEffect GetCombinationEffect(AbstractCombinationLauncher launcher, TriggerTile partner)
+    {
+        if (partner is ColorBombTile)
+        {
+            return launcher.combinedWithColorBomb;
+        }
+        if (partner is CrystalBombTile)
+        {
+            return launcher.combinedWithCrystalBomb;
+        }
+        if (partner is BombTile)
+        {
+            return launcher.combinedWithBomb;
+        }
+        if (partner is DirectionalDestroyTile)
+        {
+            return launcher.combinedWithDirectional;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Spawns the effect and hands it this tile. Without an effect component the tile is finished
+    /// at once.
+    /// </summary>
+    protected virtual void LaunchEffect(GameObject effectPrefab)
+    {
+        GameObject effectObject = Instantiate(effectPrefab);
         DestroyEffect effect = effectObject.GetComponent<DestroyEffect>();
         if (effect == null)
         {
-            Debug.LogError("[TriggerTile] The trigger effect of " + name + " has no DestroyEffect");
+            Debug.LogError("[TriggerTile] The effect " + effectPrefab.name + " of " + name + " has no DestroyEffect");
             Destroy(effectObject);
             FinishDestruction();
             return;
@@ -124,6 +183,17 @@ public class TriggerTile : SpecialTile
         }
 
         effect.InitAndLaunchEffect(this);
+    }
+
+    /// <summary>
+    /// A combination effect ends its owner with Destroy.
+    /// </summary>
+    protected override void DestroyWhileDestroying()
+    {
+        if (isEffectLaunched && isTriggerCombined)
+        {
+            FinishDestruction();
+        }
     }
 
     /// <summary>

@@ -13,9 +13,9 @@ using UnityEngine;
 /// is not ready: an ExecuteIfReady request made then is dropped, an ExecuteWhenReady one waits its
 /// turn. A popup whose database entry says Enqueue waits until no popup is open.
 ///
-/// A window is taken from the instances already made, else found in the loaded scenes (a GameObject
-/// named after its WindowId carrying a window logic or view), else instantiated under the manager's
-/// canvas from the prefab path of its WindowManagerDatabase entry (default: settings.windowsPath/Id).
+/// A window is the one placed in a loaded scene (a GameObject named after its WindowId carrying a
+/// window logic or view), else the instance already made, else a copy, under the manager's canvas,
+/// of the prefab at its WindowManagerDatabase entry's path (default: settings.windowsPath/Id).
 /// Animations last the time of their GUIAnimation (or the settings' default) in game time.
 /// </summary>
 public class WindowManager : Singleton<WindowManager>
@@ -197,7 +197,7 @@ public class WindowManager : Singleton<WindowManager>
     }
 
     /// <summary>
-    /// Closes that popup wherever it is on the stack; nothing happens if it is not open by then.
+    /// Closes that popup wherever it is on the stack; one still waiting to open is cancelled.
     /// </summary>
     public NavigationAction ClosePopup(WindowId windowId, NavigationActionPriority priority = NavigationActionPriority.ExecuteWhenReady)
     {
@@ -319,7 +319,8 @@ public class WindowManager : Singleton<WindowManager>
                 PopupWindow popup = FindPopup(action.WindowId);
                 if (popup == null)
                 {
-                    Debugger.LogVerbose("[WindowManager] " + action.WindowId + " is not open; nothing to close.");
+                    // A popup still waiting its turn to open is not opened any more.
+                    deferred.RemoveAll(d => d.WindowId == action.WindowId && Cancel(d));
                     Finish(action);
                 }
                 else
@@ -405,6 +406,12 @@ public class WindowManager : Singleton<WindowManager>
     {
         action.State = NavigationAction.ActionState.Discarded;
         Debugger.LogWarning("[WindowManager] " + action.Type + " " + action.WindowId + " dropped: " + reason);
+    }
+
+    private static bool Cancel(NavigationAction action)
+    {
+        action.State = NavigationAction.ActionState.Discarded;
+        return true;
     }
 
     private void Finish(NavigationAction action)
@@ -500,11 +507,6 @@ public class WindowManager : Singleton<WindowManager>
             int index = history.IndexOf(window);
             history.RemoveRange(index + 1, history.Count - index - 1);
         }
-        if (current != null && !history.Contains(current) && !window.Data.clearHistory)
-        {
-            // Keeps the screen being left reachable while it animates out.
-        }
-
         Activate(window);
         window.Configure(configuration);
         PreloadFor(window);
@@ -781,22 +783,31 @@ public class WindowManager : Singleton<WindowManager>
         return data;
     }
 
+    /// <summary>
+    /// A window placed in a loaded scene wins over an instance made from the prefab (a scene may
+    /// carry its own version of a window, such as the in-game pause panel).
+    /// </summary>
     private Window GetOrCreateWindow(WindowId windowId)
     {
+        GameObject sceneObject = FindInScene(windowId);
         Window window;
         if (instances.TryGetValue(windowId, out window))
         {
-            if (window.IsAlive)
+            if (window.IsAlive && (sceneObject == null || window.GameObject == sceneObject))
             {
                 return window;
             }
             instances.Remove(windowId);
             sceneWindows.Remove(window);
+            if (window.IsAlive && !history.Contains(window) && !popupStack.Contains(window as PopupWindow))
+            {
+                window.Terminate();
+                Destroy(window.GameObject);
+            }
         }
 
         WindowData data = GetWindowData(windowId);
-        GameObject gameObject = FindInScene(windowId);
-        bool fromScene = gameObject != null;
+        GameObject gameObject = sceneObject;
         if (gameObject == null)
         {
             GameObject prefab = string.IsNullOrEmpty(data.prefabPath) ? null : Resources.Load(data.prefabPath, typeof(GameObject)) as GameObject;
@@ -817,7 +828,7 @@ public class WindowManager : Singleton<WindowManager>
 
         window = data.windowType == WindowType.Popup ? new PopupWindow(data, gameObject) : new Window(data, gameObject);
         instances[windowId] = window;
-        if (fromScene)
+        if (sceneObject != null)
         {
             sceneWindows.Add(window);
         }
@@ -825,6 +836,10 @@ public class WindowManager : Singleton<WindowManager>
         return window;
     }
 
+    /// <summary>
+    /// A GameObject named after the window, carrying a window logic or view, in a loaded scene
+    /// (not one of the manager's own instances).
+    /// </summary>
     private GameObject FindInScene(WindowId windowId)
     {
         string name = windowId.ToString();
@@ -832,7 +847,8 @@ public class WindowManager : Singleton<WindowManager>
         for (int i = 0; i < transforms.Length; i++)
         {
             GameObject candidate = transforms[i].gameObject;
-            if (candidate.name == name && (candidate.GetComponent<WindowLogic>() != null || candidate.GetComponent<WindowViewConfigurator>() != null))
+            if (candidate.name == name && (canvas == null || !candidate.transform.IsChildOf(canvas.transform))
+                && (candidate.GetComponent<WindowLogic>() != null || candidate.GetComponent<WindowViewConfigurator>() != null))
             {
                 return candidate;
             }

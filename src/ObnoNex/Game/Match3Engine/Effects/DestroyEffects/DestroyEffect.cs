@@ -42,6 +42,7 @@ public abstract class DestroyEffect : MonoBehaviour
     public int destroyColor;
 
     private AbstractTile owner;
+    private AbstractTile launchOwner;
     private bool isLaunched;
     private bool isCanceled;
 
@@ -54,6 +55,7 @@ public abstract class DestroyEffect : MonoBehaviour
             if (value != null && !isLaunched)
             {
                 isLaunched = true;
+                launchOwner = value;
                 if (OnDestroyEffectLaunched != null)
                 {
                     OnDestroyEffectLaunched(this);
@@ -73,9 +75,34 @@ public abstract class DestroyEffect : MonoBehaviour
 
     protected virtual void OnDestroy()
     {
-        if (isLaunched && !isCanceled && OnDestroyEffectFinished != null)
+        if (!isLaunched || isCanceled)
+        {
+            return;
+        }
+
+        TakeAlongCombinedPartner();
+
+        if (OnDestroyEffectFinished != null)
         {
             OnDestroyEffectFinished(this);
+        }
+    }
+
+    /// <summary>
+    /// A combination effect is done: the partner of its owner, left alone meanwhile, goes now.
+    /// </summary>
+    private void TakeAlongCombinedPartner()
+    {
+        TriggerTile owningTrigger = launchOwner as TriggerTile;
+        if (ReferenceEquals(owningTrigger, null) || !owningTrigger.isTriggerCombined)
+        {
+            return;
+        }
+
+        TriggerTile partner = owningTrigger.theOtherTileSwitched as TriggerTile;
+        if (partner != null && partner.isTriggerCombined && !partner.isDestroying)
+        {
+            partner.Destroy(true, true, true, true);
         }
     }
 

@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using Match3;
 using ElmeNex.Core.Utils;
-using Match3.Game;
 using ObnoNex.Utils;
 using DG.Tweening;
 

@@ -1,0 +1,17 @@
+/// <summary>
+/// Short names of the droid bay promotion element kinds read from the event data.
+/// </summary>
+public static class DroidBayElementType
+{
+	public const PromotionsController.DroidBayElementsType Interstitial = PromotionsController.DroidBayElementsType.droidBayInterstitial;
+	public const PromotionsController.DroidBayElementsType BottomBanner = PromotionsController.DroidBayElementsType.droidBayBottomBanner;
+}
+
+/// <summary>
+/// Short names of the map promotion element kinds read from the event data.
+/// </summary>
+public static class MapElementType
+{
+	public const PromotionsController.MapElementsType Interstitial = PromotionsController.MapElementsType.mapInterstitial;
+	public const PromotionsController.MapElementsType FloatingButton = PromotionsController.MapElementsType.mapFloatingButton;
+}
