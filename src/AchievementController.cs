@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GooglePlayGames;
 using ElmeNex.Core.Utils;
-using ObnoNex.PartyManager;
 using ObnoNex.AppManager;
-using ObnoNex.BBDD;
 
 /// <summary>
 /// Maps game events to achievement names and reports them to Google Play Games, recording in

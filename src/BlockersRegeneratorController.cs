@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ElmeNex.Core.Utils;
-using ObnoNex.DataLoader;
 
 /// <summary>
 /// Groups connected blockers into islands and regrows one layer on one blocker per island once that

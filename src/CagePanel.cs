@@ -4,15 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ElmeNex.Core.Utils;
-using ElmeNex.CasualCore.Core;
 using ObnoNex.Utils;
 using ObnoNex.blackBoard;
 using ObnoNex.Game.Match3Engine.BoardElements;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Factories;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
-using ObnoNex.UI.Behaviours;
 
 [RequireComponent(typeof(BoxCollider))]
 public class CagePanel : BoardCoverer

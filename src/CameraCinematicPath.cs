@@ -4,7 +4,7 @@ using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Core.PathCore;
 using DG.Tweening.Plugins.Options;
-using ObnoNex.Maps.SceneDirector;
+using CameraConfig = ObnoNex.Maps.SceneDirector.CameraConfig;
 using UnityEngine;
 
 /// <summary>

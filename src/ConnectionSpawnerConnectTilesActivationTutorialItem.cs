@@ -1,6 +1,4 @@
 using UnityEngine;
-using ObnoNex.Game.Match3Engine.LevelControllers;
-using ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Controllers;
 using ObnoNex.Utils;
 
 /// <summary>

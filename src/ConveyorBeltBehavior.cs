@@ -1,5 +1,4 @@
 using ElmeNex.Core.Utils;
-using ObnoNex.Game.Match3Engine.BoardElements.Tile;
 using UnityEngine;
 using DG.Tweening;
 

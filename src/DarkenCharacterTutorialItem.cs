@@ -1,6 +1,5 @@
 using UnityEngine;
 using ObnoNex;
-using ObnoNex.Game.Match3Engine.LevelControllers;
 
 /// <summary>
 /// One-shot item that undoes highlighting on all highlighted characters or on a single named

@@ -1,4 +1,3 @@
-using Core.Global;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.RewardsSystem;

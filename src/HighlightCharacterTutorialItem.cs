@@ -1,7 +1,5 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.Match3Engine.Representation.Controller;
-using ObnoNex.UI.HUD;
 
 /// <summary>
 /// This tutorial item highlights an style of a specified character.

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using ObnoNex.Utils;
-using ObnoNex.Const;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
 using ElmeNex.Core.Utils;
-using DebugG;
 using ObnoNex.Game.Match3Engine.GameFlow;
 
 /// <summary>

@@ -4,7 +4,7 @@ using ElmeNex.Core.Utils;
 using Core.Json;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
-using ObnoNex.Model.Health;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Game.Match3Engine.Representation.Controller;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.PowerUps.Abstract;
 

@@ -1,5 +1,4 @@
 using System;
-using ObnoNex.Metrics;
 using ObnoNex.AppManager;
 using ElmeNex.Core.Utils;
 

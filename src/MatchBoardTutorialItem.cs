@@ -3,10 +3,7 @@ using System.Collections;
 using UnityEngine;
 
 using ObnoNex.AppManager;
-using ObnoNex.Game.Demo;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.Match3Engine.Representation.View;
-using ObnoNex.Game.Match3Engine.Representation.Interactions;
 using ElmeNex.Core.Utils;
 
 /// <summary>

@@ -2,8 +2,6 @@ using System.Collections;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.Match3Engine.Representation.Controller;
-using ObnoNex.Game.Match3Engine.Representation.Interactions;
 using ObnoNex.PowerUps.Abstract;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using ObnoNex.Game.Match3Engine.BoardElements.Tile;
 using UnityEngine;
 using TMPro;
 

@@ -6,7 +6,6 @@ using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Utils;
 using ObnoNex;
-using ObnoNex.Game.Match3Engine.LevelControllers;
 
 /// <summary>
 /// Raises characters and their UI counters above the tutorial overlay and restores them later. It

@@ -8,7 +8,6 @@ using ObnoNex.Utils;
 using ObnoNex.blackBoard;
 using ObnoNex.DroidBay;
 using Core.Json.Levels;
-using PriviRiaInformation;
 using ElmeNex.Core.Utils;
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.UI;
-using ObnoNex.UI.Popups;
 using ObnoNex.UI.PopUps;
 
 public class UIMissionItemTutorialItem : UIHandTutorialItem

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
-using ObnoNex.Content;
-using ObnoNex.metrics;
 using ObnoNex.UI;
 using ObnoNex.UI.PopUps;
 using ObnoNex.UI.Windows;

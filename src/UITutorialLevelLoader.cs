@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using DroidBay.Scripts;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
 using ObnoNex.DroidBay;

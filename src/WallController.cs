@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
-using ObnoNex.Game.Match3Engine.LevelControllers;
-using ObnoNex.RenneZoGame.Configuration.Event;
 using ObnoNex.Utils;
 using UnityEngine;
 using Random = UnityEngine.Random;

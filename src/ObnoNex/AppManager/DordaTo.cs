@@ -31,7 +31,7 @@ using Core.Json;
 
 namespace ObnoNex.AppManager
 {
-	public class DordaTo : PersistentSingleton<DordaTo>
+	public partial class DordaTo : PersistentSingleton<DordaTo>
 	{
 		//KEYS
 		public const string APP_VERSION_KEY = "APP_VERSION";

@@ -6,7 +6,6 @@ using System.Linq;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
-using ObnoNex.Protobuff;
 using ObnoNex.UI.Windows;
 
 namespace ObnoNex.Maps
@@ -271,7 +270,7 @@ namespace ObnoNex.Maps
                     return false;
                 }
             }
-            else if (customAction.ocurrence == MapEventData.OccurrenceType.NONE)
+            else if (customAction.ocurrence == MapEventData.OccurrenceType.None)
             {
                 Debug.LogError(_customAction.custom_action_key + " NOT PROPERLY CONFIGURED. OCURRENCE: " + customAction.ocurrence);
             }
@@ -308,7 +307,7 @@ namespace ObnoNex.Maps
             {
                 return EvaluateWinLoseTrigger(customAction, hasBeenWon, hasBeenLoose);
             }
-            else if (customAction.range == MapEventData.RangeType.NONE)
+            else if (customAction.range == MapEventData.RangeType.None)
             {
                 return true;
             }

@@ -8,7 +8,6 @@ using ObnoNex.Maps.Bases.Abstract;
 using DG.Tweening;
 using ObnoNex.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Metrics;
 using ObnoNex.DroidBay;
 using Core.Json;
 using AssetBundles;

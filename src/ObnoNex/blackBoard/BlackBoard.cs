@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using ElmeNex.Core.Json.Levels;
+using Core.Json.Levels;
 using ElmeNex.Core.Utils;
 using ElmeNex.Engine.Audio;
 using ObnoNex.AppManager;

@@ -15,7 +15,6 @@ using ObnoNex.UI.Windows;
 using System;
 using System.Collections.Generic;
 using ObnoNex.DroidBay;
-using ObnoNex.Maps.Planets;
 using ObnoNex.RewardsSystem;
 
 namespace ObnoNex.Missions.View

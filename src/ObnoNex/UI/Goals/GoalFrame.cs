@@ -65,6 +65,25 @@ public class GoalFrame : MonoBehaviour
 		SetText(newText);
 	}
 
+	/// <summary>
+	/// "0" (nothing left) or "a/b" with a at least b (all found) means done.
+	/// </summary>
+	private static bool IsDoneText(string text)
+	{
+		if (string.IsNullOrEmpty(text))
+		{
+			return false;
+		}
+		string[] parts = text.Split('/');
+		int value;
+		if (parts.Length == 2)
+		{
+			int target;
+			return int.TryParse(parts[0], out value) && int.TryParse(parts[1], out target) && value >= target;
+		}
+		return int.TryParse(text, out value) && value <= 0;
+	}
+
 	private void SetText(string text)
 	{
 		if (label != null)
@@ -72,8 +91,7 @@ public class GoalFrame : MonoBehaviour
 			label.text = text;
 		}
 
-		int left;
-		bool done = int.TryParse(text, out left) && left <= 0;
+		bool done = IsDoneText(text);
 		if (label != null)
 		{
 			label.gameObject.SetActive(!done || check == null);

@@ -1,5 +1,5 @@
 using System;
-using ObnoNex.Core.Json.Levels;
+using Core.Json.Levels;
 using ObnoNex.Analytics;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Menu.Loading;

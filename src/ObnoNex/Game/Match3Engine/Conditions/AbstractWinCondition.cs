@@ -209,33 +209,16 @@ public abstract class AbstractWinCondition : MonoBehaviour
 	#region Helpers
 
 	/// <summary>
-	/// A pair by family matches the tile's family, a pair by colour the tile's colour, any other
-	/// pair the tile's type.
+	/// Whether a tile counts for an objective pair (by family, colour or type).
 	/// </summary>
 	public static bool TileMatchesPair(AbstractTile tile, DestroyTilesPair pair)
 	{
-		if (tile == null || pair == null)
-		{
-			return false;
-		}
-
-		if (pair.isByFamily && !string.IsNullOrEmpty(pair.familyType))
-		{
-			return Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.tileTypeAsset != null
-				&& Singleton<Match3Manager>.Instance.tileTypeAsset.GetTileFamily(tile.tileType) == pair.familyType;
-		}
-
-		if (pair.isByColor)
-		{
-			return tile.tileColor == pair.tileColor;
-		}
-
-		return tile.tileType == pair.tileType;
+		return pair != null && pair.Matches(tile);
 	}
 
 	protected static int Remaining(DestroyTilesPair pair)
 	{
-		return Mathf.Max(0, pair.number - pair.current);
+		return pair.Pending;
 	}
 
 	#endregion

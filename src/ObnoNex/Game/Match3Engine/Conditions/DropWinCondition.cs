@@ -21,6 +21,7 @@ public class DropWinCondition : AbstractWinCondition
 		{
 			pair.current = 0;
 		}
+		DropTileDespawnerBehaviour.OnDropTileCollected -= HandleOnDropTileCollected;
 		DropTileDespawnerBehaviour.OnDropTileCollected += HandleOnDropTileCollected;
 	}
 

@@ -23,6 +23,7 @@ public class SWBattleModeWinCondition : AbstractWinCondition
 	{
 		base.InitComponent();
 		ownedByPlayer = CountOwnedByPlayer();
+		BattleBoardPiece.OnBattelBoardPieceOwnerChanged -= HandleOnBattleBoardPieceOwnerChanged;
 		BattleBoardPiece.OnBattelBoardPieceOwnerChanged += HandleOnBattleBoardPieceOwnerChanged;
 	}
 

@@ -12,6 +12,7 @@ public class SWMultipleWinCondition : MultipleWinConditions
 
 	public override void InitComponent()
 	{
+		ScoreSystem.OnScoreUpdated -= HandleOnScoreUpdated;
 		ScoreSystem.OnScoreUpdated += HandleOnScoreUpdated;
 		base.InitComponent();
 		HandleOnScoreUpdated();

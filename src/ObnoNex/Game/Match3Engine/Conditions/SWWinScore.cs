@@ -31,6 +31,7 @@ public class SWWinScore : AbstractWinCondition
 			targetScore = targetScore1Stars;
 		}
 		bestScore = CurrentScore;
+		ScoreSystem.OnScoreUpdated -= HandleOnScoreUpdated;
 		ScoreSystem.OnScoreUpdated += HandleOnScoreUpdated;
 	}
 

@@ -23,6 +23,7 @@ public class WinCollectTiles : AbstractWinCondition
 		{
 			pair.current = 0;
 		}
+		Match3TurnDirector.OnAnyTileDestroyed -= HandleOnAnyTileDestroyed;
 		Match3TurnDirector.OnAnyTileDestroyed += HandleOnAnyTileDestroyed;
 	}
 

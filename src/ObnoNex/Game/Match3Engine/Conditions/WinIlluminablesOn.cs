@@ -33,8 +33,11 @@ public class WinIlluminablesOn : AbstractWinCondition
 		}
 		currentIlluminations = CountLit();
 
+		LayeredBoardPiece.OnLayeredBoardPieceHit -= HandleOnIlluminableChanged;
 		LayeredBoardPiece.OnLayeredBoardPieceHit += HandleOnIlluminableChanged;
+		IlluminableDroidBoardPiece.OnLayeredBoardPieceCleared -= HandleOnIlluminableChanged;
 		IlluminableDroidBoardPiece.OnLayeredBoardPieceCleared += HandleOnIlluminableChanged;
+		Match3Logic.OnStableBoard -= HandleOnStableBoard;
 		Match3Logic.OnStableBoard += HandleOnStableBoard;
 	}
 

@@ -1,15 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
-using ElmeNex.Core.Localization;
 using ElmeNex.Core.Utils;
-using ElmeNex.Localization;
 using static ElmeNex.StatesMachine.FSM;
 using ObnoNex.AppManager;
-using ObnoNex.AppManager.Memory;
 using ObnoNex.Audio;
 using ObnoNex.blackBoard;
-using ObnoNex.Core.Json.Levels;
-using ObnoNex.DaustinDate.Popups;
+using Core.Json.Levels;
 using ObnoNex.RewardsSystem;
 using UnityEngine;
 

@@ -16,6 +16,11 @@ public class BoardGravityDriver
 	/// </summary>
 	public bool HasActiveGravity { get; private set; }
 
+	/// <summary>
+	/// True when the last step moved or spawned something.
+	/// </summary>
+	public bool ChangedInLastStep { get; private set; }
+
 	public void Step(BoardData data, Match3BoardRenderer boardRenderer)
 	{
 		if (data == null)
@@ -23,7 +28,7 @@ public class BoardGravityDriver
 			return;
 		}
 
-		SpawnNewTiles(data, boardRenderer);
+		ChangedInLastStep = SpawnNewTiles(data, boardRenderer);
 
 		ordered.Clear();
 		foreach (TileGravityController gravity in TileGravityController.allTileGravityControllers)
@@ -63,8 +68,12 @@ public class BoardGravityDriver
 				gravity.ActiveGravityCheckStop();
 			}
 			active |= gravity.hasActiveGravity;
+			ChangedInLastStep = true;
 		}
 		HasActiveGravity = active;
+
+		// Pieces freed by the tiles that moved are refilled at once.
+		ChangedInLastStep |= SpawnNewTiles(data, boardRenderer);
 	}
 
 	/// <summary>
@@ -72,12 +81,21 @@ public class BoardGravityDriver
 	/// </summary>
 	private static bool BelongsToBoard(TileGravityController gravity, BoardData data)
 	{
-		AbstractBoardPiece piece = gravity.abstractTile.BoardPiece;
+		AbstractBoardPiece piece = TargetPiece(gravity);
+		return piece != null && piece.BoardPosition.IsValid && data[piece.BoardPosition] == piece;
+	}
+
+	/// <summary>
+	/// The piece the tile is on, else the one it is falling to (a just spawned tile).
+	/// </summary>
+	private static Match3BoardPiece TargetPiece(TileGravityController gravity)
+	{
+		Match3BoardPiece piece = gravity.abstractTile.BoardPiece as Match3BoardPiece;
 		if (piece == null)
 		{
-			piece = gravity.toSpawnToPiece;
+			piece = gravity.toSpawnToPiece != null ? gravity.toSpawnToPiece : gravity.GetDestinationPiece();
 		}
-		return piece != null && piece.BoardPosition.IsValid && data[piece.BoardPosition] == piece;
+		return piece;
 	}
 
 	/// <summary>
@@ -90,13 +108,8 @@ public class BoardGravityDriver
 
 	private static int Depth(TileGravityController gravity)
 	{
-		Match3BoardPiece piece = gravity.abstractTile.BoardPiece as Match3BoardPiece;
-		int offset = 0;
-		if (piece == null)
-		{
-			piece = gravity.toSpawnToPiece;
-			offset = -1;
-		}
+		Match3BoardPiece piece = TargetPiece(gravity);
+		int offset = gravity.abstractTile.BoardPiece == null ? -1 : 0;
 		if (piece == null)
 		{
 			return int.MinValue;
@@ -114,12 +127,16 @@ public class BoardGravityDriver
 	}
 
 	#region Spawn
-	private static void SpawnNewTiles(BoardData data, Match3BoardRenderer boardRenderer)
+	/// <summary>
+	/// True when a tile was spawned.
+	/// </summary>
+	private static bool SpawnNewTiles(BoardData data, Match3BoardRenderer boardRenderer)
 	{
 		if (boardRenderer == null || TileSpawnerBehavior.forceStopSpawn)
 		{
-			return;
+			return false;
 		}
+		bool spawned = false;
 		for (int row = 0; row < data.numRows; row++)
 		{
 			for (int col = 0; col < data.numColumns; col++)
@@ -127,13 +144,14 @@ public class BoardGravityDriver
 				Match3BoardPiece piece = data[row, col] as Match3BoardPiece;
 				if (piece != null && CanSpawnOn(piece))
 				{
-					SpawnOn(piece, boardRenderer);
+					spawned |= SpawnOn(piece, boardRenderer);
 				}
 			}
 		}
+		return spawned;
 	}
 
-	private static bool CanSpawnOn(Match3BoardPiece piece)
+	public static bool CanSpawnOn(Match3BoardPiece piece)
 	{
 		return piece.IsTileSpawner && piece.Tile == null && !piece.IsReserved && !piece.IsBlocked && !piece.IsEmpty
 			&& piece.AllowTileFalling;
@@ -142,19 +160,19 @@ public class BoardGravityDriver
 	/// <summary>
 	/// A new tile one cell above the spawner piece (against its gravity), falling into it.
 	/// </summary>
-	private static void SpawnOn(Match3BoardPiece piece, Match3BoardRenderer boardRenderer)
+	private static bool SpawnOn(Match3BoardPiece piece, Match3BoardRenderer boardRenderer)
 	{
 		int tileType;
 		int tileColor;
 		if (!piece.TileSpawner.TryGetTileToSpawn(out tileType, out tileColor))
 		{
-			return;
+			return false;
 		}
 
 		AbstractTile tile = boardRenderer.SpawnSpecificTile(tileType, tileColor, true);
 		if (tile == null)
 		{
-			return;
+			return false;
 		}
 
 		Vector3 position = piece.LocalPosition;
@@ -199,6 +217,7 @@ public class BoardGravityDriver
 
 		tile.InitAfterAttachedToBoard();
 		Match3TurnDirector.RaiseTileCreated(tile);
+		return true;
 	}
 	#endregion
 }

@@ -227,6 +227,12 @@ public class Match3Logic : MonoBehaviour
 	private bool isLevelLoading;
 	private bool hasPlayerMoves = true;
 	private int wavesSinceMove;
+	/// <summary>
+	/// Frame of the last change that made the board unstable, and of the last gravity step: the
+	/// board can only be settled once gravity has run after the last change.
+	/// </summary>
+	private int unstableFrame = -1;
+	private int gravityFrame = -1;
 
 	private class PriorizedStableBoardEntry
 	{
@@ -255,6 +261,7 @@ public class Match3Logic : MonoBehaviour
 			{
 				isBoardStable = false;
 				stableHandled = false;
+				unstableFrame = Time.frameCount;
 				SetInputAllowed(false);
 			}
 			else
@@ -349,6 +356,12 @@ public class Match3Logic : MonoBehaviour
 		}
 
 		gravityDriver.Step(board.boardData, board.boardRenderer);
+		gravityFrame = Time.frameCount;
+		if (gravityDriver.ChangedInLastStep)
+		{
+			// Something moved or arrived this frame: the board can settle on a later one.
+			IsBoardStable = false;
+		}
 		ResolveMatches();
 		DoStableCheck();
 	}
@@ -761,7 +774,7 @@ public class Match3Logic : MonoBehaviour
 	/// </summary>
 	public bool IsBoardSettled()
 	{
-		if (!isMatch3EngineGameStarted || unstableLock > 0)
+		if (!isMatch3EngineGameStarted || unstableLock > 0 || gravityFrame <= unstableFrame)
 		{
 			return false;
 		}

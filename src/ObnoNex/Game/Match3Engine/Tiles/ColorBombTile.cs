@@ -7,6 +7,22 @@ using UnityEngine;
 /// </summary>
 public class ColorBombTile : TriggerTile
 {
+    protected override void Awake()
+    {
+        base.Awake();
+        CanBeMatched = false;
+        canHaveColor = false;
+    }
+
+    /// <summary>
+    /// A colour bomb has no colour of its own.
+    /// </summary>
+    public override void InitComponent()
+    {
+        tileColor = 0;
+        base.InitComponent();
+    }
+
     protected override int GetDefaultDestroyColor()
     {
         if (theOtherTileSwitched != null && theOtherTileSwitched.canHaveColor && theOtherTileSwitched.tileColor > 0)

@@ -72,6 +72,12 @@ public class TriggerTile : SpecialTile
             return;
         }
 
+        if (isTriggerCombined && CanLaunchEffect() && DelegateToCombinationLeader())
+        {
+            // The partner leads the combination and takes this tile along later.
+            return;
+        }
+
         GameObject effectPrefab = CanLaunchEffect() ? GetEffectToLaunch() : null;
         if (effectPrefab == null)
         {
@@ -100,10 +106,57 @@ public class TriggerTile : SpecialTile
     }
 
     /// <summary>
-    /// The effect this destruction launches. A trigger combined by a switch: the tile switched
-    /// first launches the combination effect its AbstractCombinationLauncher gives for the partner;
-    /// without one, both tiles go off with their own effects. The partner launches nothing: the
-    /// combination takes it along.
+    /// Which of two combined triggers launches the combination: a colour bomb, else a crystal bomb,
+    /// else the tile switched first. True when the partner leads and has not launched yet: it is
+    /// destroyed now (launching the combination) and this tile waits to be taken along.
+    /// </summary>
+    private bool DelegateToCombinationLeader()
+    {
+        TriggerTile partner = theOtherTileSwitched as TriggerTile;
+        if (partner == null || !partner.isTriggerCombined || partner.theOtherTileSwitched != this)
+        {
+            return false;
+        }
+
+        int ownRank = GetCombinationRank(this);
+        int partnerRank = GetCombinationRank(partner);
+        bool partnerLeads = partnerRank > ownRank || (partnerRank == ownRank && !wasTappedFirst && partner.wasTappedFirst);
+        if (!partnerLeads)
+        {
+            wasTappedFirst = true;
+            partner.wasTappedFirst = false;
+            return false;
+        }
+
+        if (partner.isEffectLaunched || partner.isDestroying)
+        {
+            // Already running: this is the combination taking this tile along.
+            return false;
+        }
+
+        partner.wasTappedFirst = true;
+        wasTappedFirst = false;
+        partner.Destroy(true, true, true, true);
+        return true;
+    }
+
+    private static int GetCombinationRank(TriggerTile tile)
+    {
+        if (tile is ColorBombTile)
+        {
+            return 2;
+        }
+        if (tile is CrystalBombTile)
+        {
+            return 1;
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// The effect this destruction launches. The leader of a combination launches the combination
+    /// effect its AbstractCombinationLauncher gives for the partner; without one, both tiles go off
+    /// with their own effects. The partner of a running combination launches nothing.
     /// </summary>
     protected virtual GameObject GetEffectToLaunch()
     {
@@ -113,9 +166,10 @@ public class TriggerTile : SpecialTile
         }
 
         TriggerTile partner = theOtherTileSwitched as TriggerTile;
-        if (!wasTappedFirst || partner == null || partner.isDestroying)
+        if (partner == null || partner.isDestroying)
         {
-            return null;
+            // Taken along by the partner's combination.
+            return partner == null ? triggerEffect : null;
         }
 
         AbstractCombinationLauncher launcher = GetComponent<AbstractCombinationLauncher>();
@@ -130,6 +184,10 @@ public class TriggerTile : SpecialTile
         partner.isTriggerCombined = false;
         partner.theOtherTileSwitched = null;
         theOtherTileSwitched = null;
+        if (partner.gravity != null)
+        {
+            partner.gravity.AffectsGravity = true;
+        }
         partner.Destroy(true, true, true, true);
         return triggerEffect;
     }

@@ -1,7 +1,6 @@
 using System;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Menu.Levels;
 using Core.Json;
 using DG.Tweening;
 using UnityEngine;

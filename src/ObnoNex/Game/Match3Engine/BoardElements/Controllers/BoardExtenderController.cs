@@ -5,25 +5,31 @@ using ElmeNex.Core.Utils;
 using UnityEngine;
 
 /// <summary>
-/// Makes the board bigger: the board's ExpandableBoardPieces start hidden and all open at once,
-/// after movesToExtend moves (0: only when ExtendBoard is called, e.g. by a character).
-/// OnPreAwakeAllExpandableBoardPieces is raised delayBeforeAwake seconds before they wake, so the
-/// scenery can play its animation.
+/// Makes the board bigger: the board's ExpandableBoardPieces start hidden and all open at once when
+/// destroyTiles.number tiles matching destroyTiles have been destroyed (a pair with no number only
+/// opens through ExtendBoard, e.g. from a character). OnPreAwakeAllExpandableBoardPieces is raised
+/// delayBeforeAwake seconds before they open, so the scenery can play its animation.
 /// </summary>
 public class BoardExtenderController : AbstractBoardController
 {
 	public static event Action<List<ExpandableBoardPiece>> OnPreAwakeAllExpandableBoardPieces;
 	public static event Action<List<ExpandableBoardPiece>> OnAllExpandableBoardPiecesAwaken;
+	/// <summary>
+	/// (tiles still to destroy before the board opens).
+	/// </summary>
+	public static event Action<int> OnDestroyTilesChanged;
 
-	public int movesToExtend;
+	public DestroyTilesPair destroyTiles = new DestroyTilesPair();
 	public float delayBeforeAwake = 1f;
 
 	private List<ExpandableBoardPiece> expandablePieces = new List<ExpandableBoardPiece>();
-	private int movesDone;
+	private int tilesLeft;
 	private bool isExtended;
 	private bool isExtending;
 
 	public bool IsExtended { get { return isExtended; } }
+
+	public int TilesLeft { get { return tilesLeft; } }
 
 	public override void InitComponent()
 	{
@@ -33,29 +39,58 @@ public class BoardExtenderController : AbstractBoardController
 		{
 			expandablePieces.AddRange(ParentBoard.GetComponentsInChildren<ExpandableBoardPiece>(true));
 		}
-		Match3TurnDirector.OnNewMove += HandleOnNewMove;
+		tilesLeft = destroyTiles != null ? destroyTiles.number : 0;
+		if (tilesLeft > 0)
+		{
+			Match3TurnDirector.OnAnyTileDestroyed -= HandleOnAnyTileDestroyed;
+			Match3TurnDirector.OnAnyTileDestroyed += HandleOnAnyTileDestroyed;
+		}
 	}
 
 	private void OnDestroy()
 	{
-		Match3TurnDirector.OnNewMove -= HandleOnNewMove;
+		Match3TurnDirector.OnAnyTileDestroyed -= HandleOnAnyTileDestroyed;
 	}
 
-	private void HandleOnNewMove(AbstractTile first, AbstractTile second)
+	/// <summary>
+	/// Sets how many tiles are still to destroy before the board opens (tutorials); 0 opens it.
+	/// </summary>
+	public void SetCurrentDestroyTiles(int tiles)
 	{
-		if (ParentBoard != null && Singleton<Match3Manager>.IsInstanceValid && Match3Manager.Instance.ActiveBoard != ParentBoard)
+		SetTilesLeft(tiles);
+	}
+
+	private void SetTilesLeft(int tiles)
+	{
+		tilesLeft = Mathf.Max(0, tiles);
+		if (OnDestroyTilesChanged != null)
 		{
-			return;
+			OnDestroyTilesChanged(tilesLeft);
 		}
-		movesDone++;
-		if (movesToExtend > 0 && movesDone >= movesToExtend)
+		if (tilesLeft == 0)
 		{
 			ExtendBoard();
 		}
 	}
 
+	private void HandleOnAnyTileDestroyed(AbstractTile tile)
+	{
+		if (isExtended || isExtending || tile == null || tilesLeft <= 0)
+		{
+			return;
+		}
+		if (ParentBoard != null && Singleton<Match3Manager>.IsInstanceValid && Match3Manager.Instance.ActiveBoard != ParentBoard)
+		{
+			return;
+		}
+		if (destroyTiles.Matches(tile))
+		{
+			SetTilesLeft(tilesLeft - 1);
+		}
+	}
+
 	/// <summary>
-	/// Wakes every expandable piece of the board (once).
+	/// Opens every expandable piece of the board (once).
 	/// </summary>
 	public void ExtendBoard()
 	{
@@ -64,7 +99,7 @@ public class BoardExtenderController : AbstractBoardController
 			return;
 		}
 		isExtending = true;
-		Match3TurnDirector.OnNewMove -= HandleOnNewMove;
+		Match3TurnDirector.OnAnyTileDestroyed -= HandleOnAnyTileDestroyed;
 		StartCoroutine(Extend());
 	}
 

@@ -1,0 +1,31 @@
+using System;
+using ObnoNex.Maps.Bases;
+
+namespace ObnoNex.Maps
+{
+    /// <summary>
+    /// A checkpoint level of an event map: a lost level sends the player back to the last
+    /// checkpoint won, and winning it opens its chest of rewards.
+    /// </summary>
+    public class EventCheckpointLevelButton : EventLevelButton
+    {
+        public static new event Action<int> OnOpenedLevelInfo;
+
+        public bool IsChestOpened { get; private set; }
+
+        public void OpenChest()
+        {
+            IsChestOpened = true;
+            LevelButtonRenderer levelRenderer = abtractLevelButtonRenderer as LevelButtonRenderer;
+            if (levelRenderer != null)
+            {
+                levelRenderer.OpenChest();
+            }
+        }
+
+        protected override void RaiseOpenedLevelInfo()
+        {
+            if (OnOpenedLevelInfo != null) OnOpenedLevelInfo(levelNumber);
+        }
+    }
+}
