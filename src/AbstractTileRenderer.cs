@@ -2,7 +2,6 @@
 
 using System;
 using ElmeNex.Core.Utils;
-using ElmeNex.Es3x.Helpers;
 using UnityEngine;
 
 #endregion

@@ -1,6 +1,5 @@
 using ObnoNex.AppManager;
 using ObnoNex.UI.Windows;
-using Core.Json.VirtualStore;
 
 /// <summary>
 /// Popup logic; closing waits until navigation is ready.

@@ -4,7 +4,7 @@ using DG.Tweening;
 using System.IO;
 using ElmeNex.Core.Utils;
 using System.Resources;
-using ObnoNex.Game.Match3Engine;
+using ObnoNex.Game.Match3Engine.GameFlow;
 
 /// <summary>
 /// Symbol buried under a rectangle of layered pieces; it is released once every covering piece has

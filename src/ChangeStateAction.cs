@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ElmeNex.Core.Utils;
-using ObnoNex.Json.Levels;
 using ObnoNex.Utils;
 using UnityEngine;
 

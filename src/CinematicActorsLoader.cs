@@ -6,9 +6,7 @@ using ObnoNex.AppManager;
 using ObnoNex.Maps;
 using ObnoNex.Utils;
 using ElmeNex.Core.Utils;
-using ObnoNex.Extensions;
 using ObnoNex.blackBoard;
-using ElmeNex.Core.Managers;
 
 
 /// <summary>

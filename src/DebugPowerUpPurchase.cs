@@ -3,7 +3,6 @@ using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.CurrencySystem;
 using ObnoNex.PowerUps;
-using ElmeNex.InAppPurchase;
 
 /// <summary>
 /// Inspector fields naming a power-up and a count, which defaults to 1.

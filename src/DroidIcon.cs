@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ObnoNex.Utils;
-using ObnoNex.Core.Json;
-using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ElmeNex.Core.Json;
 using ObnoNex.AppManager;
 using ObnoNex.Utils;
 using ElmeNex.Core.Utils;

@@ -5,10 +5,8 @@ using TMPro;
 using Core.Json;
 using Core.Json.Levels;
 using ObnoNex.AppManager;
-using ObnoNex.UI.ImageLoader;
 using ElmeNex.Core.Utils;
 using ObnoNex.Utils;
-using ObnoNex.Events;
 using DebugTools;
 using ObnoNex.UI.PopUps;
 

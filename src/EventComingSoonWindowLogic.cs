@@ -5,7 +5,6 @@ using ObnoNex.Utils;
 using ObnoNex.UI.Windows;
 using DebugTools;
 using Core.Json.Levels;
-using ObnoNex.Events;
 
 
 /// <summary>

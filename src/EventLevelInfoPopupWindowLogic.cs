@@ -1,7 +1,6 @@
 using UnityEngine;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
-using ElmeNex.Core.Adapter.Localization;
 using ObnoNex.Utils;
 using ElmeNex.Core.Utils;
 using ObnoNex.UI.Windows;

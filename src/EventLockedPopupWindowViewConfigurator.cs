@@ -2,7 +2,6 @@ using DebugTools;
 using Core.Json.Levels;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.UI.ImageLoader;
 using TMPro;
 using UnityEngine;
 

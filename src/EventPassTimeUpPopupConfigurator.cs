@@ -1,6 +1,5 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.UI.ImageLoader;
 using TMPro;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using DebugTools;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.UI.ImageLoader;
 using ObnoNex.Utils;
 using System;
 using System.Collections;

@@ -1,7 +1,6 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.UI.Windows;
-using ObnoNex.Events;
 
 /// <summary>
 /// Leaving this popup leaves the event itself.

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ElmeNex.Core.Utils;
-using ElmeNex.Utils.Debug;
 using ObnoNex.Utils;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using DebugG;
 using ElmeNex.Core.Utils;
 using UnityEngine;
 

@@ -1,12 +1,8 @@
 using System.Collections;
 using ElmeNex.Core.Utils;
-using ElmeNex.Logger;
 using ObnoNex.AppManager;
-using ObnoNex.Cards;
-using ObnoNex.Keys;
 using ObnoNex.Maps;
 using ObnoNex.Maps.Bases;
-using ObnoNex.Store;
 using UnityEngine;
 
 public class NotificateNextGateCanBeUnlocked : FlowAction

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using ElmeNex.Core.Utils;
-using ElmeNex.Core.Json;
 using JsonFx.Json;
 using ObnoNex.AppManager;
 using ObnoNex.RewardsSystem;

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Game.Data;
 using System;
-using ObnoNex.Core.Utils;
 using ObnoNex.Utils;
 
 public class SWLayeredBoardPiece : LayeredBoardPiece

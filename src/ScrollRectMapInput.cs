@@ -1,6 +1,4 @@
 using DG.Tweening;
-using ElmeNex.Core.Math;
-using ElmeNex.Core.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ObnoNex.Utils;
 using ElmeNex.Core.Utils;
-using ObnoNex.Fabric;
 using UnityEngine;
 using System;
 

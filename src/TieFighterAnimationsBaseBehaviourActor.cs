@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ElmeNex.Core.Json;
 using Core.Json.Levels.CharactersSerializer;
 using Core.Json.Levels;
-using Core.Json.Widgets;
-using StarWarsData.JsonReader.Match3;
 using ObnoNex.Utils;
 
 /// <summary>

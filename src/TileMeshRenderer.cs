@@ -1,5 +1,4 @@
 using UnityEngine;
-using DebugG;
 using ElmeNex.Core.Utils;
 
 /// <summary>

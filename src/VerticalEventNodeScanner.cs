@@ -1,4 +1,3 @@
-using RoutesSystem;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Match3.Scripts.Core.Match;
 using Core.Json.Levels.CharactersSerializer;
 using System.Reflection;
 

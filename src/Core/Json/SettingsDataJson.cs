@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Core.Match3.Scripts.Core;
 using UnityEngine;
 
 namespace Core.Json

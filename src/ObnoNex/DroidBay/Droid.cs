@@ -1,5 +1,4 @@
 using UnityEngine;
-using ElmeNex.Core.Events;
 using ElmeNex;
 
 namespace ObnoNex.DroidBay

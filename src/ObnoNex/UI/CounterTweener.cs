@@ -1,4 +1,3 @@
-using Core.Json.Trophies;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using UnityEngine;

@@ -1,8 +1,5 @@
 using UnityEngine;
-using ObnoNex.Maps.Levels;
 using UnityEngine.UI;
-using ObnoNex.Maps.Characters.C3P0;
-using SW;
 
 namespace ObnoNex.UI.PopUps
 {

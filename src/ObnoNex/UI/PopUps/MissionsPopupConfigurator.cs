@@ -5,13 +5,11 @@ using UnityEngine.UI;
 using TMPro;
 using ObnoNex.AppManager;
 using ObnoNex.Maps.Bases.Abstract;
-using ObnoNex.Maps.Characters.C3P0;
 using ElmeNex.Core.Utils;
 using ObnoNex.Ads;
 using ObnoNex.Analytics;
 using ObnoNex.UI.Windows;
 using Core.Json.Levels;
-using ObnoNex.Maps.Characters.Leia;
 using Core.Json.Missions;
 using System.Linq;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using ElmeNex.Core.Utils;
-using ElmeNex.Res.Atlas;
 using ObnoNex.AppManager;
 
 namespace ObnoNex.UI.PopUps

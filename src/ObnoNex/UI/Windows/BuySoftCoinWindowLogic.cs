@@ -1,7 +1,6 @@
 namespace ObnoNex.UI.Windows
 {
     using ElmeNex.Core.Utils;
-    using Mission;
     using PopUps;
     using UnityEngine;
     using ObnoNex.AppManager;

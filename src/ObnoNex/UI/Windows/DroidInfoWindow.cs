@@ -5,7 +5,7 @@ namespace ObnoNex.UI.Windows
 {
     using Planet;
     using Core.Json;
-    using DroidBay;
+    using ObnoNex.DroidBay;
     using ElmeNex.Core.Utils;
     using AppManager;
     using TMPro;

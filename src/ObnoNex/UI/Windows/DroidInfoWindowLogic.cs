@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 
 namespace ObnoNex.UI.Windows
 {
-    using DroidBay;
+    using ObnoNex.DroidBay;
     using ElmeNex.Core.Utils;
 
     public class DroidInfoWindowLogic : StarWarsWindowLogic

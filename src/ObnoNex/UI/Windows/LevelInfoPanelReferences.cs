@@ -3,17 +3,12 @@ using TMPro;
 using UnityEngine.UI;
 
 using ElmeNex.Core.Utils;
-using ElmeNex.GUI.Controls;
-using ElmeNex.GUI.Controls.Tween.Extensions;
 
 using Core.Json.Levels;
 
 using ObnoNex.AppManager;
-using ObnoNex.GUI.Controls;
 using ObnoNex.Maps;
-using ObnoNex.Maps.Planet;
 using ObnoNex.SceneManagement;
-using ObnoNex.Screens;
 using ObnoNex.UI.Planet;
 using ObnoNex.Utils;
 using UnityEngine;

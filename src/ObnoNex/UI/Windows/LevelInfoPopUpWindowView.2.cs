@@ -4,7 +4,6 @@ using Core.Json.Levels;
 using Core.Json.MissionsV2.CustomMissions;
 using DG.Tweening;
 using ElmeNex.Core.Utils;
-using ElmeNex.UI.BlurManager;
 using ObnoNex.Menu.Loading;
 using SaveGame.Slots;
 using ObnoNex.AppManager;

@@ -303,7 +303,7 @@ namespace ObnoNex.UI.Windows
 			if(BlackBoard.isLoadingLevel == false)
 			{
 				// The current map is saved only when DroidBayFSM has no valid instance.
-				if(Singleton<DroidBay.DroidBayFSM>.IsInstanceValid == false)
+				if(Singleton<ObnoNex.DroidBay.DroidBayFSM>.IsInstanceValid == false)
 				{
 					Singleton<DordaTo>.Instance.memoryCard.user.SetCurrentMap( SceneManager.GetActiveScene().name );
 					Singleton<DordaTo>.Instance.SaveGame(false, null);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
-using IxneRix.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.DroidBay;
 using ObnoNex.UI.PopUps;

@@ -1,5 +1,4 @@
 using ElmeNex.Core.Utils;
-using IxneRix.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Maps;
 using ObnoNex.UI.PopUps;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using ElmeNex.Core.Utils;
-using ObnoNex.Data.Players;
 using DG.Tweening;
-using SW;
 
 namespace ObnoNex.UI.Windows
 {

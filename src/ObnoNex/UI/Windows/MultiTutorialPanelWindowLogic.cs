@@ -1,8 +1,6 @@
 using UnityEngine;
 using ElmeNex.Core.Utils;
 using ObnoNex.blackBoard;
-using ObnoNex.App;
-using ObnoNex.Core;
 using ObnoNex.AppManager;
 using ObnoNex.Sound;
 using ObnoNex.Game.Match3Engine;

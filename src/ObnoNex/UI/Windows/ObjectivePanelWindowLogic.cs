@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
 using ObnoNex.blackBoard;
-using ObnoNex.TSO;
 
 namespace ObnoNex.UI.Windows
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Bonus;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine;
 using ObnoNex.Game.Match3Engine.Debugger;
@@ -12,14 +11,10 @@ using ObnoNex.Menu.Loading;
 using ObnoNex.Game.Match3Engine.Match3Game.Match3Puzzle.Cell.CellObject.BasicUnitObject.UnitAccessories;
 using ObnoNex.Menu;
 using Random = UnityEngine.Random;
-using ObnoNex.Service;
 
 using JsonFx.Json;
 
-using ObnoNex.Input;
 
-using ObnoNex.Core;
-using Core.Performance.Log;
 using Core.Performance.Scalability;
 
 namespace ObnoNex.UI.Windows

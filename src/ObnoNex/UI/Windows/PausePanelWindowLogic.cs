@@ -9,7 +9,6 @@ using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Sound;
 using ObnoNex.Menu.Loading;
 
-using ObnoNex.Input;
 using UnityEngine.SceneManagement;
 using ObnoNex.blackBoard;
 using Core.Performance.Scalability;

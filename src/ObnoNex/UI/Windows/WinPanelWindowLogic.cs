@@ -2,20 +2,15 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ElmeNex.Collections;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
-using ObnoNex.Constants;
 using ObnoNex.Game.Match3Engine;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Ads;
-using ObnoNex.LocalNotifications;
 using ObnoNex.RewardsSystem;
 using ObnoNex.UI;
-using ObnoNex.UI.MissionTile;
 using ObnoNex.Utils;
-using ObnoNex.VideoAds;
 using Json = Core.Json;
 
 namespace ObnoNex.UI.Windows

@@ -31,11 +31,16 @@ public class Board : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The pieces of this board draw their background with a copy of the given object.
+	/// The pieces of this board draw their background with a copy of the given object, which is
+	/// kept hidden as a template.
 	/// </summary>
 	public void OverrideBoardPieceBackgrounds(GameObject background)
 	{
 		boardPieceBackground = background;
+		if (background != null)
+		{
+			background.SetActive(false);
+		}
 	}
 
 	/// <summary>

@@ -38,6 +38,7 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 		public bool showLogs = false;
 
 		private readonly Dictionary<ActionMoments, List<SpecifiedAction>> specifiedActions = new Dictionary<ActionMoments, List<SpecifiedAction>>();
+		private readonly HashSet<ActionMoments> passedMoments = new HashSet<ActionMoments>();
 		private int actionSequence;
 
 		private readonly List<GameFlowAction> actionsLoseConditionReached = new List<GameFlowAction>();
@@ -115,6 +116,13 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 				return;
 			}
 
+			// A moment already passed runs the action at once.
+			if (passedMoments.Contains(moment))
+			{
+				action();
+				return;
+			}
+
 			List<SpecifiedAction> actions;
 			if (!specifiedActions.TryGetValue(moment, out actions))
 			{
@@ -129,6 +137,7 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 		/// </summary>
 		private void RunSpecifiedActions(ActionMoments moment)
 		{
+			passedMoments.Add(moment);
 			List<SpecifiedAction> actions;
 			if (!specifiedActions.TryGetValue(moment, out actions) || actions.Count == 0)
 			{

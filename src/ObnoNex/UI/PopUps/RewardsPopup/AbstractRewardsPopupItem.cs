@@ -1,5 +1,4 @@
 using ElmeNex.Assets;
-using ElmeNex.Core.Json;
 using ElmeNex.Core.Utils;
 using JsonFx.Json;
 using ObnoNex.AppManager;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ElmeNex.Core.Json;
 using ObnoNex.AppManager;
 using ObnoNex.RewardsSystem;
 using ObnoNex.Utils;

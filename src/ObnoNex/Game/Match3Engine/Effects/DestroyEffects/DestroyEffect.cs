@@ -1,11 +1,13 @@
 using System;
+using ElmeNex.Core.Utils;
 using UnityEngine;
 
 /// <summary>
 /// Base of the effects tiles launch when destroyed (bombs, line clears, colour bombs, crystal bombs,
 /// character and power-up attacks). InitAndLaunchEffect hands the effect its owner tile; the effect
 /// calls OnEffectFinished when its work is done and then removes itself. The static events tell the
-/// game about every effect that finished (its object went away) or was cancelled.
+/// game about every effect that finished (its object went away) or was cancelled. The board is held
+/// unstable from the launch until the effect's object goes.
 /// </summary>
 public abstract class DestroyEffect : MonoBehaviour
 {
@@ -45,6 +47,7 @@ public abstract class DestroyEffect : MonoBehaviour
     private AbstractTile launchOwner;
     private bool isLaunched;
     private bool isCanceled;
+    private bool holdsBoardLock;
 
     public AbstractTile ownerTile
     {
@@ -56,6 +59,7 @@ public abstract class DestroyEffect : MonoBehaviour
             {
                 isLaunched = true;
                 launchOwner = value;
+                HoldBoard();
                 if (OnDestroyEffectLaunched != null)
                 {
                     OnDestroyEffectLaunched(this);
@@ -75,6 +79,8 @@ public abstract class DestroyEffect : MonoBehaviour
 
     protected virtual void OnDestroy()
     {
+        ReleaseBoard();
+
         if (!isLaunched || isCanceled)
         {
             return;
@@ -120,11 +126,37 @@ public abstract class DestroyEffect : MonoBehaviour
 
         isCanceled = true;
         StopAllCoroutines();
+        ReleaseBoard();
         if (OnDestroyEffectCanceled != null)
         {
             OnDestroyEffectCanceled(this);
         }
         Destroy(gameObject);
+    }
+
+    /// <summary>
+    /// The board is not stable while an effect runs.
+    /// </summary>
+    private void HoldBoard()
+    {
+        if (!holdsBoardLock && Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.logic != null)
+        {
+            holdsBoardLock = true;
+            Singleton<Match3Manager>.Instance.logic.UnstableLock++;
+        }
+    }
+
+    private void ReleaseBoard()
+    {
+        if (holdsBoardLock)
+        {
+            holdsBoardLock = false;
+            if (Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.logic != null)
+            {
+                Singleton<Match3Manager>.Instance.logic.UnstableLock--;
+                Singleton<Match3Manager>.Instance.logic.TryCheckStableBoard();
+            }
+        }
     }
 
     protected void RequestSFX(int index)
