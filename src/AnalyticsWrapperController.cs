@@ -195,7 +195,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 		}
 		levelRunning = false;
 		analyticsManager.GameAction_Success(analyticsManager.GetUserId(), MapId, LevelNumber, RemainingMoves, Tier, powerUpsUsed, string.Empty,
-			reshuffles, 0, freeFalls, continueOffers, string.Empty, 0f, extraMovesBought);
+			reshuffles, 0, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
 		SendTiming();
 	}
 
@@ -207,7 +207,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 		}
 		levelRunning = false;
 		analyticsManager.GameAction_Fail(analyticsManager.GetUserId(), MapId, LevelNumber, RemainingMoves, 0f, Tier, powerUpsUsed, string.Empty,
-			reshuffles, 0, freeFalls, continueOffers, string.Empty, 0f, extraMovesBought);
+			reshuffles, 0, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
 		SendTiming();
 	}
 
@@ -232,7 +232,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 		if (levelRunning && powerUp != null)
 		{
 			analyticsManager.GameAction_UsePowerUp(analyticsManager.GetUserId(), MapId, powerUp.gameObject.name.Replace("(Clone)", string.Empty).Trim(),
-				LevelNumber, 0f, Tier, continueOffers, string.Empty, 0f, extraMovesBought);
+				LevelNumber, 0f, Tier, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
 		}
 	}
 
@@ -278,6 +278,27 @@ public class AnalyticsWrapperController : MonoBehaviour
 	private static int Tier
 	{
 		get { return Singleton<BlackBoard>.IsInstanceValid ? (int)Singleton<BlackBoard>.Instance.Difficulty + 1 : 1; }
+	}
+
+	/// <summary>
+	/// How the level was eased ("retries", "timespan"), empty when it was not.
+	/// </summary>
+	private static string DynamicDifficultyMode
+	{
+		get
+		{
+			DynamicDifficultyController controller = Singleton<DordaTo>.IsInstanceValid ? Singleton<DordaTo>.Instance.dynamicDifficultyController : null;
+			return controller == null || controller.CurrentMode == DynamicDifficultyController.DynamicDifficultyMode.None ? string.Empty : controller.CurrentMode.ToString().ToLowerInvariant();
+		}
+	}
+
+	private static float DynamicDifficultySeverity
+	{
+		get
+		{
+			DynamicDifficultyController controller = Singleton<DordaTo>.IsInstanceValid ? Singleton<DordaTo>.Instance.dynamicDifficultyController : null;
+			return controller != null ? controller.CurrentSeverity : 0f;
+		}
 	}
 
 	private static int RemainingMoves

@@ -35,7 +35,7 @@ public class BattleModeWinConditionAISearch : AbstractWinConditionAISearch {
                     } else if (battlePiece.ownedBy == BattleBoardPiece.PieceOwnedBy.player) {
                         playerTurnCandidates.Add(piece);
 
-                    } else if (battlePiece.ownedBy == BattleBoardPiece.PieceOwnedBy.neutral) {
+                    } else if (battlePiece.ownedBy == BattleBoardPiece.PieceOwnedBy.none) {
                         neutralTurnCandidates.Add(piece);
                     }
 

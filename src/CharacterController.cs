@@ -1,4 +1,3 @@
-using ObnoNex.Game.Character;
 using UnityEngine;
 
 public abstract class CharacterController : MonoBehaviour

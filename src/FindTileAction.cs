@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ElmeNex.Core.Utils;
 using ObnoNex.Utils;
 using UnityEngine;
+using TileSpawnInfo = AbstractAction.AbstractActionData.TileSpawnInfo;
 
 /// <summary>
 /// Picks one random tile, preferring ones that can take part in a possible match, and stores its

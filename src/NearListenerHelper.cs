@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using G = GameContainer;
 
 /// <summary>
 /// Handles all the listeners needed to add logic for special tiles

@@ -14,9 +14,19 @@ public class SWDestroyEffect_CrystalBomb : AbstractSWDestroyEffect_CrystalBomb
 
     protected override IEnumerator MoveTrailAndDoLogic(AbstractTile oneOfTheTargets, GameObject oneOfThetargetLocks, GameObject trail)
     {
+        AbstractBoardPiece targetPiece = oneOfTheTargets != null ? oneOfTheTargets.BoardPiece : null;
         yield return StartCoroutine(MoveTrail(trail, oneOfTheTargets != null ? oneOfTheTargets.transform : null));
 
-        if (oneOfTheTargets != null)
+        if (oneOfTheTargets == null && targetPiece != null)
+        {
+            // The target went meanwhile (a cascade took it): its piece takes the hit.
+            if (trail != null)
+            {
+                trail.transform.position = targetPiece.transform.position;
+            }
+            yield return StartCoroutine(DestroyLogicForLayeredPiece(targetPiece));
+        }
+        else if (oneOfTheTargets != null)
         {
             if (impactParticlesPrefab != null)
             {

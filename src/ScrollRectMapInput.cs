@@ -1,4 +1,5 @@
 using DG.Tweening;
+using ElmeNex.Core.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

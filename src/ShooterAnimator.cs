@@ -1,6 +1,5 @@
 using UnityEngine;
 using ObnoNex.Utils;
-using ObnoNex.Game.Character;
 using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
 

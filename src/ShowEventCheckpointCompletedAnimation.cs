@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Actions;
 using ElmeNex.Core.Utils;
 using ObnoNex.Maps;
 using UnityEngine;

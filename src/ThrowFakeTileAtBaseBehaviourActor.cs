@@ -4,7 +4,6 @@ using ElmeNex.Core.Utils;
 using UnityEngine;
 using DG.Tweening;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.Match3Engine.LogicStuffs.Boards.Movements;
 using JsonFx.Json;
 using ObnoNex.PowerUps.Abstract;
 using ObnoNex.Utils;

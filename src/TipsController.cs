@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The tips the loading screen shows: one prefab for each tip (Resources "Game/Tips/", named after
 /// its TipsEnum value), picked at random among the enabled ones. The FTUE can disable tips that
-/// would tell about something the player has not seen yet.
+/// would tell about something the player has not seen yet; such locks last until a scene loads
+/// that is not among the settings' scenes to ignore.
 /// </summary>
 public class TipsController : MonoBehaviour
 {
@@ -57,7 +60,41 @@ public class TipsController : MonoBehaviour
 			data.prefab = prefab;
 			tips.Add(data);
 		}
+		if (!initialized)
+		{
+			SceneManager.sceneLoaded += HandleOnSceneLoaded;
+		}
 		initialized = true;
+	}
+
+	private void OnDestroy()
+	{
+		SceneManager.sceneLoaded -= HandleOnSceneLoaded;
+	}
+
+	private void HandleOnSceneLoaded(Scene scene, LoadSceneMode mode)
+	{
+		Core.Json.TipsSettings settings = Singleton<DordaTo>.IsInstanceValid && Singleton<DordaTo>.Instance.configuration != null
+			? Singleton<DordaTo>.Instance.configuration.settings.Tips : null;
+		if (settings != null && settings.scenesToIgnoreReset != null && settings.scenesToIgnoreReset.Contains(scene.name))
+		{
+			return;
+		}
+		ResetTips();
+	}
+
+	/// <summary>
+	/// Every tip can be shown again.
+	/// </summary>
+	public void ResetTips()
+	{
+		foreach (TipData data in tips)
+		{
+			if (data != null)
+			{
+				data.enabled = true;
+			}
+		}
 	}
 
 	/// <summary>

@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 using ObnoNex.Utils;
-using ObnoNex.Game.Character;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ElmeNex.Core.Utils;
-using ObnoNex.Game.Match3Engine.Layout;
 
 /// <summary>
 /// Alternates between two shoot triggers and two muzzle positions on every shot.

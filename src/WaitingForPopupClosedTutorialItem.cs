@@ -20,7 +20,7 @@ public class WaitingForPopupClosedTutorialItem : AbstractTutorialItem
 		base.Awake();
 		// Only one of the two exit events is subscribed, and the choice is made once here, so
 		// changing closeEvent afterwards has no effect.
-		if(closeEvent == CloseEvent.WhenAnimationExitEnds)
+		if(closeEvent == CloseEvent.ANIMATION_ENDED)
 		{
 			RenneZoWindowLogic.OnExitAnimationEnded += HandleOnExitAnimationEnded;
 		}

@@ -102,11 +102,14 @@ namespace ObnoNex.Maps.Bases
         }
 
         /// <summary>
-        /// Opens the heroic memory popup, which offers to open the gate.
+        /// Opens the heroic memory popup, which offers to open the gate. A free opening (not asked
+        /// by a tap, e.g. after the memory shards reached the gate) waits until the windows are
+        /// ready instead of being dropped.
         /// </summary>
-        public void OpenMemoryKeyRequest()
+        public void OpenMemoryKeyRequest(bool freePopUpOpening = false)
         {
-            Singleton<WindowManager>.Instance.NavigateTo(WindowId.HeroicMemoryInfoPopup, new WindowViewConfiguration(new List<object>() { BuildConfiguration() }));
+            NavigationActionPriority priority = freePopUpOpening ? NavigationActionPriority.ExecuteWhenReady : NavigationActionPriority.ExecuteIfReady;
+            Singleton<WindowManager>.Instance.NavigateTo(WindowId.HeroicMemoryInfoPopup, new WindowViewConfiguration(new List<object>() { BuildConfiguration() }), priority);
             if (OnOpenedMemoryKeyRequest != null) OnOpenedMemoryKeyRequest(levelNumber);
         }
 

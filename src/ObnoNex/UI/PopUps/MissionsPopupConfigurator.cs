@@ -7,7 +7,6 @@ using ObnoNex.AppManager;
 using ObnoNex.Maps.Bases.Abstract;
 using ElmeNex.Core.Utils;
 using ObnoNex.Ads;
-using ObnoNex.Analytics;
 using ObnoNex.UI.Windows;
 using Core.Json.Levels;
 using Core.Json.Missions;

@@ -12,6 +12,7 @@ using ObnoNex.Maps;
 using ObnoNex.Utils;
 using DG.Tweening;
 using Core.Json;
+using Core.Json.Levels;
 using ObnoNex.Maps.Bases.Abstract;
 using ObnoNex.SceneManagement;
 using UnityEngine;

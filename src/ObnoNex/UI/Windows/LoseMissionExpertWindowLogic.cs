@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Core.Json.MissionsV2.CustomMissions;
-using ObnoNex.Analytics;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

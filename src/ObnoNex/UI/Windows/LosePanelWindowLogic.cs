@@ -1,6 +1,5 @@
 using System;
 using Core.Json.Levels;
-using ObnoNex.Analytics;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Menu.Loading;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using ElmeNex.Core.Utils;
 using ObnoNex.blackBoard;
 using ObnoNex.AppManager;
-using ObnoNex.Sound;
 using ObnoNex.Game.Match3Engine;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.UI.PopUps;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ElmeNex.Core.Utils;
-using ObnoNex.Sound;
 
 using ObnoNex.AppManager;
 

@@ -6,7 +6,6 @@ using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine;
 using ObnoNex.Game.Match3Engine.Debugger;
-using ObnoNex.Sound;
 using ObnoNex.Menu.Loading;
 using ObnoNex.Game.Match3Engine.Match3Game.Match3Puzzle.Cell.CellObject.BasicUnitObject.UnitAccessories;
 using ObnoNex.Menu;

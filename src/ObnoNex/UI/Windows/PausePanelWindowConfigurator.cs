@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ElmeNex.Core.Utils;
-using ObnoNex.Sound;
 
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;

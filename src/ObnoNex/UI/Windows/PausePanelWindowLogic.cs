@@ -6,7 +6,6 @@ using UnityEngine;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Sound;
 using ObnoNex.Menu.Loading;
 
 using UnityEngine.SceneManagement;

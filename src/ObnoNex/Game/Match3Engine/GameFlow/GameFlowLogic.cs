@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
 using UnityEngine;
 
 namespace ObnoNex.Game.Match3Engine.GameFlow
@@ -235,16 +237,46 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 				}
 			}
 
-			// Without a game UI nobody offers anything: the level is lost.
-			if (isLoseConditionReached && pendingLoseConditionActions == 0)
+			if (!isLoseConditionReached || pendingLoseConditionActions > 0)
 			{
-				bool hasUI = Singleton<SWGame>.IsInstanceValid && Singleton<SWGame>.Instance.UI != null;
-				if (!hasUI)
-				{
-					isLoseConditionReached = false;
-					LoseGame();
-				}
+				yield break;
 			}
+
+			// The player is offered to go on (the lose panels register their actions when they
+			// show and finish them when they close); without a game UI the level is lost.
+			bool hasUI = Singleton<SWGame>.IsInstanceValid && Singleton<SWGame>.Instance.UI != null && Singleton<WindowManager>.IsInstanceValid;
+			if (hasUI)
+			{
+				ShowLosePanel();
+			}
+			else
+			{
+				isLoseConditionReached = false;
+				LoseGame();
+			}
+		}
+
+		/// <summary>
+		/// Event levels show their lose popup; otherwise the extra moves the player owns are offered
+		/// first, else the out-of-moves lose popup shows.
+		/// </summary>
+		private void ShowLosePanel()
+		{
+			DordaTo dordaTo = Singleton<DordaTo>.IsInstanceValid ? Singleton<DordaTo>.Instance : null;
+			WindowManager windowManager = Singleton<WindowManager>.Instance;
+			if (dordaTo != null && dordaTo.eventsController != null && dordaTo.eventsController.InEvent)
+			{
+				windowManager.NavigateTo(WindowId.EventLosePopup, new WindowViewConfiguration(new List<object>()), NavigationActionPriority.ExecuteWhenReady);
+				return;
+			}
+			if (dordaTo != null && dordaTo.itemController != null && dordaTo.itemController.GetConsumibleQuantiy(DordaTo.EXTRAMOVES_KEY) > 0)
+			{
+				windowManager.NavigateTo(WindowId.SoftLosePopupConsumable, new WindowViewConfiguration(new List<object>()), NavigationActionPriority.ExecuteWhenReady);
+				return;
+			}
+			List<object> parameters = new List<object>();
+			parameters.Add(Singleton<BlackBoard>.IsInstanceValid ? Singleton<BlackBoard>.Instance.Level : null);
+			windowManager.NavigateTo(WindowId.LosePopup, new WindowViewConfiguration(WindowContext.Lose_OutOfMoves, parameters), NavigationActionPriority.ExecuteWhenReady);
 		}
 		#endregion
 

@@ -89,7 +89,7 @@ public class Match3Logic : MonoBehaviour
 		public override void Enter(Hashtable _parameters)
 		{
 			base.Enter(_parameters);
-			logic.RequestStableCheck();
+			logic.ResumePlaying();
 		}
 
 		public override void Exit(FSM.FSMState _nextState)
@@ -402,6 +402,10 @@ public class Match3Logic : MonoBehaviour
 		{
 			yield return StartCoroutine(loader.LoadLevel());
 		}
+
+		// The level's objects get their Start (and subscribe to the board events) before the board
+		// is built.
+		yield return null;
 
 		CollectBoards();
 		if (multiLevels.Count == 0)
@@ -975,6 +979,21 @@ public class Match3Logic : MonoBehaviour
 		}
 
 		SetInputAllowed(true);
+	}
+
+	/// <summary>
+	/// Back to playing (after a pause): a board already stable gets its turn handled again.
+	/// </summary>
+	private void ResumePlaying()
+	{
+		if (isBoardStable && stableHandled && !isRunningStableChain)
+		{
+			HandleStableBoardInState();
+		}
+		else
+		{
+			RequestStableCheck();
+		}
 	}
 
 	private void HandleOnWinConditionReached(AbstractWinCondition winCondition)

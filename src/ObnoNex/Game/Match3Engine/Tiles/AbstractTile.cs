@@ -7,8 +7,8 @@ using UnityEngine;
 /// Base of every board tile: its type and colour, the board piece holding it, the state flags the
 /// board logic and the effects read (moving, matched, switching, targeted, destroying) and the
 /// destroy flow. Destroy() hits the tile: PrepareDestroy() lets layered tiles lose a layer, then
-/// TileDestroy() carries the destruction out (raises OnTileDestroyed, spawns the destroy renderer,
-/// frees the board piece and removes the object). Subclasses override TileDestroy to delay or
+/// TileDestroy() carries the destruction out (spawns the destroy renderer, announces the tile with
+/// Match3TurnDirector.RaiseTileDestroyed, frees the board piece and removes the object). Subclasses override TileDestroy to delay or
 /// replace it (triggers launch their effect first).
 /// </summary>
 [RequireComponent(typeof(TileGravityController))]

@@ -176,6 +176,7 @@ public class TriggerTile : SpecialTile
         DestroyEffect combination = launcher != null ? GetCombinationEffect(launcher, partner) : null;
         if (combination != null)
         {
+            NotifyCombination(partner);
             return combination.gameObject;
         }
 
@@ -190,6 +191,27 @@ public class TriggerTile : SpecialTile
         }
         partner.Destroy(true, true, true, true);
         return triggerEffect;
+    }
+
+    /// <summary>
+    /// Combination sounds.
+    /// </summary>
+    private void NotifyCombination(TriggerTile partner)
+    {
+        bool ownDirectional = this is DirectionalDestroyTile;
+        bool partnerDirectional = partner is DirectionalDestroyTile;
+        if (ownDirectional && partnerDirectional)
+        {
+            GameplayAudioEventsBroadcaster.NotifyDirectionalWithDirectionalDestroyed(this, partner);
+        }
+        else if (this is ColorBombTile && partner is ColorBombTile)
+        {
+            GameplayAudioEventsBroadcaster.NotifyColorBombWithColorBombDestroyed();
+        }
+        else if ((ownDirectional && partner is BombTile) || (partnerDirectional && this is BombTile))
+        {
+            GameplayAudioEventsBroadcaster.NotifyDirectionalWithBombDestroyed();
+        }
     }
 
     private static DestroyEffect GetCombinationEffect(AbstractCombinationLauncher launcher, TriggerTile partner)

@@ -31,6 +31,7 @@ public class TileBounceEffect : MonoBehaviour
         bouncingModel = tile.tileModelTransform;
         modelScale = bouncingModel.localScale;
         StartCoroutine(Bounce());
+        GameplayAudioEventsBroadcaster.NotifyTileBounced(this);
     }
 
     private IEnumerator Bounce()

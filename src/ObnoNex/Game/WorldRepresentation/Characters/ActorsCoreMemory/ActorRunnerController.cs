@@ -4,7 +4,6 @@ using ObnoNex.Utils;
 using UnityEngine;
 using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.Match3Engine.LevelControllers;
 using ObnoNex.Game.WorldRepresentation.Layout;
 
 namespace ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using ObnoNex.Utils;
 using DG.Tweening;
-using ObnoNex.Game.Character;
 using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
 

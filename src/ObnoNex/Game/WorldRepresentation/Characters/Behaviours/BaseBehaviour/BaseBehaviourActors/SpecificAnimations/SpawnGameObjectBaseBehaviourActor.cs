@@ -1,7 +1,5 @@
 using UnityEngine;
-using ObnoNex.Game.Match3Engine.Animations.Events;
 using ObnoNex.Game.Match3Engine.Tiles.StarWarsTiles;
-using ObnoNex.Game.Match3Engine.ActionManagement.SpecificAnimations.BoardEventSource;
 using ElmeNex.Core.Utils;
 
 namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours.BaseBehaviour.BaseBehaviourActors.SpecificAnimations
