@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ElmeNex;
-using ObnoNex.Game.Match3Engine.LevelControllers;
 /// <summary>
 /// Forwards static board, score and battle events to the UnityEvents set in the inspector. Only
 /// events with listeners added in the editor are subscribed.

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using ObnoNex.AppManager;
 using ObnoNex.Game;
-using ObnoNex.Game.Match3Engine.Grid;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.Match3Engine.Tile;
 using ElmeNex.Core.Utils;
-using ObnoNex.Game.Match3Engine.PowerUp;
 using UnityEngine;
 
 [System.Serializable]

@@ -34,7 +34,7 @@ public class NormalTileAISearch : AbstractAISearch
     
     protected virtual AbstractAction.AbstractActionData.TileSpawnInfo GetDefaultTileInfo()
     {
-        return new AbstractAction.AbstractActionData.TileSpawnInfo(0, false, 0, true, true, false, true);
+        return new AbstractAction.AbstractActionData.TileSpawnInfo(TileType.Normal, false, 0, true, true, false, true);
     }
     
     public override AISearchController.AISearchResult GetCandidates()

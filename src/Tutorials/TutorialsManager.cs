@@ -29,6 +29,11 @@ public class TutorialsManager : MonoBehaviour
 	public bool currentLevelHasTutorials;
 
 	private readonly List<AbstractTutorialItem> queue = new List<AbstractTutorialItem>();
+	/// <summary>
+	/// Group of the items finished in this session, by id: an item may stop its group from its
+	/// clean-up, after it was finished.
+	/// </summary>
+	private readonly Dictionary<string, string> finishedItemGroups = new Dictionary<string, string>();
 	private AbstractTutorialItem currentItem;
 	private bool running;
 	private bool initialized;
@@ -168,6 +173,10 @@ public class TutorialsManager : MonoBehaviour
 				queue.Remove(queued);
 				FinishItem(queued);
 			}
+			else if (!string.IsNullOrEmpty(itemId))
+			{
+				finishedItemGroups.TryGetValue(itemId, out group);
+			}
 		}
 
 		if (!string.IsNullOrEmpty(group))
@@ -294,6 +303,7 @@ public class TutorialsManager : MonoBehaviour
 		{
 			item.StopTutorial();
 		}
+		finishedItemGroups[item.ItemId] = item.GroupId;
 		SaveExecuted(item);
 		if (OnStopTutorialItem != null)
 		{

@@ -9,7 +9,8 @@ namespace ElmeNex.StatesMachine
     /// Finite state machine that lives as a component beside its owner. States are plain
     /// serializable objects: AddFSMState binds them to the owner and calls Init once; ChangeState
     /// calls Exit on the current state (with the next one), then Enter on the new one (with the
-    /// parameters). When the machine is destroyed with its GameObject, the current state gets OnDestroy.
+    /// parameters); RevertToPreviousState goes back to the state before. When the machine is
+    /// destroyed with its GameObject, the current state gets OnDestroy.
     /// </summary>
     public class FSM : MonoBehaviour
     {
@@ -51,6 +52,7 @@ namespace ElmeNex.StatesMachine
         private MonoBehaviour owner;
         private readonly List<FSMState> states = new List<FSMState>();
         private FSMState currentState;
+        private FSMState previousState;
 
         public static FSM CreateFSM(MonoBehaviour _owner)
         {
@@ -99,8 +101,24 @@ namespace ElmeNex.StatesMachine
             {
                 currentState.Exit(nextState);
             }
+            if (currentState != nextState)
+            {
+                previousState = currentState;
+            }
             currentState = nextState;
             currentState.Enter(parameters);
+        }
+
+        /// <summary>
+        /// Goes back to the state that was current before the last change (after a pause, a popup).
+        /// Does nothing when there is none.
+        /// </summary>
+        public void RevertToPreviousState()
+        {
+            if (previousState != null)
+            {
+                ChangeState(previousState, null);
+            }
         }
 
         public FSMState GetCurrentState()

@@ -82,6 +82,21 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 	}
 
 	/// <summary>
+	/// Sound asked for before the game's boot has initialized the manager initializes it first.
+	/// </summary>
+	private SoundManagerBase Sound
+	{
+		get
+		{
+			if (!initialized)
+			{
+				Init();
+			}
+			return soundManager;
+		}
+	}
+
+	/// <summary>
 	/// A manager created without its prefab builds what it needs: a mixer manager with a mixer and
 	/// named snapshots, and a Fabric sound manager with its channel components and a listener.
 	/// </summary>
@@ -174,13 +189,13 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		{
 			return;
 		}
-		if (onFinish != null && !soundManager.ExistAudioEvent(eventName))
+		if (onFinish != null && !Sound.ExistAudioEvent(eventName))
 		{
-			soundManager.SendSoundEvent(eventName, option, null);
+			Sound.SendSoundEvent(eventName, option, null);
 			StartCoroutine(CallNextFrame(onFinish));
 			return;
 		}
-		soundManager.SendSoundEvent(eventName, option, onFinish);
+		Sound.SendSoundEvent(eventName, option, onFinish);
 	}
 
 	public void SendSoundEvent(string eventName, float delay, EventOption option)
@@ -217,7 +232,7 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		{
 			return;
 		}
-		soundManager.SendSoundEvent3D(eventName, source, option);
+		Sound.SendSoundEvent3D(eventName, source, option);
 	}
 
 	public void SendSoundEvent3D(string eventName, AudioSource source, EventOption option)
@@ -226,7 +241,7 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		{
 			return;
 		}
-		soundManager.SendSoundEvent3D(eventName, source, option);
+		Sound.SendSoundEvent3D(eventName, source, option);
 	}
 
 	public void ChangeMusicState(string stateName, EventOption option, Action onFinish = null)
@@ -235,22 +250,22 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		{
 			return;
 		}
-		soundManager.ChangeMusicState(stateName, option, onFinish);
+		Sound.ChangeMusicState(stateName, option, onFinish);
 	}
 
 	public bool ExistAudioEvent(string eventName)
 	{
-		return !string.IsNullOrEmpty(eventName) && soundManager.ExistAudioEvent(eventName);
+		return !string.IsNullOrEmpty(eventName) && Sound.ExistAudioEvent(eventName);
 	}
 
 	public bool IsPlaying(string eventName)
 	{
-		return soundManager.IsPlaying(eventName);
+		return Sound.IsPlaying(eventName);
 	}
 
 	public float GetAudioTime(string eventName)
 	{
-		return soundManager.GetAudioTime(eventName);
+		return Sound.GetAudioTime(eventName);
 	}
 
 	private IEnumerator SendDelayed(string eventName, float delay, EventOption option)
@@ -276,17 +291,17 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		{
 			return false;
 		}
-		return soundManager.wasAssetLoaded(assetName, out isCurrentlyLoaded);
+		return Sound.wasAssetLoaded(assetName, out isCurrentlyLoaded);
 	}
 
 	public void LoadAsset(string assetName, Action onLoaded = null)
 	{
-		soundManager.LoadAsset(assetName, onLoaded);
+		Sound.LoadAsset(assetName, onLoaded);
 	}
 
 	public void UnloadAsset(string assetName)
 	{
-		soundManager.UnloadAsset(assetName);
+		Sound.UnloadAsset(assetName);
 	}
 
 	/// <summary>
@@ -311,12 +326,17 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		int pending = assets.Count;
 		foreach (string asset in assets)
 		{
-			bool isCurrentlyLoaded;
-			if (soundManager.wasAssetLoaded(asset, out isCurrentlyLoaded) && isCurrentlyLoaded)
+			if (!IsKnownAsset(asset))
 			{
-				soundManager.UnloadAsset(asset);
+				pending--;
+				continue;
 			}
-			soundManager.LoadAsset(asset, () => pending--);
+			bool isCurrentlyLoaded;
+			if (Sound.wasAssetLoaded(asset, out isCurrentlyLoaded) && isCurrentlyLoaded)
+			{
+				Sound.UnloadAsset(asset);
+			}
+			Sound.LoadAsset(asset, () => pending--);
 		}
 		float elapsed = 0f;
 		while (pending > 0 && elapsed < reloadTimeout)
@@ -330,19 +350,42 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		}
 	}
 
+	/// <summary>
+	/// The Fabric manager only loads the sound assets the configuration lists (and never answers
+	/// for the others).
+	/// </summary>
+	private bool IsKnownAsset(string assetName)
+	{
+		if (string.IsNullOrEmpty(assetName))
+		{
+			return false;
+		}
+		if (!(soundManager is SoundManagerFabric))
+		{
+			return true;
+		}
+		ObnoNex.AppManager.DordaTo dordaTo = ObnoNex.AppManager.DordaTo.IsInstanceValid ? ObnoNex.AppManager.DordaTo.Instance : null;
+		if (dordaTo == null || dordaTo.configuration == null || dordaTo.configuration.assetBundles == null)
+		{
+			return false;
+		}
+		List<SoundManagerFabric.AudioAssetData> sfxBundles = dordaTo.configuration.assetBundles.GetSFXBundles();
+		return sfxBundles != null && sfxBundles.Exists(a => a != null && a.assetName == assetName);
+	}
+
 	public string[] GetLoadedAssetsNames()
 	{
-		return soundManager.GetLoadedAssetsNames();
+		return Sound.GetLoadedAssetsNames();
 	}
 
 	public IEnumerator PreLoadSoundEventLists(params string[] lists)
 	{
-		return soundManager.PreLoadSoundEventLists(lists);
+		return Sound.PreLoadSoundEventLists(lists);
 	}
 
 	public void CleanUnusedLists()
 	{
-		soundManager.CleanUnusedLists();
+		Sound.CleanUnusedLists();
 	}
 
 	#endregion
@@ -355,7 +398,7 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		PlayerPrefs.SetInt(MUSIC_ENABLED_KEY, muted ? 0 : 1);
 		if (CanApplyMutes())
 		{
-			soundManager.SetMusicMute(muted);
+			Sound.SetMusicMute(muted);
 		}
 	}
 
@@ -368,7 +411,7 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		PlayerPrefs.SetInt(SFX_ENABLED_KEY, muted ? 0 : 1);
 		if (CanApplyMutes())
 		{
-			soundManager.SetSFXMute(muted);
+			Sound.SetSFXMute(muted);
 		}
 	}
 
@@ -377,7 +420,7 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		voMuted = muted;
 		if (CanApplyMutes())
 		{
-			soundManager.SetVOMute(muted);
+			Sound.SetVOMute(muted);
 		}
 	}
 
@@ -389,17 +432,17 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 
 	public bool IsMusicMute()
 	{
-		return CanApplyMutes() ? soundManager.IsMusicMute() : musicMuted;
+		return CanApplyMutes() ? Sound.IsMusicMute() : musicMuted;
 	}
 
 	public bool IsSFXMute()
 	{
-		return CanApplyMutes() ? soundManager.IsSFXMute() : sfxMuted;
+		return CanApplyMutes() ? Sound.IsSFXMute() : sfxMuted;
 	}
 
 	public bool IsVOMute()
 	{
-		return CanApplyMutes() ? soundManager.IsVOMute() : voMuted;
+		return CanApplyMutes() ? Sound.IsVOMute() : voMuted;
 	}
 
 	private void ApplyMutes()
@@ -408,11 +451,11 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		{
 			return;
 		}
-		soundManager.SetMusicMute(musicMuted);
-		soundManager.SetSFXMute(sfxMuted);
+		Sound.SetMusicMute(musicMuted);
+		Sound.SetSFXMute(sfxMuted);
 		if (!sfxMuted)
 		{
-			soundManager.SetVOMute(voMuted);
+			Sound.SetVOMute(voMuted);
 		}
 	}
 
@@ -444,12 +487,12 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 
 	public bool Enable3DAudio(GameObject listener)
 	{
-		return soundManager.Enable3DAudio(listener);
+		return Sound.Enable3DAudio(listener);
 	}
 
 	public void Disable3DAudio(GameObject listener)
 	{
-		soundManager.Disable3DAudio(listener);
+		Sound.Disable3DAudio(listener);
 	}
 
 	#endregion

@@ -8,6 +8,7 @@ using JsonFx.Json;
 using Core.Json;
 using Core.Json.Missions;
 using Core.Json.MissionsV2.CustomMissions;
+using MissionReward = Core.Json.Missions.MissionReward;
 using ObnoNex.Missions.Data;
 using ObnoNex.Missions.View;
 using ObnoNex.Game.Match3Engine.Tiles.StarWarsTiles.Controllers;

@@ -5,9 +5,7 @@ using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine;
-using ObnoNex.Game.Match3Engine.Debugger;
 using ObnoNex.Menu.Loading;
-using ObnoNex.Game.Match3Engine.Match3Game.Match3Puzzle.Cell.CellObject.BasicUnitObject.UnitAccessories;
 using ObnoNex.Menu;
 using Random = UnityEngine.Random;
 

@@ -37,6 +37,11 @@ public class CachedTileProperties
 {
 	public static List<AbstractTile> allCachedTiles = new List<AbstractTile>();
 
+	static CachedTileProperties()
+	{
+		UnityEngine.EngineHost.OnReset += () => allCachedTiles.Clear();
+	}
+
 	public AbstractTile tile;
 	public bool canBeMatched;
 	public bool isDestructible;

@@ -243,8 +243,6 @@ public class Match3Logic : MonoBehaviour
 
 	private readonly List<PriorizedStableBoardEntry> priorizedStableBoard = new List<PriorizedStableBoardEntry>();
 	private int priorizedSequence;
-
-	private FSM.FSMState previousState;
 	#endregion
 
 	#region Properties
@@ -573,11 +571,6 @@ public class Match3Logic : MonoBehaviour
 	#region State changes
 	protected void ChangeState(FSM.FSMState state, Hashtable parameters)
 	{
-		FSM.FSMState current = fsm.GetCurrentState();
-		if (current != null && current != state)
-		{
-			previousState = current;
-		}
 		fsm.ChangeState(state, parameters);
 	}
 
@@ -586,10 +579,7 @@ public class Match3Logic : MonoBehaviour
 	/// </summary>
 	public void RevertToPreviousState()
 	{
-		if (previousState != null)
-		{
-			ChangeState(previousState, null);
-		}
+		fsm.RevertToPreviousState();
 	}
 
 	public void ChangeStateToPlaying()

@@ -59,6 +59,11 @@ public class Match3TurnDirector : MonoBehaviour
 	/// </summary>
 	private static readonly HashSet<AbstractTile> destroyedTiles = new HashSet<AbstractTile>();
 
+	static Match3TurnDirector()
+	{
+		EngineHost.OnReset += ClearDestroyedTiles;
+	}
+
 	public bool HasPendingTurns
 	{
 		get { return moveTurns.Count > 0 || destroyTurns.Count > 0; }

@@ -1,0 +1,55 @@
+// Stand-in for the Unity player: the scene "1_AgeGate" (DordaTo.AGEGATE_SCENE). The age gate's state machine opens the
+// age keypad window once the game is ready; the scene holds that window (named after its WindowId, with its keypad
+// wired) and the terms form that shows until the terms are accepted.
+using ObnoNex.AppManager;
+using ObnoNex.UI.Windows;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace StandInPlayer
+{
+    public static class Scene1AgeGate
+    {
+        [Scene(DordaTo.AGEGATE_SCENE)]
+        private static void Build(Scene scene)
+        {
+            Make.MainCamera();
+
+            AgeGateFSM fsm = Make.Obj<AgeGateFSM>("AgeGateFSM");
+            fsm.menuState = new AgeGateFSM.MenuState();
+
+            Canvas canvas = Make.Canvas("AgeGateCanvas");
+            BuildAgeConfirm(canvas.gameObject);
+            BuildTerms(Make.Canvas("TermsCanvas", null, 10).gameObject);
+        }
+
+        /// <summary>The keypad: digits 0-9, erase and enter.</summary>
+        private static void BuildAgeConfirm(GameObject canvas)
+        {
+            GameObject window = Make.Panel(WindowId.AgeConfirmMain.ToString(), canvas);
+            AgeConfirmWindowLogic logic = window.Add<AgeConfirmWindowLogic>();
+            Loc.Label(window, "Title", "agegate_title");
+            logic.display = Make.Label(window, "display", string.Empty);
+            GameObject keypad = Make.Panel("Keypad", window);
+            logic.numericButtons = new Button[10];
+            for (int i = 0; i < 10; i++)
+            {
+                int digit = i;
+                logic.numericButtons[i] = Make.Button(keypad, digit.ToString(), digit.ToString(), () => logic.EnterNumber(digit));
+            }
+            logic.backButton = Loc.Button(keypad, "backButton", "agegate_erase", logic.Erase);
+            logic.introButton = Loc.Button(keypad, "introButton", "agegate_enter", logic.Enter);
+        }
+
+        /// <summary>The legal form: the terms text and the box that accepts them.</summary>
+        private static void BuildTerms(GameObject canvas)
+        {
+            AcceptTerms terms = canvas.Add<AcceptTerms>();
+            GameObject form = Make.Panel("LegalForm", canvas);
+            terms.legalForm = form;
+            Loc.Label(form, "Text", "terms_text");
+            Loc.Button(form, "AcceptToggle", "terms_accept", () => terms.OnToggleValueChanged(true));
+        }
+    }
+}
