@@ -57,7 +57,7 @@ namespace StandInPlayer
             GameObject buttonRenderer = Resources.Load<GameObject>(ASSETS + "LevelButtonRenderer");
             for (int i = 1; i <= nodes; i++)
             {
-                GameObject node = Make.Obj(i.ToString(), nodesObject, typeof(SphereCollider));
+                GameObject node = Make.Obj(i.ToString(), nodesObject, typeof(BoxCollider));
                 node.transform.localPosition = new Vector3(0f, 0f, (i - 1) * NODE_SPACING);
                 PlanetLevelButton button = node.Add<PlanetLevelButton>();
                 button.levelbuttonRenderer = buttonRenderer;

@@ -7,8 +7,8 @@ namespace ObnoNex.Game.WorldRepresentation
 	using UnityEngine;
 
 	/// <summary>
-	/// Scenery that reacts as the board's goals progress: every half second each reaction whose
-	/// percentage is reached runs once (CustomReaction).
+	/// Scenery that reacts as the board's goals progress: once InitComponent has run (after the level
+	/// has loaded), every half second each reaction whose percentage is reached runs once (CustomReaction).
 	/// </summary>
 	public abstract class WinPercentageReactor : MonoBehaviour
 	{
@@ -16,8 +16,9 @@ namespace ObnoNex.Game.WorldRepresentation
 
 		private readonly WaitForSeconds waitSeconds = new WaitForSeconds(0.5f);
 
-		protected virtual void Start()
+		public virtual void InitComponent()
 		{
+			StopAllCoroutines();
 			StartCoroutine(EvaluateReactions());
 		}
 

@@ -940,7 +940,7 @@ public class Match3Logic : MonoBehaviour
 			return;
 		}
 
-		MultipleWinConditions winConditions = Match3Manager.Instance.WinConditions;
+		AbstractWinCondition winConditions = Match3Manager.Instance.WinConditions;
 		AbstractWinCondition winCondition = ActiveBoard != null ? ActiveBoard.winCondition : null;
 		if (!winConditionReached && winCondition != null && !winCondition.IsLocked && winCondition.Check())
 		{

@@ -99,9 +99,12 @@ public class Match3Manager : Singleton<Match3Manager>
 		get { return logic != null ? logic.matchesFinder : null; }
 	}
 
-	public MultipleWinConditions WinConditions
+	/// <summary>
+	/// The top goal of the board being played (usually the group of all its goals).
+	/// </summary>
+	public AbstractWinCondition WinConditions
 	{
-		get { return activeBoard != null ? activeBoard.winCondition as MultipleWinConditions : null; }
+		get { return activeBoard != null ? activeBoard.winCondition : null; }
 	}
 
 	public LoseMoves LoseCondition

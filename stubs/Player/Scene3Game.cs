@@ -1,0 +1,82 @@
+// Stand-in for the Unity player: the level scene "3_Game" (DordaTo.GAME_SCENE). It holds the match-3 manager with the
+// game's flow logic, the SWGame scene object with its cameras, the level loader that builds the level of the
+// BlackBoard, the game HUD (goals, counters, pause) and the in-game pause panel (the OptionsPopup window in its
+// in-game form, which wins over the map's).
+using ObnoNex.AppManager;
+using ObnoNex.Game.Match3Engine.GameFlow;
+using ObnoNex.Game.Match3Engine.LevelLoader;
+using ObnoNex.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace StandInPlayer
+{
+    public static class Scene3Game
+    {
+        /// <summary>Scene assets (prefabs the scene's inspector references) shipped in Resources.</summary>
+        private const string ASSETS = "Scenes/3_Game/";
+
+        [Scene(DordaTo.GAME_SCENE)]
+        private static void Build(Scene scene)
+        {
+            Camera gameCamera = Make.MainCamera();
+            gameCamera.orthographic = true;
+            gameCamera.orthographicSize = 6f;
+            Camera perspective = Make.Obj<Camera>("PerspectiveCamera");
+            perspective.transform.localPosition = new Vector3(0f, 0f, -20f);
+            Camera middleGround = Make.Obj<Camera>("WorldMiddleGroundCamera");
+
+            GameObject managerObject = Make.Obj("Match3Manager");
+            GameFlowLogic logic = managerObject.Add<GameFlowLogic>();
+            Match3Manager manager = managerObject.Add<Match3Manager>();
+            manager.logic = logic;
+            manager.tileTypeAsset = Resources.Load<TileTypeAsset>(DordaTo.TILE_TYPE_PATH);
+            manager.colorsAsset = Resources.Load<ColorsAsset>(DordaTo.COLOR_TYPE_PATH);
+            manager.boardVisualContainer = Make.Obj("BoardVisualContainer", managerObject).transform;
+            manager.fxPool = Make.Obj("FxPool", managerObject).transform;
+            manager.gameCamera = gameCamera;
+            manager.layoutCamera = perspective;
+
+            Make.Obj<SWLevelLoader>("LevelLoader");
+
+            GameUiController ui = BuildGameUi();
+
+            GameObject gameObject = Make.Obj("SWGame");
+            SWGame game = gameObject.Add<SWGame>();
+            Make.Serialized(game, "logic", logic);
+            Make.Serialized(game, "ui", ui);
+            game.quadRenderer = Make.Obj("Quad", gameObject, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+            game.perspectiveCamera = perspective;
+            game.ortographicCamera = gameCamera;
+            game.worldMiddleGroundCamera = middleGround;
+            game.worldRepresentation = Make.Obj("WorldRepresentation", gameObject).transform;
+        }
+
+        /// <summary>The HUD: goals and counters on top, power-ups below, and the pause panel it toggles.</summary>
+        private static GameUiController BuildGameUi()
+        {
+            GameObject root = Make.Obj("GameUI");
+            GameUiController ui = root.Add<GameUiController>();
+            Camera uiCamera = Make.Obj<Camera>("UICamera", root);
+            uiCamera.orthographic = true;
+            uiCamera.depth = 10f;
+            ui.uiCamera = uiCamera;
+
+            Canvas upper = Make.Canvas("UpperCanvas", root, 5);
+            ui.upperCanvas = upper.gameObject;
+            ui.goalsContainer = Make.Panel("Goals", upper.gameObject).transform as RectTransform;
+            ui.countersContainer = Make.Panel("Counters", upper.gameObject).transform as RectTransform;
+            ui.goalFramePrefab = Resources.Load<GoalFrame>(ASSETS + "GoalFrame");
+            Make.Button(upper.gameObject, "PauseButton", null, ui.TogglePausePanel);
+
+            Canvas bottom = Make.Canvas("BottomCanvas", root, 5);
+            ui.bottomCanvas = bottom.gameObject;
+            ui.powerUpCancelButton = Make.Button(bottom.gameObject, "PowerUpCancelButton", null, null).gameObject;
+
+            // The in-game pause panel, found by the window manager by its name.
+            GameObject pause = Object.Instantiate(Resources.Load<GameObject>("Windows/Game/OptionsPopup"), upper.transform);
+            pause.name = WindowId.OptionsPopup.ToString();
+            return ui;
+        }
+    }
+}
