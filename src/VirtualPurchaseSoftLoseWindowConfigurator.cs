@@ -83,7 +83,7 @@ public class VirtualPurchaseSoftLoseWindowConfigurator : VirtualPurchaseWindowCo
         {
             items[i] = new ImageQuantityItem();
             // Hearts are shown divided by 5, so an amount of 10 displays as 2.
-            items[i].quantity = virtualStoreInfo.items[i].virtualId != VirtualItemData.VirtualItemIds.LIFES ? virtualStoreInfo.items[i].amount : virtualStoreInfo.items[i].amount / 5;
+            items[i].quantity = virtualStoreInfo.items[i].virtualId != (int)VirtualItemData.VirtualItemIds.LIFES ? virtualStoreInfo.items[i].amount : virtualStoreInfo.items[i].amount / 5;
             items[i].image = virtualStoreInfo.items[i].image;
         }
 

@@ -53,6 +53,7 @@ namespace ObnoNex.DroidBay
 
         private int currentMemoryIndex = 0;
         private string loadedPlanet = string.Empty;
+        private bool galaxyHiddenByPlanet = false;
         #endregion
 
         #region PROPERTIES
@@ -373,7 +374,7 @@ namespace ObnoNex.DroidBay
             {
                 memory.memoryPlanet.SetActive(show);
                 Renderer planetRenderer = memory.memoryPlanet.GetComponentInChildren<Renderer>();
-                Material material = memory.Locked ? memory.lockedMaterial : memory.unlockedMaterial;
+                Material material = !DordaTo.isReady ? null : (memory.Locked ? memory.lockedMaterial : memory.unlockedMaterial);
                 if (planetRenderer != null && material != null)
                 {
                     planetRenderer.sharedMaterial = material;
@@ -414,10 +415,11 @@ namespace ObnoNex.DroidBay
             {
                 DroidBayFSM bay = owner as DroidBayFSM;
                 bay.SetMainCameraActive(true);
-                if (bay.galaxyObject != null && !bay.galaxyObject.activeSelf && Singleton<DordaTo>.IsInstanceValid && bay.CurrentMemoryData != null)
+                if (bay.galaxyHiddenByPlanet && bay.galaxyObject != null)
                 {
                     bay.galaxyObject.SetActive(true);
                 }
+                bay.galaxyHiddenByPlanet = false;
                 for (int i = 0; i < bay.memories.Count; i++)
                 {
                     if (i != bay.currentMemoryIndex && bay.memories[i] != null && bay.memories[i].memoryPlanet != null)
@@ -521,9 +523,10 @@ namespace ObnoNex.DroidBay
             {
                 DroidBayFSM bay = owner as DroidBayFSM;
                 bay.SetMainCameraActive(false);
-                if (bay.galaxyObject != null)
+                if (bay.galaxyObject != null && bay.galaxyObject.activeSelf)
                 {
                     bay.galaxyObject.SetActive(false);
+                    bay.galaxyHiddenByPlanet = true;
                 }
             }
         }

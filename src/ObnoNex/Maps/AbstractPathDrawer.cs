@@ -220,6 +220,13 @@ public abstract class AbstractPathDrawer : MonoBehaviour
     protected abstract void UpdateProgressionData();
 
     /// <summary>
+    /// Rules of the path over the buttons' own configuration.
+    /// </summary>
+    protected virtual void AfterButtonsConfigured()
+    {
+    }
+
+    /// <summary>
     /// Unlocks the level that the line animation is about to reach.
     /// </summary>
     protected abstract void PrepareLineAnimation();
@@ -239,6 +246,7 @@ public abstract class AbstractPathDrawer : MonoBehaviour
         {
             button.ConfigureButton();
         }
+        AfterButtonsConfigured();
         // After a win on the farthest level, the line animation opens the next level.
         if (!IsLineAnimationExpected())
         {

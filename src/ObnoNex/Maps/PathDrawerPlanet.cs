@@ -143,6 +143,26 @@ namespace ObnoNex.Maps
         }
 
         /// <summary>
+        /// A heroic level the map shows with a plain level button still holds: not won and not
+        /// bought, it stays closed.
+        /// </summary>
+        protected override void AfterButtonsConfigured()
+        {
+            foreach (int index in heroicLevelIndexes)
+            {
+                AbstractLevelButton button = GetAbstractLevelButtonFromLevelIndex(index);
+                if (button == null || button is HeroicLevelButton || index <= farthestLevelFinished)
+                {
+                    continue;
+                }
+                if (button.IsUnlocked && !HeroicLevelButton.IsSoftGateOpened(name, index + 1))
+                {
+                    button.IsUnlocked = false;
+                }
+            }
+        }
+
+        /// <summary>
         /// The level after the farthest one won opens, unless it is a gate still closed.
         /// </summary>
         protected override void PrepareLineAnimation()
@@ -153,8 +173,7 @@ namespace ObnoNex.Maps
             {
                 return;
             }
-            HeroicLevelButton gate = next as HeroicLevelButton;
-            if (gate != null && !gate.IsGateOpened)
+            if (IsHeroicLevelIndex(farthestLevelFinished + 1) && !HeroicLevelButton.IsSoftGateOpened(name, farthestLevelFinished + 2))
             {
                 return;
             }

@@ -50,9 +50,18 @@ namespace ObnoNex.Maps.Bases
                 {
                     return true;
                 }
-                VirtualPaymentsManager virtualPayments = dordaTo.paymentsManager != null ? dordaTo.paymentsManager.GetComponent<VirtualPaymentsManager>() : null;
-                return virtualPayments != null && virtualPayments.IsSoftGateOpened(ChapterName, levelNumber);
+                return IsSoftGateOpened(ChapterName, levelNumber);
             }
+        }
+
+        /// <summary>
+        /// Whether the player bought the gate at that level of the chapter.
+        /// </summary>
+        public static bool IsSoftGateOpened(string chapter, int levelNumber)
+        {
+            DordaTo dordaTo = Singleton<DordaTo>.Instance;
+            VirtualPaymentsManager virtualPayments = dordaTo.paymentsManager != null ? dordaTo.paymentsManager.GetComponent<VirtualPaymentsManager>() : null;
+            return virtualPayments != null && virtualPayments.IsSoftGateOpened(chapter, levelNumber);
         }
 
         public override void ConfigureButton()

@@ -49,8 +49,12 @@ namespace ObnoNex.Maps.Bases
             SetTier(0);
         }
 
+        /// <summary>
+        /// An active node is an open one too.
+        /// </summary>
         public override void Activate()
         {
+            ShowOpen();
             IsActiveShown = true;
             Show(activeGraphic, true);
             Trigger("Activate");
@@ -59,6 +63,7 @@ namespace ObnoNex.Maps.Bases
 
         public override void DirectActivate()
         {
+            ShowOpen();
             IsActiveShown = true;
             Show(activeGraphic, true);
             SetBool("Active", true);
@@ -158,6 +163,14 @@ namespace ObnoNex.Maps.Bases
         }
 
         #region Helpers
+        private void ShowOpen()
+        {
+            IsUnlockedShown = true;
+            Show(lockedGraphic, false);
+            Show(unlockedGraphic, true);
+            SetBool("Unlocked", true);
+        }
+
         private static void Show(GameObject go, bool visible)
         {
             if (go != null)

@@ -15,10 +15,12 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
 {
     /// <summary>
     /// The scenery around the board of a level and the characters of its boards. LoadNextCharacters
-    /// loads the characters of the next board of the level (its "characters" data): each prefab
-    /// (from its "characters/name" bundle, or Resources when the bundle is excluded or missing) is
-    /// put in the layout slot of its position and initialised with its data; a later board's
-    /// characters replace them when that board starts.
+    /// loads the characters of the next board of the level: each character of its "characters" data
+    /// (a prefab with a CharacterBehaviour, from its "characters/name" bundle, or Resources when the
+    /// bundle is excluded or missing) is put in the layout slot of its position and initialised with
+    /// its data; each of its "charactersV2" templates becomes a Character built from the template
+    /// (its animator prefab and actions). A later board's characters replace them when that board
+    /// starts.
     /// </summary>
     public class BaseLayout : MonoBehaviour
     {
@@ -113,6 +115,13 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
                         yield return StartCoroutine(LoadCharacter(characterData, board));
                     }
                 }
+                if (level.puzzle[board].charactersTemplate != null)
+                {
+                    foreach (CharacterTemplate template in level.puzzle[board].charactersTemplate)
+                    {
+                        CreateCharacter(template);
+                    }
+                }
             }
 
             if (onLoaded != null)
@@ -148,9 +157,7 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
                 yield break;
             }
 
-            Transform slot = characterData.position >= 0 && characterData.position < charactersSlots.Count && charactersSlots[characterData.position] != null
-                ? charactersSlots[characterData.position] : transform;
-            GameObject instance = Instantiate(prefab, slot);
+            GameObject instance = Instantiate(prefab, GetSlot(characterData.position));
             instance.name = prefab.name;
             instance.transform.localPosition = Vector3.zero;
             instance.transform.localRotation = Quaternion.identity;
@@ -161,6 +168,31 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
             {
                 character.InitComponent(characterData, board);
             }
+        }
+
+        private void CreateCharacter(CharacterTemplate template)
+        {
+            if (template == null)
+            {
+                return;
+            }
+            if (!string.IsNullOrEmpty(template.model) && Resources.Load<CharacterAnimator>(template.model) == null)
+            {
+                Debug.LogError("[BaseLayout] Character animator prefab not found: " + template.model);
+                return;
+            }
+            GameObject instance = new GameObject(string.IsNullOrEmpty(template.name) ? template.templateName : template.name);
+            instance.transform.SetParent(GetSlot(template.position), false);
+            characters.Add(instance);
+            Character character = instance.AddComponent<Character>();
+            character.characterName = template.name;
+            character.animatorPrefabName = template.model;
+            character.InitComponent(template);
+        }
+
+        private Transform GetSlot(int position)
+        {
+            return position >= 0 && position < charactersSlots.Count && charactersSlots[position] != null ? charactersSlots[position] : transform;
         }
 
         private void ClearCharacters()
