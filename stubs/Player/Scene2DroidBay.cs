@@ -34,6 +34,7 @@ namespace StandInPlayer
             GameObject planet = Make.Obj("Planet_" + chapter, galaxy, typeof(MeshRenderer));
             Droid droid = Make.Obj<Droid>("Droid_" + droidName, galaxy);
             droid.droidTransform = droid.transform;
+            Make.Serialized(droid, "animator", droid.gameObject.Add<Animator>());
             droid.projectorPoint = Make.Obj("ProjectorPoint", droid.gameObject);
             return new DroidMemoryData
             {

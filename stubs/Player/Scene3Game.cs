@@ -36,6 +36,8 @@ namespace StandInPlayer
             manager.fxPool = Make.Obj("FxPool", managerObject).transform;
             manager.gameCamera = gameCamera;
             manager.layoutCamera = perspective;
+            // The helper-aim searches listen to the board's setup from the start.
+            managerObject.Add<AISearchController>();
 
             Make.Obj<SWLevelLoader>("LevelLoader");
 

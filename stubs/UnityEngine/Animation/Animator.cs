@@ -1,14 +1,46 @@
-// Stand-in for UnityEngine.Animator and its assets: parameters kept, one current state per layer advancing in simulated time, states changed by Play or by triggers.
+// Stand-in for UnityEngine.Animator and its assets: parameters kept, one current state per layer advancing in simulated time, states changed by Play or by triggers;
+// the clip events of the current state (the clip of its name) call the methods of the animator's GameObject when its time passes them.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
+    // A clip event: the method functionName of the animator's GameObject scripts, with the parameter its signature asks for.
+    [Serializable]
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName = "";
+        public string stringParameter = "";
+        public float floatParameter;
+        public int intParameter;
+        public Object objectReferenceParameter;
+    }
+
     public class AnimationClip : Object
     {
         [SerializeField] private float m_Length;
+        [SerializeField] private bool m_Loop;
+        [SerializeField] private AnimationEvent[] m_Events = new AnimationEvent[0];
 
         public float length { get { return m_Length; } }
+        public bool isLooping { get { return m_Loop; } }
+
+        public AnimationEvent[] events
+        {
+            get { return m_Events != null ? (AnimationEvent[])m_Events.Clone() : new AnimationEvent[0]; }
+            set { m_Events = value != null ? (AnimationEvent[])value.Clone() : new AnimationEvent[0]; }
+        }
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            List<AnimationEvent> list = new List<AnimationEvent>(events) { evt };
+            list.Sort((a, b) => a.time.CompareTo(b.time));
+            m_Events = list.ToArray();
+        }
+
+        internal AnimationEvent[] Events { get { return m_Events ?? new AnimationEvent[0]; } }
     }
 
     // A transition in a controller asset (stand-in data): on its layer, from a state (empty = any state) to another
@@ -39,10 +71,16 @@ namespace UnityEngine
         // A state plays the clip of its name; 1 s when there is none.
         internal float StateLength(string state)
         {
+            AnimationClip c = StateClip(state);
+            return c != null && c.length > 0f ? c.length : 1f;
+        }
+
+        internal AnimationClip StateClip(string state)
+        {
             if (m_AnimationClips != null)
                 foreach (AnimationClip c in m_AnimationClips)
-                    if (c != null && c.name == state && c.length > 0f) return c.length;
-            return 1f;
+                    if (c != null && c.name == state) return c;
+            return null;
         }
     }
 
@@ -80,6 +118,7 @@ namespace UnityEngine
         {
             public string state;
             public float time;
+            public bool entered;    // set on entering a state: its events at time 0 are still due
         }
 
         [SerializeField] private RuntimeAnimatorController m_Controller;
@@ -162,6 +201,7 @@ namespace UnityEngine
             foreach (StateMachineBehaviour b in behaviours) b.OnStateExit(this, GetCurrentAnimatorStateInfo(layer), layer);
             l.state = state ?? "";
             l.time = time;
+            l.entered = true;
             foreach (StateMachineBehaviour b in behaviours) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(layer), layer);
         }
 
@@ -197,7 +237,14 @@ namespace UnityEngine
             for (int i = 0; i < layers; i++)
             {
                 Layer l = LayerAt(i);
+                string state = l.state;
+                float from = l.time;
+                bool entered = l.entered;
+                l.entered = false;
                 l.time += dt;
+                FireEvents(state, from, l.time, entered);
+                if (this == null || !isActiveAndEnabled) return;
+                if (l.state != state) continue;
                 foreach (AnimatorTransitionRule r in rules)
                 {
                     if (r == null || r.layer != i || (!string.IsNullOrEmpty(r.from) && r.from != l.state)) continue;
@@ -208,6 +255,47 @@ namespace UnityEngine
                 }
                 foreach (StateMachineBehaviour b in Behaviours()) b.OnStateUpdate(this, GetCurrentAnimatorStateInfo(i), i);
             }
+        }
+
+        // The state's clip events whose time lies in (from, to] (from included just after entering), each loop of a looping clip.
+        private void FireEvents(string state, float from, float to, bool entered)
+        {
+            AnimationClip clip = m_Controller != null ? m_Controller.StateClip(state) : null;
+            if (clip == null || clip.Events.Length == 0 || to < from) return;
+            float len = clip.length > 0f ? clip.length : 1f;
+            int first = clip.isLooping ? (int)Math.Floor(from / len) : 0, last = clip.isLooping ? (int)Math.Floor(to / len) : 0;
+            for (int k = first; k <= last; k++)
+                foreach (AnimationEvent e in clip.Events)
+                {
+                    float at = k * len + e.time;
+                    if (e == null || !(at > from || (entered && at >= from)) || at > to) continue;
+                    SendEvent(e);
+                    if (this == null || !isActiveAndEnabled) return;
+                }
+        }
+
+        // As Unity: every script on this GameObject with a method of that name gets it, with the parameter its signature asks for.
+        private void SendEvent(AnimationEvent e)
+        {
+            bool received = false;
+            foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+            {
+                if (mb == null || string.IsNullOrEmpty(e.functionName)) continue;
+                foreach (MethodInfo m in Messages.ByName(mb.GetType(), e.functionName))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    Type p = ps.Length == 0 ? null : ps[0].ParameterType;
+                    object arg = p == null ? null : p == typeof(AnimationEvent) ? e : p == typeof(float) ? e.floatParameter
+                        : p == typeof(int) ? e.intParameter : p == typeof(string) ? e.stringParameter
+                        : typeof(Object).IsAssignableFrom(p) && (e.objectReferenceParameter == null || p.IsInstanceOfType(e.objectReferenceParameter)) ? e.objectReferenceParameter
+                        : (object)m;
+                    if (arg == (object)m) continue;
+                    received = true;
+                    Lifecycle.Call(mb, m, p == null ? null : new[] { arg });
+                    break;
+                }
+            }
+            if (!received) Debug.LogError("AnimationEvent '" + e.functionName + "' on animator " + name + " has no receiver!");
         }
     }
 }
