@@ -64,6 +64,7 @@ namespace UnityEngine
 
         public AnimationClip[] animationClips { get { return m_AnimationClips != null ? (AnimationClip[])m_AnimationClips.Clone() : new AnimationClip[0]; } }
 
+        internal int LayerCount { get { return Math.Max(1, m_EntryStates != null ? m_EntryStates.Length : 0); } }
         internal string EntryState(int layer) { return m_EntryStates != null && layer < m_EntryStates.Length ? m_EntryStates[layer] ?? "" : ""; }
         internal AnimatorTransitionRule[] Transitions { get { return m_Transitions ?? new AnimatorTransitionRule[0]; } }
         internal StateMachineBehaviour[] Behaviours { get { return m_Behaviours ?? new StateMachineBehaviour[0]; } }
@@ -134,7 +135,7 @@ namespace UnityEngine
         // Every trigger set on this animator, in order, for tests to read.
         public List<string> FiredTriggers { get; } = new List<string>();
 
-        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; m_Behaviours = null; } }
+        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; m_Behaviours = null; m_Layers.Clear(); } }
 
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
 
@@ -190,7 +191,7 @@ namespace UnityEngine
         private Layer LayerAt(int index)
         {
             while (m_Layers.Count <= index)
-                m_Layers.Add(new Layer { state = m_Controller != null ? m_Controller.EntryState(m_Layers.Count) : "" });
+                m_Layers.Add(new Layer { state = m_Controller != null ? m_Controller.EntryState(m_Layers.Count) : "", entered = true });
             return m_Layers[index];
         }
 
@@ -232,7 +233,7 @@ namespace UnityEngine
                 m_PendingTriggers.Clear();
                 foreach (string trigger in triggers) Enter(0, trigger, 0f);
             }
-            int layers = m_Layers.Count;
+            int layers = Math.Max(m_Layers.Count, m_Controller != null ? m_Controller.LayerCount : 0);
             foreach (AnimatorTransitionRule r in rules) if (r != null) layers = Math.Max(layers, r.layer + 1);
             for (int i = 0; i < layers; i++)
             {
@@ -267,8 +268,9 @@ namespace UnityEngine
             for (int k = first; k <= last; k++)
                 foreach (AnimationEvent e in clip.Events)
                 {
+                    if (e == null) continue;
                     float at = k * len + e.time;
-                    if (e == null || !(at > from || (entered && at >= from)) || at > to) continue;
+                    if (!(at > from || (entered && at >= from)) || at > to) continue;
                     SendEvent(e);
                     if (this == null || !isActiveAndEnabled) return;
                 }
@@ -283,19 +285,29 @@ namespace UnityEngine
                 if (mb == null || string.IsNullOrEmpty(e.functionName)) continue;
                 foreach (MethodInfo m in Messages.ByName(mb.GetType(), e.functionName))
                 {
-                    ParameterInfo[] ps = m.GetParameters();
-                    Type p = ps.Length == 0 ? null : ps[0].ParameterType;
-                    object arg = p == null ? null : p == typeof(AnimationEvent) ? e : p == typeof(float) ? e.floatParameter
-                        : p == typeof(int) ? e.intParameter : p == typeof(string) ? e.stringParameter
-                        : typeof(Object).IsAssignableFrom(p) && (e.objectReferenceParameter == null || p.IsInstanceOfType(e.objectReferenceParameter)) ? e.objectReferenceParameter
-                        : (object)m;
-                    if (arg == (object)m) continue;
+                    object[] args;
+                    if (!EventArgs(m, e, out args)) continue;
                     received = true;
-                    Lifecycle.Call(mb, m, p == null ? null : new[] { arg });
+                    Lifecycle.Call(mb, m, args);
                     break;
                 }
             }
             if (!received) Debug.LogError("AnimationEvent '" + e.functionName + "' on animator " + name + " has no receiver!");
+        }
+
+        private static bool EventArgs(MethodInfo m, AnimationEvent e, out object[] args)
+        {
+            ParameterInfo[] ps = m.GetParameters();
+            args = null;
+            if (ps.Length == 0) return true;
+            Type p = ps[0].ParameterType;
+            if (p == typeof(AnimationEvent)) args = new object[] { e };
+            else if (p == typeof(float)) args = new object[] { e.floatParameter };
+            else if (p == typeof(int)) args = new object[] { e.intParameter };
+            else if (p == typeof(string)) args = new object[] { e.stringParameter };
+            else if (typeof(Object).IsAssignableFrom(p) && (e.objectReferenceParameter == null || p.IsInstanceOfType(e.objectReferenceParameter)))
+                args = new object[] { e.objectReferenceParameter };
+            return args != null;
         }
     }
 }

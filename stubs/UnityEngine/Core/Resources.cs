@@ -10,13 +10,15 @@
 //                                                       ("rect" makes the Transform a RectTransform)
 //      "components":[{"type":"Namespace.TypeName", "enabled":true, "fields":{"fieldName":value, ...}}],
 //      "children":[ {same form} | {"prefab":"Other/Prefab", "name":.., "active":.., "transform":.., "rect":..} ]}
-//   <path>.asset.json                                -> ScriptableObject: {"type":"Namespace.TypeName", "fields":{...}}
+//   <path>.asset.json                                -> ScriptableObject or other asset (AnimationClip, RuntimeAnimatorController, ...):
+//                                                       {"type":"Namespace.TypeName", "fields":{...}}
 // Field values: public or [SerializeField] fields (or a [FormerlySerializedAs] name), JSON of the field's type: numbers,
 //   strings, enums (name or number), arrays/lists, objects for [Serializable] classes and structs; Vector2/3/4,
 //   Quaternion, Color(32), Rect also as arrays [x,y,(z,w)], Color also as "#RRGGBB(AA)".
 // References: {"$ref":"Child/Sub"} = the object at that path from the prefab root ("" = root): the GameObject, its
 //   Transform, or its component of the field's type; {"$ref":"Child/Sub:TypeName"} = its component of that type;
-//   {"$res":"other/path"} = another resource loaded with the field's type.
+//   {"$res":"other/path"} = another resource loaded with the field's type; {"type":..,"name":..,"fields":{..}} = an asset
+//   made in place (an AnimationClip inside its controller, ...).
 // Missing art (Sprite, Texture2D, Texture, AudioClip, Material, Font, ...) is a blank placeholder named after the path;
 // any other missing path gives null.
 using System;
@@ -92,7 +94,7 @@ namespace UnityEngine
                     if (c != null) return c;
                 }
             }
-            if (type.IsAssignableFrom(typeof(ScriptableObject)) || typeof(ScriptableObject).IsAssignableFrom(type))
+            if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
             {
                 Object asset = Cached(path + ".asset.json", () => File.Exists(file + ".asset.json") ? PrefabReader.ReadAsset(path, file + ".asset.json") : null);
                 if (asset != null && type.IsInstanceOfType(asset)) return asset;
@@ -218,19 +220,24 @@ namespace UnityEngine
 
         internal static Object ReadAsset(string resPath, string file)
         {
-            JObject root = JObject.Parse(File.ReadAllText(file));
+            return ReadAsset(JObject.Parse(File.ReadAllText(file)), Path.GetFileName(resPath), resPath, null);
+        }
+
+        // A ScriptableObject or another asset type (not a GameObject or Component): fields set, then a ScriptableObject's Awake/OnEnable.
+        static Object ReadAsset(JObject root, string name, string resPath, Type fallback)
+        {
             string typeName = (string)root["type"];
-            Type t = TypeFinder.Find(typeName);
-            if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t))
+            Type t = typeName != null ? TypeFinder.Find(typeName) : fallback;
+            if (t == null || t.IsAbstract || !typeof(Object).IsAssignableFrom(t) || t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
-                Debug.LogError("Resources: unknown ScriptableObject type '" + typeName + "' in " + resPath);
+                Debug.LogError("Resources: unknown asset type '" + typeName + "' in " + resPath);
                 return null;
             }
-            ScriptableObject so = (ScriptableObject)Serialized.NewInstance(t);
-            so.name = Path.GetFileName(resPath);
-            SetFields(so, root["fields"] as JObject, UnityJson.Serializer(new RefResolver(null, resPath)), resPath);
-            ScriptableObject.Awaken(so);
-            return so;
+            Object asset = (Object)Serialized.NewInstance(t);
+            asset.name = (string)root["name"] ?? name;
+            SetFields(asset, root["fields"] as JObject, UnityJson.Serializer(new RefResolver(null, resPath)), resPath);
+            if (asset is ScriptableObject so) ScriptableObject.Awaken(so);
+            return asset;
         }
 
         static GameObject Build(JObject node, Transform parent, List<KeyValuePair<Component, JObject>> pending, string resPath)
@@ -322,6 +329,7 @@ namespace UnityEngine
             public Object Resolve(JObject token, Type type)
             {
                 if (token["$res"] != null) return Resources.Load((string)token["$res"], type);
+                if (token["fields"] != null || token["type"] != null || token["name"] != null) return ReadAsset(token, "", m_Path, type);
                 string r = (string)token["$ref"];
                 if (r == null || m_Root == null) return null;
                 string typeName = null;
