@@ -16,6 +16,13 @@ namespace StandInPlayer
         /// <summary>Scene assets (prefabs the scene's inspector references) shipped in Resources.</summary>
         private const string ASSETS = "Scenes/3_Game/";
 
+        /// <summary>The tile prefabs any board may spawn (the Match3Manager's inspector list).</summary>
+        private static readonly string[] TILES =
+        {
+            "SWTile_Normal", "SWTile_RowDestroyer", "SWTile_ColumnDestroyer", "SWTile_Bomb", "SWTile_ColorBomb",
+            "SWTile_CrystalBomb", "SWTile_TimeBomb", "SWTile_Blocker", "SWTile_Drop",
+        };
+
         [Scene(DordaTo.GAME_SCENE)]
         private static void Build(Scene scene)
         {
@@ -32,6 +39,11 @@ namespace StandInPlayer
             manager.logic = logic;
             manager.tileTypeAsset = Resources.Load<TileTypeAsset>(DordaTo.TILE_TYPE_PATH);
             manager.colorsAsset = Resources.Load<ColorsAsset>(DordaTo.COLOR_TYPE_PATH);
+            foreach (string tile in TILES)
+            {
+                GameObject prefab = Resources.Load<GameObject>(tile);
+                if (prefab != null) manager.tilesPrefabs.Add(prefab);
+            }
             manager.boardVisualContainer = Make.Obj("BoardVisualContainer", managerObject).transform;
             manager.fxPool = Make.Obj("FxPool", managerObject).transform;
             manager.gameCamera = gameCamera;

@@ -67,6 +67,7 @@ namespace StandInPlayer
             GameObject controllerObject = Make.Obj("MapController", root);
             MapController map = controllerObject.Add<MapController>();
             map.flowManager = controllerObject.Add<FlowManager>();
+            map.flowManager.flowManagerData = Resources.Load<FlowManagerData>(ASSETS + "PlanetFlow");
             map.cameraMap = camera;
             map.moveCameraBehaviour = move;
             map.pathDrawer = drawer;
