@@ -185,15 +185,17 @@ namespace UnityEngine
             bool desired = DesiredActive(go);
             if (desired)
             {
-                go.m_ActiveInHierarchy = true;
-                foreach (Component c in go.m_Components.ToArray())
+                // As Unity does, the whole hierarchy is active before the first Awake/OnEnable runs in it.
+                List<GameObject> activated = new List<GameObject>();
+                MarkActive(go, activated);
+                foreach (GameObject g in activated)
                 {
-                    if (!go.m_ActiveInHierarchy) return;
-                    ActivateComponent(c);
+                    foreach (Component c in g.m_Components.ToArray())
+                    {
+                        if (!g.m_ActiveInHierarchy) break;
+                        ActivateComponent(c);
+                    }
                 }
-                if (!go.m_ActiveInHierarchy) return;
-                foreach (Transform child in go.m_Transform.m_Children.ToArray())
-                    if (child.m_Parent == go.m_Transform) Sync(child.m_GameObject);
             }
             else if (go.m_ActiveInHierarchy)
             {
@@ -203,6 +205,15 @@ namespace UnityEngine
                 foreach (Transform child in go.m_Transform.m_Children.ToArray())
                     if (child.m_Parent == go.m_Transform) Sync(child.m_GameObject);
             }
+        }
+
+        static void MarkActive(GameObject go, List<GameObject> activated)
+        {
+            if (go.m_Destroyed || !DesiredActive(go)) return;
+            go.m_ActiveInHierarchy = true;
+            activated.Add(go);
+            foreach (Transform child in go.m_Transform.m_Children.ToArray())
+                if (child.m_Parent == go.m_Transform) MarkActive(child.m_GameObject, activated);
         }
 
         internal static void ActivateComponent(Component c)
