@@ -49,14 +49,17 @@ public class DynamicDifficultyController : MonoBehaviour
 
 		Match3Logic.OnLevelPreLoaded -= HandleOnLevelPreLoaded;
 		Match3Logic.OnWinGame -= HandleOnWinGame;
+		Match3Logic.OnLoseGame -= HandleOnLoseGame;
 		Match3Logic.OnLevelPreLoaded += HandleOnLevelPreLoaded;
 		Match3Logic.OnWinGame += HandleOnWinGame;
+		Match3Logic.OnLoseGame += HandleOnLoseGame;
 	}
 
 	private void OnDestroy()
 	{
 		Match3Logic.OnLevelPreLoaded -= HandleOnLevelPreLoaded;
 		Match3Logic.OnWinGame -= HandleOnWinGame;
+		Match3Logic.OnLoseGame -= HandleOnLoseGame;
 	}
 
 	private void HandleOnLevelPreLoaded()
@@ -73,6 +76,19 @@ public class DynamicDifficultyController : MonoBehaviour
 		if (blackBoard != null)
 		{
 			PlayerPrefs.DeleteKey(string.Format(FIRST_TRY_KEY, blackBoard.chapterName, blackBoard.LevelNumber));
+		}
+	}
+
+	/// <summary>
+	/// A lost level counts one more failed try in the progression (a win resets it).
+	/// </summary>
+	private void HandleOnLoseGame()
+	{
+		BlackBoard blackBoard = Singleton<BlackBoard>.Instance;
+		DordaTo dordaTo = Singleton<DordaTo>.Instance;
+		if (blackBoard != null && dordaTo.memoryCard != null && dordaTo.memoryCard.GetProgression != null)
+		{
+			dordaTo.memoryCard.GetProgression.UpdateLevelRetryCounter(blackBoard.chapterName, "coreMemories", blackBoard.LevelNumber - 1);
 		}
 	}
 

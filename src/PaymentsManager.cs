@@ -159,7 +159,7 @@ public class PaymentsManager : MonoBehaviour
         }
     }
     
-    private void OnDestory()
+    private void OnDestroy()
     {
         if (paymentsPopUpsManager != null)
         {

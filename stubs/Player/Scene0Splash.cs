@@ -101,7 +101,12 @@ namespace StandInPlayer
             // The payments manager works with its popups, virtual store and internet check on its object; the app store
             // managers are prefabs it instantiates.
             PaymentsManager payments = Controller<PaymentsManager>(root, "PaymentsManager");
-            payments.gameObject.Add<PaymentsPopUpsManager>();
+            // The lives store opens in the more-lives popup.
+            payments.gameObject.Add<PaymentsPopUpsManager>().virtualStoreWindows.Add(new VirtualStoreWindowConfig
+            {
+                popUpId = PaymentsManager.VIRTUAL_POPUP_ID_LIVES,
+                windowId = WindowId.MoreLivesPopup,
+            });
             payments.gameObject.Add<VirtualPaymentsManager>();
             payments.gameObject.Add<InternetChecker>();
             payments.deviceAppStoreManagerPrefab = Resources.Load<IAppStoreManager>(ASSETS + "DeviceAppStoreManager");

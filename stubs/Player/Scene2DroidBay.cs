@@ -23,13 +23,13 @@ namespace StandInPlayer
             bay.galaxyObject = galaxy;
             bay.memories = new List<DroidMemoryData>
             {
-                Memory(galaxy, DordaTo.JAKKU_MAP, "BB8", "MusicDroidBayJakku"),
+                Memory(galaxy, DordaTo.JAKKU_MAP, "BB8", "MusicDroidBayJakku", "A desert planet of scavengers."),
             };
             Make.Serialized(bay, "mainCamera", camera);
         }
 
         /// <summary>A memory: its planet and its droid, in front of the galaxy.</summary>
-        private static DroidMemoryData Memory(GameObject galaxy, string chapter, string droidName, string music)
+        private static DroidMemoryData Memory(GameObject galaxy, string chapter, string droidName, string music, string description)
         {
             GameObject planet = Make.Obj("Planet_" + chapter, galaxy, typeof(MeshRenderer));
             Droid droid = Make.Obj<Droid>("Droid_" + droidName, galaxy);
@@ -39,7 +39,7 @@ namespace StandInPlayer
             return new DroidMemoryData
             {
                 memoryName = chapter,
-                memoryDescription = "memory_" + chapter.ToLowerInvariant() + "_description",
+                memoryDescription = description,
                 memoryLocalizationKey = "memory_" + chapter.ToLowerInvariant(),
                 memoryPlanet = planet,
                 memoryDroid = droid,

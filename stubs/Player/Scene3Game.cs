@@ -48,6 +48,8 @@ namespace StandInPlayer
             manager.fxPool = Make.Obj("FxPool", managerObject).transform;
             manager.gameCamera = gameCamera;
             manager.layoutCamera = perspective;
+            // Fingers pick board tiles through the game camera only (not the HUD's cameras).
+            managerObject.Add<ScreenRaycaster>().Cameras = new[] { gameCamera };
             // The helper-aim searches listen to the board's setup from the start.
             managerObject.Add<AISearchController>();
 

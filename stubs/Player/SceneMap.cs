@@ -20,10 +20,11 @@ namespace StandInPlayer
         [Scene(DordaTo.JAKKU_MAP)]
         private static void BuildJakku(Scene scene)
         {
-            BuildMap(DordaTo.JAKKU_MAP, 10);
+            // The last node is the chapter's heroic gate (its level data is "isBlocked").
+            BuildMap(DordaTo.JAKKU_MAP, 10, 10);
         }
 
-        private static void BuildMap(string chapter, int nodes)
+        private static void BuildMap(string chapter, int nodes, params int[] heroicNodes)
         {
             GameObject root = Make.Obj("Map");
 
@@ -59,7 +60,7 @@ namespace StandInPlayer
             {
                 GameObject node = Make.Obj(i.ToString(), nodesObject, typeof(BoxCollider));
                 node.transform.localPosition = new Vector3(0f, 0f, (i - 1) * NODE_SPACING);
-                PlanetLevelButton button = node.Add<PlanetLevelButton>();
+                PlanetLevelButton button = System.Array.IndexOf(heroicNodes, i) >= 0 ? node.Add<HeroicLevelButton>() : node.Add<PlanetLevelButton>();
                 button.levelbuttonRenderer = buttonRenderer;
                 button.windowIdPopup = WindowId.LevelInfoPopup;
             }

@@ -45,12 +45,20 @@ namespace SaveGame.Slots
 		}
 
 		/// <summary>
-		/// Levels are recorded in order, one entry a played level, so the last index is the
-		/// farthest; -1 when none.
+		/// Levels are recorded in order, one entry a played level, so the last finished index is the
+		/// farthest; -1 when none. A level only lost so far holds its failed tries and no stars.
 		/// </summary>
 		public int farthestLevelFinished
 		{
-			get { return levels.Count - 1; }
+			get
+			{
+				int last = levels.Count - 1;
+				while (last >= 0 && levels[last].stars <= 0 && levels[last].retries > 0)
+				{
+					last--;
+				}
+				return last;
+			}
 		}
 	}
 

@@ -235,6 +235,7 @@ namespace UnityEngine
             }
             Object asset = (Object)Serialized.NewInstance(t);
             asset.name = (string)root["name"] ?? name;
+            FillEmpty(asset, 0);
             SetFields(asset, root["fields"] as JObject, UnityJson.Serializer(new RefResolver(null, resPath)), resPath);
             if (asset is ScriptableObject so) ScriptableObject.Awaken(so);
             return asset;
@@ -275,6 +276,7 @@ namespace UnityEngine
                         if (comp == null && existing.GetType() == t && claimed.Add(existing)) comp = existing;
                     if (comp == null) { comp = go.AddComponent(t); claimed.Add(comp); }
                     if (c["enabled"] != null && comp is Behaviour b) b.m_Enabled = (bool)c["enabled"];
+                    if (!typeof(Transform).IsAssignableFrom(t)) FillEmpty(comp, 0);
                     if (c["fields"] is JObject fields) pending.Add(new KeyValuePair<Component, JObject>(comp, fields));
                 }
             }
@@ -299,6 +301,27 @@ namespace UnityEngine
                 if (rect["pivot"] != null) rt.m_Pivot = rect["pivot"].ToObject<Vector2>(UnityJson.Plain);
                 if (rect["sizeDelta"] != null) rt.m_SizeDelta = rect["sizeDelta"].ToObject<Vector2>(UnityJson.Plain);
                 if (rect["anchoredPosition"] != null) rt.anchoredPosition = rect["anchoredPosition"].ToObject<Vector2>(UnityJson.Plain);
+            }
+        }
+
+        // As Unity's serializer leaves them: serialized strings, arrays, lists and plain serializable objects the data
+        // doesn't set are empty, never null (object references stay null).
+        static void FillEmpty(object target, int depth)
+        {
+            if (depth > 6) return;
+            foreach (System.Reflection.FieldInfo f in Serialized.Fields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (typeof(Object).IsAssignableFrom(t) || f.GetValue(target) != null) continue;
+                if (t == typeof(string)) f.SetValue(target, string.Empty);
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (!t.IsValueType && Serialized.IsPlainSerializable(t, false))
+                {
+                    object value = Serialized.NewInstance(t);
+                    f.SetValue(target, value);
+                    FillEmpty(value, depth + 1);
+                }
             }
         }
 
