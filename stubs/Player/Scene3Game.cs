@@ -55,6 +55,10 @@ namespace StandInPlayer
 
             Make.Obj<SWLevelLoader>("LevelLoader");
 
+            // The board tutorials' helper: locks the board around the match a tutorial asks for.
+            GameObject tutorialBoard = Make.Obj("TutorialBoard");
+            tutorialBoard.Add<TutorialBoardController>().tilesLayerController = tutorialBoard.Add<TutorialBoardTilesLayerController>();
+
             GameUiController ui = BuildGameUi();
 
             GameObject gameObject = Make.Obj("SWGame");

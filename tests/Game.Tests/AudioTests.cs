@@ -1,0 +1,59 @@
+using System.Linq;
+using ElmeNex.Core.Utils;
+using Fabric;
+using ObnoNex.AppManager;
+using StandInPlayer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Job 20: MasterSoundManager, the Fabric sound manager and the mixer manager.</summary>
+    public class AudioTests : LevelTest
+    {
+        private static bool Posted(string name, EventAction action)
+        {
+            return EventManager.PostedEvents.Any(e => e.eventName == name && e.action == action);
+        }
+
+        [Fact]
+        public void ALevelPlaysItsMusicThePauseSwitchesTheMixerAndLeavingStopsTheMusic()
+        {
+            EnterLevel(1);
+            Assert.True(Posted("Jakku_Board_Music_1", EventAction.PlaySound));
+            AudioMixerManager mixer = Singleton<MasterSoundManager>.Instance.audioMixerManager;
+            Assert.NotEqual(mixer.pauseSnapshotName, mixer.audioMixer.CurrentSnapshot?.name);
+
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            Assert.Equal(AudioMixerManager.SnapshotType.Pause, mixer.GetCurrentSnapshot());
+            Assert.Equal(mixer.pauseSnapshotName, mixer.audioMixer.CurrentSnapshot.name);
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            Assert.Equal(mixer.defaultSnapshotName, mixer.audioMixer.CurrentSnapshot.name);
+
+            Assert.False(Posted("Jakku_Board_Music_1", EventAction.StopSound));
+            SceneManager.LoadScene(DordaTo.GAME_EMPTY);
+            EngineHost.RunSeconds(1f);
+            Assert.True(Posted("Jakku_Board_Music_1", EventAction.StopSound));
+        }
+
+        [Fact]
+        public void MutesAreKeptAcrossStarts()
+        {
+            Boot();
+            MasterSoundManager sound = Singleton<MasterSoundManager>.Instance;
+            sound.SetMusicMute(true);
+            Assert.True(sound.IsMusicMute());
+            Assert.False(sound.IsSFXMute());
+
+            // The next start of the game reads the mutes back.
+            Restart.QuitAndStartAgain();
+            Boot();
+            sound = Singleton<MasterSoundManager>.Instance;
+            Assert.True(sound.IsMusicMute());
+            Assert.False(sound.IsSFXMute());
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+using ObnoNex.DroidBay;
+using ObnoNex.Maps;
+using ObnoNex.UI.Windows;
+using StandInPlayer;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Job 16: the droid bay shows the chapter (memory) and its go button loads the chapter's map on top.</summary>
+    public class DroidBayTests : MenuTest
+    {
+        [Fact]
+        public void TheGoButtonLoadsTheChosenChapterMap()
+        {
+            ToDroidBay();
+            Assert.Equal("JAKKU", Device.Find("droidName").GetComponent<Text>().text);
+            Assert.True(Device.Find("goButton").activeInHierarchy);
+
+            List<string> events = new List<string>();
+            Action<string> selected = map => events.Add("select " + map);
+            Action<string> loaded = map => events.Add("loaded " + map);
+            DroidBayWindowLogic.OnSelectMap += selected;
+            DroidBayFSM.OnPlanetLoaded += loaded;
+            try
+            {
+                Tap("goButton");
+                Assert.True(DroidBayFSM.Instance.IsFsmInLoadingState() || DroidBayFSM.Instance.IsFsmInPlanetState());
+                WaitFor("planet state", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
+            }
+            finally
+            {
+                DroidBayWindowLogic.OnSelectMap -= selected;
+                DroidBayFSM.OnPlanetLoaded -= loaded;
+            }
+            Assert.Equal(new[] { "select Jakku", "loaded Jakku" }, events);
+            Assert.True(SceneManager.GetSceneByName(DordaTo.JAKKU_MAP).isLoaded);
+            Assert.Equal(DordaTo.JAKKU_MAP, DordaTo.Instance.memoryCard.user.GetCurrentMap());
+            Assert.True(Singleton<MapController>.IsInstanceValid);
+        }
+
+        [Fact]
+        public void LeavingTheMapUnloadsThePlanetAndReturnsToTheBay()
+        {
+            ToMap();
+            Tap("backButton");
+            WaitFor("droid bay again", () => DroidBayFSM.Instance.IsFsmInDroidBayState() && Shows(WindowId.DroidBayMain));
+            Assert.False(SceneManager.GetSceneByName(DordaTo.JAKKU_MAP).isLoaded);
+            Assert.False(Singleton<MapController>.IsInstanceValid);
+            Assert.True(Device.Find("goButton").activeInHierarchy);
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using Core.Json;
+using Core.Json.Levels;
+using ObnoNex.AppManager;
+using SaveGame.Slots;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Job 17: EventsController picks the live event chapter by its dates; the event pass and its resets.</summary>
+    public class EventsTests : GameTest
+    {
+        private const string EVENT = "TestEvent";
+
+        /// <summary>The plainest event chapter: no bundles, one period of dates.</summary>
+        private static EventChapter AddEvent(DordaTo dordaTo, DateTime start, DateTime end)
+        {
+            EventChapter chapter = new EventChapter();
+            chapter.startTeaser = TimeSpan.FromHours(2);
+            DateTimeLevelInterval period = new DateTimeLevelInterval();
+            period.dateTimeInterval = new DateTimeInterval(start, end);
+            period.startLevel = 1;
+            period.endLevel = 10;
+            period.variation = 0;
+            chapter.dateAndLevels.Add(period);
+            dordaTo.gameChapters[EVENT] = chapter;
+            return chapter;
+        }
+
+        [Fact]
+        public void AnEventIsLiveOnlyOnlineAndInsideItsDates()
+        {
+            DordaTo dordaTo = Boot();
+            DateTime now = UnbiasedTime.Instance.Now();
+            EventChapter chapter = AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
+            EventsController events = dordaTo.eventsController;
+
+            // No network: no event is offered.
+            events.GetEventData();
+            Assert.NotEqual(EVENT, events.CurrentEventChapterName);
+
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            events.GetEventData();
+            Assert.Equal(EVENT, events.CurrentEventChapterName);
+            Assert.Same(chapter, events.CurrentEventChapter);
+
+            // Starting in an hour: only its teaser time.
+            chapter.dateAndLevels[0].dateTimeInterval = new DateTimeInterval(now.AddHours(1), now.AddDays(1));
+            events.GetEventData();
+            Assert.NotEqual(EVENT, events.CurrentEventChapterName);
+
+            // Over.
+            chapter.dateAndLevels[0].dateTimeInterval = new DateTimeInterval(now.AddDays(-2), now.AddDays(-1));
+            events.GetEventData();
+            Assert.NotEqual(EVENT, events.CurrentEventChapterName);
+        }
+
+        [Fact]
+        public void ALostTryWithAnExpiredPassStartsTheEventOver()
+        {
+            DordaTo dordaTo = Boot();
+            DateTime now = UnbiasedTime.Instance.Now();
+            EventChapter chapter = AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
+            chapter.eventPass = true;
+            chapter.passTime = TimeSpan.FromHours(12);
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            dordaTo.eventsController.GetEventData();
+            dordaTo.memoryCard.user.SetCurrentMap(EVENT);
+
+            dordaTo.memoryCard.eventProgression.AddProgression(EVENT, "coreMemories");
+            EventProgressionSlot progression = dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT);
+            progression.farthestLevelFinished = 5;
+            progression.timesCompleted = 1;
+            Assert.True(chapter.HasToPurchasePass(EVENT));
+
+            chapter.PurchaseEventPass(EVENT, now);
+            Assert.True(chapter.IsPassValid(EVENT, now.AddHours(11)));
+            Assert.False(chapter.IsPassValid(EVENT, now.AddHours(13)));
+
+            // Bought a day ago: expired.
+            chapter.PurchaseEventPass(EVENT, now.AddDays(-1));
+            dordaTo.eventsController.ResetEventProgressionByLose();
+            Assert.Equal(-1, progression.farthestLevelFinished);
+            Assert.Equal(1, progression.timesCompleted);
+        }
+        [Fact]
+        public void APromotionForThisDeviceIsOfferedInsideItsTime()
+        {
+            DordaTo dordaTo = Boot();
+            DateTime now = UnbiasedTime.Instance.Now();
+            Func<string, int, SwrvePromotionJson> promotion = (uid, days) => new SwrvePromotionJson
+            {
+                uid = uid,
+                bundle = "promotions/" + uid,
+                time = new[] { now.AddDays(days - 2).ToString("s"), now.AddDays(days + 2).ToString("s") },
+                devicesConfig = new[] { new StoreDeviceConfig { deviceId = dordaTo.configuration.store.GetDeviceId() } },
+            };
+            PromotionsController promotions = dordaTo.promotionsController;
+            promotions.AddPromotions(new List<SwrvePromotionJson> { promotion("old_offer", -10) });
+            Assert.False(promotions.HasPromotion);
+
+            promotions.AddPromotions(new List<SwrvePromotionJson> { promotion("spring_offer", 0) });
+            Assert.True(promotions.HasPromotion);
+            Assert.Equal("spring_offer", promotions.CurrentPromotion.uid);
+            Assert.Equal("spring_offer", promotions.CurrentPromotionData.name);
+        }
+
+        [Fact]
+        public void ACampaignsDeepLinkSendsItsEventOrOpensItsPage()
+        {
+            DordaTo dordaTo = Boot();
+            SwrveUnity.Messaging.ISwrveCustomButtonListener deepLinks = dordaTo.analyticsController.analyticsManager.analyticsSwerve.SDK.GlobalCustomButtonListener;
+            deepLinks.OnAction("swpd://campaign?event=campaign.spring&other=1");
+            Assert.Contains(SwrveSDK.Records, r => r.Name == "campaign.spring");
+            deepLinks.OnAction("https://example.com/news");
+            Assert.Contains("https://example.com/news", Application.OpenedURLs);
+        }
+    }
+}

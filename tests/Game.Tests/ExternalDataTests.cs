@@ -1,0 +1,54 @@
+using System.IO;
+using ObnoNex.AppManager;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Job 22: ExternalDataController, BundlesController and GalsaTec without the game's server.</summary>
+    public class ExternalDataTests : GameTest
+    {
+        [Fact]
+        public void WithoutTheServerTheShippedDataIsCopiedAndUsed()
+        {
+            DordaTo dordaTo = Boot();
+            Assert.NotNull(dordaTo.configuration);
+            Assert.True(dordaTo.gameChapters.ContainsKey(DordaTo.JAKKU_MAP));
+            Assert.True(File.Exists(DordaTo.JSON_PERSISTENT_FULL_PATH + "Configuration.json"));
+            Assert.True(File.Exists(DordaTo.JSON_PERSISTENT_FULL_PATH + "Levels.json"));
+            Assert.True(File.Exists(DordaTo.MISSIONS_PERSISTENT_FULL_PATH + "Missions.json"));
+            // The Jakku levels are restored from the shipped streaming assets.
+            Assert.NotEmpty(Directory.GetFiles(DordaTo.LEVELS_PERSISTENT_FULL_PATH + DordaTo.JAKKU_MAP, "*.json"));
+            Assert.Equal(1, PlayerPrefs.GetInt("Jakku_levelsJson"));
+            // No bundle manifest can be had.
+            Assert.False(GalsaTec.Instance.ManifestDownloaded);
+
+            bool? failed = null;
+            byte[] received = new byte[1];
+            dordaTo.StartCoroutine(dordaTo.externalDataController.DownloadFile("https://storage.example/content/Swrve/x/data.json", false, (bytes, error) =>
+            {
+                failed = error;
+                received = bytes;
+            }));
+            Assert.True(EngineHost.RunUntil(() => failed.HasValue, 10f));
+            Assert.True(failed);
+            Assert.Null(received);
+        }
+
+        [Fact]
+        public void DamagedLocalDataIsReplacedByTheShippedOneAtTheNextStart()
+        {
+            Boot();
+            Restart.QuitAndStartAgain();
+            File.WriteAllText(DordaTo.JSON_PERSISTENT_FULL_PATH + "Levels.json", "{ damaged");
+            Crittercism.Breadcrumbs.Clear();
+
+            DordaTo dordaTo = Boot();
+            Assert.Contains("[Check Local Files] Error loading local files", Crittercism.Breadcrumbs);
+            Assert.True(dordaTo.gameChapters.ContainsKey(DordaTo.JAKKU_MAP));
+            Assert.NotNull(dordaTo.gameLevels);
+            Assert.StartsWith("{", File.ReadAllText(DordaTo.JSON_PERSISTENT_FULL_PATH + "Levels.json").Trim());
+            Assert.NotEqual("{ damaged", File.ReadAllText(DordaTo.JSON_PERSISTENT_FULL_PATH + "Levels.json"));
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Job 6: playing a level (swaps, matches, refill, moves and score, goals, win and lose).</summary>
+    public class LevelPlayTests : LevelTest
+    {
+        [Fact]
+        public void ASwapIntoALine_MatchesRefillsTheBoardAndCostsAMove()
+        {
+            EnterLevel(1);
+            var swap = FindSwap().Value;
+            int row2 = swap.dir == "down" ? swap.row + 1 : swap.row, col2 = swap.dir == "right" ? swap.col + 1 : swap.col;
+            AbstractTile moved = Tile(swap.row, swap.col), other = Tile(row2, col2);
+
+            Swipe(swap.row, swap.col, swap.dir);
+
+            Assert.Equal(19, Manager.LoseCondition.RemainingMoves);
+            Assert.True(Manager.scoreSystem.Score > 0);
+            // At least one of the two switched tiles was in the line and left the board; the holes were filled.
+            Assert.True(moved == null || other == null || moved.BoardPiece.Tile != moved || other.BoardPiece.Tile != other);
+            for (int r = 0; r < Board.boardData.numRows; r++)
+                for (int c = 0; c < Board.boardData.numColumns; c++) Assert.NotNull(Tile(r, c));
+            Assert.True(Manager.logic.CanPlayerMove());
+        }
+
+        [Fact]
+        public void ASwapThatLinesUpNothing_IsUndoneAndCostsNoMove()
+        {
+            EnterLevel(1);
+            var swap = FindSwap(false).Value;
+            AbstractTile tile = Tile(swap.row, swap.col);
+
+            Swipe(swap.row, swap.col, swap.dir);
+
+            Assert.Same(tile, Tile(swap.row, swap.col));
+            Assert.Equal(tile.BoardPiece.LocalPosition, tile.transform.localPosition);
+            Assert.Equal(20, Manager.LoseCondition.RemainingMoves);
+            Assert.Equal(0, Manager.scoreSystem.Score);
+        }
+
+        [Fact]
+        public void ALevelPlayedToItsGoal_IsWonAndSavedWithItsStars()
+        {
+            DordaTo dordaTo = EnterLevel(1);
+            int lives = dordaTo.healthController.GetLivesLeft();
+
+            PlayOut(1);
+            Assert.True(Manager.logic.IsWinConditionReached);
+            Assert.True(EngineHost.RunUntil(() => Singleton<BlackBoard>.Instance.isWin, 60f), "the free fall never finished");
+
+            Assert.True(dordaTo.memoryCard.planetProgression.GetLevelInfo("Jakku", "coreMemories", 0).stars >= 1);
+            // The life taken when the level started is given back.
+            Assert.Equal(lives + 1, dordaTo.healthController.GetLivesLeft());
+        }
+
+        [Fact]
+        public void ALevelPlayedOutOfMoves_IsLostAndALifeIsSpent()
+        {
+            DordaTo dordaTo = EnterLevel(7);
+            int max = dordaTo.healthController.MaxLives;
+
+            PlayOut(3, 4, 5);
+            Assert.False(Manager.logic.IsWinConditionReached);
+            Assert.Equal(0, Manager.LoseCondition.RemainingMoves);
+            EngineHost.RunSeconds(3f);
+
+            Assert.NotNull(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup));
+            Assert.Equal(max - 1, dordaTo.healthController.GetLivesLeft());
+            var saved = dordaTo.memoryCard.planetProgression.GetLevelInfo("Jakku", "coreMemories", 6);
+            Assert.True(saved == null || saved.stars == 0);
+        }
+    }
+}

@@ -1,0 +1,81 @@
+using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
+using ObnoNex.Maps;
+using ObnoNex.DroidBay;
+using ObnoNex.Maps.Bases.Abstract;
+using StandInPlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Job 4: the planet map's level buttons open up to the farthest level won; a heroic gate holds.</summary>
+    public class MapTests : MenuTest
+    {
+        private static AbstractLevelButton Node(int level)
+        {
+            return Device.Find(DordaTo.JAKKU_MAP + "/Nodes/" + level).GetComponent<AbstractLevelButton>();
+        }
+
+        [Fact]
+        public void OnAFreshMapOnlyTheFirstLevelOpens()
+        {
+            ToMap();
+            Assert.True(Node(1).IsUnlocked);
+            for (int level = 2; level <= 10; level++) Assert.False(Node(level).IsUnlocked);
+
+            Tap(DordaTo.JAKKU_MAP + "/Nodes/2");
+            EngineHost.RunSeconds(1f);
+            Assert.False(Shows(WindowId.LevelInfoPopup));
+            Tap(DordaTo.JAKKU_MAP + "/Nodes/1");
+            WaitFor("level info", () => Shows(WindowId.LevelInfoPopup));
+        }
+
+        [Fact]
+        public void BackFromAWonLevelTheMapFlowOpensTheNextLevel()
+        {
+            ToDroidBay();
+            // As a won first level leaves the save and the blackboard (one star: no unlock animation on the node).
+            DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", 0, 1, 500);
+            BlackBoard.Instance.cameFromGame = true;
+            BlackBoard.Instance.isWin = true;
+            BlackBoard.Instance.isFarthestLevel = true;
+            Tap("goButton");
+            WaitFor("map flow done", () => Singleton<MapController>.IsInstanceValid && Shows(WindowId.MapMain)
+                && !Singleton<MapController>.Instance.flowManager.IsRunning && !Singleton<MapController>.Instance.IsInputLock);
+            Assert.True(Node(2).IsUnlocked);
+            Assert.False(Node(3).IsUnlocked);
+        }
+
+        [Fact]
+        public void LevelsOpenUpToTheOneAfterTheFarthestWonAndTheHeroicGateHolds()
+        {
+            ToDroidBay();
+            for (int index = 0; index < 3; index++) DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", index, 2, 1000);
+            Tap("goButton");
+            WaitFor("map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
+            EngineHost.RunSeconds(1f);
+            for (int level = 1; level <= 10; level++) Assert.Equal(level <= 4, Node(level).IsUnlocked);
+
+            // Back in the bay, nine levels won: the tenth, a heroic gate, stays closed and asks for memory discs.
+            Tap("backButton");
+            WaitFor("droid bay", () => DroidBayFSM.Instance.IsFsmInDroidBayState() && Shows(WindowId.DroidBayMain));
+            for (int index = 3; index < 9; index++) DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", index, 2, 1000);
+            Tap("goButton");
+            WaitFor("map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
+            EngineHost.RunSeconds(1f);
+            for (int level = 1; level <= 9; level++) Assert.True(Node(level).IsUnlocked);
+            Assert.False(Node(10).IsUnlocked);
+            Tap(DordaTo.JAKKU_MAP + "/Nodes/10");
+            WaitFor("heroic popup", () => Shows(WindowId.HeroicMemoryInfoPopup));
+            Assert.False(Shows(WindowId.LevelInfoPopup));
+
+            // Bought with memory discs, the gate opens.
+            int discs = DordaTo.Instance.currencyController.SoftCoins;
+            Tap("purchaseButton");
+            WaitFor("gate open", () => Node(10).IsUnlocked && !Shows(WindowId.HeroicMemoryInfoPopup));
+            Assert.Equal(discs - 60, DordaTo.Instance.currencyController.SoftCoins);
+        }
+    }
+}
