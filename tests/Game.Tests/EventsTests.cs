@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using Core.Json;
 using Core.Json.Levels;
+using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using SaveGame.Slots;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -27,6 +29,30 @@ namespace Game.Tests
             chapter.dateAndLevels.Add(period);
             dordaTo.gameChapters[EVENT] = chapter;
             return chapter;
+        }
+
+        [Fact]
+        public void ALiveEventIsEnteredOnItsMap()
+        {
+            DordaTo dordaTo = Boot();
+            // The droid bay brought the window manager up before its event button was tapped.
+            if (!Singleton<WindowManager>.Instance.Initialized) Singleton<WindowManager>.Instance.Init(WindowId.Empty);
+            DateTime now = UnbiasedTime.Instance.Now();
+            AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
+            // The event's levels came down with an earlier connection; its art bundles can't be had here.
+            PlayerPrefs.SetInt(EVENT + "_levelsJson", 1);
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            EventsController events = dordaTo.eventsController;
+            events.GetEventData();
+            Assert.False(events.InEvent);
+
+            events.GoToEventScene();
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE, 30f));
+            EngineHost.RunSeconds(2f);
+            Assert.True(events.InEvent);
+            Assert.Equal(EVENT, dordaTo.memoryCard.user.GetCurrentMap());
+            Assert.True(dordaTo.memoryCard.eventProgression.ExistProgression(EVENT, "coreMemories"));
+            Assert.Equal(WindowId.MapMain, Singleton<WindowManager>.Instance.CurrentWindow.WindowId);
         }
 
         [Fact]

@@ -44,6 +44,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MatchesBesideABlocker_TakeALayerOffIt()
+        {
+            EnterLevel(5);
+            // Level 5 has a wall of two-layer blockers on row 4, columns 2 to 6.
+            System.Func<int> layers = () =>
+            {
+                int sum = 0;
+                for (int c = 2; c <= 6; c++) sum += Tile(4, c) is BlockerTile blocker ? blocker.NumLayers : 0;
+                return sum;
+            };
+            Assert.Equal(10, layers());
+            // Matches played next to the wall (rows 2 to 6, blockers excepted) until one hits it.
+            for (int move = 0; move < 10 && layers() == 10; move++)
+            {
+                var swap = (FindSwap(true, 0, (r, c) => r >= 2 && r <= 6 && r != 4 && c >= 1 && c <= 7) ?? FindSwap()).Value;
+                Swipe(swap.row, swap.col, swap.dir);
+            }
+
+            Assert.True(layers() < 10);
+        }
+
+        [Fact]
         public void ALevelPlayedToItsGoal_IsWonAndSavedWithItsStars()
         {
             DordaTo dordaTo = EnterLevel(1);
