@@ -81,6 +81,7 @@ namespace StandInPlayer
             uiCamera.orthographic = true;
             uiCamera.depth = 10f;
             ui.uiCamera = uiCamera;
+            ui.audioLibrary = root.Add<GameUiAudioLibrary>();
 
             Canvas upper = Make.Canvas("UpperCanvas", root, 5);
             ui.upperCanvas = upper.gameObject;

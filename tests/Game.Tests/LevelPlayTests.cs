@@ -1,7 +1,10 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
+using ObnoNex.Utils;
+using StandInPlayer;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -78,6 +81,15 @@ namespace Game.Tests
             Assert.True(dordaTo.memoryCard.planetProgression.GetLevelInfo("Jakku", "coreMemories", 0).stars >= 1);
             // The life taken when the level started is given back.
             Assert.Equal(lives + 1, dordaTo.healthController.GetLivesLeft());
+
+            // The win panel opens with the level and its final score; its continue button leads to the droid bay.
+            WindowManager windows = Singleton<WindowManager>.Instance;
+            Assert.True(EngineHost.RunUntil(() => windows.CurrentPopup != null && windows.IsReady, 10f), "no win panel");
+            Assert.Equal(WindowId.WinPopup, windows.CurrentPopup.WindowId);
+            EngineHost.RunSeconds(5f);
+            Assert.Equal(dordaTo.localization.GetNumberFormatted(Manager.scoreSystem.Score), Device.Find("NormalPanel/Score").GetComponent<UnityEngine.UI.Text>().text);
+            Device.Tap("ContinueButton");
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == StarWarsUtils.DROID_BAY_SCENE, 30f), "continue did not leave the level");
         }
 
         [Fact]
@@ -85,6 +97,7 @@ namespace Game.Tests
         {
             DordaTo dordaTo = EnterLevel(7);
             int max = dordaTo.healthController.MaxLives;
+            int moves = Manager.LoseCondition.RemainingMoves;
 
             PlayOut(3, 4, 5);
             Assert.False(Manager.logic.IsWinConditionReached);
@@ -95,6 +108,13 @@ namespace Game.Tests
             Assert.Equal(max - 1, dordaTo.healthController.GetLivesLeft());
             var saved = dordaTo.memoryCard.planetProgression.GetLevelInfo("Jakku", "coreMemories", 6);
             Assert.True(saved == null || saved.stars == 0);
+
+            // Retry on the lose panel plays the level again from the start.
+            Board lost = Board;
+            Device.Tap("RetryButton");
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Board != null && Board != lost && Manager.logic.CanPlayerMove(), 60f), "retry did not restart the level");
+            Assert.Equal(moves, Manager.LoseCondition.RemainingMoves);
+            Assert.Null(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup));
         }
     }
 }

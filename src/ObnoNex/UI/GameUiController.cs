@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using ObnoNex.PowerUps.Abstract;
 using UnityEngine;
@@ -11,7 +12,8 @@ namespace ObnoNex.UI
     /// (AbstractWinCondition.OnCreateGoalInfo), the power-up buttons and their cancel button, the
     /// counters characters add, and the pause panel (the OptionsPopup in its in-game form).
     /// InitComponent lays it out for the level's goals, raises OnSWUiInitialized and shows it;
-    /// each time it is shown OnGameUIPanelShowed is raised.
+    /// each time it is shown OnGameUIPanelShowed is raised. When the free fall of a won level is
+    /// over it hides and opens the win panel.
     /// </summary>
     public class GameUiController : MonoBehaviour
     {
@@ -68,6 +70,8 @@ namespace ObnoNex.UI
             AbstractPowerUp.OnSelectedPowerUp += HandleOnSelectedPowerUp;
             AbstractPowerUp.OnCancelPowerUp += HandleOnPowerUpDone;
             AbstractPowerUp.OnLaunchedPowerUp += HandleOnPowerUpDone;
+            Match3Logic.OnWinGame += HandleOnWinGame;
+            Match3Logic.OnFreeFallFinished += HandleOnFreeFallFinished;
         }
 
         private void OnDestroy()
@@ -76,6 +80,8 @@ namespace ObnoNex.UI
             AbstractPowerUp.OnSelectedPowerUp -= HandleOnSelectedPowerUp;
             AbstractPowerUp.OnCancelPowerUp -= HandleOnPowerUpDone;
             AbstractPowerUp.OnLaunchedPowerUp -= HandleOnPowerUpDone;
+            Match3Logic.OnWinGame -= HandleOnWinGame;
+            Match3Logic.OnFreeFallFinished -= HandleOnFreeFallFinished;
             AbstractPowerUp.isPowerUpsInputEnabled = true;
         }
         #endregion
@@ -206,9 +212,23 @@ namespace ObnoNex.UI
             HidePowerUpCancelButton();
         }
 
+        /// <summary>
+        /// Also called by the ending state when a level is won without free fall.
+        /// </summary>
         public void HandleOnFreeFallFinished()
         {
             DoHideGameUI();
+            StartCoroutine(ShowWinPanel());
+        }
+
+        /// <summary>
+        /// The ending state records the win (progression, rewards) on the same call; the win panel
+        /// opens the frame after, so it shows what was recorded.
+        /// </summary>
+        private IEnumerator ShowWinPanel()
+        {
+            yield return null;
+            ElmeNex.Core.Utils.Singleton<WindowManager>.Instance.NavigateTo(WindowId.WinPopup, new WindowViewConfiguration(new List<object>()), NavigationActionPriority.ExecuteWhenReady);
         }
         #endregion
 

@@ -63,4 +63,5 @@ public enum WindowId
     ShopPopup = 65,
     SoftLosePopupConsumable = 66,
     VideoRewardPopup = 67,
+    WinPopup = 68,
 }
