@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: the level scene "3_Game" (DordaTo.GAME_SCENE). It holds the match-3 manager with the
 // game's flow logic, the SWGame scene object with its cameras, the level loader that builds the level of the
-// BlackBoard, the game HUD (goals, counters, pause) and the in-game pause panel (the OptionsPopup window in its
+// BlackBoard, the game HUD (goals, counters, power-up buttons, pause) and the in-game pause panel (the OptionsPopup window in its
 // in-game form, which wins over the map's).
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
@@ -22,6 +22,9 @@ namespace StandInPlayer
             "SWTile_Normal", "SWTile_RowDestroyer", "SWTile_ColumnDestroyer", "SWTile_Bomb", "SWTile_ColorBomb",
             "SWTile_CrystalBomb", "SWTile_TimeBomb", "SWTile_Blocker", "SWTile_Drop",
         };
+
+        /// <summary>The HUD's power-up buttons (GameUiController.powerUps), prefabs of the scene's assets.</summary>
+        private static readonly string[] POWER_UPS = { "BlasterButton", "SawButton" };
 
         [Scene(DordaTo.GAME_SCENE)]
         private static void Build(Scene scene)
@@ -92,7 +95,13 @@ namespace StandInPlayer
 
             Canvas bottom = Make.Canvas("BottomCanvas", root, 5);
             ui.bottomCanvas = bottom.gameObject;
-            ui.powerUpCancelButton = Make.Button(bottom.gameObject, "PowerUpCancelButton", null, null).gameObject;
+            ui.powerUpCancelButton = Make.Button(bottom.gameObject, "PowerUpCancelButton", null, ui.CancelPowerUp).gameObject;
+            foreach (string powerUp in POWER_UPS)
+            {
+                GameObject button = Object.Instantiate(Resources.Load<GameObject>(ASSETS + powerUp), bottom.transform);
+                button.name = powerUp;
+                ui.powerUps.Add(button);
+            }
 
             // The in-game pause panel, found by the window manager by its name.
             GameObject pause = Object.Instantiate(Resources.Load<GameObject>("Windows/Game/OptionsPopup"), upper.transform);

@@ -4,7 +4,10 @@ using Core.Json;
 using Core.Json.Levels;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
+using ObnoNex.Menu.Loading;
 using SaveGame.Slots;
+using StandInPlayer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -14,7 +17,8 @@ namespace Game.Tests
     /// <summary>Job 17: EventsController picks the live event chapter by its dates; the event pass and its resets.</summary>
     public class EventsTests : GameTest
     {
-        private const string EVENT = "TestEvent";
+        /// <summary>The event shipped with the game (its levels in Json/Events).</summary>
+        private const string EVENT = "Outpost";
 
         /// <summary>The plainest event chapter: no bundles, one period of dates.</summary>
         private static EventChapter AddEvent(DordaTo dordaTo, DateTime start, DateTime end)
@@ -26,6 +30,7 @@ namespace Game.Tests
             period.startLevel = 1;
             period.endLevel = 10;
             period.variation = 0;
+            period.levelsSet = "Default";
             chapter.dateAndLevels.Add(period);
             dordaTo.gameChapters[EVENT] = chapter;
             return chapter;
@@ -39,7 +44,7 @@ namespace Game.Tests
             if (!Singleton<WindowManager>.Instance.Initialized) Singleton<WindowManager>.Instance.Init(WindowId.Empty);
             DateTime now = UnbiasedTime.Instance.Now();
             AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
-            // The event's levels came down with an earlier connection; its art bundles can't be had here.
+            // Its levels are on the device; its art bundles can't be had here.
             PlayerPrefs.SetInt(EVENT + "_levelsJson", 1);
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             EventsController events = dordaTo.eventsController;
@@ -53,6 +58,22 @@ namespace Game.Tests
             Assert.Equal(EVENT, dordaTo.memoryCard.user.GetCurrentMap());
             Assert.True(dordaTo.memoryCard.eventProgression.ExistProgression(EVENT, "coreMemories"));
             Assert.Equal(WindowId.MapMain, Singleton<WindowManager>.Instance.CurrentWindow.WindowId);
+
+            // The event map's flow ends the loading screen; a level button opens the event level's info.
+            Assert.True(EngineHost.RunUntil(() => !LoadingScreen.isInstanced(), 30f));
+            Device.Tap(EVENT + "/Nodes/1");
+            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
+            Assert.Equal(EVENT, BlackBoard.Instance.chapterName);
+            Assert.NotNull(BlackBoard.Instance.Level as EventLevel);
+
+            // Closed, back leaves the event for the droid bay.
+            WindowManager windows = Singleton<WindowManager>.Instance;
+            EngineHost.RunUntil(() => windows.IsReady, 10f);
+            Device.Tap("closeButton");
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) == null, 10f));
+            Device.Tap("backButton");
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && !LoadingScreen.isInstanced(), 60f));
+            Assert.False(events.InEvent);
         }
 
         [Fact]

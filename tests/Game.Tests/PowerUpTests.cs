@@ -1,4 +1,3 @@
-using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.PowerUps.Abstract;
 using StandInPlayer;
@@ -9,37 +8,22 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 7: power-ups in a level (CommonPowerUp: press, use on the board, uses saved). The game ships no concrete
-    /// power-up action, so the button holds a small one of the test's: it destroys the tile the next finger touches.
+    /// Job 7: power-ups in a level (CommonPowerUp on the HUD's buttons: press, use on the board through the game's
+    /// power-up action, uses saved).
     /// </summary>
     public class PowerUpTests : LevelTest
     {
-        private class DestroyTouchedTileAction : AbstractPowerUpAction
-        {
-            public override void Activate() { FingerGestures.OnFingerEvent += HandleFinger; }
-
-            public override void Deactivate() { FingerGestures.OnFingerEvent -= HandleFinger; }
-
-            private void HandleFinger(FingerEvent e)
-            {
-                AbstractTile tile = e.Name == "OnFingerDown" ? Singleton<Match3Manager>.Instance.tileSwitchInput.GetTileAtScreenPosition(e.Position) : null;
-                if (tile == null) return;
-                FingerGestures.OnFingerEvent -= HandleFinger;
-                tile.Destroy();
-                ActionComplete();
-            }
-        }
-
         [Fact]
-        public void APowerUpPressedAndUsedOnATile_DestroysItWithoutAMoveAndTakesAUse()
+        public void TheBlasterPressedAndShotAtATile_DestroysItWithoutAMoveAndTakesAUse()
         {
             DordaTo dordaTo = EnterLevel(1);
-            dordaTo.itemController.NewPowerUp("Hammer", 2);
-            CommonPowerUp powerUp = PowerUpButton("Hammer");
+            CommonPowerUp blaster = GameObject.Find("BlasterButton").GetComponent<CommonPowerUp>();
+            // As a tutorial's power-up grant does.
+            blaster.SetQuantity(2);
 
-            Device.Tap("HammerButton");
+            Device.Tap("BlasterButton");
             EngineHost.RunSeconds(0.5f);
-            Assert.True(powerUp.isSelected);
+            Assert.True(blaster.isSelected);
             Assert.False(Manager.tileSwitchInput.IsInputEnabled());
 
             AbstractTile tile = Tile(3, 3);
@@ -48,26 +32,11 @@ namespace Game.Tests
 
             Assert.NotSame(tile, Tile(3, 3));
             Assert.NotNull(Tile(3, 3));
-            Assert.False(powerUp.isSelected);
+            Assert.Equal("Blaster", tile.destroyedBy);
+            Assert.False(blaster.isSelected);
             Assert.Equal(20, Manager.LoseCondition.RemainingMoves);
-            Assert.Equal(1, dordaTo.itemController.GetPowerUpUsesLeft("Hammer"));
-        }
-
-        /// <summary>A power-up button of the HUD, set up as the game UI sets up its power-ups.</summary>
-        private static CommonPowerUp PowerUpButton(string key)
-        {
-            GameObject action = Make.Obj(key + "Action");
-            action.AddComponent<DestroyTouchedTileAction>();
-            Button button = Make.Button(GameObject.Find("BottomCanvas"), key + "Button", null, null);
-            button.gameObject.AddComponent<ButtonGraphicSwaper>();
-            CommonPowerUp powerUp = button.gameObject.AddComponent<CommonPowerUp>();
-            powerUp.powerUpKey = key;
-            powerUp.powerUpActionPrefab = action.GetComponent<AbstractPowerUpAction>();
-            Make.Label(button.gameObject, "Uses", string.Empty);
-            powerUp.plusText = Make.Label(button.gameObject, "Plus", "+");
-            button.onClick.AddListener(powerUp.PressPowerUpButton);
-            powerUp.InitComponent();
-            return powerUp;
+            Assert.Equal(1, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
+            Assert.Equal("1", GameObject.Find("BlasterButton/Uses").GetComponent<Text>().text);
         }
     }
 }

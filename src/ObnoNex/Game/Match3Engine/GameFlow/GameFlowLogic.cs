@@ -288,7 +288,31 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 			if (Singleton<SWGame>.IsInstanceValid)
 			{
 				Singleton<SWGame>.Instance.layoutLoaded = true;
+				// The HUD is laid out for the level's goals and its power-ups once the level is loaded.
+				if (Singleton<SWGame>.Instance.UI != null)
+				{
+					Singleton<SWGame>.Instance.UI.InitComponent(GetLevelWinConditions());
+				}
 			}
+		}
+
+		/// <summary>
+		/// The goals of the board played: those of a multiple goal one by one.
+		/// </summary>
+		private List<AbstractWinCondition> GetLevelWinConditions()
+		{
+			List<AbstractWinCondition> winConditions = new List<AbstractWinCondition>();
+			AbstractWinCondition winCondition = ActiveBoard != null ? ActiveBoard.winCondition : null;
+			MultipleWinConditions multiple = winCondition as MultipleWinConditions;
+			if (multiple != null)
+			{
+				winConditions.AddRange(multiple.winConditionsList);
+			}
+			else if (winCondition != null)
+			{
+				winConditions.Add(winCondition);
+			}
+			return winConditions;
 		}
 
 		protected override IEnumerator BeforeStartGame()
