@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Core.Json;
 using Core.Json.Levels;
 using ElmeNex.Core.Utils;
@@ -44,8 +45,10 @@ namespace Game.Tests
             if (!Singleton<WindowManager>.Instance.Initialized) Singleton<WindowManager>.Instance.Init(WindowId.Empty);
             DateTime now = UnbiasedTime.Instance.Now();
             AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
-            // Its levels are on the device; its art bundles can't be had here.
+            // Its levels' boards came down with an earlier connection; its art bundles can't be had here.
             PlayerPrefs.SetInt(EVENT + "_levelsJson", 1);
+            Directory.CreateDirectory(DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT);
+            File.Copy(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku/Jakku_01.json", DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT + "/Outpost_01.json");
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             EventsController events = dordaTo.eventsController;
             events.GetEventData();
@@ -74,6 +77,14 @@ namespace Game.Tests
             Device.Tap("backButton");
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && !LoadingScreen.isInstanced(), 60f));
             Assert.False(events.InEvent);
+
+            // Entered again, its first level is played from the event map.
+            events.GoToEventScene();
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 30f));
+            Device.Tap(EVENT + "/Nodes/1");
+            EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f);
+            Device.Tap("playButton");
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.logic.CanPlayerMove(), 60f));
         }
 
         [Fact]

@@ -103,6 +103,9 @@ namespace Game.Tests
             Assert.False(Manager.logic.IsWinConditionReached);
             Assert.Equal(0, Manager.LoseCondition.RemainingMoves);
             EngineHost.RunSeconds(3f);
+            // The store's offer of moves for gems comes first; declined, the level is lost.
+            Device.Tap("SoftLosePopup/DeclineButton");
+            EngineHost.RunSeconds(3f);
 
             Assert.NotNull(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup));
             Assert.Equal(max - 1, dordaTo.healthController.GetLivesLeft());

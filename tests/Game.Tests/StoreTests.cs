@@ -1,5 +1,7 @@
 using Core.Json;
+using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
+using ObnoNex.PowerUps.Abstract;
 using ObnoNex.UI.Windows;
 using ObnoNex.UI.Windows.Store;
 using StandInPlayer;
@@ -9,7 +11,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Jobs 13 and 14: real-money purchases (unpaid here) and buying with the game's currencies.</summary>
-    public class StoreTests : GameTest
+    public class StoreTests : LevelTest
     {
         /// <summary>A store entry, as the configuration's store data would list it.</summary>
         private static void AddVirtualPayment(DordaTo dordaTo, string id, VirtualItemData.VirtualItemIds item, int amount, int gems)
@@ -29,28 +31,57 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingABoosterWithGemsTakesTheGemsAndIsRefusedWithoutThem()
+        public void APowerUpWithNoUsesLeftOpensItsStoreWhereGemsBuyUsesOnlyWhenTheyAreEnough()
         {
-            DordaTo dordaTo = Boot();
-            AddVirtualPayment(dordaTo, "saw_pack", VirtualItemData.VirtualItemIds.PU_SAW, 3, 10);
-            dordaTo.paymentsManager.GiftHardCoins(15);
-            string purchased = null;
-            PaymentsManager.OnVirtualProductPurchased += (id, cost) => purchased = id;
+            DordaTo dordaTo = EnterLevel(1);
+            GameObject.Find("BlasterButton").GetComponent<CommonPowerUp>().SetQuantity(0);
+            GameObject.Find("SawButton").GetComponent<CommonPowerUp>().SetQuantity(0);
+            dordaTo.paymentsManager.GiftHardCoins(45 - dordaTo.currencyController.HardCoins);
 
-            // As BuyBoosterWindowLogic buys it.
-            dordaTo.paymentsManager.PurchaseVirtualProduct("saw_pack", false);
-            EngineHost.RunFrames(3);
-            Assert.Equal("saw_pack", purchased);
-            Assert.Equal(5, dordaTo.currencyController.HardCoins);
-            Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("SAW"));
+            // Pressed with no uses left, the blaster opens the buy-booster popup with the store's pack (3 for 30 gems).
+            Device.Tap("BlasterButton");
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() != null, 5f));
+            EngineHost.RunSeconds(1f);
+            Assert.False(GameObject.Find("BlasterButton").GetComponent<CommonPowerUp>().isSelected);
+            Assert.Contains("\"30\"", ScreenView.Text());
 
-            // 5 gems don't buy a 10-gem pack: nothing is taken or given.
-            purchased = null;
-            dordaTo.paymentsManager.PurchaseVirtualProduct("saw_pack", false);
-            EngineHost.RunFrames(3);
-            Assert.Null(purchased);
-            Assert.Equal(5, dordaTo.currencyController.HardCoins);
-            Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("SAW"));
+            // Its buy button takes the gems, gives the uses and closes it.
+            Device.Tap("BuyBoosterPopup/BuyButton");
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() == null, 5f));
+            Assert.Equal(15, dordaTo.currencyController.HardCoins);
+            Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
+
+            // 15 gems don't buy the saw's pack: nothing is taken or given.
+            Device.Tap("SawButton");
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() != null, 5f));
+            EngineHost.RunSeconds(1f);
+            Device.Tap("BuyBoosterPopup/BuyButton");
+            EngineHost.RunSeconds(3f);
+            // It sends the player to the gems store (unreachable offline: an error dialog).
+            Assert.NotNull(Object.FindObjectOfType<DialogOkPanelWindowLogic>());
+            Assert.Equal(15, dordaTo.currencyController.HardCoins);
+            Assert.Equal(0, dordaTo.itemController.GetPowerUpUsesLeft("SAW"));
+        }
+
+        [Fact]
+        public void OutOfMovesTheSoftLoseOfferSellsMovesForGemsAndTheLevelGoesOn()
+        {
+            DordaTo dordaTo = EnterLevel(7);
+            dordaTo.paymentsManager.GiftHardCoins(10 - dordaTo.currencyController.HardCoins);
+            Manager.LoseCondition.RemainingMoves = 1;
+
+            (int row, int col, string dir) swap = FindSwap().Value;
+            Swipe(swap.row, swap.col, swap.dir);
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<SoftLosePanelWindowLogic>() != null, 10f));
+            EngineHost.RunSeconds(1f);
+            Assert.Contains("\"9\"", ScreenView.Text());
+
+            // 5 moves for 9 gems: the offer closes and the level is played on with them.
+            Device.Tap("SoftLosePopup/BuyButton");
+            Assert.True(EngineHost.RunUntil(() => Manager.logic.CanPlayerMove() && Object.FindObjectOfType<SoftLosePanelWindowLogic>() == null, 10f));
+            Assert.Equal(5, Manager.LoseCondition.RemainingMoves);
+            Assert.Equal(1, dordaTo.currencyController.HardCoins);
+            Assert.Null(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup));
         }
 
         [Fact]

@@ -6,9 +6,11 @@ using ObnoNex.AppManager;
 namespace ObnoNex.UI.Windows
 {
     /// <summary>
-    /// Out-of-moves panel offering the extra moves the player already owns. OnSoftLoseGame is raised
-    /// when it is shown; using a consumable spends one ExtraMoves and adds the moves; declining raises
-    /// OnLoseGame, goes back and opens the lose popup with the current level.
+    /// Out-of-moves panel offering the extra moves the player already owns, or (the soft-lose store)
+    /// moves for gems. OnSoftLoseGame is raised when it is shown; using a consumable spends one
+    /// ExtraMoves and adds the moves; buying takes the offer shown (the store closes itself once paid
+    /// and the level goes on with the moves); declining raises OnLoseGame, goes back and opens the
+    /// lose popup with the current level.
     /// </summary>
     public class SoftLosePanelWindowLogic : GamePanelWindowLogic
     {
@@ -34,6 +36,16 @@ namespace ObnoNex.UI.Windows
             DordaTo.Instance.itemController.RemoveConsumible(DordaTo.EXTRAMOVES_KEY, 1);
             DordaTo.Instance.paymentsManager.AddMoreMoves();
             Singleton<WindowManager>.Instance.Back(true, NavigationActionPriority.ExecuteWhenReady);
+        }
+
+        public void BuyMoves()
+        {
+            ObnoNex.UI.PopUps.VirtualPurchaseWindowConfigurator configurator = Window != null ? Window.WindowViewConfigurator as ObnoNex.UI.PopUps.VirtualPurchaseWindowConfigurator : null;
+            if (configurator == null || configurator.CurrentVirtualStoreInfo == null)
+            {
+                return;
+            }
+            DordaTo.Instance.paymentsManager.PurchaseVirtualProduct(configurator.CurrentVirtualStoreInfo.virtualPaymentId, false);
         }
 
         public void Decline()

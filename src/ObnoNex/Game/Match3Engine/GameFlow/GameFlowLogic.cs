@@ -258,7 +258,8 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 
 		/// <summary>
 		/// Event levels show their lose popup; otherwise the extra moves the player owns are offered
-		/// first, else the out-of-moves lose popup shows.
+		/// first, else the store's soft-lose offer (moves for gems; declining it opens the lose popup),
+		/// else the out-of-moves lose popup shows.
 		/// </summary>
 		private void ShowLosePanel()
 		{
@@ -273,6 +274,15 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 			{
 				windowManager.NavigateTo(WindowId.SoftLosePopupConsumable, new WindowViewConfiguration(new List<object>()), NavigationActionPriority.ExecuteWhenReady);
 				return;
+			}
+			if (dordaTo != null && dordaTo.paymentsManager != null && dordaTo.configuration != null && dordaTo.configuration.store != null && dordaTo.configuration.store.DeviceConfig != null)
+			{
+				List<string> softLoseIds = dordaTo.configuration.store.GetVirtualPopUpIdsWithRoot(Singleton<SoftLoseController>.Instance.popUpIdRootToSearchInConfig);
+				if (softLoseIds != null && softLoseIds.Count > 0)
+				{
+					dordaTo.paymentsManager.ShowSoftLoseVirtualStore();
+					return;
+				}
 			}
 			List<object> parameters = new List<object>();
 			parameters.Add(Singleton<BlackBoard>.IsInstanceValid ? Singleton<BlackBoard>.Instance.Level : null);

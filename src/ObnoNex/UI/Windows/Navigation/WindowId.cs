@@ -64,4 +64,7 @@ public enum WindowId
     SoftLosePopupConsumable = 66,
     VideoRewardPopup = 67,
     WinPopup = 68,
+    BuyBoosterPopup = 69,
+    BuySoftCoinPopup = 70,
+    SoftLosePopup = 71,
 }

@@ -16,7 +16,8 @@ using UnityEngine;
 /// A window is the one placed in a loaded scene (a GameObject named after its WindowId carrying a
 /// window logic or view), else the instance already made, else a copy, under the manager's canvas,
 /// of the prefab at its WindowManagerDatabase entry's path (default: settings.windowsPath/Id).
-/// Animations last the time of their GUIAnimation (or the settings' default) in game time.
+/// Animations last the time of their GUIAnimation (or the settings' default) in real time, so a
+/// popup that stops the game's time as it opens (a store) still opens and closes.
 /// </summary>
 public class WindowManager : Singleton<WindowManager>
 {
@@ -530,7 +531,7 @@ public class WindowManager : Singleton<WindowManager>
         float wait = Mathf.Max(exitTime, entryTime);
         if (wait > 0f)
         {
-            yield return new WaitForSeconds(wait);
+            yield return new WaitForSecondsRealtime(wait);
         }
 
         if (current != null)
@@ -568,7 +569,7 @@ public class WindowManager : Singleton<WindowManager>
         GUIAnimation animation = StartAnimation(popup, GUIAnimationContext.Entry, out time);
         if (time > 0f)
         {
-            yield return new WaitForSeconds(time);
+            yield return new WaitForSecondsRealtime(time);
         }
         EndAnimation(popup, animation);
         popup.RaiseShow();
@@ -586,7 +587,7 @@ public class WindowManager : Singleton<WindowManager>
         GUIAnimation animation = StartAnimation(popup, GUIAnimationContext.Exit, out time);
         if (time > 0f)
         {
-            yield return new WaitForSeconds(time);
+            yield return new WaitForSecondsRealtime(time);
         }
         EndAnimation(popup, animation);
 
