@@ -20,7 +20,7 @@ namespace StandInPlayer
         private static readonly string[] TILES =
         {
             "SWTile_Normal", "SWTile_RowDestroyer", "SWTile_ColumnDestroyer", "SWTile_Bomb", "SWTile_ColorBomb",
-            "SWTile_CrystalBomb", "SWTile_TimeBomb", "SWTile_Blocker", "SWTile_Drop",
+            "SWTile_CrystalBomb", "SWTile_TimeBomb", "SWTile_Blocker", "SWTile_Drop", "SWTile_Mission",
         };
 
         /// <summary>The HUD's power-up buttons (GameUiController.powerUps), prefabs of the scene's assets.</summary>

@@ -18,9 +18,15 @@ namespace Game.Tests
 
         protected Board Board { get { return Manager.ActiveBoard; } }
 
-        protected DordaTo EnterLevel(int levelNumber, string chapter = "Jakku")
+        /// <summary>With a map scene given, the level is entered from that map (which refreshes its missions first).</summary>
+        protected DordaTo EnterLevel(int levelNumber, string chapter = "Jakku", string map = null)
         {
             DordaTo dordaTo = Boot();
+            if (map != null)
+            {
+                UnityEngine.SceneManagement.SceneManager.LoadScene(map);
+                EngineHost.RunSeconds(3f);
+            }
             // The map brought the window manager up before its level button was tapped.
             if (!Singleton<WindowManager>.Instance.Initialized) Singleton<WindowManager>.Instance.Init(WindowId.Empty);
             BlackBoard blackBoard = Singleton<BlackBoard>.Instance;
@@ -75,7 +81,7 @@ namespace Game.Tests
             return tile != null && tile.tileType == TileType.Normal && tile.CanBeMatched ? tile.tileColor : -1 - row * 100 - col;
         }
 
-        private static bool Lined(int[,] grid, int row, int col, int colour)
+        protected static bool Lined(int[,] grid, int row, int col, int colour)
         {
             int c0 = grid[row, col];
             if (c0 < 0 || (colour > 0 && c0 != colour)) return false;

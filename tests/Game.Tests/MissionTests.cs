@@ -1,5 +1,8 @@
 using Core.Json.Missions;
+using Core.Json.MissionsV2.CustomMissions;
+using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
 using ObnoNex.Missions;
 using ObnoNex.UI.PopUps;
 using StandInPlayer;
@@ -10,7 +13,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Job 11: missions, their progress and their rewards (the shipped Jakku missions).</summary>
-    public class MissionTests : GameTest
+    public class MissionTests : LevelTest
     {
         private const string CORE = DordaTo.CORE_MEMORY_KEY;
 
@@ -91,6 +94,86 @@ namespace Game.Tests
             // Rey's second level spans 100 to 250 XP: her second mission's 150 XP fill it.
             missions.SetMissionAsCollected("Rey_progress_1");
             Assert.True(rey2.GetLevelUp());
+        }
+
+        [Fact]
+        public void ACollectTilesMissionCountsTheMissionTilesOfAWonLevelAndPaysWhenComplete()
+        {
+            // Unkar's collect mission (2 mission tiles in level 6) is active from the start; the map sends the player in.
+            DordaTo dordaTo = EnterLevel(6, map: DordaTo.JAKKU_MAP);
+            MissionsManager missions = dordaTo.missionsManager;
+            MissionCollectTiles collect = (MissionCollectTiles)missions.GetMission("Unkar_collect_1");
+            Assert.Equal(MissionState.ACTIVE, collect.GetState());
+
+            // Level 6 makes no mission tiles: the mission keeps some on the board; swaps line them up.
+            while (missions.GetCurrentCollectedTilesNotSaved() < 2 && Manager.LoseCondition.RemainingMoves > 3)
+            {
+                var swap = (MissionSwap() ?? FindSwap(true, 0, Near) ?? FindSwap()).Value;
+                Swipe(swap.row, swap.col, swap.dir, 0.5f);
+                EngineHost.RunUntil(() => Manager.logic.CanPlayerMove() || !Manager.logic.IsPlaying, 30f);
+            }
+            Assert.Equal(2, missions.GetCurrentCollectedTilesNotSaved());
+            Assert.Equal(0, collect.GetTileTypesCollected()[0].count);
+
+            // Counted when the level is won: the mission is complete.
+            PlayOut(5);
+            Assert.True(EngineHost.RunUntil(() => Singleton<BlackBoard>.Instance.isWin, 60f));
+            Assert.Equal(2, collect.GetTileTypesCollected()[0].count);
+            Assert.True(collect.GetIsCompleted());
+
+            // Back on the map its reward is collected: its XP levels Unkar up and his level pays 5 gems.
+            SceneManager.LoadScene(DordaTo.JAKKU_MAP);
+            EngineHost.RunSeconds(3f);
+            int gems = dordaTo.currencyController.HardCoins;
+            missions.ShowMissionsPopup();
+            EngineHost.RunSeconds(1f);
+            missions.ExecuteRewardsSequenceForMissionId(collect.id);
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null, 10f));
+            EngineHost.RunSeconds(1f);
+            string finished = null;
+            MissionsManager.OnFinishCollectRewardProcess += character => finished = character;
+            Object.FindObjectOfType<RewardsPopupWindowLogic>().Tap();
+            Assert.True(EngineHost.RunUntil(() => finished != null, 10f));
+            Assert.Equal(gems + 5, dordaTo.currencyController.HardCoins);
+            Assert.Equal(MissionState.FINISHED, collect.GetState());
+            Assert.Equal(2, collect.Character.GetLevel());
+        }
+
+        /// <summary>Whether a cell is at most three steps from a mission tile.</summary>
+        private bool Near(int row, int col)
+        {
+            foreach (AbstractTile tile in Board.boardData.GetAllTilesInBoard())
+                if (tile != null && tile.tileType == TileType.MissionTile && tile.BoardPiece != null
+                    && System.Math.Abs(tile.BoardPiece.BoardPosition.row - row) + System.Math.Abs(tile.BoardPiece.BoardPosition.col - col) <= 3) return true;
+            return false;
+        }
+
+        /// <summary>A swap of neighbours (right or down) that lines a mission tile up with two tiles of its colour, or null.</summary>
+        private (int row, int col, string dir)? MissionSwap()
+        {
+            BoardData data = Board.boardData;
+            int[,] grid = new int[data.numRows, data.numColumns];
+            bool[,] mission = new bool[data.numRows, data.numColumns];
+            for (int r = 0; r < data.numRows; r++)
+                for (int c = 0; c < data.numColumns; c++)
+                {
+                    AbstractTile tile = Tile(r, c);
+                    mission[r, c] = tile != null && tile.tileType == TileType.MissionTile;
+                    grid[r, c] = tile != null && (mission[r, c] || tile.tileType == TileType.Normal) ? tile.tileColor : -1 - r * 100 - c;
+                }
+            for (int r = 0; r < data.numRows; r++)
+                for (int c = 0; c < data.numColumns; c++)
+                    foreach ((int r2, int c2, string dir) in new[] { (r, c + 1, "right"), (r + 1, c, "down") })
+                    {
+                        if (!data.IsValidPos(r2, c2) || grid[r, c] < 0 || grid[r2, c2] < 0) continue;
+                        (grid[r, c], grid[r2, c2], mission[r, c], mission[r2, c2]) = (grid[r2, c2], grid[r, c], mission[r2, c2], mission[r, c]);
+                        bool lined = false;
+                        for (int i = 0; i < data.numRows && !lined; i++)
+                            for (int j = 0; j < data.numColumns && !lined; j++) lined = mission[i, j] && Lined(grid, i, j, 0);
+                        (grid[r, c], grid[r2, c2], mission[r, c], mission[r2, c2]) = (grid[r2, c2], grid[r, c], mission[r2, c2], mission[r, c]);
+                        if (lined) return (r, c, dir);
+                    }
+            return null;
         }
     }
 }
