@@ -55,6 +55,8 @@ namespace StandInPlayer
             managerObject.Add<ScreenRaycaster>().Cameras = new[] { gameCamera };
             // The helper-aim searches listen to the board's setup from the start.
             managerObject.Add<AISearchController>();
+            // The board's sounds: switches, bounces, blockers and combinations.
+            managerObject.Add<SwGameplayAudioEventsBroadcaster>();
 
             Make.Obj<SWLevelLoader>("LevelLoader");
 

@@ -18,10 +18,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALevelPlaysItsMusicThePauseSwitchesTheMixerAndLeavingStopsTheMusic()
+        public void ALevelPlaysItsMusicAndTileSoundsThePauseSwitchesTheMixerAndLeavingStopsTheMusic()
         {
             EnterLevel(1);
             Assert.True(Posted("Jakku_Board_Music_1", EventAction.PlaySound));
+            var swap = FindSwap().Value;
+            Swipe(swap.row, swap.col, swap.dir);
+            Assert.True(Posted("Board_Switch_Forward", EventAction.PlaySound));
+            Assert.True(Posted("Board_TileBounced", EventAction.PlaySound));
             AudioMixerManager mixer = Singleton<MasterSoundManager>.Instance.audioMixerManager;
             Assert.NotEqual(mixer.pauseSnapshotName, mixer.audioMixer.CurrentSnapshot?.name);
 
