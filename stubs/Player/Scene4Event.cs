@@ -38,21 +38,8 @@ namespace StandInPlayer
         {
             GameObject root = Make.Obj("EventMap");
 
-            CameraPath path = Make.Obj<CameraPath>("CameraPath", root);
-            for (int i = 0; i < Mathf.Max(2, nodes); i++)
-            {
-                path.controlPoints.Add(new Vector3(0f, 10f, i * NODE_SPACING - 20f));
-            }
-            GameObject cameraObject = Make.Obj("MapCamera", root, typeof(Camera));
-            cameraObject.transform.localPosition = path.controlPoints[0];
-            cameraObject.transform.localRotation = Quaternion.Euler(30f, 0f, 0f);
-            Camera camera = cameraObject.GetComponent<Camera>();
-            cameraObject.Add<MapCameraController>().thisCamera = camera;
-            CameraPathAnimator animator = path.gameObject.Add<CameraPathAnimator>();
-            animator.cameraPath = path;
-            animator.animationObject = cameraObject.transform;
-            MovePathCameraBehaviour move = cameraObject.Add<MovePathCameraBehaviour>();
-            move.pathAnimator = animator;
+            MovePathCameraBehaviour move = SceneMap.MapCamera(root, Mathf.Max(2, nodes));
+            Camera camera = move.GetComponent<Camera>();
 
             // The level buttons take their level number from their names and their event from the path drawer's name.
             GameObject drawerObject = Make.Obj(chapter, root);

@@ -29,21 +29,8 @@ namespace StandInPlayer
             GameObject root = Make.Obj("Map");
 
             // The camera travels along the path through the nodes.
-            CameraPath path = Make.Obj<CameraPath>("CameraPath", root);
-            for (int i = 0; i < nodes; i++)
-            {
-                path.controlPoints.Add(new Vector3(0f, 10f, i * NODE_SPACING - 20f));
-            }
-            GameObject cameraObject = Make.Obj("MapCamera", root, typeof(Camera));
-            cameraObject.transform.localPosition = path.controlPoints[0];
-            cameraObject.transform.localRotation = Quaternion.Euler(30f, 0f, 0f);
-            Camera camera = cameraObject.GetComponent<Camera>();
-            cameraObject.Add<MapCameraController>().thisCamera = camera;
-            CameraPathAnimator animator = path.gameObject.Add<CameraPathAnimator>();
-            animator.cameraPath = path;
-            animator.animationObject = cameraObject.transform;
-            MovePathCameraBehaviour move = cameraObject.Add<MovePathCameraBehaviour>();
-            move.pathAnimator = animator;
+            MovePathCameraBehaviour move = MapCamera(root, nodes);
+            Camera camera = move.GetComponent<Camera>();
 
             // The path and its nodes: the level buttons take their level number from their names and their chapter
             // from the path drawer's name.
@@ -74,6 +61,26 @@ namespace StandInPlayer
             map.pathDrawer = drawer;
             map.customActionEnterMapListener = controllerObject.Add<CustomActionEnterMapListener>();
             map.portraitAtlas = controllerObject.Add<PortraitAtlasLoader>();
+        }
+
+        /// <summary>The map camera on a camera path with a control point per node, moved by the returned behaviour.</summary>
+        internal static MovePathCameraBehaviour MapCamera(GameObject root, int points)
+        {
+            CameraPath path = Make.Obj<CameraPath>("CameraPath", root);
+            for (int i = 0; i < points; i++)
+            {
+                path.controlPoints.Add(new Vector3(0f, 10f, i * NODE_SPACING - 20f));
+            }
+            GameObject cameraObject = Make.Obj("MapCamera", root, typeof(Camera));
+            cameraObject.transform.localPosition = path.controlPoints[0];
+            cameraObject.transform.localRotation = Quaternion.Euler(30f, 0f, 0f);
+            cameraObject.Add<MapCameraController>().thisCamera = cameraObject.GetComponent<Camera>();
+            CameraPathAnimator animator = path.gameObject.Add<CameraPathAnimator>();
+            animator.cameraPath = path;
+            animator.animationObject = cameraObject.transform;
+            MovePathCameraBehaviour move = cameraObject.Add<MovePathCameraBehaviour>();
+            move.pathAnimator = animator;
+            return move;
         }
     }
 }
