@@ -23,4 +23,19 @@ public abstract class AbstractBoardController : MonoBehaviour
 	public virtual void InitComponent()
 	{
 	}
+
+	/// <summary>
+	/// The tile type of the tile prefab of that name in Resources; fallback when no name is given or
+	/// no such tile prefab exists.
+	/// </summary>
+	protected static int TileTypeOfPrefab(string tilePrefabName, int fallback)
+	{
+		if (string.IsNullOrEmpty(tilePrefabName))
+		{
+			return fallback;
+		}
+		GameObject prefab = Resources.Load<GameObject>(tilePrefabName);
+		AbstractTile tile = prefab != null ? prefab.GetComponent<AbstractTile>() : null;
+		return tile != null ? tile.tileType : fallback;
+	}
 }

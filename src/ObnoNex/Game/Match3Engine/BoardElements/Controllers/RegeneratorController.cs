@@ -74,16 +74,7 @@ public class RegeneratorController : AbstractBoardController
 	/// </summary>
 	private static void ResolveTileType(RegenerationGroup group)
 	{
-		if (string.IsNullOrEmpty(group.tilePrefabName))
-		{
-			return;
-		}
-		GameObject prefab = Resources.Load<GameObject>(group.tilePrefabName);
-		AbstractTile tile = prefab != null ? prefab.GetComponent<AbstractTile>() : null;
-		if (tile != null)
-		{
-			group.tileType = tile.tileType;
-		}
+		group.tileType = TileTypeOfPrefab(group.tilePrefabName, group.tileType);
 	}
 
 	private void HandleOnNewMove(AbstractTile first, AbstractTile second)

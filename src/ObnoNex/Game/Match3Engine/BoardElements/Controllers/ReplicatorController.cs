@@ -78,16 +78,7 @@ public class ReplicatorController : AbstractBoardController
 
 	private static void ResolveTileType(ReplicationGroup group)
 	{
-		if (string.IsNullOrEmpty(group.tilePrefabName))
-		{
-			return;
-		}
-		GameObject prefab = Resources.Load<GameObject>(group.tilePrefabName);
-		AbstractTile tile = prefab != null ? prefab.GetComponent<AbstractTile>() : null;
-		if (tile != null)
-		{
-			group.tileType = tile.tileType;
-		}
+		group.tileType = TileTypeOfPrefab(group.tilePrefabName, group.tileType);
 	}
 
 	private bool IsOwnBoardActive()
