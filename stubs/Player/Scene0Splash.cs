@@ -32,6 +32,9 @@ namespace StandInPlayer
         /// <summary>The level set the BlackBoard's inspector picks (the levels data names its active set alike).</summary>
         public const string LEVELS_SET = "Default";
 
+        /// <summary>The address the internet checkers ping, set in their inspectors: this machine.</summary>
+        private const string PING_ADDRESS = "127.0.0.1";
+
         [Scene(DordaTo.SPLASH_SCENE)]
         private static void Build(Scene scene)
         {
@@ -63,7 +66,7 @@ namespace StandInPlayer
             Make.Obj("Resources", root);
 
             dordaTo.cloudManager = Controller<CloudManager>(root, "CloudManager");
-            dordaTo.cloudManager.gameObject.Add<InternetChecker>();
+            dordaTo.cloudManager.gameObject.Add<InternetChecker>().ipAddress = PING_ADDRESS;
             dordaTo.memoryCard = Controller<SWMemoryCard>(root, "MemoryCard");
             dordaTo.rewardController = Controller<RewardController>(root, "RewardController");
             dordaTo.healthController = Controller<HealthController>(root, "HealthController");
@@ -110,7 +113,7 @@ namespace StandInPlayer
             popUps.virtualStoreWindows.Add(new VirtualStoreWindowConfig { popUpId = "SoftLose", startsWithPopUpId = true, windowId = WindowId.SoftLosePopup });
             popUps.buySoftCoinWindowId = WindowId.BuySoftCoinPopup;
             payments.gameObject.Add<VirtualPaymentsManager>();
-            payments.gameObject.Add<InternetChecker>();
+            payments.gameObject.Add<InternetChecker>().ipAddress = PING_ADDRESS;
             payments.deviceAppStoreManagerPrefab = Resources.Load<IAppStoreManager>(ASSETS + "DeviceAppStoreManager");
             payments.simulatedAppStoreManagerPrefab = Resources.Load<IAppStoreManager>(ASSETS + "SimulatedAppStoreManager");
             dordaTo.paymentsManager = payments;

@@ -45,8 +45,10 @@ namespace Game.Tests
             if (!Singleton<WindowManager>.Instance.Initialized) Singleton<WindowManager>.Instance.Init(WindowId.Empty);
             DateTime now = UnbiasedTime.Instance.Now();
             AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
-            // Its levels' boards came down with an earlier connection; its art bundles can't be had here.
+            // Its levels' boards came down with an earlier connection, in this variation of the event; its art bundles
+            // can't be had here.
             PlayerPrefs.SetInt(EVENT + "_levelsJson", 1);
+            PlayerPrefs.SetInt(EVENT + "_Event_Variation", 0);
             Directory.CreateDirectory(DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT);
             File.Copy(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku/Jakku_01.json", DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT + "/Outpost_01.json");
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;

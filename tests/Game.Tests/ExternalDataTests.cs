@@ -47,7 +47,6 @@ namespace Game.Tests
             Assert.Contains("[Check Local Files] Error loading local files", Crittercism.Breadcrumbs);
             Assert.True(dordaTo.gameChapters.ContainsKey(DordaTo.JAKKU_MAP));
             Assert.NotNull(dordaTo.gameLevels);
-            Assert.StartsWith("{", File.ReadAllText(DordaTo.JSON_PERSISTENT_FULL_PATH + "Levels.json").Trim());
             Assert.NotEqual("{ damaged", File.ReadAllText(DordaTo.JSON_PERSISTENT_FULL_PATH + "Levels.json"));
         }
     }

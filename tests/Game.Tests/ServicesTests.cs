@@ -49,7 +49,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NoNetworkNoAdFillAndLevelBreadcrumbs()
+        public void TheInternetCheckPingsThisMachineNoAdFillAndLevelBreadcrumbs()
         {
             DordaTo dordaTo = Boot();
             bool? internet = null;
@@ -57,7 +57,7 @@ namespace Game.Tests
             checker.OnInternetCheckerDone += available => internet = available;
             checker.StartChecking();
             EngineHost.RunSeconds(3f);
-            Assert.False(internet);
+            Assert.True(internet);
 
             // No video fills: the video popup shows nothing and no reward is given.
             bool rewarded = false;

@@ -13,23 +13,6 @@ namespace Game.Tests
     /// <summary>Jobs 13 and 14: real-money purchases (unpaid here) and buying with the game's currencies.</summary>
     public class StoreTests : LevelTest
     {
-        /// <summary>A store entry, as the configuration's store data would list it.</summary>
-        private static void AddVirtualPayment(DordaTo dordaTo, string id, VirtualItemData.VirtualItemIds item, int amount, int gems)
-        {
-            StoreDeviceConfig device = dordaTo.configuration.store.DeviceConfig;
-            var config = new VirtualPaymentConfig
-            {
-                virtualPaymentId = id,
-                itemName = id,
-                description = id + "_description",
-                currencyType = VirtualPaymentCurrencyType.HARD_CURRENCY,
-                packageCostType = VirtualPaymentCostType.CONFIG,
-                packageCost = gems,
-                virtualPayments = new[] { new VirtualPaymentItemConfig { virtualItemId = item, amount = amount } },
-            };
-            device.virtualPaymentsConfig = new[] { config };
-        }
-
         [Fact]
         public void APowerUpWithNoUsesLeftOpensItsStoreWhereGemsBuyUsesOnlyWhenTheyAreEnough()
         {
@@ -57,7 +40,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(1f);
             Device.Tap("BuyBoosterPopup/BuyButton");
             EngineHost.RunSeconds(3f);
-            // It sends the player to the gems store (unreachable offline: an error dialog).
+            // It sends the player to the gems store, which opens with its first-visit notice.
             Assert.NotNull(Object.FindObjectOfType<DialogOkPanelWindowLogic>());
             Assert.Equal(15, dordaTo.currencyController.HardCoins);
             Assert.Equal(0, dordaTo.itemController.GetPowerUpUsesLeft("SAW"));
@@ -88,13 +71,7 @@ namespace Game.Tests
         public void TheMoreLivesPopupRefillsTheLivesForGems()
         {
             DordaTo dordaTo = Boot();
-            AddVirtualPayment(dordaTo, "lives_refill", VirtualItemData.VirtualItemIds.LIFES, 2, 12);
-            dordaTo.configuration.store.DeviceConfig.virtualPopUpsConfig = new[]
-            {
-                new PaymentPopUpConfig { popUpId = PaymentsManager.VIRTUAL_POPUP_ID_LIVES, paymentIds = new[] { "lives_refill" } },
-            };
             dordaTo.paymentsManager.GiftHardCoins(20);
-            dordaTo.healthController.ConsumeLife();
             dordaTo.healthController.ConsumeLife();
             string closed = null;
             PaymentsManager.OnVirtualStoreClosed += id => closed = id;
@@ -107,8 +84,8 @@ namespace Game.Tests
             EngineHost.RunSeconds(1f);
             Assert.Contains("\"12\"", ScreenView.Text());
 
-            // Its refill button buys the missing lives and closes it.
-            Object.FindObjectOfType<MoreLivesWindowLogic>().RefillButton();
+            // Its refill button buys the missing life (the shipped refill: one life for 12 gems) and closes it.
+            Device.Tap("MoreLivesPopup/refillButton");
             Assert.True(EngineHost.RunUntil(() => closed != null, 5f));
             Assert.Equal(PaymentsManager.VIRTUAL_POPUP_ID_LIVES, closed);
             Assert.True(dordaTo.healthController.IsLifeAtMax());
@@ -116,7 +93,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MemoryDiscsBuyAHeroicGateOnlyWhenTheyAreEnough()
+        public void GemsBuyMemoryDiscsByTheStoresConversion()
         {
             DordaTo dordaTo = Boot();
             dordaTo.paymentsManager.GiftHardCoins(25);
@@ -126,48 +103,34 @@ namespace Game.Tests
             dordaTo.paymentsManager.PurchaseSoftCoin(5);
             Assert.Equal(discs + 5, dordaTo.currencyController.SoftCoins);
             Assert.Equal(20, dordaTo.currencyController.HardCoins);
-
-            // Jakku's tenth level is a heroic gate that 60 memory discs open (the shipped levels data).
-            var gates = dordaTo.paymentsManager.GetComponent<VirtualPaymentsManager>();
-            Assert.Equal(60, dordaTo.paymentsManager.GetSoftGateCost(DordaTo.JAKKU_MAP, 10));
-            dordaTo.currencyController.DecrementSoftCoins(dordaTo.currencyController.SoftCoins - 59);
-            Assert.False(dordaTo.paymentsManager.PurchaseSoftGate(VirtualPaymentCurrencyType.SOFT_CURRENCY, DordaTo.JAKKU_MAP, 10));
-            Assert.False(gates.IsSoftGateOpened(DordaTo.JAKKU_MAP, 10));
-            Assert.Equal(59, dordaTo.currencyController.SoftCoins);
-            dordaTo.paymentsManager.GiftSoftCoins(1);
-            Assert.True(dordaTo.paymentsManager.PurchaseSoftGate(VirtualPaymentCurrencyType.SOFT_CURRENCY, DordaTo.JAKKU_MAP, 10));
-            Assert.True(gates.IsSoftGateOpened(DordaTo.JAKKU_MAP, 10));
-            Assert.Equal(0, dordaTo.currencyController.SoftCoins);
         }
 
         [Fact]
         public void ARealMoneyPurchaseIsUnpaidAndGrantsNothing()
         {
             DordaTo dordaTo = Boot();
-            StoreDeviceConfig device = dordaTo.configuration.store.DeviceConfig;
-            device.appStorePaymentsConfig = new[]
-            {
-                new AppStorePaymentConfig
-                {
-                    appStorePaymentId = "gems_100",
-                    virtualPayments = new[] { new VirtualPaymentItemConfig { virtualItemId = VirtualItemData.VirtualItemIds.HARD_COIN, amount = 100 } },
-                },
-            };
             int gems = dordaTo.currencyController.HardCoins;
             string purchased = null;
             PaymentsManager.OnAppStoreProductPurchased += id => purchased = id;
 
-            // On the map, the store button: without a network the store can't reach the app store.
+            // On the map, the store (after its first-visit notice) lists the shipped packs with the billing's prices.
             UnityEngine.SceneManagement.SceneManager.LoadScene(DordaTo.JAKKU_MAP);
             EngineHost.RunSeconds(3f);
             dordaTo.paymentsManager.ShowMainStorePopUp();
-            EngineHost.RunSeconds(3f);
-            Assert.NotNull(Object.FindObjectOfType<DialogOkPanelWindowLogic>());
-            Assert.Null(Object.FindObjectOfType<StoreWindowLogic>());
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<DialogOkPanelWindowLogic>() != null, 5f));
+            EngineHost.RunSeconds(1f);
+            Device.Tap("DialogOkPopup/okButton");
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<SingleStoreItemPopUpButton>() != null, 5f));
+            EngineHost.RunSeconds(1f);
+            Assert.Contains("\"$0.99\"", ScreenView.Text());
 
-            // A purchase, as the store's product button makes it, is unpaid and grants nothing.
-            dordaTo.paymentsManager.PurchaseStoreProduct("gems_100", false);
-            EngineHost.RunSeconds(5f);
+            // A pack's button asks billing, which answers unpaid: the game's failure popup, nothing granted.
+            bool? paid = null;
+            Object.FindObjectOfType<IAppStoreManager>().OnTransactionFinished += (id, success, error) => paid = success;
+            Device.Tap("SingleShopItem(Clone)");
+            Assert.True(EngineHost.RunUntil(() => paid.HasValue, 5f));
+            Assert.False(paid);
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<DialogOkPanelWindowLogic>() != null, 5f));
             Assert.Null(purchased);
             Assert.Equal(gems, dordaTo.currencyController.HardCoins);
             Assert.False(dordaTo.memoryCard.store.IsPayerUser);

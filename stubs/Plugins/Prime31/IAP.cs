@@ -1,16 +1,18 @@
-// Stand-in for Prime31's cross-platform IAP combo API: no store is reached. A product query answers with the products
-// asked for, carrying only what IAP.knownProducts holds for them (empty by default: no title, description or price is
-// made up); every purchase answers unpaid (cancelled) unless a test sets TestPurchaseSucceeds. The licence key is kept
+// Stand-in for Prime31's cross-platform IAP combo API: no store is reached. A product query answers, as the store would,
+// with those of the asked ids that the store's catalogue holds (catalogue.json beside this file: title, description,
+// price); every purchase answers unpaid (cancelled) unless a test sets TestPurchaseSucceeds. The licence key is kept
 // as given and never accepted as valid.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 
 namespace Prime31
 {
     public static class IAP
     {
-        /// <summary>Details a test or the player may register for a product id; a product not here is answered with its id only.</summary>
-        public static readonly Dictionary<string, IAPProduct> knownProducts = new Dictionary<string, IAPProduct>();
+        /// <summary>The store's catalogue by product id, read from catalogue.json (built into this assembly).</summary>
+        private static readonly Dictionary<string, IAPProduct> catalogue = LoadCatalogue();
 
         /// <summary>Set only by a test: makes purchases answer paid. Cleared when the engine host resets the world.</summary>
         public static bool TestPurchaseSucceeds;
@@ -35,6 +37,10 @@ namespace Prime31
                 foreach (string sku in skus)
                 {
                     IAPProduct product = Describe(sku);
+                    if (product == null)
+                    {
+                        continue;
+                    }
                     products.Add(product);
                     skuInfos.Add(new GoogleSkuInfo { productId = product.productId, title = product.title, description = product.description, price = product.price, priceCurrencyCode = product.currencyCode });
                 }
@@ -61,7 +67,7 @@ namespace Prime31
         private static IAPProduct Describe(string sku)
         {
             IAPProduct known;
-            if (sku != null && knownProducts.TryGetValue(sku, out known) && known != null)
+            if (sku != null && catalogue.TryGetValue(sku, out known) && known != null)
             {
                 return new IAPProduct
                 {
@@ -74,7 +80,16 @@ namespace Prime31
                     countryCode = known.countryCode ?? string.Empty,
                 };
             }
-            return new IAPProduct { productId = sku };
+            return null;
+        }
+
+        private static Dictionary<string, IAPProduct> LoadCatalogue()
+        {
+            using (Stream stream = typeof(IAP).Assembly.GetManifestResourceStream("Prime31.catalogue.json"))
+            using (StreamReader reader = new StreamReader(stream))
+            {
+                return JsonConvert.DeserializeObject<Dictionary<string, IAPProduct>>(reader.ReadToEnd());
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Application: paths, platform facts of a phone without network, URLs and Quit recorded for the host.
+// Stand-in for UnityEngine.Application: paths, platform facts of a phone on a Wi-Fi network (the game's servers still
+// can't be had: see Networking/), URLs and Quit recorded for the host.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,7 +61,7 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static int targetFrameRate = -1;
         public static bool runInBackground;
-        public static NetworkReachability internetReachability = NetworkReachability.NotReachable;
+        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void OpenURL(string url) { OpenedURLs.Add(url); }
 
@@ -79,7 +80,7 @@ namespace UnityEngine
         internal static void ResetState()
         {
             OpenedURLs.Clear();
-            internetReachability = NetworkReachability.NotReachable;
+            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Screen.Reset();
         }
     }

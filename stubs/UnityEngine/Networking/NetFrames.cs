@@ -43,13 +43,13 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Fetches a URL the only way possible here: local files are read, anything else fails with a "no network" error.</summary>
+        /// <summary>Fetches a URL the only way possible here: local files are read, anything else fails: the game's servers can't be had.</summary>
         internal static byte[] Fetch(string url, out string error)
         {
             string path = LocalPath(url);
             if (path == null)
             {
-                error = "Cannot connect to destination host (no network): " + url;
+                error = "Cannot connect to destination host: " + url;
                 return null;
             }
             try

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Networking.UnityWebRequest & co: no network here; file:// URLs are read, other requests end after one frame with a connection error.
+// Stand-in for UnityEngine.Networking.UnityWebRequest & co: the game's servers can't be had; file:// URLs are read, other requests end after one frame with a connection error.
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.WWW, WWWForm and Ping: no network here; local file:// URLs are read, every other download fails after one frame with an error.
+// Stand-in for UnityEngine.WWW, WWWForm and Ping: the game's servers can't be had; local file:// URLs are read, every other
+// download fails after one frame with an error; a ping answers from an address of this machine only.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -185,15 +186,50 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No network here: a ping never comes back (isDone stays false, time is -1).</summary>
+    /// <summary>
+    /// A ping to an address of this machine (loopback or one of its interfaces) comes back on the next frame; one to any
+    /// other address never does (isDone stays false, time -1). No packet is sent.
+    /// </summary>
     public sealed class Ping
     {
-        public Ping(string address) { ip = address; }
+        private readonly int m_Frame;
+        private readonly bool m_Local;
+
+        public Ping(string address)
+        {
+            ip = address;
+            m_Frame = Time.frameCount;
+            m_Local = IsThisMachine(address);
+        }
 
         public string ip { get; }
-        public bool isDone => false;
-        public int time => -1;
+        public bool isDone => m_Local && Time.frameCount > m_Frame;
+        public int time => isDone ? 0 : -1;
 
         public void DestroyPing() { }
+
+        private static bool IsThisMachine(string address)
+        {
+            System.Net.IPAddress parsed;
+            if (!System.Net.IPAddress.TryParse(address, out parsed))
+            {
+                return false;
+            }
+            if (System.Net.IPAddress.IsLoopback(parsed))
+            {
+                return true;
+            }
+            foreach (var nic in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+            {
+                foreach (var unicast in nic.GetIPProperties().UnicastAddresses)
+                {
+                    if (unicast.Address.Equals(parsed))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
     }
 }
