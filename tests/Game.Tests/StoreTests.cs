@@ -85,7 +85,7 @@ namespace Game.Tests
             Assert.Contains("\"12\"", ScreenView.Text());
 
             // Its refill button buys the missing life (the shipped refill: one life for 12 gems) and closes it.
-            Device.Tap("MoreLivesPopup/refillButton");
+            Device.Tap("notFullPanel/refillButton");
             Assert.True(EngineHost.RunUntil(() => closed != null, 5f));
             Assert.Equal(PaymentsManager.VIRTUAL_POPUP_ID_LIVES, closed);
             Assert.True(dordaTo.healthController.IsLifeAtMax());
