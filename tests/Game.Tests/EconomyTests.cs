@@ -64,11 +64,10 @@ namespace Game.Tests
             Assert.InRange(health.GetSecondsToNextLife(), regen - 2, regen);
             Assert.InRange(health.GetSecondsToRefillLives(), max * regen - 2, max * regen);
 
-            // One refill time later one life is back, counted by the controller's frame.
+            // One refill time of the game's clock later one life is back, counted by the controller's frame.
             bool reachedZero = false;
             HealthController.OnTimerReachedZero += () => reachedZero = true;
-            UnbiasedTime.Instance.timeOffset += TimeSpan.FromSeconds(regen + 1);
-            EngineHost.RunFrames(2);
+            EngineHost.RunSeconds(regen + 1);
             Assert.True(reachedZero);
             Assert.Equal(1, dordaTo.memoryCard.health.Lives);
             Assert.True(health.HasLives());
