@@ -67,7 +67,24 @@ namespace StandInPlayer
                 sb.Append(board);
                 if (!board.EndsWith("\n")) sb.Append('\n');
             }
+            Sounds(sb);
             return sb.ToString().TrimEnd('\n');
+        }
+
+        /// <summary>What the speakers play: each playing clip with the mixer group it goes to, muted when that group or
+        /// one above it is down to -80 dB.</summary>
+        private static void Sounds(StringBuilder sb)
+        {
+            List<string> sounds = new List<string>();
+            foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+            {
+                if (!source.isPlaying || source.clip == null) continue;
+                UnityEngine.Audio.AudioMixerGroup group = source.outputAudioMixerGroup;
+                sounds.Add(string.Format("sound \"{0}\" on {1}{2}", source.clip.name, group != null ? group.name : "no channel",
+                    group != null && group.Level <= -80f ? " (muted)" : string.Empty));
+            }
+            sounds.Sort(StringComparer.Ordinal);
+            foreach (string sound in sounds) sb.Append(sound).Append('\n');
         }
 
         /// <summary>The open windows' objects, top popup first, then the screen.</summary>

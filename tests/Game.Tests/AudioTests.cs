@@ -22,11 +22,14 @@ namespace Game.Tests
         {
             EnterLevel(1);
             Assert.True(Posted("Jakku_Board_Music_1", EventAction.PlaySound));
+            // The configuration's audio assets are loaded: the music plays through a source into the music channel.
+            AudioMixerManager mixer = Singleton<MasterSoundManager>.Instance.audioMixerManager;
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "Jakku_Board_Music_1"
+                && s.outputAudioMixerGroup == mixer.musicChannel.audioMixerGroup);
             var swap = FindSwap().Value;
             Swipe(swap.row, swap.col, swap.dir);
             Assert.True(Posted("Board_Switch_Forward", EventAction.PlaySound));
             Assert.True(Posted("Board_TileBounced", EventAction.PlaySound));
-            AudioMixerManager mixer = Singleton<MasterSoundManager>.Instance.audioMixerManager;
             Assert.NotEqual(mixer.pauseSnapshotName, mixer.audioMixer.CurrentSnapshot?.name);
 
             Device.Tap("PauseButton");
@@ -52,12 +55,15 @@ namespace Game.Tests
             Assert.True(sound.IsMusicMute());
             Assert.False(sound.IsSFXMute());
 
-            // The next start of the game reads the mutes back.
+            // The next start of the game reads the mutes back into the mixer.
             Restart.QuitAndStartAgain();
             Boot();
             sound = Singleton<MasterSoundManager>.Instance;
             Assert.True(sound.IsMusicMute());
             Assert.False(sound.IsSFXMute());
+            float volume;
+            Assert.True(sound.audioMixerManager.audioMixer.GetFloat(sound.audioMixerManager.masterMusicChannel.volumeParameter, out volume));
+            Assert.Equal(-80f, volume);
         }
     }
 }

@@ -68,13 +68,17 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 	#region Initialization
 
 	/// <summary>
-	/// Initializes the sound manager and applies the mutes saved by the player.
+	/// Initializes the sound manager (once: a second Init would load its assets again) and applies
+	/// the mutes saved by the player.
 	/// </summary>
 	public void Init()
 	{
 		SetUpComponents();
-		soundManager.Init();
-		initialized = true;
+		if (!initialized)
+		{
+			soundManager.Init();
+			initialized = true;
+		}
 
 		musicMuted = PlayerPrefs.GetInt(MUSIC_ENABLED_KEY, 1) == 0;
 		sfxMuted = PlayerPrefs.GetInt(SFX_ENABLED_KEY, 1) == 0;

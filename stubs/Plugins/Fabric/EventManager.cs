@@ -90,10 +90,9 @@ namespace Fabric
 		}
 
 		/// <summary>
-		/// Plays or stops the components named eventName, those named by its switch and those named
-		/// by a string parameter; SetSwitch
-		/// selects the component named by the parameter, moving playback over if the event plays.
-		/// Returns false when no component answers.
+		/// Plays the components named eventName and those named by a string parameter; stops those,
+		/// and those named by the event's switch; SetSwitch selects the component named by the
+		/// parameter, moving playback over if the event plays. Returns false when no component answers.
 		/// </summary>
 		public bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)
 		{
@@ -119,7 +118,6 @@ namespace Fabric
 					events.ForEach(c => c.Stop());
 					return events.Count > 0;
 				default:
-					events.AddRange(Find(current));
 					events.AddRange(Find(parameter as string));
 					events.ForEach(c => c.Play());
 					return events.Count > 0;

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Audio's mixer, snapshots and groups: exposed values kept in a dictionary, the last snapshot transitioned to recorded.
+// Stand-in for UnityEngine.Audio's mixer, snapshots and groups: exposed values kept in a dictionary, the last snapshot transitioned to
+// recorded, groups in a tree whose levels add up.
 using System.Collections.Generic;
 
 namespace UnityEngine.Audio
@@ -61,10 +62,25 @@ namespace UnityEngine.Audio
         }
     }
 
+    // A group sends its output to its parent group; its volume is the mixer's exposed parameter named in the asset.
     public class AudioMixerGroup : Object
     {
         [SerializeField] private AudioMixer m_AudioMixer;
+        [SerializeField] private AudioMixerGroup m_Parent;
+        [SerializeField] private string m_VolumeParameter;
 
         public AudioMixer audioMixer { get { return m_AudioMixer; } }
+
+        // The level in dB at which what plays into this group is heard: its volume and its parents', for the host to read.
+        public float Level
+        {
+            get
+            {
+                float level = 0f, volume;
+                for (AudioMixerGroup g = this; g != null; g = g.m_Parent)
+                    if (g.m_AudioMixer != null && g.m_AudioMixer.GetFloat(g.m_VolumeParameter, out volume)) level += volume;
+                return level;
+            }
+        }
     }
 }

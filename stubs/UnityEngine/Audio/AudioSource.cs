@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.AudioSource, AudioClip and AudioListener: no sound, but a source knows whether it plays, in simulated time.
+// Stand-in for UnityEngine.AudioSource, AudioClip and AudioListener: no sound, but a source knows whether it plays, in simulated time,
+// and the mixer group it plays into.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -30,6 +31,7 @@ namespace UnityEngine
         [SerializeField] private bool m_Loop;
         [SerializeField] private bool m_PlayOnAwake = true;
         [SerializeField] private float m_Volume = 1f;
+        [SerializeField] private Audio.AudioMixerGroup m_OutputAudioMixerGroup;
         private bool m_Playing;
         private float m_Time;
 
@@ -37,6 +39,7 @@ namespace UnityEngine
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get { return m_OutputAudioMixerGroup; } set { m_OutputAudioMixerGroup = value; } }
 
         // A non-looping clip stops by itself once its length has passed.
         public bool isPlaying { get { return m_Playing; } }

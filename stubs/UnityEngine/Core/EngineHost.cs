@@ -305,7 +305,12 @@ namespace UnityEngine
             foreach (GameObject go in new List<GameObject>(LiveObjects()))
                 if (go.m_Transform.m_Parent == null) Lifecycle.DestroyGameObject(go);
             foreach (Object o in s_Assets.ToArray()) DestroyNow(o);
-            foreach (GameObject go in s_Objects) go.m_Destroyed = true;
+            // Objects made while the world was torn down (an OnDestroy asking for a singleton) go too, components and all.
+            foreach (GameObject go in s_Objects)
+            {
+                go.m_Destroyed = true;
+                foreach (Component c in go.m_Components) c.m_Destroyed = true;
+            }
             s_Objects = new List<GameObject>();
             s_DeadObjects = 0;
             s_Assets = new List<Object>();
