@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
 using UnityEngine;
-using UnityEngine.Audio;
 
 /// <summary>
 /// Front of the game's audio: every sound, music and voice event goes through here to the active
@@ -56,15 +55,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 
 	#endregion
 
-	#region Unity Callbacks
-
-	private void Awake()
-	{
-		SetUpComponents();
-	}
-
-	#endregion
-
 	#region Initialization
 
 	/// <summary>
@@ -73,7 +63,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 	/// </summary>
 	public void Init()
 	{
-		SetUpComponents();
 		if (!initialized)
 		{
 			soundManager.Init();
@@ -98,85 +87,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 			}
 			return soundManager;
 		}
-	}
-
-	/// <summary>
-	/// A manager created without its prefab builds what it needs: a mixer manager with a mixer and
-	/// named snapshots, and a Fabric sound manager with its channel components and a listener.
-	/// </summary>
-	private void SetUpComponents()
-	{
-		if (audioMixerManager == null)
-		{
-			audioMixerManager = GetComponentInChildren<AudioMixerManager>();
-		}
-		if (audioMixerManager == null)
-		{
-			audioMixerManager = gameObject.AddComponent<AudioMixerManager>();
-		}
-		if (audioMixerManager.audioMixer == null)
-		{
-			audioMixerManager.audioMixer = new AudioMixer();
-			audioMixerManager.audioMixer.name = "MasterMixer";
-		}
-		SetDefaultSnapshotNames(audioMixerManager);
-		SetDefaultChannels(audioMixerManager);
-
-		if (soundManager == null)
-		{
-			soundManager = GetComponentInChildren<SoundManagerBase>();
-		}
-		if (soundManager == null)
-		{
-			GameObject holder = new GameObject("SoundManagerFabric");
-			holder.transform.SetParent(transform, false);
-			soundManager = holder.AddComponent<SoundManagerFabric>();
-			new GameObject("AudioListener", typeof(AudioListener)).transform.SetParent(holder.transform, false);
-
-			GameObject audioRoot = new GameObject("Audio", typeof(Fabric.Component));
-			audioRoot.transform.SetParent(holder.transform, false);
-			foreach (SoundManagerFabric.FabricChannels channel in Enum.GetValues(typeof(SoundManagerFabric.FabricChannels)))
-			{
-				new GameObject(channel.ToString(), typeof(Fabric.Component)).transform.SetParent(audioRoot.transform, false);
-			}
-		}
-	}
-
-	private static void SetDefaultSnapshotNames(AudioMixerManager mixerManager)
-	{
-		if (string.IsNullOrEmpty(mixerManager.defaultSnapshotName)) mixerManager.defaultSnapshotName = "Default";
-		if (string.IsNullOrEmpty(mixerManager.pauseSnapshotName)) mixerManager.pauseSnapshotName = "Pause";
-		if (string.IsNullOrEmpty(mixerManager.slowMotionSnapshotName)) mixerManager.slowMotionSnapshotName = "SlowMotion";
-		if (string.IsNullOrEmpty(mixerManager.voSnapshotName)) mixerManager.voSnapshotName = "VO";
-		if (string.IsNullOrEmpty(mixerManager.uiSnapshotName)) mixerManager.uiSnapshotName = "UI";
-	}
-
-	private static void SetDefaultChannels(AudioMixerManager mixerManager)
-	{
-		mixerManager.masterChannel = DefaultChannel(mixerManager.masterChannel, AudioMixerManager.ChannelType.Master);
-		mixerManager.masterSfxChannel = DefaultChannel(mixerManager.masterSfxChannel, AudioMixerManager.ChannelType.MasterSfx);
-		mixerManager.masterMusicChannel = DefaultChannel(mixerManager.masterMusicChannel, AudioMixerManager.ChannelType.MasterMusic);
-		mixerManager.musicChannel = DefaultChannel(mixerManager.musicChannel, AudioMixerManager.ChannelType.Music);
-		mixerManager.boardSfxChannel = DefaultChannel(mixerManager.boardSfxChannel, AudioMixerManager.ChannelType.BoardSfx);
-		mixerManager.slowMoChannel = DefaultChannel(mixerManager.slowMoChannel, AudioMixerManager.ChannelType.slowMo);
-		mixerManager.uiChannel = DefaultChannel(mixerManager.uiChannel, AudioMixerManager.ChannelType.UI);
-		mixerManager.sfxChannel = DefaultChannel(mixerManager.sfxChannel, AudioMixerManager.ChannelType.SFX);
-		mixerManager.masterVoChannel = DefaultChannel(mixerManager.masterVoChannel, AudioMixerManager.ChannelType.MasterVO);
-		mixerManager.voChannel = DefaultChannel(mixerManager.voChannel, AudioMixerManager.ChannelType.VO);
-	}
-
-	private static AudioMixerManager.AudioChannel DefaultChannel(AudioMixerManager.AudioChannel channel, AudioMixerManager.ChannelType type)
-	{
-		if (channel == null)
-		{
-			channel = new AudioMixerManager.AudioChannel();
-			channel.type = type;
-		}
-		if (string.IsNullOrEmpty(channel.volumeParameter))
-		{
-			channel.volumeParameter = type.ToString() + "Volume";
-		}
-		return channel;
 	}
 
 	#endregion
