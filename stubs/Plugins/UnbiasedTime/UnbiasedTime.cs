@@ -65,6 +65,6 @@ public class UnbiasedTime : MonoBehaviour
 	private void OnApplicationQuit()
 	{
 		Directory.CreateDirectory(Application.persistentDataPath);
-		File.WriteAllText(SavedPath, (Now() - timeOffset).Ticks.ToString(CultureInfo.InvariantCulture));
+		File.WriteAllText(SavedPath, Now().Ticks.ToString(CultureInfo.InvariantCulture));
 	}
 }
