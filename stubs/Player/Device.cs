@@ -1,8 +1,11 @@
 // Stand-in for the Unity player: the device's input. A tap goes to the UI object's pointer handler through the event
 // system (or, on a world object, to the gesture library as a finger's tap), a swipe on the board is a finger dragged
-// from a cell to its neighbour (the gesture library's host input), back and keys are presses seen by Input.
+// from a cell to its neighbour (the gesture library's host input), back and keys are presses seen by Input. As the
+// event system does, a UI tap goes to the topmost object under the finger: the loading screen or a popup drawn over
+// the named object takes it instead.
 using System;
 using System.Collections.Generic;
+using ObnoNex.Menu.Loading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -26,6 +29,16 @@ namespace StandInPlayer
             {
                 Say.Line("nothing named '" + target + "' is on screen");
                 return;
+            }
+            GameObject cover = Cover(go);
+            if (cover != null && ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) != null)
+            {
+                if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(cover) == null)
+                {
+                    Say.Line("tap on '" + PathOf(go) + "' lands on '" + PathOf(cover) + "' drawn over it: nothing there takes it");
+                    return;
+                }
+                go = cover;
             }
             if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) != null)
             {
@@ -88,6 +101,61 @@ namespace StandInPlayer
         }
 
         #region Finding objects
+
+        /// <summary>The topmost object drawn over go that stops the finger (the loading screen, an open popup), or null.</summary>
+        private static GameObject Cover(GameObject go)
+        {
+            if (LoadingScreen.isInstanced() && LoadingScreen.Instance.loadingScreenCanvas != null
+                && LoadingScreen.Instance.loadingScreenCanvas.activeInHierarchy
+                && !go.transform.IsChildOf(LoadingScreen.Instance.transform))
+            {
+                return LoadingScreen.Instance.loadingScreenCanvas;
+            }
+            List<GameObject> roots = ScreenView.OpenWindowsTopFirst();
+            for (int i = 0; i < roots.Count; i++)
+            {
+                if (go.transform.IsChildOf(roots[i].transform)) return i > 0 ? roots[0] : null;
+            }
+            // A popup's root stretches over the screen: drawn over go, it stops the finger.
+            foreach (GameObject root in roots)
+            {
+                if (DrawnOver(root, go)) return root;
+            }
+            return null;
+        }
+
+        /// <summary>Whether a is drawn after b: a higher sorting order of its root canvas, else later in the hierarchy.</summary>
+        private static bool DrawnOver(GameObject a, GameObject b)
+        {
+            Canvas ca = RootCanvas(a), cb = RootCanvas(b);
+            if (ca != cb)
+            {
+                return ca != null && (cb == null || ca.sortingOrder > cb.sortingOrder);
+            }
+            List<Transform> pathA = Ancestry(a.transform), pathB = Ancestry(b.transform);
+            int i = 0;
+            while (i < pathA.Count && i < pathB.Count && pathA[i] == pathB[i]) i++;
+            if (i == pathA.Count || i == pathB.Count) return i == pathB.Count;
+            return pathA[i].GetSiblingIndex() > pathB[i].GetSiblingIndex();
+        }
+
+        private static Canvas RootCanvas(GameObject go)
+        {
+            Canvas root = null;
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                Canvas canvas = t.GetComponent<Canvas>();
+                if (canvas != null) root = canvas;
+            }
+            return root;
+        }
+
+        private static List<Transform> Ancestry(Transform t)
+        {
+            List<Transform> path = new List<Transform>();
+            for (; t != null; t = t.parent) path.Insert(0, t);
+            return path;
+        }
 
         /// <summary>
         /// The active object with that name (or path suffix "Parent/Child"), else the button whose label reads so;

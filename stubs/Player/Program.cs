@@ -81,9 +81,14 @@ namespace StandInPlayer
                     ScreenView.Print();
                     break;
                 }
+                int urls = Application.OpenedURLs.Count;
                 if (!Run(line.Trim()))
                 {
                     break;
+                }
+                for (int i = urls; i < Application.OpenedURLs.Count; i++)
+                {
+                    Say.Line("the device opens " + Application.OpenedURLs[i]);
                 }
             }
             if (EngineHost.QuitRequested)

@@ -1,10 +1,12 @@
 // Stand-in for the Unity player: what the device's screen shows, as text. The window manager's screen and open popups
-// (and any other canvas on screen) with their texts and buttons, and the board as a grid while a level is played.
+// (and any other canvas on screen) with their texts and buttons, the loading screen while one is up, and the board as a
+// grid while a level is played.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using ElmeNex.Core.Utils;
+using ObnoNex.Menu.Loading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -30,6 +32,12 @@ namespace StandInPlayer
             sb.AppendFormat(CultureInfo.InvariantCulture, "== screen at {0:0.0} s, scene {1} ==\n", Time.unscaledTime, string.Join(" + ", scenes));
 
             HashSet<GameObject> shown = new HashSet<GameObject>();
+            if (LoadingScreen.isInstanced() && LoadingScreen.Instance.loadingScreenCanvas != null
+                && LoadingScreen.Instance.loadingScreenCanvas.activeInHierarchy)
+            {
+                sb.Append("loading screen (over everything below)\n");
+                Walk(sb, LoadingScreen.Instance.gameObject, 1, shown);
+            }
             WindowManager manager = Singleton<WindowManager>.IsInstanceValid ? Singleton<WindowManager>.Instance : null;
             if (manager != null && manager.Initialized)
             {

@@ -22,7 +22,7 @@ namespace Game.Tests
         [Fact]
         public void TheAgeGateLabelsShowTheDevicesLanguage()
         {
-            CultureInfo.CurrentUICulture = new CultureInfo("es-MX");
+            CultureInfo.CurrentUICulture = new CultureInfo("es-ES");
             Boot();
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.AGEGATE_SCENE, 30f));
             EngineHost.RunSeconds(0.5f);
@@ -47,9 +47,9 @@ namespace Game.Tests
             try
             {
                 dordaTo.forceLanguage = true;
-                dordaTo.languangesAvailables = Localization.ForceLanguagesEnum.Spanish;
+                dordaTo.languangesAvailables = Localization.ForceLanguagesEnum.SpanishCastilian;
                 Assert.Equal("¿Cuántos años tienes?", localization.Get("agegate_title"));
-                Assert.Equal("Spanish", announced);
+                Assert.Equal("SpanishCastilian", announced);
 
                 // A non-romanic language without its column: English texts, shown by the selector's legacy label.
                 dordaTo.languangesAvailables = Localization.ForceLanguagesEnum.Japanese;
