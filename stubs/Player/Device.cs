@@ -5,6 +5,7 @@
 // the named object takes it instead.
 using System;
 using System.Collections.Generic;
+using ElmeNex.Core.Utils;
 using ObnoNex.Menu.Loading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -116,12 +117,21 @@ namespace StandInPlayer
             {
                 if (go.transform.IsChildOf(roots[i].transform)) return i > 0 ? roots[0] : null;
             }
-            // A popup's root stretches over the screen: drawn over go, it stops the finger.
-            foreach (GameObject root in roots)
+            // A popup's root stretches over the screen: drawn over go, it stops the finger (the screen under it does not).
+            for (int i = 0; i < roots.Count; i++)
             {
-                if (DrawnOver(root, go)) return root;
+                if (IsPopup(roots[i]) && DrawnOver(roots[i], go)) return roots[i];
             }
             return null;
+        }
+
+        private static bool IsPopup(GameObject root)
+        {
+            foreach (PopupWindow popup in Singleton<WindowManager>.Instance.PopupStack)
+            {
+                if (popup != null && popup.IsAlive && popup.GameObject == root) return true;
+            }
+            return false;
         }
 
         /// <summary>Whether a is drawn after b: a higher sorting order of its root canvas, else later in the hierarchy.</summary>

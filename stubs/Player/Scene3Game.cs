@@ -105,9 +105,12 @@ namespace StandInPlayer
                 ui.powerUps.Add(button);
             }
 
-            // The in-game pause panel, found by the window manager by its name.
-            GameObject pause = Object.Instantiate(Resources.Load<GameObject>("Windows/Game/OptionsPopup"), upper.transform);
+            // The in-game pause panel, found by the window manager by its name; hidden until the pause button opens it, on a
+            // canvas of its own above the HUD (the panel hides the HUD's canvases while it is up).
+            Canvas pauseCanvas = Make.Canvas("PauseCanvas", root, 10);
+            GameObject pause = Object.Instantiate(Resources.Load<GameObject>("Windows/Game/OptionsPopup"), pauseCanvas.transform);
             pause.name = WindowId.OptionsPopup.ToString();
+            pause.SetActive(false);
             return ui;
         }
     }

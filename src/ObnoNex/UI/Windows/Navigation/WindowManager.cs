@@ -11,7 +11,7 @@ using UnityEngine;
 ///
 /// Requests (NavigateTo, Back, ClosePopup) run one at a time. While a transition plays the manager
 /// is not ready: an ExecuteIfReady request made then is dropped, an ExecuteWhenReady one waits its
-/// turn. A popup whose database entry says Enqueue waits until no popup is open.
+/// turn; one made by a window's hidden hooks, once that window has finished hiding, waits its turn too. A popup whose database entry says Enqueue waits until no popup is open.
 ///
 /// A window is the one placed in a loaded scene (a GameObject named after its WindowId carrying a
 /// window logic or view), else the instance already made, else a copy, under the manager's canvas,
@@ -52,6 +52,7 @@ public class WindowManager : Singleton<WindowManager>
     private bool processing;
     private bool instantTransitions;
     private bool lastReady;
+    private bool raisingHidden;
     #endregion
 
     #region Properties
@@ -230,7 +231,7 @@ public class WindowManager : Singleton<WindowManager>
     #region Queue
     private NavigationAction Request(NavigationAction action)
     {
-        if (action.Priority == NavigationActionPriority.ExecuteIfReady && !IsReady)
+        if (action.Priority == NavigationActionPriority.ExecuteIfReady && !IsReady && !raisingHidden)
         {
             action.State = NavigationAction.ActionState.Discarded;
             Debugger.LogVerbose("[WindowManager] Not ready, dropped " + action);
@@ -689,8 +690,16 @@ public class WindowManager : Singleton<WindowManager>
         {
             Window.Call(() => window.GameObject.SetActive(false));
         }
-        window.RaiseHide();
-        Window.Raise(OnWindowHidden, h => h(window));
+        raisingHidden = true;
+        try
+        {
+            window.RaiseHide();
+            Window.Raise(OnWindowHidden, h => h(window));
+        }
+        finally
+        {
+            raisingHidden = false;
+        }
 
         if (!window.IsAlive || sceneWindows.Contains(window) || history.Contains(window))
         {
