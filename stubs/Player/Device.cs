@@ -183,7 +183,9 @@ namespace StandInPlayer
                     candidates.Add(go);
                 }
                 Text text = go.GetComponent<Text>();
-                if (text != null && string.Equals(text.text.Trim(), target, StringComparison.OrdinalIgnoreCase))
+                TMPro.TMP_Text tmp = go.GetComponent<TMPro.TMP_Text>();
+                string label = text != null ? text.text : tmp != null ? tmp.text : null;
+                if (label != null && string.Equals(label.Trim(), target, StringComparison.OrdinalIgnoreCase))
                 {
                     GameObject button = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
                     if (button != null) labelled.Add(button);

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: what the device's screen shows, as text. The window manager's screen and open popups
-// (and any other canvas on screen) with their texts and buttons, the loading screen while one is up, and the board as a
-// grid while a level is played.
+// (and any other canvas on screen) with their texts, buttons and images' sprites, the loading screen while one is up,
+// and the board as a grid while a level is played.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -127,6 +127,11 @@ namespace StandInPlayer
             if (!string.IsNullOrEmpty(text))
             {
                 sb.Append(indent).Append('"').Append(text.Replace("\n", " / ")).Append('"').Append('\n');
+            }
+            Image image = go.GetComponent<Image>();
+            if (image != null && image.enabled && image.sprite != null)
+            {
+                sb.Append(indent).Append("(image ").Append(image.sprite.name).Append(")\n");
             }
             for (int i = 0; i < go.transform.childCount; i++)
             {
