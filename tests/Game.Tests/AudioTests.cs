@@ -33,7 +33,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(1f);
             Assert.Equal(AudioMixerManager.SnapshotType.Pause, mixer.GetCurrentSnapshot());
             Assert.Equal(mixer.pauseSnapshotName, mixer.audioMixer.CurrentSnapshot.name);
-            Device.Tap("PauseButton");
+            Device.Tap("continueButton");
             EngineHost.RunSeconds(1f);
             Assert.Equal(mixer.defaultSnapshotName, mixer.audioMixer.CurrentSnapshot.name);
 

@@ -119,5 +119,22 @@ namespace Game.Tests
             Assert.Equal(moves, Manager.LoseCondition.RemainingMoves);
             Assert.Null(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup));
         }
+
+        [Fact]
+        public void ThePausePanelsExitAsksFirstThenLeavesToTheLosePanelOnceAMoveWasMade()
+        {
+            EnterLevel(1);
+            var swap = FindSwap().Value;
+            Swipe(swap.row, swap.col, swap.dir);
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            // The exit runs once the pause panel has hidden: the question opens from there.
+            Device.Tap("exitButton");
+            EngineHost.RunSeconds(1f);
+            Assert.NotNull(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.QuitLevelPopup));
+
+            Device.Tap("YesButton");
+            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup) != null, 5f));
+        }
     }
 }

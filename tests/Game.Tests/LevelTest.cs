@@ -36,7 +36,8 @@ namespace Game.Tests
             dordaTo.memoryCard.user.SetCurrentMap(chapter);
             blackBoard.Level = Core.Json.Levels.LevelDataController.GetAbstractLevel(dordaTo.gameLevels, chapter, levelNumber - 1);
             BlackBoard.isLoadingLevel = LoadingScreen.Instance.LoadScene(DordaTo.GAME_SCENE, ScreenOrientation.Portrait, -1, true, true);
-            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove(), 120f),
+            // Playable once the loading screen over it is gone (a finger does not get through it).
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced(), 120f),
                 "level " + levelNumber + " never became playable");
             return dordaTo;
         }

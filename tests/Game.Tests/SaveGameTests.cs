@@ -130,7 +130,7 @@ namespace Game.Tests
             Assert.Equal("50", texts.hardCoinCloudText.text);
             Assert.Equal(dordaTo.currencyController.HardCoins.ToString(), texts.hardCoinLocalText.text);
 
-            Object.FindObjectOfType<DataConflictPopupWindowLogic>().SelectCloud();
+            Device.Tap("CloudButton");
             Assert.True(EngineHost.RunUntil(() => chosen != null, 5f));
             Assert.Same(cloud, chosen);
         }
