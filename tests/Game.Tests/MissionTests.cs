@@ -45,7 +45,7 @@ namespace Game.Tests
             // The map's missions popup is open and its collect button is tapped.
             missions.ShowMissionsPopup();
             EngineHost.RunSeconds(1f);
-            missions.ExecuteRewardsSequenceForMissionId(reach3.id);
+            Device.Tap("Collect reward");
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null, 10f));
             EngineHost.RunSeconds(1f);
             Assert.Contains("\"50\"", ScreenView.Text());
