@@ -1,9 +1,12 @@
 // Stand-in for the Unity player: a chapter's map scene, named after the chapter ("Jakku"), loaded by the droid bay on
 // top of its scene (or alone, then the map starts itself). It holds the map controller with its flow manager, the
 // map camera on its camera path, and the path drawer with one level button per map node ("1", "2", ...).
+using System.Text;
+using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Maps;
 using ObnoNex.Maps.Bases;
+using ObnoNex.Maps.Bases.Abstract;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -16,6 +19,27 @@ namespace StandInPlayer
 
         /// <summary>Distance between two map nodes along the path (as the map node settings of the configuration).</summary>
         private const float NODE_SPACING = 10f;
+
+        [Install]
+        private static void Install()
+        {
+            ScreenView.Map = Text;
+        }
+
+        /// <summary>The shown map's nodes: number, "x" locked or "&gt;" the next to play, and a "*" a star lit.</summary>
+        private static string Text()
+        {
+            if (!Singleton<MapController>.IsInstanceValid || Singleton<MapController>.Instance.pathDrawer == null) return null;
+            AbstractPathDrawer drawer = Singleton<MapController>.Instance.pathDrawer;
+            StringBuilder sb = new StringBuilder("map " + drawer.name + " (x locked, > next, * a star):");
+            foreach (AbstractLevelButton button in drawer.GetComponentsInChildren<AbstractLevelButton>())
+            {
+                LevelButtonRenderer shown = button.GetComponentInChildren<LevelButtonRenderer>();
+                if (shown == null) continue;
+                sb.Append(' ').Append(button.levelNumber).Append(shown.IsActiveShown ? ">" : shown.IsUnlockedShown ? "" : "x").Append('*', shown.TierShown);
+            }
+            return sb.ToString();
+        }
 
         [Scene(DordaTo.JAKKU_MAP)]
         private static void BuildJakku(Scene scene)

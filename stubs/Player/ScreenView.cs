@@ -1,5 +1,6 @@
 // Stand-in for the Unity player: what the device's screen shows, as text. The window manager's screen and open popups
-// (and any other canvas on screen) with their texts and buttons, and the board as a grid while a level is played.
+// (and any other canvas on screen) with their texts and buttons, the map's nodes while a map is shown, and the board as a
+// grid while a level is played.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +17,9 @@ namespace StandInPlayer
     {
         /// <summary>The board as text lines, or null when no level is played (set by the game scene's part).</summary>
         public static Func<string> Board;
+
+        /// <summary>The map's nodes as text, or null when no map is shown (set by the map scene's part).</summary>
+        public static Func<string> Map;
 
         public static void Print()
         {
@@ -59,6 +63,12 @@ namespace StandInPlayer
                 {
                     sb.Append("canvas ").Append(canvas.name).Append('\n').Append(inner);
                 }
+            }
+
+            string map = Map != null ? Map() : null;
+            if (!string.IsNullOrEmpty(map))
+            {
+                sb.Append(map).Append('\n');
             }
 
             string board = Board != null ? Board() : null;

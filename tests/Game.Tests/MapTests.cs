@@ -42,8 +42,10 @@ namespace Game.Tests
             BlackBoard.Instance.isWin = true;
             BlackBoard.Instance.isFarthestLevel = true;
             Tap("goButton");
+            // The flow ends on the next level's info popup.
             WaitFor("map flow done", () => Singleton<MapController>.IsInstanceValid && Shows(WindowId.MapMain)
-                && !Singleton<MapController>.Instance.flowManager.IsRunning && !Singleton<MapController>.Instance.IsInputLock);
+                && !Singleton<MapController>.Instance.flowManager.IsRunning && Shows(WindowId.LevelInfoPopup));
+            Assert.Equal(1, Node(1).GetComponentInChildren<ObnoNex.Maps.Bases.LevelButtonRenderer>().TierShown);
             Assert.True(Node(2).IsUnlocked);
             Assert.False(Node(3).IsUnlocked);
         }

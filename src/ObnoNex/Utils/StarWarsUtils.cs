@@ -14,10 +14,12 @@ namespace ObnoNex.Utils
         public const string DROID_BAY_SCENE = "2_DroidBay";
 
         /// <summary>
-        /// Leaves the level (or the event) for the droid bay, through the loading screen.
+        /// Leaves the level (or the event) for the droid bay, through the loading screen; the bay then
+        /// returns to the map, whose flow runs what follows the level.
         /// </summary>
         public void GoToDroidBayFromGameOrEvent()
         {
+            Singleton<ObnoNex.blackBoard.BlackBoard>.Instance.cameFromGame = true;
             LoadingScreen.Instance.LoadScene(DROID_BAY_SCENE, ScreenOrientation.Portrait, -1, true, true);
         }
 
