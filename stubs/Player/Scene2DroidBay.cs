@@ -24,6 +24,7 @@ namespace StandInPlayer
             bay.memories = new List<DroidMemoryData>
             {
                 Memory(galaxy, DordaTo.JAKKU_MAP, "BB8", "MusicDroidBayJakku", "A desert planet of scavengers."),
+                Memory(galaxy, SceneMap.TAKODANA_MAP, "R2D2", "MusicDroidBayTakodana", "A green world of forests and lakes."),
             };
             Make.Serialized(bay, "mainCamera", camera);
         }

@@ -20,6 +20,9 @@ namespace StandInPlayer
         /// <summary>Distance between two map nodes along the path (as the map node settings of the configuration).</summary>
         private const float NODE_SPACING = 10f;
 
+        /// <summary>The second chapter's map scene (its chapter's name).</summary>
+        public const string TAKODANA_MAP = "Takodana";
+
         [Install]
         private static void Install()
         {
@@ -46,6 +49,13 @@ namespace StandInPlayer
         {
             // The last node is the chapter's heroic gate (its level data is "isBlocked").
             BuildMap(DordaTo.JAKKU_MAP, 10, 10);
+        }
+
+        /// <summary>The second chapter, opened by finishing the first.</summary>
+        [Scene(TAKODANA_MAP)]
+        private static void BuildTakodana(Scene scene)
+        {
+            BuildMap(TAKODANA_MAP, 3);
         }
 
         private static void BuildMap(string chapter, int nodes, params int[] heroicNodes)

@@ -335,6 +335,20 @@ namespace ObnoNex.RewardsSystem
 					}));
 			}
 
+			if (!Directory.Exists (DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Takodana"))
+			{
+				yield return StartCoroutine(DordaTo.Instance.externalDataController.DownloadFile(Utility.GetStreamingAssetsPath("/") + "/takodanaLevels.zip",true, (bytes, error) =>
+					{
+						if (!error)
+						{
+							File.WriteAllBytes(DordaTo.TEMP_PERSISTENT_FULL_PATH + "takodanaLevels.zip", bytes);
+							Directory.CreateDirectory (DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Takodana");
+							ZipUtility.ExtractZipFile(DordaTo.TEMP_PERSISTENT_FULL_PATH + "takodanaLevels.zip", null, DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Takodana");
+							PlayerPrefs.SetInt("Takodana_levelsJson", 1);
+						}
+					}));
+			}
+
 			if (!Directory.Exists(DordaTo.EVENTS_PERSISTENT_FULL_PATH))
 			{
 				DordaTo.Instance.apteligentController.SendBreadCrum(string.Format("[Check Local Files] Restoring events files"));
