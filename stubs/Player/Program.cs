@@ -54,6 +54,8 @@ namespace StandInPlayer
                 }
             }
 
+            // The device is online; the game's own servers still can't be had.
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Scenes.Install();
             Say.Line("starting with scene " + Scenes.First + " (saved data in " + Application.persistentDataPath + ")");
             SceneManager.LoadScene(Scenes.First);

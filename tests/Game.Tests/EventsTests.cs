@@ -48,7 +48,7 @@ namespace Game.Tests
             // Its levels' boards came down with an earlier connection; its art bundles can't be had here.
             PlayerPrefs.SetInt(EVENT + "_levelsJson", 1);
             Directory.CreateDirectory(DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT);
-            File.Copy(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku/Jakku_01.json", DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT + "/Outpost_01.json");
+            File.Copy(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku/Jakku_01.json", DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT + "/Outpost_01.json", true);
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             EventsController events = dordaTo.eventsController;
             events.GetEventData();

@@ -335,16 +335,22 @@ namespace ObnoNex.RewardsSystem
 					}));
 			}
 
-			if (!Directory.Exists (DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Takodana"))
+			// The second chapter's and the event's boards ship as the first chapter's do.
+			foreach (string shipped in new string[] { "Takodana", "Outpost" })
 			{
-				yield return StartCoroutine(DordaTo.Instance.externalDataController.DownloadFile(Utility.GetStreamingAssetsPath("/") + "/takodanaLevels.zip",true, (bytes, error) =>
+				if (Directory.Exists (DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped))
+				{
+					continue;
+				}
+				string zip = shipped.ToLower() + "Levels.zip";
+				yield return StartCoroutine(DordaTo.Instance.externalDataController.DownloadFile(Utility.GetStreamingAssetsPath("/") + "/" + zip,true, (bytes, error) =>
 					{
 						if (!error)
 						{
-							File.WriteAllBytes(DordaTo.TEMP_PERSISTENT_FULL_PATH + "takodanaLevels.zip", bytes);
-							Directory.CreateDirectory (DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Takodana");
-							ZipUtility.ExtractZipFile(DordaTo.TEMP_PERSISTENT_FULL_PATH + "takodanaLevels.zip", null, DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Takodana");
-							PlayerPrefs.SetInt("Takodana_levelsJson", 1);
+							File.WriteAllBytes(DordaTo.TEMP_PERSISTENT_FULL_PATH + zip, bytes);
+							Directory.CreateDirectory (DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped);
+							ZipUtility.ExtractZipFile(DordaTo.TEMP_PERSISTENT_FULL_PATH + zip, null, DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped);
+							PlayerPrefs.SetInt(shipped + "_levelsJson", 1);
 						}
 					}));
 			}
