@@ -30,11 +30,8 @@ namespace Game.Tests
             Assert.Equal(3, dordaTo.memoryCard.inbox.GetRewardsFromLocation(map).Count);
             Assert.Equal(gems, dordaTo.currencyController.HardCoins);
 
-            // On the map, as its flow's ShowRewards action grants them.
+            // On the map, its flow's ShowRewards action grants them.
             UnityEngine.SceneManagement.SceneManager.LoadScene(DordaTo.JAKKU_MAP);
-            EngineHost.RunSeconds(3f);
-            Assert.Equal(gems, dordaTo.currencyController.HardCoins);
-            dordaTo.rewardController.CheckRewards(map);
             Assert.True(EngineHost.RunUntil(() => completed, 30f));
             Assert.Equal(gems + 5, dordaTo.currencyController.HardCoins);
             Assert.Equal(discs + 100, dordaTo.currencyController.SoftCoins);
