@@ -62,9 +62,10 @@ namespace Game.Tests
             Assert.True(dordaTo.memoryCard.eventProgression.ExistProgression(EVENT, "coreMemories"));
             Assert.Equal(WindowId.MapMain, Singleton<WindowManager>.Instance.CurrentWindow.WindowId);
 
-            // The event map's flow ends the loading screen; a level button opens the event level's info.
+            // The event map's flow ends the loading screen and shows the rules, whose close opens the first level's info.
             Assert.True(EngineHost.RunUntil(() => !LoadingScreen.isInstanced(), 30f));
-            Device.Tap(EVENT + "/Nodes/1");
+            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.EventRulesPopup) != null, 10f));
+            Device.Tap("EventRulesPopup/closeButton");
             Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
             Assert.Equal(EVENT, BlackBoard.Instance.chapterName);
             Assert.NotNull(BlackBoard.Instance.Level as EventLevel);
@@ -81,7 +82,8 @@ namespace Game.Tests
             // Entered again, its first level is played from the event map.
             events.GoToEventScene();
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 30f));
-            Device.Tap(EVENT + "/Nodes/1");
+            EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventRulesPopup) != null, 10f);
+            Device.Tap("EventRulesPopup/closeButton");
             EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f);
             Device.Tap("playButton");
             Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.logic.CanPlayerMove(), 60f));
