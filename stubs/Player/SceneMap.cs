@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: a chapter's map scene, named after the chapter ("Jakku"), loaded by the droid bay on
 // top of its scene (or alone, then the map starts itself). It holds the map controller with its flow manager, the
 // map camera on its camera path, and the path drawer with one level button per map node ("1", "2", ...).
+using System.Collections.Generic;
 using System.Text;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
@@ -8,6 +9,7 @@ using ObnoNex.Maps;
 using ObnoNex.Maps.Bases;
 using ObnoNex.Maps.Bases.Abstract;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace StandInPlayer
@@ -41,6 +43,13 @@ namespace StandInPlayer
                 if (shown == null) continue;
                 sb.Append(' ').Append(button.levelNumber).Append(shown.IsActiveShown ? ">" : shown.IsUnlockedShown ? "" : "x").Append('*', shown.TierShown);
             }
+            foreach (SceneDirector director in Object.FindObjectsOfType<SceneDirector>())
+            {
+                foreach (CinematicActor actor in director.GetComponentsInChildren<CinematicActor>())
+                {
+                    sb.Append("\ncinematic ").Append(director.name).Append(": ").Append(actor.name).Append(" on screen");
+                }
+            }
             return sb.ToString();
         }
 
@@ -48,7 +57,54 @@ namespace StandInPlayer
         private static void BuildJakku(Scene scene)
         {
             // The last node is the chapter's heroic gate (its level data is "isBlocked").
-            BuildMap(DordaTo.JAKKU_MAP, 10, 10);
+            MapController map = BuildMap(DordaTo.JAKKU_MAP, 10, 10);
+            // After the first win of level 1, the scavenger greets the player (once, holding the map's flow).
+            MapEvent(map, "jakku_scavenger_greets", "Scavenger", "Greet", new MapEventData
+            {
+                range = MapEventData.RangeType.OnlyOne,
+                startLevelNumber = 1,
+                endLevelNumber = 1,
+                flowAction = MapEventData.FlowAction.Planet,
+                trigger = MapEventData.TriggerType.AfterWin,
+                ocurrence = MapEventData.OccurrenceType.Once,
+                blockMapFlow = true,
+            });
+        }
+
+        /// <summary>
+        /// A map event: its cinematic (a scene director and its actor, off until the event starts it) and the enter-map
+        /// listener's action that starts it under its key. The director shows the actor, plays its animation, hides it,
+        /// reports the action completed and switches itself off.
+        /// </summary>
+        private static void MapEvent(MapController map, string key, string actorName, string trigger, MapEventData validation)
+        {
+            GameObject directorObject = Make.Obj("Cinematic_" + actorName, map.transform.parent.gameObject);
+            directorObject.SetActive(false);
+            CinematicActorsLoader loader = directorObject.Add<CinematicActorsLoader>();
+            loader.actorLoadInfo = new List<CinematicActorsLoader.ActorLoadInfo>();
+            SceneDirector director = directorObject.Add<SceneDirector>();
+            director.loader = loader;
+            CinematicActor actor = Make.Obj<CinematicActor>(actorName, directorObject);
+            actor.myAnimator = actor.gameObject.Add<Animator>();
+            actor.gameObject.SetActive(false);
+            director.sceneActions = new List<SceneDirector.SceneAction>
+            {
+                new SceneDirector.SceneAction { timeline = 0f, action = SceneDirector.ActionOptions.ActivateActor, actor = actor },
+                new SceneDirector.SceneAction { timeline = 0.5f, action = SceneDirector.ActionOptions.SendTrigger, actor = actor, data = trigger },
+                new SceneDirector.SceneAction { timeline = 2.5f, action = SceneDirector.ActionOptions.DeactivateActor, actor = actor },
+                new SceneDirector.SceneAction { timeline = 3f, action = SceneDirector.ActionOptions.ActionCompleted },
+                new SceneDirector.SceneAction { timeline = 3f, action = SceneDirector.ActionOptions.SetActive, gameObject = directorObject, data = "false" },
+            };
+
+            CustomActionEnterMapListener.CustomActionEnterMap action = new CustomActionEnterMapListener.CustomActionEnterMap
+            {
+                custom_action_key = key,
+                progresionValidation = validation,
+                unityEvent = new UnityEvent(),
+            };
+            action.unityEvent.AddListener(() => director.AssignKey(key));
+            action.unityEvent.AddListener(() => directorObject.SetActive(true));
+            map.customActionEnterMapListener.customActions.Add(action);
         }
 
         /// <summary>The second chapter, opened by finishing the first.</summary>
@@ -58,7 +114,7 @@ namespace StandInPlayer
             BuildMap(TAKODANA_MAP, 3);
         }
 
-        private static void BuildMap(string chapter, int nodes, params int[] heroicNodes)
+        private static MapController BuildMap(string chapter, int nodes, params int[] heroicNodes)
         {
             GameObject root = Make.Obj("Map");
 
@@ -94,7 +150,9 @@ namespace StandInPlayer
             map.moveCameraBehaviour = move;
             map.pathDrawer = drawer;
             map.customActionEnterMapListener = controllerObject.Add<CustomActionEnterMapListener>();
+            map.customActionEnterMapListener.customActions = new List<CustomActionEnterMapListener.CustomActionEnterMap>();
             map.portraitAtlas = controllerObject.Add<PortraitAtlasLoader>();
+            return map;
         }
 
         /// <summary>The map camera on a camera path with a control point per node, moved by the returned behaviour.</summary>
