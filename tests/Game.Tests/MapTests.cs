@@ -59,6 +59,9 @@ namespace Game.Tests
             WaitFor("map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
             EngineHost.RunSeconds(1f);
             for (int level = 1; level <= 10; level++) Assert.Equal(level <= 4, Node(level).IsUnlocked);
+            // Two levels won, the map shows the shipped promotion once.
+            WaitFor("promotion", () => Shows(WindowId.InterstitialPopup));
+            Tap("InterstitialPopup/closeButton");
 
             // Back in the bay, nine levels won: the tenth, a heroic gate, stays closed and asks for memory discs.
             Tap("backButton");
