@@ -6,6 +6,7 @@ using ObnoNex.DroidBay;
 using ObnoNex.Maps;
 using ObnoNex.UI.Windows;
 using StandInPlayer;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -42,6 +43,28 @@ namespace Game.Tests
             Assert.True(SceneManager.GetSceneByName(DordaTo.JAKKU_MAP).isLoaded);
             Assert.Equal(DordaTo.JAKKU_MAP, DordaTo.Instance.memoryCard.user.GetCurrentMap());
             Assert.True(Singleton<MapController>.IsInstanceValid);
+        }
+
+        [Fact]
+        public void TheSecondChapterRefusesEntryUntilTheFirstIsDone()
+        {
+            ToDroidBay();
+            Tap("rightArrow");
+            Assert.Equal("TAKODANA", Device.Find("droidName").GetComponent<Text>().text);
+            Assert.True(DroidBayFSM.Instance.CurrentMemoryData.Locked);
+            Assert.Null(Device.Find("goButton"));
+            ((DroidBayWindowLogic)Singleton<WindowManager>.Instance.CurrentWindow.WindowLogic).GoToPlanet();
+            EngineHost.RunSeconds(1f);
+            Assert.True(DroidBayFSM.Instance.IsFsmInDroidBayState());
+
+            // Jakku's last level won opens the next chapter (as EndingGameState does); its map holds its three levels.
+            DordaTo.Instance.memoryCard.planetProgression.LockProgression(SceneMap.TAKODANA_MAP, "coreMemories", false);
+            Tap("leftArrow");
+            Tap("rightArrow");
+            Tap("goButton");
+            WaitFor("Takodana's map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
+            Assert.Equal(SceneMap.TAKODANA_MAP, Singleton<MapController>.Instance.pathDrawer.name);
+            Assert.Equal(3, Singleton<MapController>.Instance.pathDrawer.GetComponentsInChildren<ObnoNex.Maps.Bases.Abstract.AbstractLevelButton>().Length);
         }
 
         [Fact]
