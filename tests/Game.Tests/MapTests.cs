@@ -41,10 +41,22 @@ namespace Game.Tests
             BlackBoard.Instance.cameFromGame = true;
             BlackBoard.Instance.isWin = true;
             BlackBoard.Instance.isFarthestLevel = true;
-            Tap("goButton");
-            // The flow ends on the next level's info popup.
-            WaitFor("map flow done", () => Singleton<MapController>.IsInstanceValid && Shows(WindowId.MapMain)
-                && !Singleton<MapController>.Instance.flowManager.IsRunning && Shows(WindowId.LevelInfoPopup));
+            // The first win of level 1 plays Jakku's map event, whose cinematic reports its key when done.
+            System.Collections.Generic.List<string> played = new System.Collections.Generic.List<string>();
+            System.Action<string> completed = played.Add;
+            CustomActionEnterMapListener.OnActionCompleted += completed;
+            try
+            {
+                Tap("goButton");
+                // The flow ends on the next level's info popup.
+                WaitFor("map flow done", () => Singleton<MapController>.IsInstanceValid && Shows(WindowId.MapMain)
+                    && !Singleton<MapController>.Instance.flowManager.IsRunning && Shows(WindowId.LevelInfoPopup));
+            }
+            finally
+            {
+                CustomActionEnterMapListener.OnActionCompleted -= completed;
+            }
+            Assert.Equal(new[] { "jakku_scavenger_greets" }, played);
             Assert.Equal(1, Node(1).GetComponentInChildren<ObnoNex.Maps.Bases.LevelButtonRenderer>().TierShown);
             Assert.True(Node(2).IsUnlocked);
             Assert.False(Node(3).IsUnlocked);
