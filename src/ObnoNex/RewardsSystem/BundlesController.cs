@@ -335,6 +335,26 @@ namespace ObnoNex.RewardsSystem
 					}));
 			}
 
+			// The second chapter's and the event's boards ship as the first chapter's do.
+			foreach (string shipped in new string[] { "Takodana", "Outpost" })
+			{
+				if (Directory.Exists (DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped))
+				{
+					continue;
+				}
+				string zip = shipped.ToLower() + "Levels.zip";
+				yield return StartCoroutine(DordaTo.Instance.externalDataController.DownloadFile(Utility.GetStreamingAssetsPath("/") + "/" + zip,true, (bytes, error) =>
+					{
+						if (!error)
+						{
+							File.WriteAllBytes(DordaTo.TEMP_PERSISTENT_FULL_PATH + zip, bytes);
+							Directory.CreateDirectory (DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped);
+							ZipUtility.ExtractZipFile(DordaTo.TEMP_PERSISTENT_FULL_PATH + zip, null, DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped);
+							PlayerPrefs.SetInt(shipped + "_levelsJson", 1);
+						}
+					}));
+			}
+
 			if (!Directory.Exists(DordaTo.EVENTS_PERSISTENT_FULL_PATH))
 			{
 				DordaTo.Instance.apteligentController.SendBreadCrum(string.Format("[Check Local Files] Restoring events files"));
