@@ -57,6 +57,8 @@ namespace StandInPlayer
             managerObject.Add<AISearchController>();
             // The board's sounds: switches, bounces, blockers and combinations.
             managerObject.Add<SwGameplayAudioEventsBroadcaster>();
+            // Matches of four, five and crossing lines make special tiles.
+            managerObject.Add<SWTriggerTilesSpawner>();
 
             Make.Obj<SWLevelLoader>("LevelLoader");
 
