@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 8: characters on the board (a level's character collects its tiles, then acts in its turn).</summary>
+    /// <summary>Job 8: characters on the board (a level's character collects its tiles, then acts in its turn; its crystal bomb hits a target).</summary>
     public class CharacterTests : LevelTest
     {
         [Fact]
@@ -27,10 +27,18 @@ namespace Game.Tests
             }
             Assert.True(acted);
             Assert.True(EngineHost.RunUntil(() => Manager.logic.CanPlayerMove(), 30f));
-            bool bomb = false;
+            AbstractTile bomb = null;
             for (int r = 0; r < Board.boardData.numRows; r++)
-                for (int c = 0; c < Board.boardData.numColumns; c++) bomb |= Tile(r, c) != null && Tile(r, c).tileType == TileType.CrystalBomb;
-            Assert.True(bomb);
+                for (int c = 0; c < Board.boardData.numColumns; c++) bomb = Tile(r, c) != null && Tile(r, c).tileType == TileType.CrystalBomb ? Tile(r, c) : bomb;
+            Assert.NotNull(bomb);
+
+            // The bomb keeps the colour of the tile it landed on; set off, it sends its trail at a target and breaks it.
+            Assert.NotEqual(0, bomb.tileColor);
+            var destroyed = new System.Collections.Generic.List<AbstractTile>();
+            Match3TurnDirector.OnAnyTileDestroyed += destroyed.Add;
+            bomb.Destroy();
+            Assert.True(EngineHost.RunUntil(() => destroyed.Exists(t => !ReferenceEquals(t, bomb)) && Manager.logic.CanPlayerMove(), 30f));
+            Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
         }
     }
 }

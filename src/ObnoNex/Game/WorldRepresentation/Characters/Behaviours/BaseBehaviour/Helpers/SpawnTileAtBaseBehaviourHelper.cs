@@ -37,7 +37,9 @@ public class SpawnTileAtBaseBehaviourHelper : AbstractBaseBehaviourHelper
 			return;
 		}
 		AbstractTile oldTile = targetPiece.Tile;
-		AbstractTile newTile = targetPiece.Board.boardRenderer.SpawnSpecificTileAt(targetPiece.BoardPosition, tileType, tileColor);
+		// With no colour of its own the new tile keeps the colour of the tile it replaces.
+		int color = tileColor == 0 && oldTile != null ? oldTile.tileColor : tileColor;
+		AbstractTile newTile = targetPiece.Board.boardRenderer.SpawnSpecificTileAt(targetPiece.BoardPosition, tileType, color);
 		if (newTile != null && oldTile != null && oldTile != newTile)
 		{
 			oldTile.DestroyGameObject();
