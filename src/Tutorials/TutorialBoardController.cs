@@ -98,16 +98,22 @@ public class TutorialBoardController : Singleton<TutorialBoardController>
 			return;
 		}
 		currentConfig = config;
+		List<AbstractTile> placed = new List<AbstractTile>();
 		if (config.tutorialTiles != null)
 		{
 			foreach (TutorialTileConfig tileConfig in config.tutorialTiles)
 			{
-				PlaceAndProtect(tileConfig);
+				placed.Add(PlaceAndProtect(tileConfig));
 			}
 		}
 		if (config.tutorialTileToMove != null)
 		{
 			tileToMove = PlaceAndProtect(config.tutorialTileToMove);
+			placed.Add(tileToMove);
+		}
+		BreakLinesAround(placed);
+		if (config.tutorialTileToMove != null)
+		{
 			AbstractTile target = GetTile(config.targetRow, config.targetCol);
 			if (target != null && !protectedTiles.Contains(target))
 			{
@@ -451,6 +457,52 @@ public class TutorialBoardController : Singleton<TutorialBoardController>
 		tile.canBeShuffled = false;
 		tile.cantBeTarget = true;
 		protectedTiles.Add(tile);
+	}
+
+	/// <summary>
+	/// The placed tiles may line up three with the random tiles beside them (or a target of their
+	/// colour): such a tile takes another colour, so no match of its own clears the tutorial's tiles.
+	/// </summary>
+	private static void BreakLinesAround(List<AbstractTile> placed)
+	{
+		BoardData boardData = Match3Manager.Instance.boardData;
+		Board board = Match3Manager.Instance.ActiveBoard;
+		for (int row = 0; row < boardData.numRows; row++)
+		{
+			for (int col = 0; col < boardData.numColumns; col++)
+			{
+				Match3BoardPiece piece = boardData[row, col] as Match3BoardPiece;
+				AbstractTile tile = piece != null ? piece.Tile : null;
+				if (tile == null || placed.Contains(tile) || tile.tileType != TileType.Normal || board == null || board.boardRenderer == null)
+				{
+					continue;
+				}
+				List<int> lineColors = new List<int>();
+				AddPairColor(lineColors, row, col - 2, row, col - 1);
+				AddPairColor(lineColors, row, col - 1, row, col + 1);
+				AddPairColor(lineColors, row, col + 1, row, col + 2);
+				AddPairColor(lineColors, row - 2, col, row - 1, col);
+				AddPairColor(lineColors, row - 1, col, row + 1, col);
+				AddPairColor(lineColors, row + 1, col, row + 2, col);
+				int tileType;
+				int tileColor;
+				if (lineColors.Contains(tile.tileColor) && piece.initialTileSpawnRule.GetTileToSpawn(out tileType, out tileColor, lineColors)
+					&& board.boardRenderer.SpawnSpecificTileAt(piece.BoardPosition, tileType, tileColor, false) != null)
+				{
+					tile.DestroyGameObject();
+				}
+			}
+		}
+	}
+
+	private static void AddPairColor(List<int> colors, int row1, int col1, int row2, int col2)
+	{
+		AbstractTile first = GetTile(row1, col1);
+		AbstractTile second = GetTile(row2, col2);
+		if (first != null && second != null && first.CanBeMatched && second.CanBeMatched && first.tileColor != 0 && first.tileColor == second.tileColor)
+		{
+			colors.Add(first.tileColor);
+		}
 	}
 
 	private static AbstractTile GetTile(int row, int col)

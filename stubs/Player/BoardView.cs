@@ -49,6 +49,20 @@ namespace StandInPlayer
             {
                 sb.Append("moves left: ").Append(moves.RemainingMoves).Append('\n');
             }
+            // A board tutorial: the cells it lights (the only ones that move) and its helper hand showing the move.
+            TutorialBoardController tutorial = Singleton<TutorialBoardController>.IsInstanceValid ? Singleton<TutorialBoardController>.Instance : null;
+            StringBuilder lit = new StringBuilder();
+            for (int row = 0; tutorial != null && row < data.numRows; row++)
+            {
+                for (int col = 0; col < data.numColumns; col++)
+                {
+                    if (tutorial.IsHighlightedTile(row, col)) lit.AppendFormat(" [{0},{1}]", row, col);
+                }
+            }
+            if (lit.Length > 0)
+            {
+                sb.Append(tutorial.IsHelperHandShowing ? "tutorial: the hand shows the move between the lit cells" : "tutorial: lit cells").Append(lit).Append('\n');
+            }
             return sb.ToString();
         }
 

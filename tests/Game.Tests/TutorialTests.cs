@@ -1,5 +1,6 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
+using StandInPlayer;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +37,35 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
             Assert.False(tutorials.IsPlayingTutorial());
             Assert.Null(Object.FindObjectOfType<MatchBoardTutorialItem>());
+        }
+
+        [Fact]
+        public void LevelTwoReachedByWinningLevelOne_ShowsItsTutorialMatchOnTheBoard()
+        {
+            DordaTo dordaTo = EnterLevel(1);
+            PlayOut(1);
+            WindowManager windows = Singleton<WindowManager>.Instance;
+            Assert.True(EngineHost.RunUntil(() => windows.GetActiveWindow(WindowId.WinPopup) != null && windows.IsReady, 60f), "no win panel");
+            EngineHost.RunSeconds(5f);
+            // In one session, as a first-time player goes on: continue, the droid bay's play, level 2 on the map.
+            foreach (string tap in new[] { "ContinueButton", "goButton", DordaTo.JAKKU_MAP + "/Nodes/2", "playButton" })
+            {
+                Assert.True(EngineHost.RunUntil(() => Device.Find(tap) != null && windows.IsReady, 60f), tap);
+                EngineHost.RunSeconds(1f);
+                // A seed whose board for level 2 has tiles of the tutorial's colour beside the tutorial's cells.
+                if (tap == "playButton") UnityEngine.Random.InitState(5);
+                Device.Tap(tap);
+            }
+            TutorialsManager tutorials = dordaTo.tutorialsManager;
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.LoseCondition != null && tutorials.IsPlayingTutorial()
+                && Manager.tileSwitchInput.IsInputEnabled(), 60f), "level 2's tutorial did not start");
+            EngineHost.RunSeconds(2f);
+
+            // The tutorial's blue tiles are on their cells, none taken by a match the board made by itself.
+            foreach ((int row, int col) in new[] { (6, 1), (6, 2), (5, 3) }) Assert.Equal(3, Tile(row, col).tileColor);
+            Assert.Equal(20, Manager.LoseCondition.RemainingMoves);
+            Swipe(5, 3, "down");
+            Assert.True(EngineHost.RunUntil(() => !tutorials.IsPlayingTutorial(), 10f));
         }
     }
 }
