@@ -21,6 +21,16 @@ namespace StandInPlayer
                 Say.Line("tap <object name or path>");
                 return;
             }
+            // "cell <row> <col>": a finger's tap on that board cell (a power-up aimed at a tile).
+            string[] cell = target.Split(' ');
+            int row, col;
+            if (cell.Length == 3 && cell[0] == "cell" && int.TryParse(cell[1], out row) && int.TryParse(cell[2], out col)
+                && CellToScreen != null && CellToScreen(row, col).HasValue)
+            {
+                Say.Line("finger tap on board cell [" + row + "," + col + "]");
+                FingerGestures.Tap(CellToScreen(row, col).Value);
+                return;
+            }
             GameObject go = Find(target);
             if (go == null)
             {

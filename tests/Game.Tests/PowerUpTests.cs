@@ -1,3 +1,4 @@
+using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.PowerUps.Abstract;
 using StandInPlayer;
@@ -37,6 +38,31 @@ namespace Game.Tests
             Assert.Equal(20, Manager.LoseCondition.RemainingMoves);
             Assert.Equal(1, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
             Assert.Equal("1", GameObject.Find("BlasterButton/Uses").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void TheBlasterWonOnLevelTwo_IsShownUnlockedAndTaughtOnLevelThree()
+        {
+            DordaTo dordaTo = EnterLevel(3);
+            // Level 2's reward, as the map grants it from the inbox.
+            var level2 = (Core.Json.Levels.PlanetLevel)Core.Json.Levels.LevelDataController.GetAbstractLevel(dordaTo.gameLevels, "Jakku", 1);
+            dordaTo.rewardController.GiveReward(level2.tier1.Find(r => r.name == "BLASTER"));
+            EngineHost.RunSeconds(1f);
+            Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
+            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.PowerUpUnlockedPopup) != null, 10f));
+            Assert.Equal("Blaster unlocked!", GameObject.Find("PowerUpUnlockedPopup/unlockedText/romanic").GetComponent<TMPro.TMP_Text>().text);
+            Device.Tap("closeButton");
+            EngineHost.RunSeconds(1f);
+
+            // The tutorial leaves only the Blaster to press, then waits for it to be shot.
+            Assert.False(GameObject.Find("SawButton").GetComponent<Button>().interactable);
+            Device.Tap("BlasterButton");
+            EngineHost.RunSeconds(0.5f);
+            FingerGestures.Tap(Device.CellToScreen(4, 4).Value);
+            Assert.True(EngineHost.RunUntil(() => !dordaTo.tutorialsManager.IsPlayingTutorial(), 20f));
+            Assert.True(dordaTo.tutorialsManager.HasBeenExecutedTutorialGroup("Jakku_03"));
+            Assert.True(GameObject.Find("SawButton").GetComponent<Button>().interactable);
+            Assert.Equal(2, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
         }
     }
 }
