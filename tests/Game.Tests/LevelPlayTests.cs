@@ -47,6 +47,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMatchOfFour_MakesALineDestroyer_AndTwoSpecialsSwappedTogetherFireTheirCombination()
+        {
+            EnterLevel(1);
+            // Three tiles of a colour level 1 never spawns on row 3 and a fourth above the gap.
+            foreach ((int r, int c) in new[] { (3, 0), (3, 1), (3, 3), (2, 2) }) Place(r, c, TileType.Normal, 5);
+            EngineHost.RunSeconds(1f);
+            Swipe(2, 2, "down");
+
+            AbstractTile line = null;
+            for (int c = 0; c < 4; c++) line = Tile(3, c) != null && Tile(3, c).tileColor == 5 ? Tile(3, c) : line;
+            Assert.NotNull(line);
+            // A row of four makes the tile that clears a column.
+            Assert.Equal(TileType.VerticalDirectional, line.tileType);
+            Assert.Equal(19, Manager.LoseCondition.RemainingMoves);
+
+            // A bomb swapped onto it: both go off as one combination, wider than either alone.
+            int col = line.BoardPiece.BoardPosition.col;
+            AbstractTile bomb = Place(4, col, TileType.Bomb, 1);
+            EngineHost.RunSeconds(1f);
+            var destroyed = new System.Collections.Generic.List<AbstractTile>();
+            Match3TurnDirector.OnAnyTileDestroyed += destroyed.Add;
+            Swipe(3, col, "down", 2f);
+            Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
+            Assert.Contains(line, destroyed);
+            Assert.Contains(bomb, destroyed);
+            Assert.True(((TriggerTile)line).isTriggerCombined);
+            Assert.True(destroyed.Count > 9);
+        }
+
+        /// <summary>Puts a tile of that type and colour on a cell, in place of the one there.</summary>
+        private AbstractTile Place(int row, int col, int type, int colour)
+        {
+            AbstractTile old = Tile(row, col);
+            AbstractTile tile = Board.boardRenderer.SpawnSpecificTileAt(new BoardCoord(row, col), type, colour, false);
+            old.DestroyGameObject();
+            return tile;
+        }
+
+        [Fact]
         public void MatchesBesideABlocker_TakeALayerOffIt()
         {
             EnterLevel(5);
