@@ -20,8 +20,8 @@ namespace StandInPlayer
         [Scene(DordaTo.JAKKU_MAP)]
         private static void BuildJakku(Scene scene)
         {
-            // The last node is the chapter's heroic gate (its level data is "isBlocked").
-            BuildMap(DordaTo.JAKKU_MAP, 10, 10);
+            // Node 10 is the chapter's heroic gate (its level data is "isBlocked"); the levels behind it follow.
+            BuildMap(DordaTo.JAKKU_MAP, 22, 10);
         }
 
         private static void BuildMap(string chapter, int nodes, params int[] heroicNodes)
