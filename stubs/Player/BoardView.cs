@@ -44,6 +44,12 @@ namespace StandInPlayer
                 }
                 sb.Append('\n');
             }
+            // Pieces under the tiles that still have layers (sand over buried symbols…), as row,col:layers.
+            StringBuilder layered = new StringBuilder();
+            for (int row = 0; row < data.numRows; row++)
+                for (int col = 0; col < data.numColumns; col++)
+                    if (data[row, col] != null && data[row, col].HasLayers()) layered.AppendFormat(" {0},{1}:{2}", row, col, data[row, col].GetLayersLeft());
+            if (layered.Length > 0) sb.Append("layered pieces:").Append(layered).Append('\n');
             LoseMoves moves = Singleton<Match3Manager>.Instance.LoseCondition;
             if (moves != null)
             {
