@@ -2,6 +2,7 @@
 // grid (row 0 at the top), and a swipe starts on a cell's place on screen, seen by the game camera.
 using System.Text;
 using ElmeNex.Core.Utils;
+using ObnoNex.Game.Match3Engine.BoardPieces;
 using UnityEngine;
 
 namespace StandInPlayer
@@ -44,11 +45,15 @@ namespace StandInPlayer
                 }
                 sb.Append('\n');
             }
-            // Pieces under the tiles that still have layers (sand over buried symbols…), as row,col:layers.
+            // Pieces under the tiles that still have layers (sand over buried symbols, holo-layers…), as row,col:layers.
             StringBuilder layered = new StringBuilder();
             for (int row = 0; row < data.numRows; row++)
                 for (int col = 0; col < data.numColumns; col++)
-                    if (data[row, col] != null && data[row, col].HasLayers()) layered.AppendFormat(" {0},{1}:{2}", row, col, data[row, col].GetLayersLeft());
+                {
+                    IlluminableDroidBoardPiece holo = data[row, col] as IlluminableDroidBoardPiece;
+                    int layers = holo != null ? holo.NumLayers : data[row, col] != null && data[row, col].HasLayers() ? data[row, col].GetLayersLeft() : 0;
+                    if (layers > 0) layered.AppendFormat(" {0},{1}:{2}", row, col, layers);
+                }
             if (layered.Length > 0) sb.Append("layered pieces:").Append(layered).Append('\n');
             LoseMoves moves = Singleton<Match3Manager>.Instance.LoseCondition;
             if (moves != null)

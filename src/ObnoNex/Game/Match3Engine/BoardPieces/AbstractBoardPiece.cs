@@ -29,13 +29,17 @@ public abstract class AbstractBoardPiece : MonoBehaviour
 
 	[Header("Renderer")]
 	public GameObject pieceRendererPrefab;
+	/// <summary>
+	/// The renderer the piece's prefab holds (pieces that read it from Start, before InitComponent).
+	/// </summary>
+	[SerializeField]
+	protected PieceRenderer pieceRenderer;
 	#endregion
 
 	#region Runtime data
 	protected BoardCoord boardPosition = BoardCoord.Invalid;
 	protected Board board;
 	protected AbstractBoardRenderer boardRenderer;
-	protected PieceRenderer pieceRenderer;
 	protected PieceRenderer backgroundRenderer;
 	protected bool isInitialized;
 
