@@ -45,16 +45,18 @@ namespace StandInPlayer
                 }
                 sb.Append('\n');
             }
-            // Pieces under the tiles that still have layers (sand over buried symbols, holo-layers…), as row,col:layers.
+            // Blockers and pieces under the tiles that still have layers (sand over buried symbols, holo-layers…), as row,col:layers.
             StringBuilder layered = new StringBuilder();
             for (int row = 0; row < data.numRows; row++)
                 for (int col = 0; col < data.numColumns; col++)
                 {
                     IlluminableDroidBoardPiece holo = data[row, col] as IlluminableDroidBoardPiece;
-                    int layers = holo != null ? holo.NumLayers : data[row, col] != null && data[row, col].HasLayers() ? data[row, col].GetLayersLeft() : 0;
+                    BlockerTile blocker = data[row, col] != null ? data[row, col].Tile as BlockerTile : null;
+                    int layers = holo != null ? holo.NumLayers : blocker != null ? blocker.NumLayers
+                        : data[row, col] != null && data[row, col].HasLayers() ? data[row, col].GetLayersLeft() : 0;
                     if (layers > 0) layered.AppendFormat(" {0},{1}:{2}", row, col, layers);
                 }
-            if (layered.Length > 0) sb.Append("layered pieces:").Append(layered).Append('\n');
+            if (layered.Length > 0) sb.Append("layers:").Append(layered).Append('\n');
             LoseMoves moves = Singleton<Match3Manager>.Instance.LoseCondition;
             if (moves != null)
             {
