@@ -32,7 +32,7 @@ namespace StandInPlayer
             if (board == null) return null;
             BoardData data = board.boardData;
             StringBuilder sb = new StringBuilder();
-            sb.AppendFormat("board {0}x{1} (. empty cell, letters: tile colours, capitals: special tiles, # blocked, D drop):\n", data.numRows, data.numColumns);
+            sb.AppendFormat("board {0}x{1} (. empty cell, letters: tile colours, capitals: special tiles, # blocked, D drop, C coin):\n", data.numRows, data.numColumns);
             sb.Append("    ");
             for (int col = 0; col < data.numColumns; col++) sb.Append(col % 10).Append(' ');
             sb.Append('\n');
@@ -87,6 +87,7 @@ namespace StandInPlayer
                 case TileType.ColorBomb: return '*';
                 case TileType.Blocker: return '#';
                 case TileType.Drop: return 'D';
+                case TileType.Coin: return 'C';
                 default: return tile.tileType < 10 ? (char)('0' + tile.tileType) : '+';
             }
         }
