@@ -57,6 +57,13 @@ namespace StandInPlayer
                     if (layers > 0) layered.AppendFormat(" {0},{1}:{2}", row, col, layers);
                 }
             if (layered.Length > 0) sb.Append("layers:").Append(layered).Append('\n');
+            // Cage panels still standing, with the hits they take.
+            StringBuilder panels = new StringBuilder();
+            foreach (CagePanel panel in CagePanel.allCagePanels)
+                if (panel != null && panel.IsInit && !panel.IsDead) panels.AppendFormat(" {0} {1}x{2} lives {3};", panel.name, panel.VerticalSize, panel.HorizontalSize, panel.Lives);
+            foreach (IrregularCagePanel panel in IrregularCagePanel.allCagePanels)
+                if (panel != null && panel.IsInit && panel.Lives > 0) panels.AppendFormat(" irregular at {0} cells lives {1};", panel.allCoveredPieces.Count, panel.Lives);
+            if (panels.Length > 0) sb.Append("panels:").Append(panels).Append('\n');
             LoseMoves moves = Singleton<Match3Manager>.Instance.LoseCondition;
             if (moves != null)
             {

@@ -31,6 +31,8 @@ public class IrregularPanelCreatorController : AbstractBoardController
 				panel = panelGo.AddComponent<IrregularCagePanel>();
 			}
 			panel.InitComponent(conf);
+			// The hits left, counted down on the panel's counter.
+			panel.ShowUICounter();
 			createdPanels.Add(panel);
 		}
 	}

@@ -34,6 +34,8 @@ public class PanelCreatorController : AbstractBoardController
 				panel = panelGo.AddComponent<CagePanel>();
 			}
 			panel.InitComponent(conf);
+			// The hits left, counted down on the panel's counter.
+			panel.ShowUICounter();
 			createdPanels.Add(panel);
 		}
 	}
