@@ -2,6 +2,7 @@
 // grid (row 0 at the top), and a swipe starts on a cell's place on screen, seen by the game camera.
 using System.Text;
 using ElmeNex.Core.Utils;
+using ObnoNex.Game.Match3Engine.BoardPieces;
 using UnityEngine;
 
 namespace StandInPlayer
@@ -31,7 +32,7 @@ namespace StandInPlayer
             if (board == null) return null;
             BoardData data = board.boardData;
             StringBuilder sb = new StringBuilder();
-            sb.AppendFormat("board {0}x{1} (. empty cell, letters: tile colours, capitals: special tiles, # blocked):\n", data.numRows, data.numColumns);
+            sb.AppendFormat("board {0}x{1} (. empty cell, letters: tile colours, capitals: special tiles, # blocked, D drop, C coin):\n", data.numRows, data.numColumns);
             sb.Append("    ");
             for (int col = 0; col < data.numColumns; col++) sb.Append(col % 10).Append(' ');
             sb.Append('\n');
@@ -44,6 +45,25 @@ namespace StandInPlayer
                 }
                 sb.Append('\n');
             }
+            // Blockers and pieces under the tiles that still have layers (sand over buried symbols, holo-layers…), as row,col:layers.
+            StringBuilder layered = new StringBuilder();
+            for (int row = 0; row < data.numRows; row++)
+                for (int col = 0; col < data.numColumns; col++)
+                {
+                    IlluminableDroidBoardPiece holo = data[row, col] as IlluminableDroidBoardPiece;
+                    BlockerTile blocker = data[row, col] != null ? data[row, col].Tile as BlockerTile : null;
+                    int layers = holo != null ? holo.NumLayers : blocker != null ? blocker.NumLayers
+                        : data[row, col] != null && data[row, col].HasLayers() ? data[row, col].GetLayersLeft() : 0;
+                    if (layers > 0) layered.AppendFormat(" {0},{1}:{2}", row, col, layers);
+                }
+            if (layered.Length > 0) sb.Append("layers:").Append(layered).Append('\n');
+            // Cage panels still standing, with the hits they take.
+            StringBuilder panels = new StringBuilder();
+            foreach (CagePanel panel in CagePanel.allCagePanels)
+                if (panel != null && panel.IsInit && !panel.IsDead) panels.AppendFormat(" {0} {1}x{2} lives {3};", panel.name, panel.VerticalSize, panel.HorizontalSize, panel.Lives);
+            foreach (IrregularCagePanel panel in IrregularCagePanel.allCagePanels)
+                if (panel != null && panel.IsInit && panel.Lives > 0) panels.AppendFormat(" irregular at {0} cells lives {1};", panel.allCoveredPieces.Count, panel.Lives);
+            if (panels.Length > 0) sb.Append("panels:").Append(panels).Append('\n');
             LoseMoves moves = Singleton<Match3Manager>.Instance.LoseCondition;
             if (moves != null)
             {
@@ -87,6 +107,8 @@ namespace StandInPlayer
                     return char.ToUpperInvariant(colour);
                 case TileType.ColorBomb: return '*';
                 case TileType.Blocker: return '#';
+                case TileType.Drop: return 'D';
+                case TileType.Coin: return 'C';
                 default: return tile.tileType < 10 ? (char)('0' + tile.tileType) : '+';
             }
         }

@@ -56,8 +56,8 @@ namespace StandInPlayer
         [Scene(DordaTo.JAKKU_MAP)]
         private static void BuildJakku(Scene scene)
         {
-            // The last node is the chapter's heroic gate (its level data is "isBlocked").
-            MapController map = BuildMap(DordaTo.JAKKU_MAP, 10, 10);
+            // Node 10 is the chapter's heroic gate (its level data is "isBlocked"); the levels behind it follow.
+            MapController map = BuildMap(DordaTo.JAKKU_MAP, 22, 10);
             // After the first win of level 1, the scavenger greets the player (once, holding the map's flow).
             MapEvent(map, "jakku_scavenger_greets", "Scavenger", "Greet", new MapEventData
             {
