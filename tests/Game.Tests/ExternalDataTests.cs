@@ -1,5 +1,6 @@
 using System.IO;
 using ObnoNex.AppManager;
+using ObnoNex.RewardsSystem;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,19 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => failed.HasValue, 10f));
             Assert.True(failed);
             Assert.Null(received);
+        }
+
+        [Fact]
+        public void ASecondStartReadsTheDataSavedEncrypted()
+        {
+            Boot();
+            EngineHost.RunSeconds(5f);
+            Restart.QuitAndStartAgain();
+            Assert.True(ExternalDataController.IsEncryptedFile(DordaTo.JSON_PERSISTENT_FULL_PATH, "Levels.json"));
+            Crittercism.Breadcrumbs.Clear();
+
+            Boot();
+            Assert.DoesNotContain("[Check Local Files] Error loading local files", Crittercism.Breadcrumbs);
         }
 
         [Fact]

@@ -284,10 +284,10 @@ namespace ObnoNex.RewardsSystem
 			object localLevels;
 			try
 			{
-				jsonData = ExternalDataController.LoadDataInPath(DordaTo.JSON_PERSISTENT_FULL_PATH, configurationFileName);
+				jsonData = ExternalDataController.LoadDataInPath(DordaTo.JSON_PERSISTENT_FULL_PATH, configurationFileName, true);
 				localConfiguration = JsonReader.Deserialize<Configuration>(jsonData);
 
-				jsonData = ExternalDataController.LoadDataInPath(DordaTo.JSON_PERSISTENT_FULL_PATH, levelsFileName);
+				jsonData = ExternalDataController.LoadDataInPath(DordaTo.JSON_PERSISTENT_FULL_PATH, levelsFileName, true);
 
 				localLevels = JsonReader.Deserialize(jsonData);
 				List<string> chapterNames = LevelDataController.GetChaptersName(localLevels);
