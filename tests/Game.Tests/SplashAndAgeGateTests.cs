@@ -16,6 +16,9 @@ namespace Game.Tests
             ToAgeGate();
             // The splashes show for their duration before the age gate loads.
             Assert.True(Time.time >= 3f);
+            // Both splash steps of the first-time funnel reach analytics.
+            Assert.Contains(SwrveSDK.Records, r => r.Name == "funnel.ftue.2_logos");
+            Assert.Contains(SwrveSDK.Records, r => r.Name == "funnel.ftue.3_title");
             Assert.True(Device.Find("LegalForm").activeInHierarchy);
 
             Tap("AcceptToggle");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using AssetBundles;
+using ObnoNex.AppManager;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -10,7 +11,8 @@ namespace ElmeNex.Engine.Splashes
     /// Start of the splash scene: shows the splashes for splashesDuration seconds, then loads the
     /// next level. A level that ships in a bundle (bundleName) is loaded from it; when that bundle
     /// can not be loaded, alternativeScene (a scene of the build) is loaded instead. The static
-    /// events mark the start and the end of the splashes.
+    /// events mark the start and the end of the splashes. The splashes start once the game has
+    /// booted: the start's analytics step and the logos loaded at the end of the boot need it.
     /// </summary>
     public class SplashesLauncher : MonoBehaviour
     {
@@ -24,6 +26,7 @@ namespace ElmeNex.Engine.Splashes
 
         private IEnumerator Start()
         {
+            yield return new WaitUntil(() => DordaTo.isReady);
             if (OnStartSplashes != null) OnStartSplashes();
 
             yield return new WaitForSeconds(splashesDuration);
