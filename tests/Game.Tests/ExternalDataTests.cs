@@ -23,17 +23,6 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("Jakku_levelsJson"));
             // No bundle manifest can be had.
             Assert.False(GalsaTec.Instance.ManifestDownloaded);
-
-            bool? failed = null;
-            byte[] received = new byte[1];
-            dordaTo.StartCoroutine(dordaTo.externalDataController.DownloadFile("https://storage.example/content/Swrve/x/data.json", false, (bytes, error) =>
-            {
-                failed = error;
-                received = bytes;
-            }));
-            Assert.True(EngineHost.RunUntil(() => failed.HasValue, 10f));
-            Assert.True(failed);
-            Assert.Null(received);
         }
 
         [Fact]

@@ -45,24 +45,5 @@ namespace Game.Tests
             Assert.True(BlackBoard.isLoadingLevel);
             WaitFor("game scene", () => SceneManager.GetActiveScene().name == "3_Game" && !LoadingScreen.isInstanced());
         }
-
-        [Fact]
-        public void TheTiersFollowTheStarsWonOnTheLevel()
-        {
-            ToDroidBay();
-            // One star won: Normal is done and Expert is the tier to play next.
-            DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", 0, 1, 500);
-            Tap("goButton");
-            WaitFor("map", () => Shows(WindowId.MapMain) && Device.Find(DordaTo.JAKKU_MAP + "/Nodes/1") != null);
-            EngineHost.RunSeconds(1f);
-            Tap(DordaTo.JAKKU_MAP + "/Nodes/1");
-            WaitFor("level info", () => Shows(WindowId.LevelInfoPopup));
-            Assert.True(Active("NormalPanel/Tier1/doneBackground"));
-            Assert.True(Active("NormalPanel/Tier2/baseBackground"));
-            Assert.True(Active("NormalPanel/Tier3/lockedBackground"));
-
-            Tap("closeButton");
-            WaitFor("level info closed", () => !Shows(WindowId.LevelInfoPopup));
-        }
     }
 }

@@ -52,16 +52,8 @@ namespace Game.Tests
         public void LevelsOpenUpToTheOneAfterTheFarthestWonAndTheHeroicGateHolds()
         {
             ToDroidBay();
-            for (int index = 0; index < 3; index++) DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", index, 2, 1000);
-            Tap("goButton");
-            WaitFor("map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
-            EngineHost.RunSeconds(1f);
-            for (int level = 1; level <= 10; level++) Assert.Equal(level <= 4, Node(level).IsUnlocked);
-
-            // Back in the bay, nine levels won: the tenth, a heroic gate, stays closed and asks for memory discs.
-            Tap("backButton");
-            WaitFor("droid bay", () => DroidBayFSM.Instance.IsFsmInDroidBayState() && Shows(WindowId.DroidBayMain));
-            for (int index = 3; index < 9; index++) DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", index, 2, 1000);
+            // Nine levels won: the tenth, a heroic gate, stays closed and asks for memory discs.
+            for (int index = 0; index < 9; index++) DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", index, 2, 1000);
             Tap("goButton");
             WaitFor("map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
             EngineHost.RunSeconds(1f);

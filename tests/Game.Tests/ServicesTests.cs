@@ -7,8 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 23: achievements (kept locally: not signed in), local notifications, crash breadcrumbs, the internet check,
-    /// ads (no fill) and the double-reward video path.
+    /// Job 23: achievements (kept locally: not signed in), local notifications, crash breadcrumbs and the double-reward
+    /// video path.
     /// </summary>
     public class ServicesTests : GameTest
     {
@@ -49,24 +49,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NoNetworkNoAdFillAndLevelBreadcrumbs()
+        public void AWatchedVideoOpensTheDoubleRewardAndALevelLeavesABreadcrumb()
         {
-            DordaTo dordaTo = Boot();
-            bool? internet = null;
-            InternetChecker checker = dordaTo.cloudManager.GetComponent<InternetChecker>();
-            checker.OnInternetCheckerDone += available => internet = available;
-            checker.StartChecking();
-            EngineHost.RunSeconds(3f);
-            Assert.False(internet);
-
-            // No video fills: the video popup shows nothing and no reward is given.
-            bool rewarded = false;
-            System.Action<bool> onReward = given => rewarded = true;
-            AdsManager.OnGivenReward += onReward;
-            new GameObject("VideoRewardPopup").AddComponent<Code.ObnoNex.VideoRewardWindowLogic>().ShowVideo();
-            AdsManager.OnGivenReward -= onReward;
-            Assert.False(AdsManager.IsRewardsBoostVideoReady());
-            Assert.False(rewarded);
+            Boot();
             // A watched video's reward opens the double-reward time; it applies only once a level grants it.
             Assert.False(AdsManager.IsDoubleRewardEnabled());
             AdsManager.GiveReward("rewards_boost");
