@@ -25,14 +25,6 @@ public class AnalyticsDMO : IAnalyticsEvents
 	private AnalyticsDMOConfig config;
 	private bool sending = false;
 
-	/// <summary>
-	/// Records not yet delivered, oldest first.
-	/// </summary>
-	public List<EventRecord> PendingEvents
-	{
-		get { return pending; }
-	}
-
 	public override void Init(AnalyticsManager _manager)
 	{
 		base.Init(_manager);

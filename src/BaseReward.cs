@@ -33,11 +33,6 @@ public abstract class BaseReward : MonoBehaviour
         get { return rewardName; }
     }
 
-    public string Family
-    {
-        get { return family; }
-    }
-
     /// <summary>
     /// Flies this reward to the target of its case and calls onComplete when it lands. The target
     /// is looked up by name in the current window; its position is brought from the UI camera into

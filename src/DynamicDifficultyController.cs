@@ -28,11 +28,6 @@ public class DynamicDifficultyController : MonoBehaviour
 	private DynamicDifficultyConfiguration globalRetriesConfiguration;
 	private DynamicDifficultyConfigurationByTimeSpan globalTimeSpanConfiguration;
 
-	public bool IsEnabled
-	{
-		get { return enabledBySettings; }
-	}
-
 	/// <summary>
 	/// Severity of the level being played.
 	/// </summary>

@@ -26,9 +26,4 @@ public enum OpenEvent
 public class BoolInClass
 {
 	public bool boolInclass;
-
-	public BoolInClass(bool value)
-	{
-		boolInclass = value;
-	}
 }

@@ -20,11 +20,6 @@ public class GeneraInputManager : Singleton<GeneraInputManager>
     private bool initialized;
     private bool touchesEnabled = true;
 
-    public bool TouchesEnabled
-    {
-        get { return touchesEnabled; }
-    }
-
     public void Init()
     {
         if (raycaster == null)

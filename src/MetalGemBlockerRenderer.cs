@@ -13,8 +13,6 @@ public class MetalGemBlockerRenderer : AbstractBlockerRenderer
 
 	protected int layers;
 
-	public int Layers { get { return layers; } }
-
 	/// <summary>
 	/// Parameters: [0] layers, [1] owner tile (optional).
 	/// </summary>

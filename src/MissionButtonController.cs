@@ -64,11 +64,6 @@ public class MissionButtonController : MonoBehaviour
         get { return missionData != null ? missionData.id : null; }
     }
 
-    public AbstractMission MissionData
-    {
-        get { return missionData; }
-    }
-
     #region Unity
     protected virtual void OnEnable()
     {

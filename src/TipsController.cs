@@ -119,17 +119,6 @@ public class TipsController : MonoBehaviour
 		SetTipEnabled(tip, false);
 	}
 
-	public void EnableTip(TipsEnum tip)
-	{
-		SetTipEnabled(tip, true);
-	}
-
-	public bool IsTipEnabled(TipsEnum tip)
-	{
-		TipData data = GetTipData(tip);
-		return data != null && data.enabled;
-	}
-
 	private void SetTipEnabled(TipsEnum tip, bool enabled)
 	{
 		TipData data = GetTipData(tip);

@@ -16,11 +16,6 @@ public class SequentialTutorialItem : AbstractTutorialItem
 	private AbstractTutorialItem currentItem;
 	private bool sequenceFinished;
 
-	public AbstractTutorialItem CurrentItem
-	{
-		get { return currentItem; }
-	}
-
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();

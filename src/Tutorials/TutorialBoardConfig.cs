@@ -34,11 +34,6 @@ public class TutorialBoardConfig
 	/// </summary>
 	public float hintDelay = 5f;
 
-	public bool HasMatch
-	{
-		get { return tutorialTileToMove != null && tutorialTiles != null && tutorialTiles.Count > 0; }
-	}
-
 	/// <summary>
 	/// Every cell the match involves: its tiles, the tile to move and its target.
 	/// </summary>

@@ -17,12 +17,6 @@ namespace LevelLayoutEditor.Data
       {
       }
 
-      public PropertyInfo(string _name, object _value)
-      {
-         this.Name = _name;
-         this.Value = _value;
-      }
-
       /// <summary>
       /// Value read as a gravity direction, by name or number; Bottom when it is neither.
       /// </summary>

@@ -15,11 +15,6 @@ public abstract class AbstractAudioLibrary : MonoBehaviour
 		AudioEventsBroadcaster.SendAudioEvent(audioEvent, MasterSoundManager.EventOption.PLAY, null);
 	}
 
-	public void StopAudioEvent(string audioEvent)
-	{
-		AudioEventsBroadcaster.SendAudioEvent(audioEvent, MasterSoundManager.EventOption.STOP, null);
-	}
-
 	/// <summary>
 	/// Plays the event after delay seconds, unless this library is destroyed first.
 	/// </summary>
@@ -37,17 +32,5 @@ public abstract class AbstractAudioLibrary : MonoBehaviour
 	{
 		yield return new WaitForSeconds(delay);
 		ReproduceAudioEvent(audioEvent);
-	}
-
-	/// <summary>
-	/// A random event of the list, or an empty string for an empty list.
-	/// </summary>
-	protected static string RandomEvent(string[] audioEvents)
-	{
-		if (audioEvents == null || audioEvents.Length == 0)
-		{
-			return string.Empty;
-		}
-		return audioEvents[Random.Range(0, audioEvents.Length)];
 	}
 }

@@ -31,11 +31,6 @@ public abstract class GameplayAudioEventsBroadcaster : MonoBehaviour
 		if (OnDirectWithBombDestroyed != null) OnDirectWithBombDestroyed();
 	}
 
-	public static void NotifyLastFoundMatchesDestroyed()
-	{
-		if (OnDestroyLastFoundMatches != null) OnDestroyLastFoundMatches();
-	}
-
 	public static void NotifyTileBounced(TileBounceEffect bounce)
 	{
 		if (OnTileBounced != null) OnTileBounced(bounce);

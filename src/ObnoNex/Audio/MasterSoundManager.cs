@@ -52,8 +52,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 	private bool sfxMuted = false;
 	private bool voMuted = false;
 
-	public bool Initialized { get { return initialized; } }
-
 	#endregion
 
 	#region Unity Callbacks
@@ -258,16 +256,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		return !string.IsNullOrEmpty(eventName) && Sound.ExistAudioEvent(eventName);
 	}
 
-	public bool IsPlaying(string eventName)
-	{
-		return Sound.IsPlaying(eventName);
-	}
-
-	public float GetAudioTime(string eventName)
-	{
-		return Sound.GetAudioTime(eventName);
-	}
-
 	private IEnumerator SendDelayed(string eventName, float delay, EventOption option)
 	{
 		yield return new WaitForSeconds(delay);
@@ -292,16 +280,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 			return false;
 		}
 		return Sound.wasAssetLoaded(assetName, out isCurrentlyLoaded);
-	}
-
-	public void LoadAsset(string assetName, Action onLoaded = null)
-	{
-		Sound.LoadAsset(assetName, onLoaded);
-	}
-
-	public void UnloadAsset(string assetName)
-	{
-		Sound.UnloadAsset(assetName);
 	}
 
 	/// <summary>
@@ -373,16 +351,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		return sfxBundles != null && sfxBundles.Exists(a => a != null && a.assetName == assetName);
 	}
 
-	public string[] GetLoadedAssetsNames()
-	{
-		return Sound.GetLoadedAssetsNames();
-	}
-
-	public IEnumerator PreLoadSoundEventLists(params string[] lists)
-	{
-		return Sound.PreLoadSoundEventLists(lists);
-	}
-
 	public void CleanUnusedLists()
 	{
 		Sound.CleanUnusedLists();
@@ -424,12 +392,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		}
 	}
 
-	public void SetMasterMute(bool muted)
-	{
-		SetMusicMute(muted);
-		SetSFXMute(muted);
-	}
-
 	public bool IsMusicMute()
 	{
 		return CanApplyMutes() ? Sound.IsMusicMute() : musicMuted;
@@ -438,11 +400,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 	public bool IsSFXMute()
 	{
 		return CanApplyMutes() ? Sound.IsSFXMute() : sfxMuted;
-	}
-
-	public bool IsVOMute()
-	{
-		return CanApplyMutes() ? Sound.IsVOMute() : voMuted;
 	}
 
 	private void ApplyMutes()

@@ -10,18 +10,6 @@ public abstract class SoundManagerBase : MonoBehaviour
 {
 	protected MasterSoundManager _owner;
 
-	public MasterSoundManager Owner
-	{
-		get
-		{
-			if (_owner == null)
-			{
-				_owner = GetComponentInParent<MasterSoundManager>();
-			}
-			return _owner;
-		}
-	}
-
 	#region Initialization and assets
 
 	public abstract void Init();

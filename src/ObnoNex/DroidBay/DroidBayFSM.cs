@@ -72,13 +72,6 @@ namespace ObnoNex.DroidBay
             get { return memories.Count > 0 ? memories[currentMemoryIndex] : null; }
         }
 
-        /// <summary>
-        /// The chapter whose map is loaded (empty when none is).
-        /// </summary>
-        public string LoadedPlanet
-        {
-            get { return loadedPlanet; }
-        }
         #endregion
 
         #region LIFECYCLE METHODS

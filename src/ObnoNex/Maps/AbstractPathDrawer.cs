@@ -41,24 +41,10 @@ public abstract class AbstractPathDrawer : MonoBehaviour
     #endregion
 
     #region PROPERTIES
-    public List<AbstractLevelButton> LevelButtons
-    {
-        get { return levelButtons; }
-    }
 
     public int LevelCount
     {
         get { return levelButtons.Count; }
-    }
-
-    public string ChapterName
-    {
-        get { return name; }
-    }
-
-    public bool IsAnimatingLine
-    {
-        get { return isAnimatingLine; }
     }
 
     /// <summary>

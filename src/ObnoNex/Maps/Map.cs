@@ -14,11 +14,6 @@ public class Map : IEquatable<Map>
 		name = _name ?? string.Empty;
 	}
 
-	public bool IsEmpty
-	{
-		get { return string.IsNullOrEmpty(name); }
-	}
-
 	public static implicit operator Map(string mapName)
 	{
 		return mapName == null ? null : new Map(mapName);

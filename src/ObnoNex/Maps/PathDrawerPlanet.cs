@@ -93,10 +93,6 @@ namespace ObnoNex.Maps
             }
         }
 
-        public List<int> HeroicLevelIndexes
-        {
-            get { return heroicLevelIndexes; }
-        }
         #endregion
 
         #region PUBLIC methods

@@ -77,11 +77,6 @@ namespace ObnoNex.RewardsSystem
 			MissionsManager.OnCharacterRewardShowed += HandleOnCharacterRewardShowed;
 		}
 
-		public bool IsCheckingRewards
-		{
-			get { return checkingRewards; }
-		}
-
 		/// <summary>
 		/// Keeps a copy of the reward in the inbox of location until CheckRewards grants it. Rewards
 		/// of the same name add up.

@@ -62,11 +62,6 @@ namespace SaveGame.Areas
 				slot.tutorials.executedTutorialGroups.Add(groupId);
 		}
 
-		public void RemoveExecutedTutorialGroup(string groupId)
-		{
-			slot.tutorials.executedTutorialGroups.Remove(groupId);
-		}
-
 		public bool IsExecutedTutorialGroup(string groupId)
 		{
 			return slot.tutorials.executedTutorialGroups.Contains(groupId);

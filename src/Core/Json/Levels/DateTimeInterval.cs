@@ -21,11 +21,6 @@ namespace Core.Json.Levels
 			endDateTime = _endDateTime;
 		}
 
-		public TimeSpan Duration
-		{
-			get { return endDateTime - startDateTime; }
-		}
-
 		public bool IsInRange(DateTime dateTime)
 		{
 			return dateTime >= startDateTime && dateTime < endDateTime;
@@ -54,11 +49,6 @@ namespace Core.Json.Levels
 		{
 			dateTimeInterval = new DateTimeInterval();
 			levelsSet = string.Empty;
-		}
-
-		public bool ContainsLevel(int levelNumber)
-		{
-			return levelNumber >= startLevel && levelNumber <= endLevel;
 		}
 	}
 }

@@ -25,11 +25,6 @@ public class ResizeCamera : MonoBehaviour
 	private int lastHeight = -1;
 	private bool resized;
 
-	public bool Resized
-	{
-		get { return resized; }
-	}
-
 	private void Awake()
 	{
 		myCamera = GetComponent<Camera>();

@@ -25,8 +25,6 @@ public class GoalFrame : MonoBehaviour
 
 	private bool completed;
 
-	public bool IsCompleted { get { return completed; } }
-
 	public void InitComponent(AbstractWinCondition _winCondition, Sprite thumbnail, string text, bool _tilesWillFlyToUI, DestroyTilesPair _pair)
 	{
 		winCondition = _winCondition;

@@ -16,9 +16,4 @@ public class ObjectiveTileData
 		tileColor = _tileColor;
 		quantity = _quantity;
 	}
-
-	public bool Matches(AbstractTile tile)
-	{
-		return tile != null && tile.tileType == tileType && (tileColor == 0 || tile.tileColor == tileColor);
-	}
 }

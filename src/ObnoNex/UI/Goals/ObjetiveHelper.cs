@@ -11,8 +11,6 @@ public class ObjetiveHelper : MonoBehaviour
 
 	private List<ObjectiveTileData> objetives = new List<ObjectiveTileData>();
 
-	public List<ObjectiveTileData> Objetives { get { return objetives; } }
-
 	private void Awake()
 	{
 		helpers.Add(this);
@@ -26,40 +24,5 @@ public class ObjetiveHelper : MonoBehaviour
 	public void SetObjetive(List<ObjectiveTileData> _objetives)
 	{
 		objetives = _objetives ?? new List<ObjectiveTileData>();
-	}
-
-	/// <summary>
-	/// Every objective of the live helpers.
-	/// </summary>
-	public static List<ObjectiveTileData> GetAllObjetives()
-	{
-		List<ObjectiveTileData> all = new List<ObjectiveTileData>();
-		foreach (ObjetiveHelper helper in helpers)
-		{
-			if (helper != null)
-			{
-				all.AddRange(helper.objetives);
-			}
-		}
-		return all;
-	}
-
-	public static bool IsObjetive(AbstractTile tile)
-	{
-		foreach (ObjetiveHelper helper in helpers)
-		{
-			if (helper == null)
-			{
-				continue;
-			}
-			foreach (ObjectiveTileData objetive in helper.objetives)
-			{
-				if (objetive.Matches(tile))
-				{
-					return true;
-				}
-			}
-		}
-		return false;
 	}
 }

@@ -31,11 +31,6 @@ namespace ObnoNex.UI.PopUps
 		private TutorialButton appliedButton;
 		private bool waitingForButton;
 
-		public UITutorialViewConfiguration Info
-		{
-			get { return info; }
-		}
-
 		#region WindowViewConfigurator
 		protected internal override void StaticConfigure()
 		{

@@ -26,11 +26,6 @@ namespace ObnoNex.UI.Windows
         private int dialogIndex;
         private GameObject characterInstance;
 
-        public int DialogIndex
-        {
-            get { return dialogIndex; }
-        }
-
         protected override void WindowPreShow(Window window, bool forward)
         {
             base.WindowPreShow(window, forward);

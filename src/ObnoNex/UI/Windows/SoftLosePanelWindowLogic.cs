@@ -6,9 +6,8 @@ using ObnoNex.AppManager;
 namespace ObnoNex.UI.Windows
 {
     /// <summary>
-    /// Out-of-moves panel offering the extra moves the player already owns, or (the soft-lose store)
-    /// moves for gems. OnSoftLoseGame is raised when it is shown; using a consumable spends one
-    /// ExtraMoves and adds the moves; buying takes the offer shown (the store closes itself once paid
+    /// Out-of-moves panel offering (the soft-lose store) moves for gems. OnSoftLoseGame is raised when
+    /// it is shown; buying takes the offer shown (the store closes itself once paid
     /// and the level goes on with the moves); declining raises OnLoseGame, goes back and opens the
     /// lose popup with the current level.
     /// </summary>
@@ -24,18 +23,6 @@ namespace ObnoNex.UI.Windows
             {
                 OnSoftLoseGame();
             }
-        }
-
-        public void UseExtraMoves()
-        {
-            if (DordaTo.Instance.itemController.GetConsumibleQuantiy(DordaTo.EXTRAMOVES_KEY) <= 0)
-            {
-                return;
-            }
-            DisableButtons();
-            DordaTo.Instance.itemController.RemoveConsumible(DordaTo.EXTRAMOVES_KEY, 1);
-            DordaTo.Instance.paymentsManager.AddMoreMoves();
-            Singleton<WindowManager>.Instance.Back(true, NavigationActionPriority.ExecuteWhenReady);
         }
 
         public void BuyMoves()

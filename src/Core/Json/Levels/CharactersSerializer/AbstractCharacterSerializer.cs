@@ -50,29 +50,5 @@ namespace Core.Json.Levels.CharactersSerializer
 		}
 
 		protected abstract void DeserializeContent(Dictionary<string, object> characterData, object thumbnails);
-
-		protected static Sprite FindThumbnail(string spriteName, object thumbnails)
-		{
-			if (string.IsNullOrEmpty(spriteName))
-			{
-				return null;
-			}
-			if (thumbnails is string)
-			{
-				return Resources.Load<Sprite>((thumbnails as string) + spriteName);
-			}
-			Sprite found = null;
-			if (thumbnails is Sprite[])
-			{
-				foreach (Sprite sprite in thumbnails as Sprite[])
-				{
-					if (sprite != null && sprite.name == spriteName)
-					{
-						found = sprite;
-					}
-				}
-			}
-			return found;
-		}
 	}
 }

@@ -12,16 +12,6 @@ public abstract class AbstractBoardRenderer : MonoBehaviour
 	protected Board board;
 	protected bool isSetupFinished;
 
-	public Board Board
-	{
-		get { return board; }
-	}
-
-	public bool IsSetupFinished
-	{
-		get { return isSetupFinished; }
-	}
-
 	/// <summary>
 	/// Builds the board data of the given board from the pieces under it.
 	/// </summary>

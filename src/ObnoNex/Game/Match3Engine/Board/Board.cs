@@ -25,11 +25,6 @@ public class Board : MonoBehaviour
 
 	private bool isInitialized;
 
-	public bool IsInitialized
-	{
-		get { return isInitialized; }
-	}
-
 	/// <summary>
 	/// The pieces of this board draw their background with a copy of the given object, which is
 	/// kept hidden as a template.

@@ -30,11 +30,6 @@ public struct BoardCoord
 		return new Vector2(row, col);
 	}
 
-	public static BoardCoord operator +(BoardCoord a, BoardCoord b)
-	{
-		return new BoardCoord(a.row + b.row, a.col + b.col);
-	}
-
 	public static bool operator ==(BoardCoord a, BoardCoord b)
 	{
 		return a.row == b.row && a.col == b.col;

@@ -122,15 +122,6 @@ public class BoardData
 	#endregion
 
 	#region Compact / Expand
-	public bool IsRowCompacted(int row)
-	{
-		return compactedRows.Contains(row);
-	}
-
-	public bool IsColumnCompacted(int col)
-	{
-		return compactedColumns.Contains(col);
-	}
 
 	/// <summary>
 	/// Takes a row out of play. False when the row is outside the board or already compacted.

@@ -12,8 +12,6 @@ public class BradeVan : Singleton<BradeVan>
 	private bool touchesEnabled = true;
 	private bool holdsBoardInput;
 
-	public bool TouchesEnabled { get { return touchesEnabled; } }
-
 	public void EnableTouches(bool enable)
 	{
 		touchesEnabled = enable;

@@ -97,11 +97,6 @@ public abstract class AbstractBoardPiece : MonoBehaviour
 		set { board = value; }
 	}
 
-	public AbstractBoardRenderer BoardRenderer
-	{
-		get { return boardRenderer; }
-	}
-
 	public PieceRenderer PieceRenderer
 	{
 		get { return pieceRenderer; }
@@ -128,11 +123,6 @@ public abstract class AbstractBoardPiece : MonoBehaviour
 	public bool IsCovered
 	{
 		get { return coveredBy != null; }
-	}
-
-	public bool IsInitialized
-	{
-		get { return isInitialized; }
 	}
 
 	public Vector3 LocalPosition

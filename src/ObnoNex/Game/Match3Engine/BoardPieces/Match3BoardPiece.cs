@@ -113,11 +113,6 @@ public class Match3BoardPiece : AbstractBoardPiece
 		get { return reservedByTile; }
 	}
 
-	public object ReservedBy
-	{
-		get { return reservedBy; }
-	}
-
 	public bool IsTileSpawner
 	{
 		get
@@ -144,23 +139,15 @@ public class Match3BoardPiece : AbstractBoardPiece
 
 	// Geometric neighbours
 	public Match3BoardPiece Top { get { return neighbors[(int)LinkType.Top]; } }
-	public Match3BoardPiece TopRight { get { return neighbors[(int)LinkType.TopRight]; } }
 	public Match3BoardPiece Right { get { return neighbors[(int)LinkType.Right]; } }
-	public Match3BoardPiece BottomRight { get { return neighbors[(int)LinkType.BottomRight]; } }
 	public Match3BoardPiece Bottom { get { return neighbors[(int)LinkType.Bottom]; } }
-	public Match3BoardPiece BottomLeft { get { return neighbors[(int)LinkType.BottomLeft]; } }
 	public Match3BoardPiece Left { get { return neighbors[(int)LinkType.Left]; } }
-	public Match3BoardPiece TopLeft { get { return neighbors[(int)LinkType.TopLeft]; } }
 
 	// Gravity links
 	public Match3BoardPiece TopLink { get { return links[(int)LinkType.Top]; } }
-	public Match3BoardPiece TopRightLink { get { return links[(int)LinkType.TopRight]; } }
-	public Match3BoardPiece RightLink { get { return links[(int)LinkType.Right]; } }
 	public Match3BoardPiece BottomRightLink { get { return links[(int)LinkType.BottomRight]; } }
 	public Match3BoardPiece BottomLink { get { return links[(int)LinkType.Bottom]; } }
 	public Match3BoardPiece BottomLeftLink { get { return links[(int)LinkType.BottomLeft]; } }
-	public Match3BoardPiece LeftLink { get { return links[(int)LinkType.Left]; } }
-	public Match3BoardPiece TopLeftLink { get { return links[(int)LinkType.TopLeft]; } }
 	#endregion
 
 	#region Init
@@ -239,17 +226,6 @@ public class Match3BoardPiece : AbstractBoardPiece
 		links[(int)type] = piece;
 		customLinks[(int)type] = piece;
 		hasCustomLink[(int)type] = true;
-	}
-
-	public void ClearCustomLink(LinkType type)
-	{
-		if (type == LinkType.Count)
-		{
-			return;
-		}
-		hasCustomLink[(int)type] = false;
-		customLinks[(int)type] = null;
-		UpdateLinks();
 	}
 
 	public Match3BoardPiece GetNeighbor(LinkType type)

@@ -18,15 +18,6 @@ public class PanelCachedPieceProperties
 			isBlocked = _piece.IsBlocked;
 		}
 	}
-
-	public void ResetPiece()
-	{
-		if (piece != null)
-		{
-			piece.AllowTileFalling = allowTileFalling;
-			piece.IsBlocked = isBlocked;
-		}
-	}
 }
 
 /// <summary>

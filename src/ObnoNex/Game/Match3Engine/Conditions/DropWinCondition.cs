@@ -122,32 +122,4 @@ public class DropWinCondition : AbstractWinCondition
 		}
 		return total > 0f ? done / total : 1f;
 	}
-
-	public override int GetObjectivesLeft()
-	{
-		int left = 0;
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			left += Remaining(pair);
-		}
-		return left;
-	}
-
-	public override Sprite GetThumbnail(int index = 0)
-	{
-		return (index >= 0 && index < destroyTiles.Length) ? destroyTiles[index].specificTileThumbnail : null;
-	}
-
-	public override WinConditionStatusData GetWinConditionStatus()
-	{
-		WinConditionStatusData data = new WinConditionStatusData(destroyTiles.Length);
-		for (int i = 0; i < destroyTiles.Length; i++)
-		{
-			data.isTile[i] = true;
-			data.isByColor[i] = destroyTiles[i].isByColor;
-			data.tileData[i] = destroyTiles[i].isByColor ? destroyTiles[i].tileColor : destroyTiles[i].tileType;
-			data.remaining[i] = Remaining(destroyTiles[i]);
-		}
-		return data;
-	}
 }

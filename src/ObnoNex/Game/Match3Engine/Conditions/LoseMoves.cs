@@ -41,11 +41,6 @@ public class LoseMoves : AbstractLoseCondition
 		}
 	}
 
-	public int SpentMoves
-	{
-		get { return Math.Max(0, startMoves - RemainingMoves); }
-	}
-
 	public override void InitComponent()
 	{
 		base.InitComponent();

@@ -117,21 +117,6 @@ public class MultipleWinConditions : AbstractWinCondition
 		return progress / winConditionsList.Count;
 	}
 
-	public override int GetObjectivesLeft()
-	{
-		int left = 0;
-		foreach (AbstractWinCondition winCondition in winConditionsList)
-		{
-			left += winCondition.GetObjectivesLeft();
-		}
-		return left;
-	}
-
-	public override Sprite GetThumbnail(int index = 0)
-	{
-		return (index >= 0 && index < winConditionsList.Count) ? winConditionsList[index].GetThumbnail() : null;
-	}
-
 	/// <summary>
 	/// Stars for a score: 0 under tier1, 1, 2 or 3 from each tier up.
 	/// </summary>

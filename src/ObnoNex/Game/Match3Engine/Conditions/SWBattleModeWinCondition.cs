@@ -114,14 +114,4 @@ public class SWBattleModeWinCondition : AbstractWinCondition
 	{
 		return battlePiecesToOwn > 0 ? Mathf.Clamp01((float)ownedByPlayer / battlePiecesToOwn) : 1f;
 	}
-
-	public override int GetObjectivesLeft()
-	{
-		return GetCurrentTilesToReach();
-	}
-
-	public override Sprite GetThumbnail(int index = 0)
-	{
-		return goalThumbnail;
-	}
 }

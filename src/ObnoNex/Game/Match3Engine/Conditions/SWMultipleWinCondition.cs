@@ -8,8 +8,6 @@ public class SWMultipleWinCondition : MultipleWinConditions
 {
 	private int stars;
 
-	public int Stars { get { return stars; } }
-
 	public override void InitComponent()
 	{
 		ScoreSystem.OnScoreUpdated -= HandleOnScoreUpdated;

@@ -70,22 +70,6 @@ public class SWWinScore : AbstractWinCondition
 		CreateAndInitializeGoalInfo(goalThumbnail, GetObjectivesLeft().ToString(), false, null);
 	}
 
-	/// <summary>
-	/// Stars for the best score: 1, 2 or 3 from each tier, 0 below the first.
-	/// </summary>
-	public int GetStars()
-	{
-		if (targetScore3Stars > 0 && bestScore >= targetScore3Stars)
-		{
-			return 3;
-		}
-		if (targetScore2Stars > 0 && bestScore >= targetScore2Stars)
-		{
-			return 2;
-		}
-		return bestScore >= targetScore ? 1 : 0;
-	}
-
 	public override object[] GetCondition()
 	{
 		return new object[] { targetScore };
@@ -118,10 +102,5 @@ public class SWWinScore : AbstractWinCondition
 	public override int GetObjectivesLeft()
 	{
 		return Mathf.Max(0, targetScore - bestScore);
-	}
-
-	public override Sprite GetThumbnail(int index = 0)
-	{
-		return goalThumbnail;
 	}
 }

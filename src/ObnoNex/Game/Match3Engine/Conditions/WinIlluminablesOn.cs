@@ -162,9 +162,4 @@ public class WinIlluminablesOn : AbstractWinCondition
 	{
 		return Mathf.Max(0, targetIlluminations - currentIlluminations);
 	}
-
-	public override Sprite GetThumbnail(int index = 0)
-	{
-		return thumbnail;
-	}
 }

@@ -19,14 +19,6 @@ public class CageDestroyer : MonoBehaviour
         }
     }
 
-    public void DoDestroy(IrregularCagePanel panel)
-    {
-        if (panel != null)
-        {
-            StartCoroutine(DestroyPanel(panel.transform, () => { if (panel != null) panel.DestroyCagePanel(this); }));
-        }
-    }
-
     private IEnumerator DestroyPanel(Transform target, System.Action onArrived)
     {
         GameObject graphic = null;

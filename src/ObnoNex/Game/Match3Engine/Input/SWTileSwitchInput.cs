@@ -59,10 +59,6 @@ public class SWTileSwitchInput : MonoBehaviour
 			&& Match3Manager.Instance.logic != null && Match3Manager.Instance.logic.CanPlayerMove();
 	}
 
-	public bool IsLockedBy(object owner)
-	{
-		return lockers.Contains(owner);
-	}
 	#endregion
 
 	#region MonoBehaviour
@@ -75,27 +71,6 @@ public class SWTileSwitchInput : MonoBehaviour
 	{
 		FingerGestures.OnFingerEvent -= HandleOnFingerEvent;
 		ReleasePress();
-	}
-	#endregion
-
-	#region Direct moves
-	/// <summary>
-	/// Switches the tile on that cell with its neighbour in the direction, as a drag would.
-	/// </summary>
-	public bool SwitchTileAt(BoardCoord coord, Match3BoardPiece.LinkType direction)
-	{
-		if (!IsInputEnabled())
-		{
-			return false;
-		}
-		BoardData data = Match3Manager.Instance.boardData;
-		Match3BoardPiece piece = data != null ? data[coord] as Match3BoardPiece : null;
-		if (piece == null || piece.Tile == null)
-		{
-			return false;
-		}
-		Match3BoardPiece target = piece.GetNeighbor(direction);
-		return target != null && Match3Manager.Instance.boardAnimations.TryToMoveTile(piece.Tile, target.Tile);
 	}
 	#endregion
 

@@ -14,12 +14,6 @@ public class EventPriority : IComparable<EventPriority>
 	{
 	}
 
-	public EventPriority(EventPriorityType _type, int _order = 0)
-	{
-		type = _type;
-		order = _order;
-	}
-
 	public int CompareTo(EventPriority other)
 	{
 		if (other == null)

@@ -18,11 +18,6 @@ public class HintsController : MonoBehaviour
 	private float stableTime = -1f;
 	private PossibleMatch currentHint;
 
-	public PossibleMatch CurrentHint
-	{
-		get { return currentHint; }
-	}
-
 	public bool IsLocked
 	{
 		get { return lockers.Count > 0; }

@@ -574,19 +574,6 @@ public class Match3Logic : MonoBehaviour
 		fsm.ChangeState(state, parameters);
 	}
 
-	/// <summary>
-	/// Back to the state before the last change (after a pause).
-	/// </summary>
-	public void RevertToPreviousState()
-	{
-		fsm.RevertToPreviousState();
-	}
-
-	public void ChangeStateToPlaying()
-	{
-		ChangeState(playingGameState, null);
-	}
-
 	public void ChangeStateToGamePausedMatch3(Hashtable parameters)
 	{
 		if (fsm.GetCurrentState() != pauseGameState)

@@ -127,11 +127,6 @@ public class Match3TurnDirector : MonoBehaviour
 		}
 	}
 
-	public static bool WasTileDestroyed(AbstractTile tile)
-	{
-		return !ReferenceEquals(tile, null) && destroyedTiles.Contains(tile);
-	}
-
 	/// <summary>
 	/// Forgets every announced tile (a new level starts).
 	/// </summary>
@@ -180,16 +175,6 @@ public class Match3TurnDirector : MonoBehaviour
 	{
 		destroyTurns.Add(CreateLock(owner, state, priority, action));
 		SetBoardUnstable();
-	}
-
-	public void UnlockDestroyTurn(object owner, TurnStates state)
-	{
-		TurnLock turn = FindLock(destroyTurns, owner, state);
-		if (turn != null)
-		{
-			destroyTurns.Remove(turn);
-		}
-		CheckFinished();
 	}
 
 	/// <summary>

@@ -68,12 +68,6 @@ public class ScoreSystem : MonoBehaviour
 		return points;
 	}
 
-	public void ResetScore()
-	{
-		multiplier = 1;
-		Score = 0;
-	}
-
 	/// <summary>
 	/// A later board of the level starts (the previous one was cleaned).
 	/// </summary>

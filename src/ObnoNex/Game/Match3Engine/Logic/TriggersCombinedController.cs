@@ -47,15 +47,6 @@ public class TriggersCombinedController : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// Both tiles of a switch are special, or one is a colour bomb.
-	/// </summary>
-	public static bool IsCombination(AbstractTile firstTile, AbstractTile otherTile)
-	{
-		return firstTile != null && otherTile != null
-			&& ((firstTile.isTrigger && otherTile.isTrigger) || firstTile is ColorBombTile || otherTile is ColorBombTile);
-	}
-
 	private static void MarkCombined(AbstractTile tile)
 	{
 		TriggerTile trigger = tile as TriggerTile;

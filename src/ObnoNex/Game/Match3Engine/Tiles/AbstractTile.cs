@@ -197,11 +197,6 @@ public abstract class AbstractTile : MonoBehaviour
     /// </summary>
     public bool DestroyGivesPoints { get; private set; }
 
-    public bool IsAheadOfMask
-    {
-        get { return isAheadOfMask; }
-    }
-
     #endregion
 
     #region MonoBehaviour calls
@@ -352,11 +347,6 @@ public abstract class AbstractTile : MonoBehaviour
     public void PutAheadOfMask()
     {
         isAheadOfMask = true;
-    }
-
-    public void PutBehindMask()
-    {
-        isAheadOfMask = false;
     }
 
     /// <summary>

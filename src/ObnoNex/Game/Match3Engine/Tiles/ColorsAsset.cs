@@ -9,11 +9,6 @@ public class ColorsAsset : ScriptableObject
 {
     public List<string> colors = new List<string>();
 
-    public int Count
-    {
-        get { return colors.Count; }
-    }
-
     /// <summary>
     /// Empty string for an index outside the list.
     /// </summary>

@@ -29,14 +29,6 @@ public class CrystalBombTile : TriggerTile
     [NonSerialized]
     public List<AbstractTile> manualTargetsForCryB = new List<AbstractTile>();
 
-    public static void RaiseOnTargettingPiecesAndNotTiles(List<AbstractBoardPiece> pieces, AbstractTile owner)
-    {
-        if (OnTargettingPiecesAndNotTiles != null)
-        {
-            OnTargettingPiecesAndNotTiles(pieces, owner);
-        }
-    }
-
     /// <summary>
     /// The next target of the bomb, marked so nothing else picks it; null when the board has none.
     /// </summary>

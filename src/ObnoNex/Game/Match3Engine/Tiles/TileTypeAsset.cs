@@ -18,11 +18,6 @@ public class TileTypeAsset : ScriptableObject
 
     public List<TileTypeEntry> tileTypes = new List<TileTypeEntry>();
 
-    public int Count
-    {
-        get { return tileTypes.Count; }
-    }
-
     /// <summary>
     /// Empty string for an index outside the list.
     /// </summary>
@@ -63,23 +58,6 @@ public class TileTypeAsset : ScriptableObject
         }
 
         return -1;
-    }
-
-    /// <summary>
-    /// Indexes of every type of that family, in list order.
-    /// </summary>
-    public List<int> GetTilesByFamily(string familyName)
-    {
-        List<int> result = new List<int>();
-        for (int i = 0; i < tileTypes.Count; i++)
-        {
-            if (tileTypes[i] != null && tileTypes[i].family == familyName)
-            {
-                result.Add(i);
-            }
-        }
-
-        return result;
     }
 
     /// <summary>

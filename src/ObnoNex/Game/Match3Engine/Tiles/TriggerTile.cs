@@ -43,11 +43,6 @@ public class TriggerTile : SpecialTile
         get { return true; }
     }
 
-    public bool IsEffectLaunched
-    {
-        get { return isEffectLaunched; }
-    }
-
     /// <summary>
     /// Colour the effect uses when nothing set destroyColor: the tile's own.
     /// </summary>

@@ -38,21 +38,6 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
         private int nextBoard;
         private bool initialized;
 
-        #region Properties
-        public bool IsInitialized
-        {
-            get { return initialized; }
-        }
-
-        /// <summary>
-        /// The characters of the board being played.
-        /// </summary>
-        public List<GameObject> Characters
-        {
-            get { return characters; }
-        }
-        #endregion
-
         #region MonoBehaviour
         private void OnDestroy()
         {

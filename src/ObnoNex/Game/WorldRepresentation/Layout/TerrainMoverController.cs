@@ -84,11 +84,6 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
             });
         }
 
-        public bool IsGroupMoving(string groupName)
-        {
-            return groupsMoving.Contains(groupName);
-        }
-
         private void OnDestroy()
         {
             foreach (MovingGroup movingGroup in movingGroups)

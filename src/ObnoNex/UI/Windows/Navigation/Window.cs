@@ -42,11 +42,6 @@ public class Window
     private readonly List<WindowLogic> logics = new List<WindowLogic>();
     private readonly List<WindowViewConfigurator> configurators = new List<WindowViewConfigurator>();
 
-    public WindowType WindowType
-    {
-        get { return Data.windowType; }
-    }
-
     public bool IsPopup
     {
         get { return Data.windowType == WindowType.Popup; }

@@ -19,11 +19,6 @@ public class WindowAnimator : MonoBehaviour
 
     public GUIAnimation CurrentAnimation { get; private set; }
 
-    public bool IsPlaying
-    {
-        get { return CurrentAnimation != null; }
-    }
-
     /// <summary>
     /// The animation set for that context, or null.
     /// </summary>

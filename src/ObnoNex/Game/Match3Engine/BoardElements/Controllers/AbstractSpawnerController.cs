@@ -29,8 +29,6 @@ public abstract class AbstractSpawnerController : AbstractBoardController
 	private bool pendingSpawn;
 	private bool isRunning;
 
-	public int TilesSpawned { get { return tilesSpawned; } }
-
 	/// <summary>
 	/// Tiles still to bring in (int.MaxValue for an infinite spawner).
 	/// </summary>

@@ -27,10 +27,6 @@ public class BoardExtenderController : AbstractBoardController
 	private bool isExtended;
 	private bool isExtending;
 
-	public bool IsExtended { get { return isExtended; } }
-
-	public int TilesLeft { get { return tilesLeft; } }
-
 	public override void InitComponent()
 	{
 		base.InitComponent();

@@ -12,8 +12,6 @@ public class IrregularPanelCreatorController : AbstractBoardController
 
 	private readonly List<IrregularCagePanel> createdPanels = new List<IrregularCagePanel>();
 
-	public List<IrregularCagePanel> CreatedPanels { get { return createdPanels; } }
-
 	public override void InitComponent()
 	{
 		base.InitComponent();

@@ -13,8 +13,6 @@ public class PanelCreatorController : AbstractBoardController
 
 	private readonly List<CagePanel> createdPanels = new List<CagePanel>();
 
-	public List<CagePanel> CreatedPanels { get { return createdPanels; } }
-
 	public override void InitComponent()
 	{
 		base.InitComponent();

@@ -17,13 +17,6 @@ public class TrashCompactorBoardController : BoardModificatorController
 	private int steps;
 	private bool pendingCompact;
 
-	public int Steps { get { return steps; } }
-
-	public int MovesLeftToCompact
-	{
-		get { return Math.Max(0, movesToCompact - movesDone); }
-	}
-
 	public override void InitComponent()
 	{
 		base.InitComponent();

@@ -26,32 +26,4 @@ public class PieceSpriteRenderer : PieceRenderer
 {
 	[SerializeField]
 	protected SpriteRenderer spriteRenderer;
-
-	public SpriteRenderer SpriteRenderer
-	{
-		get
-		{
-			if (spriteRenderer == null)
-			{
-				spriteRenderer = GetComponentInChildren<SpriteRenderer>(true);
-			}
-			return spriteRenderer;
-		}
-	}
-
-	public virtual void SetSprite(Sprite sprite)
-	{
-		if (SpriteRenderer != null)
-		{
-			SpriteRenderer.sprite = sprite;
-		}
-	}
-
-	public virtual void SetColor(Color color)
-	{
-		if (SpriteRenderer != null)
-		{
-			SpriteRenderer.color = color;
-		}
-	}
 }

@@ -68,11 +68,6 @@ public abstract class DestroyEffect : MonoBehaviour
         }
     }
 
-    public bool IsLaunched
-    {
-        get { return isLaunched; }
-    }
-
     protected virtual void Awake()
     {
     }

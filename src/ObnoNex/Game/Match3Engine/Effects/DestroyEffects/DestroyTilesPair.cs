@@ -44,11 +44,6 @@ public class DestroyTilesPair : ICloneable
         get { return Mathf.Max(0, number - current); }
     }
 
-    public bool IsCompleted
-    {
-        get { return current >= number; }
-    }
-
     /// <summary>
     /// Whether the tile counts for this target: by family, else by colour, else by type.
     /// </summary>

@@ -23,11 +23,6 @@ public class LinkAndDestroyEffect : DestroyEffect
     private readonly List<AbstractTile> targets = new List<AbstractTile>();
     private readonly List<GameObject> links = new List<GameObject>();
 
-    public List<AbstractTile> Targets
-    {
-        get { return targets; }
-    }
-
     public override void InitAndLaunchEffect(AbstractTile owner, params object[] parameters)
     {
         ownerTile = owner;

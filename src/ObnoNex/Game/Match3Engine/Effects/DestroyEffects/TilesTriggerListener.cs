@@ -40,14 +40,6 @@ public class TilesTriggerListener : MonoBehaviour
         }
     }
 
-    public void EnableCollider()
-    {
-        if (ownCollider != null)
-        {
-            ownCollider.enabled = true;
-        }
-    }
-
     private void OnTriggerEnter(Collider other)
     {
         AbstractTile tile = other.GetComponentInParent<AbstractTile>();

@@ -27,11 +27,6 @@ public class TileGraphicController : MonoBehaviour
 
     public bool AreGraphicsLoaded { get; protected set; }
 
-    public AbstractTile Tile
-    {
-        get { return tile; }
-    }
-
     protected virtual void Awake()
     {
         tile = GetComponent<AbstractTile>();

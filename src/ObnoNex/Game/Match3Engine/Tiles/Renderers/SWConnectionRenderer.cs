@@ -16,8 +16,6 @@ namespace ObnoNex.Game.Match3Engine.Tiles.Renderers
 		private Animator animator;
 		private bool isConnected;
 
-		public bool IsConnected { get { return isConnected; } }
-
 		public override void Init(params object[] initParameters)
 		{
 			base.Init(initParameters);

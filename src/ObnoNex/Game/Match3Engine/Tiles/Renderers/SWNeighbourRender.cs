@@ -17,8 +17,6 @@ namespace ObnoNex.Game.Match3Engine.Tiles.Renderers
 		private AbstractTile ownerTile;
 		private int mask = -1;
 
-		public int Mask { get { return mask; } }
-
 		private void Start()
 		{
 			ownerTile = GetComponentInParent<AbstractTile>();

@@ -66,16 +66,6 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours
             get { return waitForStableBoardToDoAction; }
         }
 
-        public bool IsEnabled
-        {
-            get { return isEnabled; }
-        }
-
-        public bool IsActing
-        {
-            get { return isActing; }
-        }
-
         /// <summary>
         /// Actions done so far (the one running included).
         /// </summary>
@@ -105,11 +95,6 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours
         public void DisableBehaviour()
         {
             isEnabled = false;
-        }
-
-        public void EnableBehaviour()
-        {
-            isEnabled = true;
         }
 
         /// <summary>
@@ -178,14 +163,6 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours
             }
         }
 
-        /// <summary>
-        /// Whether the board this behaviour belongs to is the one played.
-        /// </summary>
-        protected bool IsOnActiveBoard()
-        {
-            return !Match3Manager.IsInstanceValid || Match3Manager.Instance.ActiveBoard == null
-                || Match3Manager.Instance.ActiveBoard.levelPosition == boardNumber;
-        }
         #endregion
 
         #region Private

@@ -24,10 +24,6 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours
         private bool initialized;
 
         #region Properties
-        public AbstractCharacterSerializer CharacterData
-        {
-            get { return characterData; }
-        }
 
         public int BoardNumber
         {
@@ -39,10 +35,6 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours
             get { return characterData != null ? characterData.position : 0; }
         }
 
-        public bool Initialized
-        {
-            get { return initialized; }
-        }
         #endregion
 
         #region MonoBehaviour

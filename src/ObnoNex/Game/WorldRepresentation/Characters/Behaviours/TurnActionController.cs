@@ -17,11 +17,6 @@ public class TurnActionController : MonoBehaviour
 	private int boardNumber;
 	private bool initialized;
 
-	public int TurnsLeft
-	{
-		get { return turnsLeft; }
-	}
-
 	private void OnDestroy()
 	{
 		Match3TurnDirector.OnNewMove -= HandleOnNewMove;

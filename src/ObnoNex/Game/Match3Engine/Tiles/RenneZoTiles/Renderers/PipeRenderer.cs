@@ -13,8 +13,6 @@ namespace ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Renderers
 
 		private bool destroyed;
 
-		public bool IsDestroyed { get { return destroyed; } }
-
 		public override void Init(params object[] initParameters)
 		{
 			if (initParameters != null && initParameters.Length > 0 && initParameters[0] is AbstractTile)

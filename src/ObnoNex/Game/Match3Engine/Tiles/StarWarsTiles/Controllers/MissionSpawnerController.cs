@@ -38,11 +38,6 @@ namespace ObnoNex.Game.Match3Engine.Tiles.StarWarsTiles.Controllers
 			get { return missionTileIndicator; }
 		}
 
-		public MissionTileData MissionTileData
-		{
-			get { return missionTileData; }
-		}
-
 		#region Unity
 		private void OnDestroy()
 		{

@@ -21,10 +21,5 @@ namespace ObnoNex.Game.Match3Engine.Tiles.StarWarsTiles.Controllers
 			this.tileColor = tileColor;
 			this.tileSprite = tileSprite;
 		}
-
-		public int TilesLeft
-		{
-			get { return tilesToCollect - tilesCollected; }
-		}
 	}
 }

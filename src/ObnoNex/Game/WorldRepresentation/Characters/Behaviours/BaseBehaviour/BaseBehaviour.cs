@@ -41,11 +41,6 @@ public class BaseBehaviour : AbstractBaseBehaviour
 
 	private AbstractBaseBehaviourActor currentActor;
 
-	public AbstractBaseBehaviourActor CurrentActor
-	{
-		get { return currentActor; }
-	}
-
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
