@@ -94,6 +94,8 @@ namespace Game.Tests
             DateTime now = UnbiasedTime.Instance.Now();
             EventChapter chapter = AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
             EventsController events = dordaTo.eventsController;
+            // The chapter's variation is the one already loaded: its bundles are not asked for again.
+            PlayerPrefs.SetInt(EVENT + "_Event_Variation", chapter.variation);
 
             // No network: no event is offered.
             events.GetEventData();
@@ -131,6 +133,9 @@ namespace Game.Tests
             EventProgressionSlot progression = dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT);
             progression.farthestLevelFinished = 5;
             progression.timesCompleted = 1;
+            // Its first level is a checkpoint: a lost try with a valid pass would only go back to it.
+            var levels = (Dictionary<string, object>[])((Dictionary<string, object>)((Dictionary<string, object>)((Dictionary<string, object>)dordaTo.gameLevels)["chapter"])[EVENT])["coreMemories"];
+            levels[0]["isCheckpoint"] = true;
             Assert.True(chapter.HasToPurchasePass(EVENT));
 
             chapter.PurchaseEventPass(EVENT, now);
