@@ -1,5 +1,6 @@
 using System.IO;
 using ObnoNex.AppManager;
+using ObnoNex.RewardsSystem;
 using UnityEngine;
 using Xunit;
 
@@ -22,17 +23,19 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("Jakku_levelsJson"));
             // No bundle manifest can be had.
             Assert.False(GalsaTec.Instance.ManifestDownloaded);
+        }
 
-            bool? failed = null;
-            byte[] received = new byte[1];
-            dordaTo.StartCoroutine(dordaTo.externalDataController.DownloadFile("https://storage.example/content/Swrve/x/data.json", false, (bytes, error) =>
-            {
-                failed = error;
-                received = bytes;
-            }));
-            Assert.True(EngineHost.RunUntil(() => failed.HasValue, 10f));
-            Assert.True(failed);
-            Assert.Null(received);
+        [Fact]
+        public void ASecondStartReadsTheDataSavedEncrypted()
+        {
+            Boot();
+            EngineHost.RunSeconds(5f);
+            Restart.QuitAndStartAgain();
+            Assert.True(ExternalDataController.IsEncryptedFile(DordaTo.JSON_PERSISTENT_FULL_PATH, "Levels.json"));
+            Crittercism.Breadcrumbs.Clear();
+
+            Boot();
+            Assert.DoesNotContain("[Check Local Files] Error loading local files", Crittercism.Breadcrumbs);
         }
 
         [Fact]

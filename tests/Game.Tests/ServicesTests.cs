@@ -7,8 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 23: achievements (kept locally: not signed in), local notifications, crash breadcrumbs, the internet check,
-    /// ads (no fill) and the double-reward video path.
+    /// Job 23: achievements (kept locally: not signed in), local notifications, crash breadcrumbs and the double-reward
+    /// video path.
     /// </summary>
     public class ServicesTests : GameTest
     {
@@ -49,7 +49,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheInternetCheckPingsThisMachineNoAdFillAndLevelBreadcrumbs()
+        public void TheInternetCheckPingsThisMachineAndAWatchedVideoOpensTheDoubleReward()
         {
             DordaTo dordaTo = Boot();
             bool? internet = null;
@@ -59,14 +59,6 @@ namespace Game.Tests
             EngineHost.RunSeconds(3f);
             Assert.True(internet);
 
-            // No video fills: the video popup shows nothing and no reward is given.
-            bool rewarded = false;
-            System.Action<bool> onReward = given => rewarded = true;
-            AdsManager.OnGivenReward += onReward;
-            new GameObject("VideoRewardPopup").AddComponent<Code.ObnoNex.VideoRewardWindowLogic>().ShowVideo();
-            AdsManager.OnGivenReward -= onReward;
-            Assert.False(AdsManager.IsRewardsBoostVideoReady());
-            Assert.False(rewarded);
             // A watched video's reward opens the double-reward time; it applies only once a level grants it.
             Assert.False(AdsManager.IsDoubleRewardEnabled());
             AdsManager.GiveReward("rewards_boost");

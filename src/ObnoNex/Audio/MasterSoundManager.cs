@@ -51,8 +51,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 	private bool sfxMuted = false;
 	private bool voMuted = false;
 
-	public bool Initialized { get { return initialized; } }
-
 	#endregion
 
 	#region Initialization
@@ -172,16 +170,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		return !string.IsNullOrEmpty(eventName) && Sound.ExistAudioEvent(eventName);
 	}
 
-	public bool IsPlaying(string eventName)
-	{
-		return Sound.IsPlaying(eventName);
-	}
-
-	public float GetAudioTime(string eventName)
-	{
-		return Sound.GetAudioTime(eventName);
-	}
-
 	private IEnumerator SendDelayed(string eventName, float delay, EventOption option)
 	{
 		yield return new WaitForSeconds(delay);
@@ -206,16 +194,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 			return false;
 		}
 		return Sound.wasAssetLoaded(assetName, out isCurrentlyLoaded);
-	}
-
-	public void LoadAsset(string assetName, Action onLoaded = null)
-	{
-		Sound.LoadAsset(assetName, onLoaded);
-	}
-
-	public void UnloadAsset(string assetName)
-	{
-		Sound.UnloadAsset(assetName);
 	}
 
 	/// <summary>
@@ -287,16 +265,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		return sfxBundles != null && sfxBundles.Exists(a => a != null && a.assetName == assetName);
 	}
 
-	public string[] GetLoadedAssetsNames()
-	{
-		return Sound.GetLoadedAssetsNames();
-	}
-
-	public IEnumerator PreLoadSoundEventLists(params string[] lists)
-	{
-		return Sound.PreLoadSoundEventLists(lists);
-	}
-
 	public void CleanUnusedLists()
 	{
 		Sound.CleanUnusedLists();
@@ -338,12 +306,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 		}
 	}
 
-	public void SetMasterMute(bool muted)
-	{
-		SetMusicMute(muted);
-		SetSFXMute(muted);
-	}
-
 	public bool IsMusicMute()
 	{
 		return CanApplyMutes() ? Sound.IsMusicMute() : musicMuted;
@@ -352,11 +314,6 @@ public class MasterSoundManager : PersistentSingleton<MasterSoundManager>
 	public bool IsSFXMute()
 	{
 		return CanApplyMutes() ? Sound.IsSFXMute() : sfxMuted;
-	}
-
-	public bool IsVOMute()
-	{
-		return CanApplyMutes() ? Sound.IsVOMute() : voMuted;
 	}
 
 	private void ApplyMutes()
