@@ -17,6 +17,34 @@ namespace StandInPlayer
         {
             ScreenView.Board = Text;
             Device.CellToScreen = CellToScreen;
+            AbstractBoardRenderer.OnBoardFinishedSetup += HookPortals;
+        }
+
+        /// <summary>Tiles taken through the board's portals, and the last one: where it went in and came out.</summary>
+        private static int teleports;
+        private static string lastTeleport;
+
+        private static void HookPortals(AbstractBoardRenderer boardRenderer)
+        {
+            teleports = 0;
+            lastTeleport = null;
+            foreach (PortalBoardPiece portal in boardRenderer.GetComponentsInChildren<PortalBoardPiece>(true))
+            {
+                if (!portal.isExitFromBoard) portal.OnTeleportFrom += Teleported;
+            }
+        }
+
+        // The entry portal raises it as it takes the tile above its exit portal (to) and drops it below itself (from).
+        private static void Teleported(AbstractTile tile, PortalBoardPiece from, PortalBoardPiece to)
+        {
+            teleports++;
+            lastTeleport = string.Format("{0} from {1} into the exit portal {2}, out of the entry portal {3} to {4}", Cell(tile),
+                Coord(to.Top), Coord(to), Coord(from), Coord(from.Bottom));
+        }
+
+        private static string Coord(AbstractBoardPiece piece)
+        {
+            return piece != null ? piece.BoardPosition.row + "," + piece.BoardPosition.col : "-";
         }
 
         private static Board ActiveBoard()
@@ -32,7 +60,7 @@ namespace StandInPlayer
             if (board == null) return null;
             BoardData data = board.boardData;
             StringBuilder sb = new StringBuilder();
-            sb.AppendFormat("board {0}x{1} (. empty cell, letters: tile colours, capitals: special tiles, # blocked, D drop, C coin):\n", data.numRows, data.numColumns);
+            sb.AppendFormat("board {0}x{1} (. empty cell, letters: tile colours, capitals: special tiles, # blocked, D drop, C coin, @ portal):\n", data.numRows, data.numColumns);
             sb.Append("    ");
             for (int col = 0; col < data.numColumns; col++) sb.Append(col % 10).Append(' ');
             sb.Append('\n');
@@ -64,6 +92,7 @@ namespace StandInPlayer
             foreach (IrregularCagePanel panel in IrregularCagePanel.allCagePanels)
                 if (panel != null && panel.IsInit && panel.Lives > 0) panels.AppendFormat(" irregular at {0} cells lives {1};", panel.allCoveredPieces.Count, panel.Lives);
             if (panels.Length > 0) sb.Append("panels:").Append(panels).Append('\n');
+            if (lastTeleport != null) sb.AppendFormat("portals: {0} tiles through, the last {1}\n", teleports, lastTeleport);
             LoseMoves moves = Singleton<Match3Manager>.Instance.LoseCondition;
             if (moves != null)
             {
@@ -92,9 +121,15 @@ namespace StandInPlayer
             AbstractTile tile = piece.Tile;
             if (tile == null)
             {
+                if (piece is PortalBoardPiece) return '@';
                 Match3BoardPiece m3 = piece as Match3BoardPiece;
                 return m3 != null && m3.IsBlocked ? '#' : '.';
             }
+            return Cell(tile);
+        }
+
+        private static char Cell(AbstractTile tile)
+        {
             char colour = tile.tileColor > 0 && tile.tileColor <= COLOURS.Length ? COLOURS[tile.tileColor - 1] : '?';
             switch (tile.tileType)
             {
