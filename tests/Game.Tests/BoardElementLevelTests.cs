@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 6: the goals of the shipped levels 11 to 14 (drop, find symbols, illuminate, collect in sequence).</summary>
+    /// <summary>Job 6: the goals of the shipped levels 11 to 14 (drop, find symbols, illuminate, collect in sequence), level 15's portal.</summary>
     public class BoardElementLevelTests : LevelTest
     {
         private T Goal<T>() where T : AbstractWinCondition
@@ -65,6 +65,27 @@ namespace Game.Tests
 
             Assert.True(PlayUntil(() => goal.currentIlluminations > 0, (r, c) => r >= 4 && r <= 7), "no holo-layer lit");
             Assert.Contains(Board.boardData.GetAllPieces().OfType<IlluminableDroidBoardPiece>(), p => p.NumLayers == 0);
+        }
+
+        [Fact]
+        public void ATileWaitingAboveTheExitPortal_ComesOutOfTheEntryPortal()
+        {
+            EnterLevel(15);
+            PortalBoardPiece exit = (PortalBoardPiece)Board.boardData[8, 0], entry = (PortalBoardPiece)Board.boardData[0, 8];
+            // The tile above the exit portal waits there: it does not fall into the portal's cell.
+            Assert.Null(exit.Tile);
+            Assert.NotNull(Tile(7, 0));
+            // The tile taken is destroyed once its copy leaves the entry portal: its cell is kept.
+            AbstractBoardPiece takenFrom = null;
+            entry.OnTeleportFrom += (tile, from, to) => takenFrom = takenFrom ?? tile.BoardPiece;
+
+            // Matches in the entry portal's column free the cell below it.
+            Assert.True(PlayUntil(() => takenFrom != null, (r, c) => c >= 7), "no tile went through the portal");
+            Assert.Same(exit.Top, takenFrom);
+            EngineHost.RunUntil(() => Manager.logic.CanPlayerMove() || !Manager.logic.IsPlaying, 30f);
+            Assert.Null(exit.Tile);
+            Assert.Null(entry.Tile);
+            Assert.NotNull(Tile(1, 8));
         }
 
         [Fact]

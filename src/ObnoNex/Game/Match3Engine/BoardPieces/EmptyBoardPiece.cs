@@ -1,6 +1,7 @@
 /// <summary>
-/// A hole of the board: it never holds a playable tile and nothing falls into it, unless a subclass
-/// (a portal) lets tiles through.
+/// A hole of the board: it never holds a playable tile and nothing falls into it. A portal opens once
+/// the game starts (AllowTileFalling is set), yet tiles still don't land in it: the entry portal takes
+/// the tile waiting above its exit portal and drops it below itself.
 /// </summary>
 public class EmptyBoardPiece : Match3BoardPiece
 {
@@ -15,6 +16,12 @@ public class EmptyBoardPiece : Match3BoardPiece
 	{
 		get { return true; }
 		set { }
+	}
+
+	public override bool AllowTileFalling
+	{
+		get { return false; }
+		set { base.AllowTileFalling = value; }
 	}
 }
 

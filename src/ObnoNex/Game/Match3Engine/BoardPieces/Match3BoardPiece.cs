@@ -86,7 +86,7 @@ public class Match3BoardPiece : AbstractBoardPiece
 	#endregion
 
 	#region Properties
-	public bool AllowTileFalling
+	public virtual bool AllowTileFalling
 	{
 		get { return allowTileFalling && !isCompacted; }
 		set { allowTileFalling = value; }
