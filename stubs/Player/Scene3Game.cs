@@ -23,8 +23,8 @@ namespace StandInPlayer
             "SWTile_CrystalBomb", "SWTile_TimeBomb", "SWTile_Blocker", "SWTile_Drop", "SWTile_Mission",
         };
 
-        /// <summary>The HUD's power-up buttons (GameUiController.powerUps), prefabs of the scene's assets.</summary>
-        private static readonly string[] POWER_UPS = { "BlasterButton", "SawButton" };
+        /// <summary>The HUD's power-up buttons (GameUiController.powerUps; the droid's last), prefabs of the scene's assets.</summary>
+        private static readonly string[] POWER_UPS = { "BlasterButton", "SawButton", "DroidButton" };
 
         [Scene(DordaTo.GAME_SCENE)]
         private static void Build(Scene scene)

@@ -64,5 +64,27 @@ namespace Game.Tests
             Assert.True(GameObject.Find("SawButton").GetComponent<Button>().interactable);
             Assert.Equal(2, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
         }
+
+        [Fact]
+        public void TheDroidPowerUpShotAtATile_LinksTheTilesOfItsColourAndDestroysThem()
+        {
+            DordaTo dordaTo = EnterLevel(1);
+            // The first start's charge, from the configuration's initial data.
+            Assert.Equal(1, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
+            var destroyed = new System.Collections.Generic.List<AbstractTile>();
+            Match3TurnDirector.OnAnyTileDestroyed += destroyed.Add;
+
+            Device.Tap("DroidButton");
+            EngineHost.RunSeconds(0.5f);
+            int colour = Tile(3, 3).tileColor;
+            FingerGestures.Tap(Device.CellToScreen(3, 3).Value);
+            EngineHost.RunSeconds(3f);
+            Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
+
+            var linked = destroyed.FindAll(t => t.destroyedBy == "Link");
+            Assert.True(linked.Count > 3);
+            Assert.All(linked, t => Assert.Equal(colour, t.tileColor));
+            Assert.Equal(0, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
+        }
     }
 }
