@@ -1,10 +1,12 @@
 // Stand-in for the Unity player: what the device's screen shows, as text. The window manager's screen and open popups
-// (and any other canvas on screen) with their texts and buttons, and the board as a grid while a level is played.
+// (and any other canvas on screen) with their texts, buttons and images' sprites, the loading screen while one is up,
+// the map's nodes while a map is shown, and the board as a grid while a level is played.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using ElmeNex.Core.Utils;
+using ObnoNex.Menu.Loading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -16,6 +18,9 @@ namespace StandInPlayer
     {
         /// <summary>The board as text lines, or null when no level is played (set by the game scene's part).</summary>
         public static Func<string> Board;
+
+        /// <summary>The map's nodes as text, or null when no map is shown (set by the map scene's part).</summary>
+        public static Func<string> Map;
 
         public static void Print()
         {
@@ -30,6 +35,12 @@ namespace StandInPlayer
             sb.AppendFormat(CultureInfo.InvariantCulture, "== screen at {0:0.0} s, scene {1} ==\n", Time.unscaledTime, string.Join(" + ", scenes));
 
             HashSet<GameObject> shown = new HashSet<GameObject>();
+            if (LoadingScreen.isInstanced() && LoadingScreen.Instance.loadingScreenCanvas != null
+                && LoadingScreen.Instance.loadingScreenCanvas.activeInHierarchy)
+            {
+                sb.Append("loading screen (over everything below)\n");
+                Walk(sb, LoadingScreen.Instance.gameObject, 1, shown);
+            }
             WindowManager manager = Singleton<WindowManager>.IsInstanceValid ? Singleton<WindowManager>.Instance : null;
             if (manager != null && manager.Initialized)
             {
@@ -61,13 +72,36 @@ namespace StandInPlayer
                 }
             }
 
+            string map = Map != null ? Map() : null;
+            if (!string.IsNullOrEmpty(map))
+            {
+                sb.Append(map).Append('\n');
+            }
+
             string board = Board != null ? Board() : null;
             if (!string.IsNullOrEmpty(board))
             {
                 sb.Append(board);
                 if (!board.EndsWith("\n")) sb.Append('\n');
             }
+            Sounds(sb);
             return sb.ToString().TrimEnd('\n');
+        }
+
+        /// <summary>What the speakers play: each playing clip with the mixer group it goes to, muted when that group or
+        /// one above it is down to -80 dB.</summary>
+        private static void Sounds(StringBuilder sb)
+        {
+            List<string> sounds = new List<string>();
+            foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+            {
+                if (!source.isPlaying || source.clip == null) continue;
+                UnityEngine.Audio.AudioMixerGroup group = source.outputAudioMixerGroup;
+                sounds.Add(string.Format("sound \"{0}\" on {1}{2}", source.clip.name, group != null ? group.name : "no channel",
+                    group != null && group.Level <= -80f ? " (muted)" : string.Empty));
+            }
+            sounds.Sort(StringComparer.Ordinal);
+            foreach (string sound in sounds) sb.Append(sound).Append('\n');
         }
 
         /// <summary>The open windows' objects, top popup first, then the screen.</summary>
@@ -119,6 +153,11 @@ namespace StandInPlayer
             if (!string.IsNullOrEmpty(text))
             {
                 sb.Append(indent).Append('"').Append(text.Replace("\n", " / ")).Append('"').Append('\n');
+            }
+            Image image = go.GetComponent<Image>();
+            if (image != null && image.enabled && image.sprite != null)
+            {
+                sb.Append(indent).Append("(image ").Append(image.sprite.name).Append(")\n");
             }
             for (int i = 0; i < go.transform.childCount; i++)
             {

@@ -30,11 +30,8 @@ namespace Game.Tests
             Assert.Equal(3, dordaTo.memoryCard.inbox.GetRewardsFromLocation(map).Count);
             Assert.Equal(gems, dordaTo.currencyController.HardCoins);
 
-            // On the map, as its flow's ShowRewards action grants them.
+            // On the map, its flow's ShowRewards action grants them.
             UnityEngine.SceneManagement.SceneManager.LoadScene(DordaTo.JAKKU_MAP);
-            EngineHost.RunSeconds(3f);
-            Assert.Equal(gems, dordaTo.currencyController.HardCoins);
-            dordaTo.rewardController.CheckRewards(map);
             Assert.True(EngineHost.RunUntil(() => completed, 30f));
             Assert.Equal(gems + 5, dordaTo.currencyController.HardCoins);
             Assert.Equal(discs + 100, dordaTo.currencyController.SoftCoins);
@@ -64,11 +61,10 @@ namespace Game.Tests
             Assert.InRange(health.GetSecondsToNextLife(), regen - 2, regen);
             Assert.InRange(health.GetSecondsToRefillLives(), max * regen - 2, max * regen);
 
-            // One refill time later one life is back, counted by the controller's frame.
+            // One refill time of the game's clock later one life is back, counted by the controller's frame.
             bool reachedZero = false;
             HealthController.OnTimerReachedZero += () => reachedZero = true;
-            UnbiasedTime.Instance.timeOffset += TimeSpan.FromSeconds(regen + 1);
-            EngineHost.RunFrames(2);
+            EngineHost.RunSeconds(regen + 1);
             Assert.True(reachedZero);
             Assert.Equal(1, dordaTo.memoryCard.health.Lives);
             Assert.True(health.HasLives());

@@ -45,10 +45,12 @@ namespace Game.Tests
             if (!Singleton<WindowManager>.Instance.Initialized) Singleton<WindowManager>.Instance.Init(WindowId.Empty);
             DateTime now = UnbiasedTime.Instance.Now();
             AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
-            // Its levels' boards came down with an earlier connection; its art bundles can't be had here.
+            // Its levels' boards came down with an earlier connection, in this variation of the event; its art bundles
+            // can't be had here.
             PlayerPrefs.SetInt(EVENT + "_levelsJson", 1);
+            PlayerPrefs.SetInt(EVENT + "_Event_Variation", 0);
             Directory.CreateDirectory(DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT);
-            File.Copy(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku/Jakku_01.json", DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT + "/Outpost_01.json");
+            File.Copy(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku/Jakku_01.json", DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT + "/Outpost_01.json", true);
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             EventsController events = dordaTo.eventsController;
             events.GetEventData();
@@ -62,9 +64,10 @@ namespace Game.Tests
             Assert.True(dordaTo.memoryCard.eventProgression.ExistProgression(EVENT, "coreMemories"));
             Assert.Equal(WindowId.MapMain, Singleton<WindowManager>.Instance.CurrentWindow.WindowId);
 
-            // The event map's flow ends the loading screen; a level button opens the event level's info.
+            // The event map's flow ends the loading screen and shows the rules, whose close opens the first level's info.
             Assert.True(EngineHost.RunUntil(() => !LoadingScreen.isInstanced(), 30f));
-            Device.Tap(EVENT + "/Nodes/1");
+            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.EventRulesPopup) != null, 10f));
+            Device.Tap("EventRulesPopup/closeButton");
             Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
             Assert.Equal(EVENT, BlackBoard.Instance.chapterName);
             Assert.NotNull(BlackBoard.Instance.Level as EventLevel);
@@ -81,7 +84,8 @@ namespace Game.Tests
             // Entered again, its first level is played from the event map.
             events.GoToEventScene();
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 30f));
-            Device.Tap(EVENT + "/Nodes/1");
+            EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventRulesPopup) != null, 10f);
+            Device.Tap("EventRulesPopup/closeButton");
             EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f);
             Device.Tap("playButton");
             Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.logic.CanPlayerMove(), 60f));
@@ -96,6 +100,7 @@ namespace Game.Tests
             EventsController events = dordaTo.eventsController;
 
             // No network: no event is offered.
+            Application.internetReachability = NetworkReachability.NotReachable;
             events.GetEventData();
             Assert.NotEqual(EVENT, events.CurrentEventChapterName);
 

@@ -47,8 +47,8 @@ namespace Game.Tests
             WindowManager windows = Singleton<WindowManager>.Instance;
             Assert.True(EngineHost.RunUntil(() => windows.GetActiveWindow(WindowId.WinPopup) != null && windows.IsReady, 60f), "no win panel");
             EngineHost.RunSeconds(5f);
-            // In one session, as a first-time player goes on: continue, the droid bay's play, level 2 on the map.
-            foreach (string tap in new[] { "ContinueButton", "goButton", DordaTo.JAKKU_MAP + "/Nodes/2", "playButton" })
+            // In one session, as a first-time player goes on: continue, back on the map level 2's popup opens, play.
+            foreach (string tap in new[] { "ContinueButton", "playButton" })
             {
                 Assert.True(EngineHost.RunUntil(() => Device.Find(tap) != null && windows.IsReady, 60f), tap);
                 EngineHost.RunSeconds(1f);
