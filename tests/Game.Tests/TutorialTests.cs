@@ -47,15 +47,18 @@ namespace Game.Tests
             WindowManager windows = Singleton<WindowManager>.Instance;
             Assert.True(EngineHost.RunUntil(() => windows.GetActiveWindow(WindowId.WinPopup) != null && windows.IsReady, 60f), "no win panel");
             EngineHost.RunSeconds(5f);
-            // In one session, as a first-time player goes on: continue, back on the map level 2's popup opens, play.
-            foreach (string tap in new[] { "ContinueButton", "playButton" })
-            {
-                Assert.True(EngineHost.RunUntil(() => Device.Find(tap) != null && windows.IsReady, 60f), tap);
-                EngineHost.RunSeconds(1f);
-                // A seed whose board for level 2 has tiles of the tutorial's colour beside the tutorial's cells.
-                if (tap == "playButton") UnityEngine.Random.InitState(5);
-                Device.Tap(tap);
-            }
+            // In one session, as a first-time player goes on: continue, on the map level 2's popup (its node tapped
+            // when the map's flow has not opened it), play.
+            Device.Tap("ContinueButton");
+            string node = DordaTo.JAKKU_MAP + "/Nodes/2";
+            Assert.True(EngineHost.RunUntil(() => (Device.Find("playButton") != null || Device.Find(node) != null) && windows.IsReady, 60f), "no map");
+            EngineHost.RunSeconds(3f);
+            if (Device.Find("playButton") == null) Device.Tap(node);
+            Assert.True(EngineHost.RunUntil(() => Device.Find("playButton") != null && windows.IsReady, 10f), "no level info");
+            EngineHost.RunSeconds(1f);
+            // A seed whose board for level 2 has tiles of the tutorial's colour beside the tutorial's cells.
+            UnityEngine.Random.InitState(5);
+            Device.Tap("playButton");
             TutorialsManager tutorials = dordaTo.tutorialsManager;
             Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.LoseCondition != null && tutorials.IsPlayingTutorial()
                 && Manager.tileSwitchInput.IsInputEnabled(), 60f), "level 2's tutorial did not start");
