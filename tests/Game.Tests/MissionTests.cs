@@ -105,7 +105,8 @@ namespace Game.Tests
             MissionCollectTiles collect = (MissionCollectTiles)missions.GetMission("Unkar_collect_1");
             Assert.Equal(MissionState.ACTIVE, collect.GetState());
 
-            // Level 6 makes no mission tiles: the mission keeps some on the board; swaps line them up.
+            // Level 6 makes no mission tiles: the mission keeps some on the board; swaps line them up or fire a special
+            // tile (matches of four make them) whose line holds them.
             while (missions.GetCurrentCollectedTilesNotSaved() < 2 && Manager.LoseCondition.RemainingMoves > 3)
             {
                 var swap = (MissionSwap() ?? FindSwap(true, 0, Near) ?? FindSwap()).Value;
@@ -139,16 +140,19 @@ namespace Game.Tests
             Assert.Equal(2, collect.Character.GetLevel());
         }
 
-        /// <summary>Whether a cell is at most three steps from a mission tile.</summary>
+        /// <summary>Whether a cell is at most three steps from a mission tile or a special tile.</summary>
         private bool Near(int row, int col)
         {
             foreach (AbstractTile tile in Board.boardData.GetAllTilesInBoard())
-                if (tile != null && tile.tileType == TileType.MissionTile && tile.BoardPiece != null
+                if (tile != null && (tile.tileType == TileType.MissionTile || tile.isTrigger) && tile.BoardPiece != null
                     && System.Math.Abs(tile.BoardPiece.BoardPosition.row - row) + System.Math.Abs(tile.BoardPiece.BoardPosition.col - col) <= 3) return true;
             return false;
         }
 
-        /// <summary>A swap of neighbours (right or down) that lines a mission tile up with two tiles of its colour, or null.</summary>
+        /// <summary>
+        /// A swap of neighbours (right or down) that lines a mission tile up with two tiles of its colour, or a line tile
+        /// (it matches by its colour) whose line holds a mission tile, or null.
+        /// </summary>
         private (int row, int col, string dir)? MissionSwap()
         {
             BoardData data = Board.boardData;
@@ -161,16 +165,27 @@ namespace Game.Tests
                     mission[r, c] = tile != null && tile.tileType == TileType.MissionTile;
                     grid[r, c] = tile != null && (mission[r, c] || tile.tileType == TileType.Normal) ? tile.tileColor : -1 - r * 100 - c;
                 }
+            // A line tile goes off when matched and clears its row or column with the mission tiles in it.
+            bool[,] fires = new bool[data.numRows, data.numColumns];
+            for (int r = 0; r < data.numRows; r++)
+                for (int c = 0; c < data.numColumns; c++)
+                {
+                    AbstractTile tile = Tile(r, c);
+                    if (tile == null || (tile.tileType != TileType.HorizontalDirectional && tile.tileType != TileType.VerticalDirectional)) continue;
+                    for (int k = 0; k < System.Math.Max(data.numRows, data.numColumns); k++)
+                        fires[r, c] |= tile.tileType == TileType.HorizontalDirectional ? k < data.numColumns && mission[r, k] : k < data.numRows && mission[k, c];
+                    if (fires[r, c]) grid[r, c] = tile.tileColor;
+                }
             for (int r = 0; r < data.numRows; r++)
                 for (int c = 0; c < data.numColumns; c++)
                     foreach ((int r2, int c2, string dir) in new[] { (r, c + 1, "right"), (r + 1, c, "down") })
                     {
                         if (!data.IsValidPos(r2, c2) || grid[r, c] < 0 || grid[r2, c2] < 0) continue;
-                        (grid[r, c], grid[r2, c2], mission[r, c], mission[r2, c2]) = (grid[r2, c2], grid[r, c], mission[r2, c2], mission[r, c]);
+                        (grid[r, c], grid[r2, c2], mission[r, c], mission[r2, c2], fires[r, c], fires[r2, c2]) = (grid[r2, c2], grid[r, c], mission[r2, c2], mission[r, c], fires[r2, c2], fires[r, c]);
                         bool lined = false;
                         for (int i = 0; i < data.numRows && !lined; i++)
-                            for (int j = 0; j < data.numColumns && !lined; j++) lined = mission[i, j] && Lined(grid, i, j, 0);
-                        (grid[r, c], grid[r2, c2], mission[r, c], mission[r2, c2]) = (grid[r2, c2], grid[r, c], mission[r2, c2], mission[r, c]);
+                            for (int j = 0; j < data.numColumns && !lined; j++) lined = (mission[i, j] || fires[i, j]) && Lined(grid, i, j, 0);
+                        (grid[r, c], grid[r2, c2], mission[r, c], mission[r2, c2], fires[r, c], fires[r2, c2]) = (grid[r2, c2], grid[r, c], mission[r2, c2], mission[r, c], fires[r2, c2], fires[r, c]);
                         if (lined) return (r, c, dir);
                     }
             return null;
