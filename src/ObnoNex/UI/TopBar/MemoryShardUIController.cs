@@ -1,9 +1,10 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
+using ObnoNex.CurrencySystem;
 using UnityEngine;
 
 /// <summary>
-/// Memory shards (soft coins) counter, and the icon the shard rewards fly to.
+/// Memory shards (soft coins) counter, following every change of the shards, and the icon the shard rewards fly to.
 /// </summary>
 public class MemoryShardUIController : TopBarCounter
 {
@@ -11,7 +12,13 @@ public class MemoryShardUIController : TopBarCounter
 
     private void OnEnable()
     {
+        CurrencyController.OnSoftCoinsValueChanged += UpdateMemoryShardText;
         UpdateMemoryShardText();
+    }
+
+    private void OnDisable()
+    {
+        CurrencyController.OnSoftCoinsValueChanged -= UpdateMemoryShardText;
     }
 
     public void UpdateMemoryShardText()
