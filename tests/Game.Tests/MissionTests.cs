@@ -42,8 +42,10 @@ namespace Game.Tests
             MissionsManager.OnCharacterLevelUp += (character, mission) => levelUp = character;
             MissionsManager.OnFinishCollectRewardProcess += character => finished = character;
 
-            // The map's missions popup is open and its collect button is tapped.
-            missions.ShowMissionsPopup();
+            // The map's flow opens the missions popup on the completed mission (the welcome pack's interstitial comes
+            // over it and is closed); its collect button is tapped.
+            Assert.Contains("popup MissionsPopup", ScreenView.Text());
+            Device.Tap("InterstitialPopup/closeButton");
             EngineHost.RunSeconds(1f);
             Device.Tap("Collect reward");
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null, 10f));
