@@ -74,6 +74,9 @@ namespace Game.Tests
             // Two levels won, the map shows the shipped promotion once.
             WaitFor("promotion", () => Shows(WindowId.InterstitialPopup));
             Tap("InterstitialPopup/closeButton");
+            // Under it, the flow's missions popup shows Rey's mission done (three levels won).
+            WaitFor("missions", () => Shows(WindowId.MissionsPopup));
+            Tap("MissionsPopup/closeButton");
 
             // Back in the bay, nine levels won: the tenth, a heroic gate, stays closed and asks for memory discs.
             Tap("backButton");
@@ -84,6 +87,8 @@ namespace Game.Tests
             EngineHost.RunSeconds(1f);
             for (int level = 1; level <= 9; level++) Assert.True(Node(level).IsUnlocked);
             Assert.False(Node(10).IsUnlocked);
+            // The flow's missions popup opens for each mission news (a new collect mission, missions done): closed each time.
+            while (EngineHost.RunUntil(() => Shows(WindowId.MissionsPopup), 5f)) Tap("MissionsPopup/closeButton");
             Tap(DordaTo.JAKKU_MAP + "/Nodes/10");
             WaitFor("heroic popup", () => Shows(WindowId.HeroicMemoryInfoPopup));
             Assert.False(Shows(WindowId.LevelInfoPopup));
