@@ -1,7 +1,7 @@
 // Stand-in for the Unity player: the level scene "3_Game" (DordaTo.GAME_SCENE). It holds the match-3 manager with the
 // game's flow logic, the SWGame scene object with its cameras, the level loader that builds the level of the
 // BlackBoard, the game HUD (goals, counters, power-up buttons, pause) and the in-game pause panel (the OptionsPopup window in its
-// in-game form, which wins over the map's).
+// in-game form, which wins over the map's); in an event, the event's win popup.
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine.LevelLoader;
@@ -67,6 +67,16 @@ namespace StandInPlayer
             tutorialBoard.Add<TutorialBoardController>().tilesLayerController = tutorialBoard.Add<TutorialBoardTilesLayerController>();
 
             GameUiController ui = BuildGameUi();
+
+            // An event level's win popup: the event's own (EventWinPopupWindowLogic, its checkpoint nodes), found by the
+            // window manager by its name, wins over the planet levels' WinPopup.
+            if (DordaTo.Instance.eventsController.InEvent)
+            {
+                Canvas winCanvas = Make.Canvas("EventWinCanvas", null, 10);
+                GameObject win = Object.Instantiate(Resources.Load<GameObject>("Windows/Game/EventWinPopup"), winCanvas.transform);
+                win.name = WindowId.WinPopup.ToString();
+                win.SetActive(false);
+            }
 
             GameObject gameObject = Make.Obj("SWGame");
             SWGame game = gameObject.Add<SWGame>();

@@ -97,8 +97,12 @@ namespace ObnoNex.DroidBay
             currentMemoryIndex = Mathf.Max(0, GetMemoryIndex(CurrentMap));
             ChangeState(droidBayState, null);
 
-            // Back from a level: its map is shown again at once.
-            if (Singleton<BlackBoard>.IsInstanceValid && Singleton<BlackBoard>.Instance.cameFromGame && CurrentMemoryData != null && !CurrentMemoryData.Locked)
+            // Back from a level: its map is shown again at once; an event's level goes back to the event's scene.
+            if (Singleton<BlackBoard>.IsInstanceValid && Singleton<BlackBoard>.Instance.cameFromGame && Singleton<DordaTo>.Instance.eventsController.InEvent)
+            {
+                StartCoroutine(BackToEvent());
+            }
+            else if (Singleton<BlackBoard>.IsInstanceValid && Singleton<BlackBoard>.Instance.cameFromGame && CurrentMemoryData != null && !CurrentMemoryData.Locked)
             {
                 StartLoadingPlanet(CurrentMemoryData.memoryName, false, true);
             }
@@ -108,6 +112,19 @@ namespace ObnoNex.DroidBay
         {
             base.OnDestroy();
             StopAllCoroutines();
+        }
+
+        /// <summary>
+        /// The event's scene is loaded once the bay's own loading screen is gone (a load asked for
+        /// during another is refused).
+        /// </summary>
+        private IEnumerator BackToEvent()
+        {
+            while (ObnoNex.Menu.Loading.LoadingScreen.isInstanced())
+            {
+                yield return null;
+            }
+            Singleton<DordaTo>.Instance.eventsController.GoToEventScene();
         }
         #endregion
 

@@ -15,7 +15,7 @@ namespace ObnoNex.Utils
 
         /// <summary>
         /// Leaves the level (or the event) for the droid bay, through the loading screen; the bay then
-        /// returns to the map, whose flow runs what follows the level.
+        /// returns to the map (an event's level: to the event), whose flow runs what follows the level.
         /// </summary>
         public void GoToDroidBayFromGameOrEvent()
         {
