@@ -16,7 +16,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Job 17: EventsController picks the live event chapter by its dates; the event pass and its resets.</summary>
-    public class EventsTests : GameTest
+    public class EventsTests : LevelTest
     {
         /// <summary>The event shipped with the game (its levels in Json/Events).</summary>
         private const string EVENT = "Outpost";
@@ -89,6 +89,14 @@ namespace Game.Tests
             EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f);
             Device.Tap("playButton");
             Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.logic.CanPlayerMove(), 60f));
+
+            // Won, the event's own win popup shows; its Continue goes back through the droid bay to the event's map.
+            PlayOut(1);
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.WinPopup) != null, 60f));
+            Assert.IsType<EventWinPopupWindowLogic>(windows.GetActiveWindow(WindowId.WinPopup).WindowLogic);
+            Device.Tap("ContinueButton");
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 60f));
+            Assert.True(events.InEvent);
         }
 
         [Fact]
