@@ -44,12 +44,46 @@ namespace StandInPlayer
                 }
                 sb.Append('\n');
             }
+            Elements(board, sb);
             LoseMoves moves = Singleton<Match3Manager>.Instance.LoseCondition;
             if (moves != null)
             {
                 sb.Append("moves left: ").Append(moves.RemainingMoves).Append('\n');
             }
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// The board elements a letter can't show: battle pieces' owners and whose turn it is, and each tile that is not a
+        /// plain or special tile, by its class (with its layers when it has some).
+        /// </summary>
+        private static void Elements(Board board, StringBuilder sb)
+        {
+            BoardData data = board.boardData;
+            StringBuilder owners = new StringBuilder(), tiles = new StringBuilder();
+            for (int row = 0; row < data.numRows; row++)
+            {
+                owners.Append(row.ToString().PadLeft(3)).Append(' ');
+                for (int col = 0; col < data.numColumns; col++)
+                {
+                    BattleBoardPiece battle = data[row, col] as BattleBoardPiece;
+                    owners.Append(battle == null ? ' ' : battle.ownedBy == BattleBoardPiece.PieceOwnedBy.player ? 'P' : battle.ownedBy == BattleBoardPiece.PieceOwnedBy.enemy ? 'E' : '-').Append(' ');
+                    AbstractTile tile = data[row, col] != null ? data[row, col].Tile : null;
+                    if (tile != null && tile.tileType >= TileType.plusShape)
+                    {
+                        tiles.AppendFormat(" ({0},{1}) {2}", row, col, tile.GetType().Name);
+                        BlockerTile blocker = tile as BlockerTile;
+                        if (blocker != null) tiles.Append(" x").Append(blocker.NumLayers);
+                    }
+                }
+                owners.Append('\n');
+            }
+            foreach (AbstractBoardController controller in board.abstractBoardControllers)
+            {
+                BattleController battle = controller as BattleController;
+                if (battle != null) sb.Append("battle pieces (P player, E enemy, - nobody's), ").Append(battle.turn).Append(":\n").Append(owners);
+            }
+            if (tiles.Length > 0) sb.Append("elements:").Append(tiles).Append('\n');
         }
 
         private static char Cell(AbstractBoardPiece piece)

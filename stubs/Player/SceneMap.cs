@@ -21,7 +21,7 @@ namespace StandInPlayer
         private static void BuildJakku(Scene scene)
         {
             // The last node is the chapter's heroic gate (its level data is "isBlocked").
-            BuildMap(DordaTo.JAKKU_MAP, 10, 10);
+            BuildMap(DordaTo.JAKKU_MAP, 22, 10);
         }
 
         private static void BuildMap(string chapter, int nodes, params int[] heroicNodes)
