@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 8: characters on the board (a level's character collects its tiles, then acts in its turn).</summary>
+    /// <summary>Job 8: characters on the board (a level's character collects its tiles, then acts in its turn) and battle mode.</summary>
     public class CharacterTests : LevelTest
     {
         [Fact]
@@ -31,6 +31,30 @@ namespace Game.Tests
             for (int r = 0; r < Board.boardData.numRows; r++)
                 for (int c = 0; c < Board.boardData.numColumns; c++) bomb |= Tile(r, c) != null && Tile(r, c).tileType == TileType.CrystalBomb;
             Assert.True(bomb);
+        }
+
+        [Fact]
+        public void InBattleMode_TheEnemyTakesItsTurnAndWinsPiecesBack()
+        {
+            EnterLevel(17);
+            SWBattleModeWinCondition goal = Object.FindObjectOfType<SWBattleModeWinCondition>();
+            BattleController battle = (BattleController)Board.abstractBoardControllers.Find(c => c is BattleController);
+            Assert.Equal(20, goal.GetObjectivesLeft());
+            bool enemyTurn = false;
+            BattleController.OnTurnChanged += turn => enemyTurn |= turn == BattleController.TurnStates.enemyTurn;
+
+            // A match on the battle pieces (rows 2 to 6) wins them for the player; then the enemy plays its own match.
+            var swap = FindSwap(true, 0, (r, c) => r >= 2 && r <= 6 && c >= 1 && c <= 7).Value;
+            Swipe(swap.row, swap.col, swap.dir, 0.5f);
+            Assert.True(EngineHost.RunUntil(() => enemyTurn, 30f), "the enemy never took its turn");
+            Assert.True(goal.GetObjectivesLeft() < 20);
+            Assert.True(EngineHost.RunUntil(() => battle.turn == BattleController.TurnStates.playerTurn && Manager.logic.CanPlayerMove(), 30f));
+            int enemy = 0;
+            for (int r = 0; r < Board.boardData.numRows; r++)
+                for (int c = 0; c < Board.boardData.numColumns; c++)
+                    enemy += Board.boardData[r, c] is BattleBoardPiece piece && piece.ownedBy == BattleBoardPiece.PieceOwnedBy.enemy ? 1 : 0;
+            Assert.True(enemy > 0);
+            Assert.Equal(24, Manager.LoseCondition.RemainingMoves);
         }
     }
 }
