@@ -44,18 +44,18 @@ namespace StandInPlayer
                 }
                 sb.Append('\n');
             }
-            Elements(board, sb);
             LoseMoves moves = Singleton<Match3Manager>.Instance.LoseCondition;
             if (moves != null)
             {
                 sb.Append("moves left: ").Append(moves.RemainingMoves).Append('\n');
             }
+            Elements(board, sb);
             return sb.ToString();
         }
 
         /// <summary>
         /// The board elements a letter can't show: battle pieces' owners and whose turn it is, and each tile that is not a
-        /// plain or special tile, by its class (with its layers when it has some).
+        /// plain or special tile, by its type (with its layers when it has some).
         /// </summary>
         private static void Elements(Board board, StringBuilder sb)
         {
@@ -71,7 +71,7 @@ namespace StandInPlayer
                     AbstractTile tile = data[row, col] != null ? data[row, col].Tile : null;
                     if (tile != null && tile.tileType >= TileType.plusShape)
                     {
-                        tiles.AppendFormat(" ({0},{1}) {2}", row, col, tile.GetType().Name);
+                        tiles.AppendFormat(" ({0},{1}) {2}", row, col, Singleton<Match3Manager>.Instance.tileTypeAsset.GetNameByIndex(tile.tileType));
                         BlockerTile blocker = tile as BlockerTile;
                         if (blocker != null) tiles.Append(" x").Append(blocker.NumLayers);
                     }

@@ -20,7 +20,7 @@ namespace StandInPlayer
         [Scene(DordaTo.JAKKU_MAP)]
         private static void BuildJakku(Scene scene)
         {
-            // The last node is the chapter's heroic gate (its level data is "isBlocked").
+            // Node 10 is the chapter's heroic gate (its level data is "isBlocked"); the levels behind it follow.
             BuildMap(DordaTo.JAKKU_MAP, 22, 10);
         }
 
