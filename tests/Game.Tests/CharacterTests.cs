@@ -47,7 +47,7 @@ namespace Game.Tests
             EnterLevel(17);
             SWBattleModeWinCondition goal = Object.FindObjectOfType<SWBattleModeWinCondition>();
             BattleController battle = (BattleController)Board.abstractBoardControllers.Find(c => c is BattleController);
-            Assert.Equal(20, goal.GetObjectivesLeft());
+            Assert.Equal(20, goal.GetCurrentTilesToReach());
             bool enemyTurn = false;
             BattleController.OnTurnChanged += turn => enemyTurn |= turn == BattleController.TurnStates.enemyTurn;
 
@@ -55,7 +55,7 @@ namespace Game.Tests
             var swap = FindSwap(true, 0, (r, c) => r >= 2 && r <= 6 && c >= 1 && c <= 7).Value;
             Swipe(swap.row, swap.col, swap.dir, 0.5f);
             Assert.True(EngineHost.RunUntil(() => enemyTurn, 30f), "the enemy never took its turn");
-            Assert.True(goal.GetObjectivesLeft() < 20);
+            Assert.True(goal.GetCurrentTilesToReach() < 20);
             Assert.True(EngineHost.RunUntil(() => battle.turn == BattleController.TurnStates.playerTurn && Manager.logic.CanPlayerMove(), 30f));
             int enemy = 0;
             for (int r = 0; r < Board.boardData.numRows; r++)
