@@ -17,11 +17,16 @@ namespace Game.Tests
             return EventManager.PostedEvents.Any(e => e.eventName == name && e.action == action);
         }
 
+        private static bool PostedMusic(string state, EventAction action)
+        {
+            return EventManager.PostedEvents.Any(e => e.eventName == "Music" && e.action == action && e.parameter as string == state);
+        }
+
         [Fact]
         public void ALevelPlaysItsMusicAndTileSoundsThePauseSwitchesTheMixerAndLeavingStopsTheMusic()
         {
             EnterLevel(1);
-            Assert.True(Posted("Jakku_Board_Music_1", EventAction.PlaySound));
+            Assert.True(PostedMusic("Jakku_Board_Music_1", EventAction.SetSwitch));
             // The configuration's audio assets are loaded: the music plays through a source into the music channel.
             AudioMixerManager mixer = Singleton<MasterSoundManager>.Instance.audioMixerManager;
             Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "Jakku_Board_Music_1"
@@ -40,10 +45,10 @@ namespace Game.Tests
             EngineHost.RunSeconds(1f);
             Assert.Equal(mixer.defaultSnapshotName, mixer.audioMixer.CurrentSnapshot.name);
 
-            Assert.False(Posted("Jakku_Board_Music_1", EventAction.StopSound));
+            Assert.False(PostedMusic("Jakku_Board_Music_1", EventAction.StopSound));
             SceneManager.LoadScene(DordaTo.GAME_EMPTY);
             EngineHost.RunSeconds(1f);
-            Assert.True(Posted("Jakku_Board_Music_1", EventAction.StopSound));
+            Assert.True(PostedMusic("Jakku_Board_Music_1", EventAction.StopSound));
         }
 
         [Fact]

@@ -86,7 +86,7 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 			Match3TurnDirector.OnNewMove -= HandleOnNewMove;
 			if (!string.IsNullOrEmpty(playingMusicKey))
 			{
-				AudioEventsBroadcaster.SendAudioEvent(playingMusicKey, MasterSoundManager.EventOption.STOP);
+				AudioEventsBroadcaster.SendMusicEvent(playingMusicKey, MasterSoundManager.EventOption.STOP, null);
 			}
 			base.OnDestroy();
 		}
@@ -355,20 +355,16 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 
 		#region Music
 		/// <summary>
-		/// Plays the level music named by MusicKey (stopping the one playing).
+		/// Switches the music state to the level music named by MusicKey.
 		/// </summary>
 		public void ReproduceLevelMusicClip()
 		{
-			if (!string.IsNullOrEmpty(playingMusicKey) && playingMusicKey != musicKey)
-			{
-				AudioEventsBroadcaster.SendAudioEvent(playingMusicKey, MasterSoundManager.EventOption.STOP);
-			}
 			if (string.IsNullOrEmpty(musicKey))
 			{
 				return;
 			}
 			playingMusicKey = musicKey;
-			AudioEventsBroadcaster.SendAudioEvent(musicKey, MasterSoundManager.EventOption.PLAY);
+			AudioEventsBroadcaster.SendMusicEvent(musicKey, MasterSoundManager.EventOption.SWITCH, null);
 		}
 		#endregion
 
