@@ -1,8 +1,7 @@
 using ObnoNex.UI.Windows;
 
 /// <summary>
-/// Logic of the next-planet popup: keeps the planet it announces (set by PlanetUnlockedConfigurator)
-/// and closes on its button.
+/// Logic of the next-planet popup: keeps the planet it announces (set by PlanetUnlockedConfigurator).
 /// </summary>
 public class PlanetUnlockedWindowLogic : StarWarsWindowLogic
 {
@@ -11,10 +10,5 @@ public class PlanetUnlockedWindowLogic : StarWarsWindowLogic
     public void SetPlanet(string planet)
     {
         Planet = planet;
-    }
-
-    public void CloseButton()
-    {
-        ExitButton();
     }
 }

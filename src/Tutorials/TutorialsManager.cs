@@ -44,11 +44,6 @@ public class TutorialsManager : MonoBehaviour
 	private readonly List<string> executedGroups = new List<string>();
 
 	#region Properties
-	public AbstractTutorialItem CurrentItem
-	{
-		get { return currentItem; }
-	}
-
 	/// <summary>
 	/// Map launchers registered for this map visit and not thrown yet.
 	/// </summary>

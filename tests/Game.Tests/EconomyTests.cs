@@ -55,7 +55,6 @@ namespace Game.Tests
             Assert.True(health.IsLifeAtMax());
 
             for (int i = 0; i < max; i++) Assert.True(health.ConsumeLife());
-            Assert.False(health.HasLives());
             Assert.False(health.ConsumeLife());
             Assert.Equal(0, health.GetLivesLeft());
             Assert.InRange(health.GetSecondsToNextLife(), regen - 2, regen);
@@ -67,7 +66,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(regen + 1);
             Assert.True(reachedZero);
             Assert.Equal(1, dordaTo.memoryCard.health.Lives);
-            Assert.True(health.HasLives());
+            Assert.Equal(1, health.GetLivesLeft());
 
             // Bought lives shorten the wait; a full refill ends it.
             health.AddLives(2);

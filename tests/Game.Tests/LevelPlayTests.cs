@@ -114,7 +114,7 @@ namespace Game.Tests
             int lives = dordaTo.healthController.GetLivesLeft();
 
             PlayOut(1);
-            Assert.True(Manager.logic.IsWinConditionReached);
+            Assert.True(Manager.WinConditions.IsReached);
             Assert.True(EngineHost.RunUntil(() => Singleton<BlackBoard>.Instance.isWin, 60f), "the free fall never finished");
 
             Assert.True(dordaTo.memoryCard.planetProgression.GetLevelInfo("Jakku", "coreMemories", 0).stars >= 1);
@@ -139,7 +139,7 @@ namespace Game.Tests
             int moves = Manager.LoseCondition.RemainingMoves;
 
             PlayOut(3, 4, 5);
-            Assert.False(Manager.logic.IsWinConditionReached);
+            Assert.False(Manager.WinConditions.IsReached);
             Assert.Equal(0, Manager.LoseCondition.RemainingMoves);
             EngineHost.RunSeconds(3f);
             // The store's offer of moves for gems comes first; declined, the level is lost.

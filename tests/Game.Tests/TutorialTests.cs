@@ -16,7 +16,7 @@ namespace Game.Tests
             TutorialsManager tutorials = dordaTo.tutorialsManager;
             Assert.True(EngineHost.RunUntil(() => tutorials.IsPlayingTutorial() && Manager.tileSwitchInput.IsInputEnabled(), 10f));
             EngineHost.RunSeconds(2f);
-            Assert.IsType<MatchBoardTutorialItem>(tutorials.CurrentItem);
+            Assert.NotNull(Object.FindObjectOfType<MatchBoardTutorialItem>());
 
             // A match away from the tutorial's tiles is refused while the board is locked.
             var elsewhere = FindSwap(true, 0, (r, c) => r < 4).Value;

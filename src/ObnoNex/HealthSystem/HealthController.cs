@@ -100,14 +100,6 @@ namespace ObnoNex.HealthSystem
 		}
 
 		/// <summary>
-		/// Whether a level can be played now.
-		/// </summary>
-		public bool HasLives()
-		{
-			return IsInfiniteLivesActive || GetLivesLeft() > 0;
-		}
-
-		/// <summary>
 		/// Seconds until every life is back; 0 at full lives.
 		/// </summary>
 		public int GetSecondsToRefillLives()

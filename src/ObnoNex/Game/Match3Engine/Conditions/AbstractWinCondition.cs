@@ -186,21 +186,13 @@ public abstract class AbstractWinCondition : MonoBehaviour
 	#region Lock
 
 	/// <summary>
-	/// While locked the goal is not reached, even when met; the last Unlock checks it again.
+	/// While locked the goal is not reached, even when met.
 	/// </summary>
 	public void Lock(object locker)
 	{
 		if (!lockers.Contains(locker))
 		{
 			lockers.Add(locker);
-		}
-	}
-
-	public void Unlock(object locker)
-	{
-		if (lockers.Remove(locker) && lockers.Count == 0)
-		{
-			CheckWin();
 		}
 	}
 

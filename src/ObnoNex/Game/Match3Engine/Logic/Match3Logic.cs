@@ -289,11 +289,6 @@ public class Match3Logic : MonoBehaviour
 		}
 	}
 
-	public bool IsWinConditionReached
-	{
-		get { return winConditionReached; }
-	}
-
 	public Board ActiveBoard
 	{
 		get { return Match3Manager.IsInstanceValid ? Match3Manager.Instance.ActiveBoard : null; }
