@@ -104,12 +104,13 @@ namespace StandInPlayer
             // The payments manager works with its popups, virtual store and internet check on its object; the app store
             // managers are prefabs it instantiates.
             PaymentsManager payments = Controller<PaymentsManager>(root, "PaymentsManager");
-            // The lives store opens in the more-lives popup, a power-up's store (its key) in the buy-booster popup, the
-            // soft-lose offers ("SoftLose…") in the soft-lose popup, and memory discs for gems in their own popup.
+            // The lives store opens in the more-lives popup, a power-up's store (its key) in the buy-booster popup (the droid's in its
+            // charge popup), the soft-lose offers ("SoftLose…") in the soft-lose popup, and memory discs for gems in their own popup.
             PaymentsPopUpsManager popUps = payments.gameObject.Add<PaymentsPopUpsManager>();
             popUps.virtualStoreWindows.Add(new VirtualStoreWindowConfig { popUpId = PaymentsManager.VIRTUAL_POPUP_ID_LIVES, windowId = WindowId.MoreLivesPopup });
             popUps.virtualStoreWindows.Add(new VirtualStoreWindowConfig { popUpId = "BLASTER", windowId = WindowId.BuyBoosterPopup, passFirstItemInfo = true });
             popUps.virtualStoreWindows.Add(new VirtualStoreWindowConfig { popUpId = "SAW", windowId = WindowId.BuyBoosterPopup, passFirstItemInfo = true });
+            popUps.virtualStoreWindows.Add(new VirtualStoreWindowConfig { popUpId = "PU_BB8POWERUP", windowId = WindowId.ChargeDroidPowerUpPopup });
             popUps.virtualStoreWindows.Add(new VirtualStoreWindowConfig { popUpId = "SoftLose", startsWithPopUpId = true, windowId = WindowId.SoftLosePopup });
             popUps.buySoftCoinWindowId = WindowId.BuySoftCoinPopup;
             payments.gameObject.Add<VirtualPaymentsManager>();

@@ -72,6 +72,7 @@ namespace ObnoNex.UI
             AbstractPowerUp.OnLaunchedPowerUp += HandleOnPowerUpDone;
             Match3Logic.OnWinGame += HandleOnWinGame;
             Match3Logic.OnFreeFallFinished += HandleOnFreeFallFinished;
+            PaymentsManager.OnVirtualItemAdded += HandleOnVirtualItemAdded;
         }
 
         private void OnDestroy()
@@ -82,6 +83,7 @@ namespace ObnoNex.UI
             AbstractPowerUp.OnLaunchedPowerUp -= HandleOnPowerUpDone;
             Match3Logic.OnWinGame -= HandleOnWinGame;
             Match3Logic.OnFreeFallFinished -= HandleOnFreeFallFinished;
+            PaymentsManager.OnVirtualItemAdded -= HandleOnVirtualItemAdded;
             AbstractPowerUp.isPowerUpsInputEnabled = true;
         }
         #endregion
@@ -359,6 +361,14 @@ namespace ObnoNex.UI
         private void HandleOnPowerUpDone(AbstractPowerUp powerUp)
         {
             HidePowerUpCancelButton();
+        }
+
+        /// <summary>
+        /// A bought power-up shows its new count on its button.
+        /// </summary>
+        private void HandleOnVirtualItemAdded(VirtualItemData.VirtualItemIds itemId, int amount)
+        {
+            CheckPowerUpStatus();
         }
 
         private void SetPowerUpInteractable(int index, bool interactable)

@@ -67,4 +67,5 @@ public enum WindowId
     BuyBoosterPopup = 69,
     BuySoftCoinPopup = 70,
     SoftLosePopup = 71,
+    ChargeDroidPowerUpPopup = 72,
 }
