@@ -6,8 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// Links a chain of tiles one by one and then destroys them all at once. The targets are the tiles
-/// passed as the first parameter, or else up to maxTargets tiles of the owner's colour. Without any
-/// target the effect is cancelled. OnLaunchedDestructionAnimation is raised when the chain goes.
+/// passed as the first parameter, or else up to maxTargets tiles of the owner's colour (while the droid's
+/// tutorial plays, its count). Without any target the effect is cancelled. OnLaunchedDestructionAnimation
+/// is raised when the chain goes.
 /// </summary>
 public class LinkAndDestroyEffect : DestroyEffect
 {
@@ -43,9 +44,12 @@ public class LinkAndDestroyEffect : DestroyEffect
         }
         else if (Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.boardData != null)
         {
+            // While the droid's tutorial plays, only as many tiles as it gives.
+            int limit = Singleton<TutorialBoardController>.IsInstanceValid && Singleton<TutorialBoardController>.Instance.LinkAndDestroyTutorialTargets > 0
+                ? Singleton<TutorialBoardController>.Instance.LinkAndDestroyTutorialTargets : maxTargets;
             foreach (AbstractTile tile in Singleton<Match3Manager>.Instance.boardData.GetAllTilesInBoard())
             {
-                if (targets.Count >= maxTargets)
+                if (targets.Count >= limit)
                 {
                     break;
                 }
