@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// Links a chain of tiles one by one and then destroys them all at once. The targets are the tiles
 /// passed as the first parameter, or else up to maxTargets tiles of the owner's colour (while the droid's
-/// tutorial plays, its count). Without any target the effect is cancelled. OnLaunchedDestructionAnimation
+/// tutorial plays, its lit tiles). Without any target the effect is cancelled. OnLaunchedDestructionAnimation
 /// is raised when the chain goes.
 /// </summary>
 public class LinkAndDestroyEffect : DestroyEffect
@@ -44,16 +44,18 @@ public class LinkAndDestroyEffect : DestroyEffect
         }
         else if (Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.boardData != null)
         {
-            // While the droid's tutorial plays, only as many tiles as it gives.
-            int limit = Singleton<TutorialBoardController>.IsInstanceValid && Singleton<TutorialBoardController>.Instance.LinkAndDestroyTutorialTargets > 0
-                ? Singleton<TutorialBoardController>.Instance.LinkAndDestroyTutorialTargets : maxTargets;
+            // While the droid's tutorial plays, only the tiles it lit, as many as it gives.
+            TutorialBoardController tutorial = Singleton<TutorialBoardController>.IsInstanceValid && Singleton<TutorialBoardController>.Instance.LinkAndDestroyTutorialTargets > 0
+                ? Singleton<TutorialBoardController>.Instance : null;
+            int limit = tutorial != null ? tutorial.LinkAndDestroyTutorialTargets : maxTargets;
             foreach (AbstractTile tile in Singleton<Match3Manager>.Instance.boardData.GetAllTilesInBoard())
             {
                 if (targets.Count >= limit)
                 {
                     break;
                 }
-                if (tile != null && tile.canHaveColor && tile.tileColor == destroyColor)
+                if (tile != null && tile.canHaveColor && tile.tileColor == destroyColor
+                    && (tutorial == null || (tile.BoardPiece != null && tutorial.IsHighlightedTile(tile.BoardPiece.BoardPosition.row, tile.BoardPiece.BoardPosition.col))))
                 {
                     AddTarget(tile);
                 }
