@@ -118,7 +118,7 @@ namespace StandInPlayer
 
         /// <summary>
         /// The board elements a letter can't show: battle pieces' owners and whose turn it is, and each tile that is not a
-        /// plain or special tile, by its type (with its layers when it has some).
+        /// plain tile, by its type (with its layers when it has some).
         /// </summary>
         private static void Elements(Board board, StringBuilder sb)
         {
@@ -132,7 +132,7 @@ namespace StandInPlayer
                     BattleBoardPiece battle = data[row, col] as BattleBoardPiece;
                     owners.Append(battle == null ? ' ' : battle.ownedBy == BattleBoardPiece.PieceOwnedBy.player ? 'P' : battle.ownedBy == BattleBoardPiece.PieceOwnedBy.enemy ? 'E' : '-').Append(' ');
                     AbstractTile tile = data[row, col] != null ? data[row, col].Tile : null;
-                    if (tile != null && tile.tileType >= TileType.plusShape)
+                    if (tile != null && tile.tileType > TileType.Normal)
                     {
                         tiles.AppendFormat(" ({0},{1}) {2}", row, col, Singleton<Match3Manager>.Instance.tileTypeAsset.GetNameByIndex(tile.tileType));
                         BlockerTile blocker = tile as BlockerTile;
