@@ -145,7 +145,9 @@ public class TutorialBoardController : Singleton<TutorialBoardController>
 	}
 
 	/// <summary>
-	/// Lets the player move the tiles of the match again (the rest stays locked).
+	/// Shows the tiles of the match in front of the dark layer; only the tile to move and its target
+	/// may be moved (every involved tile when the tutorial asks for no move), so the shown move is the
+	/// only one taken. The rest stays locked.
 	/// </summary>
 	public void UnlockInvolvedTiles(TutorialBoardConfig config)
 	{
@@ -154,8 +156,13 @@ public class TutorialBoardController : Singleton<TutorialBoardController>
 			return;
 		}
 		List<TutorialTileLayerInfo> involved = config.GetInvolvedTiles();
+		List<TutorialTileLayerInfo> moveable = involved;
+		if (config.tutorialTileToMove != null)
+		{
+			moveable = new List<TutorialTileLayerInfo> { config.tutorialTileToMove.ToLayerInfo(), new TutorialTileLayerInfo(config.targetRow, config.targetCol) };
+		}
 		AddHighlighted(involved);
-		tilesLayerController.UnlockTiles(involved, involved);
+		tilesLayerController.UnlockTiles(moveable, involved);
 	}
 
 	/// <summary>

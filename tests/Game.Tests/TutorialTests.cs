@@ -67,6 +67,12 @@ namespace Game.Tests
             // The tutorial's blue tiles are on their cells, none taken by a match the board made by itself.
             foreach ((int row, int col) in new[] { (6, 1), (6, 2), (5, 3) }) Assert.Equal(3, Tile(row, col).tileColor);
             Assert.Equal(20, Manager.LoseCondition.RemainingMoves);
+            // A move between lit cells that is not the shown one is refused, though on this board it makes a match.
+            Assert.NotNull(FindSwap(true, 0, (r, c) => r == 6 && c >= 2 && c <= 3));
+            Swipe(6, 2, "right");
+            Assert.Equal(3, Tile(6, 2).tileColor);
+            Assert.Equal(20, Manager.LoseCondition.RemainingMoves);
+            Assert.True(tutorials.IsPlayingTutorial());
             Swipe(5, 3, "down");
             Assert.True(EngineHost.RunUntil(() => !tutorials.IsPlayingTutorial(), 10f));
         }
