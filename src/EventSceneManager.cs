@@ -97,19 +97,27 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
-			, "Event_NodeUI"
-			, (GameObject go) =>
-			{
-				if (go != null)
+		// A bundle the configuration excludes ships its node in Resources.
+		if (Singleton<DordaTo>.Instance.configuration.assetBundles.IsPrefabsExcluded(Singleton<DordaTo>.Instance.eventsController.Bundle))
+		{
+			Singleton<DordaTo>.Instance.eventsController.nodeUI = Resources.Load<GameObject>(EventsController.EVENT_NODE_UI);
+		}
+		else
+		{
+			yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+				, "Event_NodeUI"
+				, (GameObject go) =>
 				{
-					Singleton<DordaTo>.Instance.eventsController.nodeUI = go;
-				}
-				else
-				{
-					Debug.LogError("Event_NodeUI is null");
-				}
-			}));
+					if (go != null)
+					{
+						Singleton<DordaTo>.Instance.eventsController.nodeUI = go;
+					}
+					else
+					{
+						Debug.LogError("Event_NodeUI is null");
+					}
+				}));
+		}
 
 		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "EventRules_Content"
