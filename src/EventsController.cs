@@ -604,7 +604,16 @@ public class EventsController : MonoBehaviour
                 isCorrect = true;
             }
 
-            if (isCorrect)
+            // A bundle the configuration excludes ships its map element in Resources.
+            if (isCorrect && Singleton<DordaTo>.Instance.configuration.assetBundles.IsPrefabsExcluded(string.Format(promotionsBundle, eventChapter.name.ToLower())))
+            {
+                GameObject go = Resources.Load<GameObject>(localmapElements[i].prefab);
+                if (go != null)
+                {
+                    mapButtons.Add(new InterstitialPopupConfigurator.InfoPromotionData(eventChapter.name.ToLower() + (isTeaser ? "_teaser" : string.Empty), datetimeInterval.startDateTime, datetimeInterval.endDateTime), go);
+                }
+            }
+            else if (isCorrect)
             {
                 canContinue = false;
 

@@ -17,7 +17,7 @@
 //   Quaternion, Color(32), Rect also as arrays [x,y,(z,w)], Color also as "#RRGGBB(AA)".
 // References: {"$ref":"Child/Sub"} = the object at that path from the prefab root ("" = root): the GameObject, its
 //   Transform, or its component of the field's type; {"$ref":"Child/Sub:TypeName"} = its component of that type;
-//   {"$res":"other/path"} = another resource loaded with the field's type; {"type":..,"name":..,"fields":{..}} = an asset
+//   {"$res":"other/path"} = another resource loaded with the field's type; {"$res":"other/path:Type"} = that component of another prefab; {"type":..,"name":..,"fields":{..}} = an asset
 //   made in place (an AnimationClip inside its controller, ...).
 // Missing art (Sprite, Texture2D, Texture, AudioClip, Material, Font, ...) is a blank placeholder named after the path;
 // any other missing path gives null.
@@ -351,7 +351,10 @@ namespace UnityEngine
 
             public Object Resolve(JObject token, Type type)
             {
-                if (token["$res"] != null) return Resources.Load((string)token["$res"], type);
+                string res = (string)token["$res"];
+                // "path:TypeName": that component of another prefab (a persistent call may target an asset's component).
+                if (res != null && res.IndexOf(':') >= 0) return (Resources.Load(res.Substring(0, res.IndexOf(':')), typeof(GameObject)) as GameObject)?.GetComponent(res.Substring(res.IndexOf(':') + 1));
+                if (res != null) return Resources.Load(res, type);
                 if (token["fields"] != null || token["type"] != null || token["name"] != null) return ReadAsset(token, "", m_Path, type);
                 string r = (string)token["$ref"];
                 if (r == null || m_Root == null) return null;
