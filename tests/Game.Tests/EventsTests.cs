@@ -99,6 +99,16 @@ namespace Game.Tests
             Assert.True(events.InEvent);
         }
 
+        /// <summary>The buttons the events controller offers the map.</summary>
+        private static Dictionary<InterstitialPopupConfigurator.InfoPromotionData, GameObject> MapButtons(EventsController events)
+        {
+            var buttons = new Dictionary<InterstitialPopupConfigurator.InfoPromotionData, GameObject>();
+            bool done = false;
+            events.StartCoroutine(events.PopulateMapInfo(buttons, () => done = true));
+            Assert.True(EngineHost.RunUntil(() => done, 5f));
+            return buttons;
+        }
+
         [Fact]
         public void AnEventIsLiveOnlyOnlineAndInsideItsDates()
         {
@@ -118,6 +128,9 @@ namespace Game.Tests
             events.GetEventData();
             Assert.Equal(EVENT, events.CurrentEventChapterName);
             Assert.Same(chapter, events.CurrentEventChapter);
+            // The live event's floating map button (shipped in Resources) is offered to the map.
+            chapter.mapElements.Add(new MapElement { element = MapElementType.FloatingButton, prefab = "Promotions/Outpost_EventButton" });
+            Assert.Single(MapButtons(events));
 
             // Starting in an hour: only its teaser time.
             chapter.dateAndLevels[0].dateTimeInterval = new DateTimeInterval(now.AddHours(1), now.AddDays(1));
@@ -128,6 +141,7 @@ namespace Game.Tests
             chapter.dateAndLevels[0].dateTimeInterval = new DateTimeInterval(now.AddDays(-2), now.AddDays(-1));
             events.GetEventData();
             Assert.NotEqual(EVENT, events.CurrentEventChapterName);
+            Assert.Empty(MapButtons(events));
         }
 
         [Fact]
