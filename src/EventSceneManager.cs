@@ -69,7 +69,7 @@ public class EventSceneManager : MonoBehaviour
 	/// </summary>
 	IEnumerator BundleManagement()
 	{
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "Event_NodeMap"
 			, (GameObject go) =>
 			{
@@ -83,7 +83,7 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "Event_NodeMap_Checkpoint"
 			, (GameObject go) =>
 			{
@@ -97,29 +97,21 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		// A bundle the configuration excludes ships its node in Resources.
-		if (Singleton<DordaTo>.Instance.configuration.assetBundles.IsPrefabsExcluded(Singleton<DordaTo>.Instance.eventsController.Bundle))
-		{
-			Singleton<DordaTo>.Instance.eventsController.nodeUI = Resources.Load<GameObject>(EventsController.EVENT_NODE_UI);
-		}
-		else
-		{
-			yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
-				, "Event_NodeUI"
-				, (GameObject go) =>
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+			, "Event_NodeUI"
+			, (GameObject go) =>
+			{
+				if (go != null)
 				{
-					if (go != null)
-					{
-						Singleton<DordaTo>.Instance.eventsController.nodeUI = go;
-					}
-					else
-					{
-						Debug.LogError("Event_NodeUI is null");
-					}
-				}));
-		}
+					Singleton<DordaTo>.Instance.eventsController.nodeUI = go;
+				}
+				else
+				{
+					Debug.LogError("Event_NodeUI is null");
+				}
+			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "EventRules_Content"
 			, (GameObject go) =>
 			{
@@ -133,7 +125,7 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "EventTryAgain_Content"
 			, (GameObject go) =>
 			{
@@ -147,7 +139,7 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "Line_Renderer_Path_On"
 			, (GameObject go) =>
 			{
@@ -161,7 +153,7 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "Line_Renderer_Path_Off"
 			, (GameObject go) =>
 			{
@@ -175,7 +167,7 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "EventComingSoon"
 			, (Texture2D sprite) =>
 			{
@@ -191,7 +183,7 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "EventUnlocked"
 			, (Texture2D sprite) =>
 			{
@@ -205,7 +197,7 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "CharacterLocked_Content"
 			, (GameObject go) =>
 			{
@@ -219,7 +211,7 @@ public class EventSceneManager : MonoBehaviour
 				}
 			}));
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "CharacterLevelUp_Content"
 			, (GameObject go) =>
 			{
@@ -237,7 +229,7 @@ public class EventSceneManager : MonoBehaviour
 		// already in eventsController.rewards at that point.
 		yield return StartCoroutine(LoadMapRewards());
 
-		yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
+		yield return StartCoroutine(WaitGetAssetFromBundleAsync(Singleton<DordaTo>.Instance.eventsController.Bundle
 			, "event_main"
 			, (GameObject go) =>
 			{
@@ -252,6 +244,22 @@ public class EventSceneManager : MonoBehaviour
 					Debug.LogError("event_main is null");
 				}
 			}));
+	}
+
+	/// <summary>
+	/// Loads an asset of the event bundle; a bundle the configuration excludes ships its assets in
+	/// Resources.
+	/// </summary>
+	IEnumerator WaitGetAssetFromBundleAsync<T>(string bundle, string assetName, System.Action<T> callback) where T : Object
+	{
+		if (Singleton<DordaTo>.Instance.configuration.assetBundles.IsPrefabsExcluded(bundle))
+		{
+			callback(Resources.Load<T>(assetName));
+		}
+		else
+		{
+			yield return StartCoroutine(Singleton<StarWarsUtils>.Instance.WaitGetAssetFromBundleAsync(bundle, assetName, callback));
+		}
 	}
 
 	/// <summary>

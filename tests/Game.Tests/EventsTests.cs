@@ -44,7 +44,7 @@ namespace Game.Tests
             // The droid bay brought the window manager up before its event button was tapped.
             if (!Singleton<WindowManager>.Instance.Initialized) Singleton<WindowManager>.Instance.Init(WindowId.Empty);
             DateTime now = UnbiasedTime.Instance.Now();
-            AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
+            EventChapter chapter = AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
             // Its levels' boards came down with an earlier connection, in this variation of the event; its art bundles
             // can't be had here.
             PlayerPrefs.SetInt(EVENT + "_levelsJson", 1);
@@ -97,6 +97,20 @@ namespace Game.Tests
             Device.Tap("ContinueButton");
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 60f));
             Assert.True(events.InEvent);
+
+            // Its last node won, the run is complete: the event starts over, a run counted, and shows its first level.
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
+            Assert.Equal(1, dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT).timesCompleted);
+
+            // An event with a pass: after a completed run the pass is bought; entered again, the locked popup shows its prices.
+            chapter.eventPass = true;
+            Device.Tap("closeButton");
+            EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) == null, 10f);
+            Device.Tap("backButton");
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && !LoadingScreen.isInstanced(), 60f));
+            events.GoToEventScene();
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLockedPopup) != null, 60f));
+            Assert.Equal(chapter.passGemsCost.ToString(), Device.Find("gemsButton/gemsQuantity").GetComponent<UnityEngine.UI.Text>().text);
         }
 
         /// <summary>The buttons the events controller offers the map.</summary>
