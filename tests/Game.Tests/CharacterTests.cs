@@ -63,6 +63,12 @@ namespace Game.Tests
                     enemy += Board.boardData[r, c] is BattleBoardPiece piece && piece.ownedBy == BattleBoardPiece.PieceOwnedBy.enemy ? 1 : 0;
             Assert.True(enemy > 0);
             Assert.Equal(24, Manager.LoseCondition.RemainingMoves);
+
+            // The last move played, the loss held back through the enemy's turn is seen once it is over.
+            Manager.LoseCondition.RemainingMoves = 1;
+            swap = FindSwap(true).Value;
+            Swipe(swap.row, swap.col, swap.dir, 0.5f);
+            Assert.True(EngineHost.RunUntil(() => Manager.logic.fsm.GetCurrentState() == Manager.logic.loseConditionReachedGameState, 30f), "the lost battle never ended");
         }
     }
 }

@@ -29,6 +29,8 @@ namespace Game.Tests
             Assert.Equal(DordaTo.JAKKU_MAP, BlackBoard.Instance.chapterName);
             Assert.True(Active("NormalPanel/Tier1/baseBackground"));
             Assert.True(Active("NormalPanel/Tier2/lockedBackground"));
+            // The collect goal shows the picture of its colour's tile.
+            Assert.Contains(Device.Find("LevelInfoPopup").GetComponentsInChildren<UnityEngine.UI.Image>(), image => image.sprite != null && image.sprite.name == "Thumbnail_Red");
 
             int played = 0;
             Action<int> onPlay = level => played = level;

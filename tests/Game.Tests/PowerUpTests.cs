@@ -76,13 +76,16 @@ namespace Game.Tests
 
             Device.Tap("DroidButton");
             EngineHost.RunSeconds(0.5f);
-            int colour = Tile(3, 3).tileColor;
+            AbstractTile touched = Tile(3, 3);
+            int colour = touched.tileColor;
             FingerGestures.Tap(Device.CellToScreen(3, 3).Value);
             EngineHost.RunSeconds(3f);
             Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
 
             var linked = destroyed.FindAll(t => t.destroyedBy == "Link");
             Assert.True(linked.Count > 3);
+            // The chain starts at the touched tile.
+            Assert.Same(touched, linked[0]);
             Assert.All(linked, t => Assert.Equal(colour, t.tileColor));
             Assert.Equal(0, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
         }

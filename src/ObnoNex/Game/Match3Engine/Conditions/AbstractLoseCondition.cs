@@ -55,7 +55,7 @@ public abstract class AbstractLoseCondition : UnityEngine.MonoBehaviour
 			// The board may already be stable: have it checked again so the loss is seen.
 			if (Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.logic != null)
 			{
-				Singleton<Match3Manager>.Instance.logic.TryCheckStableBoard();
+				Singleton<Match3Manager>.Instance.logic.IsBoardStable = false;
 			}
 		}
 	}

@@ -116,7 +116,8 @@ public abstract class AbstractTile : MonoBehaviour
     {
         get
         {
-            if (gravityController == null)
+            // Kept once found, as a serialized reference is: a tile destroyed meanwhile still has it.
+            if (ReferenceEquals(gravityController, null))
             {
                 gravityController = GetComponent<TileGravityController>();
             }

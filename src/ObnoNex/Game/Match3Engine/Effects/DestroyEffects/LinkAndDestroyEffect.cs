@@ -6,9 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// Links a chain of tiles one by one and then destroys them all at once. The targets are the tiles
-/// passed as the first parameter, or else up to maxTargets tiles of the owner's colour (while the droid's
-/// tutorial plays, its lit tiles). Without any target the effect is cancelled. OnLaunchedDestructionAnimation
-/// is raised when the chain goes.
+/// passed as the first parameter, or else, from the owner on, up to maxTargets tiles of its colour nearest
+/// to it (while the droid's tutorial plays, its lit tiles). Without any target the effect is cancelled.
+/// OnLaunchedDestructionAnimation is raised when the chain goes.
 /// </summary>
 public class LinkAndDestroyEffect : DestroyEffect
 {
@@ -48,7 +48,10 @@ public class LinkAndDestroyEffect : DestroyEffect
             TutorialBoardController tutorial = Singleton<TutorialBoardController>.IsInstanceValid && Singleton<TutorialBoardController>.Instance.LinkAndDestroyTutorialTargets > 0
                 ? Singleton<TutorialBoardController>.Instance : null;
             int limit = tutorial != null ? tutorial.LinkAndDestroyTutorialTargets : maxTargets;
-            foreach (AbstractTile tile in Singleton<Match3Manager>.Instance.boardData.GetAllTilesInBoard())
+            // The chain starts at the touched tile and goes on to the tiles of its colour nearest to it.
+            List<AbstractTile> tiles = Singleton<Match3Manager>.Instance.boardData.GetAllTilesInBoard();
+            tiles.Sort((a, b) => (a.transform.position - transform.position).sqrMagnitude.CompareTo((b.transform.position - transform.position).sqrMagnitude));
+            foreach (AbstractTile tile in tiles)
             {
                 if (targets.Count >= limit)
                 {
