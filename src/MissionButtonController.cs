@@ -175,7 +175,6 @@ public class MissionButtonController : MonoBehaviour
             return;
         }
         SetTrigger("Entry");
-        StopAllCoroutines();
         StartCoroutine(EntryAnimationLogic());
     }
 

@@ -99,7 +99,7 @@ namespace StandInPlayer
             // Instantiated for the game: the missions manager works with its data and view controllers on its object.
             dordaTo.missionsManager = Controller<MissionsManager>(root, "MissionsManager");
             dordaTo.missionsManager.gameObject.Add<MissionsDataController>();
-            dordaTo.missionsManager.gameObject.Add<MissionsViewController>();
+            dordaTo.missionsManager.gameObject.Add<MissionsViewController>().collectTileMissionsRewardPrefab = Resources.Load<GameObject>(ASSETS + "CollectTilesReward");
 
             // The payments manager works with its popups, virtual store and internet check on its object; the app store
             // managers are prefabs it instantiates.

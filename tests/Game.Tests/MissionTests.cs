@@ -43,11 +43,12 @@ namespace Game.Tests
             MissionsManager.OnFinishCollectRewardProcess += character => finished = character;
 
             // The map's flow opens the missions popup on the completed mission (the welcome pack's interstitial comes
-            // over it and is closed); its collect button is tapped.
+            // over it and is closed); its collect button is tapped: Rey's progress popup shows her XP, then her rewards.
             Assert.Contains("popup MissionsPopup", ScreenView.Text());
             Device.Tap("InterstitialPopup/closeButton");
             EngineHost.RunSeconds(1f);
             Device.Tap("Collect reward");
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CharacterProgressPopupWindowLogic>() != null, 10f));
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null, 10f));
             EngineHost.RunSeconds(1f);
             Assert.Contains("\"50\"", ScreenView.Text());
@@ -126,9 +127,15 @@ namespace Game.Tests
             Assert.Equal(2, collect.GetTileTypesCollected()[0].count);
             Assert.True(collect.GetIsCompleted());
 
-            // Back on the map its reward is collected: its XP levels Unkar up and his level pays 5 gems.
+            // Back on the map, the map's missions step flies the tile into the mission, whose bar moves on; its reward is
+            // collected: its XP levels Unkar up and his level pays 5 gems.
             SceneManager.LoadScene(DordaTo.JAKKU_MAP);
             EngineHost.RunSeconds(3f);
+            bool flown = false, shown = false;
+            CollectTilesReward.OnFinishedMovement += () => flown = true;
+            MissionsManager.OnFinishMapMissionsProcess += () => shown = true;
+            missions.ExecuteMapMissionsProcess(true, true, true);
+            Assert.True(EngineHost.RunUntil(() => flown && shown && collect.GetPercentagePrevious() == 1f, 20f));
             int gems = dordaTo.currencyController.HardCoins;
             missions.ShowMissionsPopup();
             EngineHost.RunSeconds(1f);
