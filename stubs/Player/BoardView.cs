@@ -18,6 +18,30 @@ namespace StandInPlayer
             ScreenView.Board = Text;
             Device.CellToScreen = CellToScreen;
             AbstractBoardRenderer.OnBoardFinishedSetup += HookPortals;
+            AbstractBoardRenderer.OnBoardFinishedSetup += HookHints;
+        }
+
+        /// <summary>The cells of the tiles the game's hint makes glow (after a while with no move), or null.</summary>
+        private static string hint;
+
+        private static void HookHints(AbstractBoardRenderer boardRenderer)
+        {
+            hint = null;
+            HintsController hints = Singleton<Match3Manager>.Instance.hintsController;
+            hints.OnAnimHintTiles -= Hinted;
+            hints.OnAnimHintTiles += Hinted;
+            hints.OnStopAnimHintTiles -= Unhinted;
+            hints.OnStopAnimHintTiles += Unhinted;
+        }
+
+        private static void Hinted(PossibleMatch match)
+        {
+            hint = string.Join(" ", match.matcheableTiles.ConvertAll(tile => "[" + Coord(tile.BoardPiece) + "]"));
+        }
+
+        private static void Unhinted()
+        {
+            hint = null;
         }
 
         /// <summary>Tiles taken through the board's portals, and the last one: where it went in and came out.</summary>
@@ -98,6 +122,7 @@ namespace StandInPlayer
             {
                 sb.Append("moves left: ").Append(moves.RemainingMoves).Append('\n');
             }
+            if (hint != null) sb.Append("hint: the tiles at ").Append(hint).Append(" glow\n");
             // A board tutorial: the cells it lights (the only ones that move) and its helper hand showing the move.
             TutorialBoardController tutorial = Singleton<TutorialBoardController>.IsInstanceValid ? Singleton<TutorialBoardController>.Instance : null;
             StringBuilder lit = new StringBuilder();

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: the droid bay scenes "2_DroidBay" and "2_DroidBay_FTUE" (chapter selection). The bay's
 // state machine shows one memory (chapter) per droid and planet and loads the chosen chapter's map scene on top; the
-// window manager goes to the droid bay window.
+// window manager goes to the droid bay window the scene holds.
 using System.Collections.Generic;
 using ObnoNex.AppManager;
 using ObnoNex.DroidBay;
@@ -16,6 +16,8 @@ namespace StandInPlayer
         {
             Camera camera = Make.MainCamera();
             Make.Obj<InitWindowManager>("InitWindowManager").initWindow = WindowId.DroidBayMain;
+            // Each droid bay scene holds its own droid bay window (the FTUE's is stripped to its minimal layout for good).
+            Object.Instantiate(Resources.Load<GameObject>("Windows/DroidBayMain"), Make.Canvas("DroidBayCanvas").transform).name = WindowId.DroidBayMain.ToString();
 
             GameObject bayObject = Make.Obj("DroidBay");
             GameObject galaxy = Make.Obj("Galaxy", bayObject);

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: a chapter's map scene, named after the chapter ("Jakku"), loaded by the droid bay on
-// top of its scene (or alone, then the map starts itself). It holds the map controller with its flow manager, the
-// map camera on its camera path, and the path drawer with one level button per map node ("1", "2", ...).
+// top of its scene (or alone, then the map starts itself). It holds the map's main window, the map controller with its
+// flow manager, the map camera on its camera path, and the path drawer with one level button per map node ("1", "2", ...).
 using System.Collections.Generic;
 using System.Text;
 using ElmeNex.Core.Utils;
@@ -37,12 +37,19 @@ namespace StandInPlayer
             if (!Singleton<MapController>.IsInstanceValid || Singleton<MapController>.Instance.pathDrawer == null) return null;
             AbstractPathDrawer drawer = Singleton<MapController>.Instance.pathDrawer;
             StringBuilder sb = new StringBuilder("map " + drawer.name + " (x locked, > next, * a star):");
+            // The map camera faces the node nearest to the middle of the screen.
+            Camera camera = Singleton<MapController>.Instance.cameraMap;
+            Vector3 middle = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            AbstractLevelButton faced = null;
             foreach (AbstractLevelButton button in drawer.GetComponentsInChildren<AbstractLevelButton>())
             {
                 LevelButtonRenderer shown = button.GetComponentInChildren<LevelButtonRenderer>();
                 if (shown == null) continue;
                 sb.Append(' ').Append(button.levelNumber).Append(shown.IsActiveShown ? ">" : shown.IsUnlockedShown ? "" : "x").Append('*', shown.TierShown);
+                Vector3 point = camera.WorldToScreenPoint(button.transform.position);
+                if (faced == null || Vector2.Distance(point, middle) < Vector2.Distance(camera.WorldToScreenPoint(faced.transform.position), middle)) faced = button;
             }
+            if (faced != null) sb.Append("\ncamera on node ").Append(faced.levelNumber);
             foreach (SceneDirector director in Object.FindObjectsOfType<SceneDirector>())
             {
                 foreach (CinematicActor actor in director.GetComponentsInChildren<CinematicActor>())
@@ -117,6 +124,8 @@ namespace StandInPlayer
         private static MapController BuildMap(string chapter, int nodes, params int[] heroicNodes)
         {
             GameObject root = Make.Obj("Map");
+            // The map scene holds its main window (the FTUE's locks hide parts of it until the scene loads again).
+            Object.Instantiate(Resources.Load<GameObject>("Windows/MapMain"), Make.Canvas("MapCanvas", root).transform).name = WindowId.MapMain.ToString();
 
             // The camera travels along the path through the nodes.
             MovePathCameraBehaviour move = MapCamera(root, nodes);

@@ -26,5 +26,16 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => DordaTo.isReady, 120f), "boot: " + StandInPlayer.Boot.Why);
             return DordaTo.Instance;
         }
+
+        /// <summary>A later start: the first-time experience (Level 0 and the map's intro) was played on an earlier one.</summary>
+        protected DordaTo BootReturning()
+        {
+            DordaTo dordaTo = Boot();
+            dordaTo.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKULEVEL0_MAP, DordaTo.CORE_MEMORY_KEY, 0, 1, 1000);
+            dordaTo.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKULEVEL0_MAP, DordaTo.CORE_MEMORY_KEY, 1, 1, 1000);
+            dordaTo.SaveGame(true);
+            Restart.QuitAndStartAgain();
+            return Boot();
+        }
     }
 }

@@ -22,18 +22,16 @@ namespace Game.Tests
         protected DordaTo EnterLevel(int levelNumber, string chapter = "Jakku", string map = null)
         {
             DordaTo dordaTo = Boot();
+            dordaTo.memoryCard.user.SetCurrentMap(chapter);
             if (map != null)
             {
                 UnityEngine.SceneManagement.SceneManager.LoadScene(map);
                 EngineHost.RunSeconds(3f);
             }
-            // The map brought the window manager up before its level button was tapped.
-            if (!Singleton<WindowManager>.Instance.Initialized) Singleton<WindowManager>.Instance.Init(WindowId.Empty);
             BlackBoard blackBoard = Singleton<BlackBoard>.Instance;
             blackBoard.chapterName = chapter;
             blackBoard.LevelNumber = levelNumber;
             blackBoard.Difficulty = BlackBoard.DifficultEnum.Normal;
-            dordaTo.memoryCard.user.SetCurrentMap(chapter);
             blackBoard.Level = Core.Json.Levels.LevelDataController.GetAbstractLevel(dordaTo.gameLevels, chapter, levelNumber - 1);
             BlackBoard.isLoadingLevel = LoadingScreen.Instance.LoadScene(DordaTo.GAME_SCENE, ScreenOrientation.Portrait, -1, true, true);
             // Playable once the loading screen over it is gone (a finger does not get through it).

@@ -23,7 +23,7 @@ namespace Game.Tests
         public void TheAgeGateLabelsShowTheDevicesLanguage()
         {
             CultureInfo.CurrentUICulture = new CultureInfo("es-ES");
-            Boot();
+            BootReturning();
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.AGEGATE_SCENE, 30f));
             EngineHost.RunSeconds(0.5f);
             Assert.Equal("¿Cuántos años tienes?", Device.Find("Title").GetComponent<Text>().text);

@@ -55,10 +55,10 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(done, 60f), what);
         }
 
-        /// <summary>Boots and waits for the age keypad of scene 1_AgeGate.</summary>
+        /// <summary>Boots (a later start) and waits for the age keypad of scene 1_AgeGate.</summary>
         protected void ToAgeGate()
         {
-            Boot();
+            BootReturning();
             WaitFor("age gate", () => SceneManager.GetActiveScene().name == DordaTo.AGEGATE_SCENE && Shows(WindowId.AgeConfirmMain));
         }
 

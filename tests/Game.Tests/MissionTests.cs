@@ -32,6 +32,8 @@ namespace Game.Tests
             DordaTo dordaTo = Boot();
             MissionsManager missions = dordaTo.missionsManager;
             WinLevels(dordaTo, 3);
+            // The map's chapter is the current one, as the droid bay makes it.
+            dordaTo.memoryCard.user.SetCurrentMap(DordaTo.JAKKU_MAP);
             SceneManager.LoadScene(DordaTo.JAKKU_MAP);
             EngineHost.RunSeconds(3f);
             AbstractMission reach3 = missions.GetMission("Rey_progress_1");

@@ -1,14 +1,48 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
+using ObnoNex.Menu.Loading;
 using StandInPlayer;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 10: tutorials (a level's board tutorial queued by the TutorialsItemsGenerator, played by the TutorialsManager).</summary>
+    /// <summary>
+    /// Job 10: tutorials (a level's board tutorial queued by the TutorialsItemsGenerator, played by the TutorialsManager) and the
+    /// first-time experience (the FTUEController's progression and game tweaks).
+    /// </summary>
     public class TutorialTests : LevelTest
     {
+        [Fact]
+        public void AFirstStartPlaysLevelZeroFromTheDroidBaysWelcomeWithItsTweaks_AndTheNextStartTakesNoStep()
+        {
+            // A fresh save: the splashes lead to the first-time droid bay, whose welcome plays Level 0.
+            Random.InitState(2);
+            Boot();
+            WindowManager windows = Singleton<WindowManager>.Instance;
+            Assert.True(EngineHost.RunUntil(() => Device.Find("MapTutorialPopup/continueButton") != null && windows.IsReady, 30f), "no welcome");
+            Assert.Equal(DordaTo.DROIDBAY_SCENE_FTUE, SceneManager.GetActiveScene().name);
+            Assert.Contains("WindowManager MapTutorialPopup", Crittercism.Breadcrumbs);
+            Device.Tap("MapTutorialPopup/continueButton");
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced(), 60f), "no Level 0");
+            Assert.Equal(DordaTo.JAKKULEVEL0_MAP, Singleton<BlackBoard>.Instance.chapterName);
+
+            // Its game tweaks: the power-ups are locked and no hint comes.
+            EngineHost.RunSeconds(10f);
+            Assert.False(Device.Find("BlasterButton").GetComponent<Button>().interactable);
+            Assert.True(Manager.hintsController.IsLocked);
+
+            // Won, the next start goes from the splashes to the age gate.
+            PlayOut(1);
+            Assert.True(EngineHost.RunUntil(() => Singleton<BlackBoard>.Instance.isWin, 60f), "Level 0 lost");
+            Restart.QuitAndStartAgain();
+            Boot();
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.AGEGATE_SCENE, 30f));
+        }
+
         [Fact]
         public void ABoardTutorial_LocksTheBoard_WaitsForItsMove_AndIsNotShownAgain()
         {

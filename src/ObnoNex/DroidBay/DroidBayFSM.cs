@@ -498,8 +498,13 @@ namespace ObnoNex.DroidBay
                         }
                     }
                 }
-                // The map's own Awake runs with the scene; MapController leaves its start to us.
+                // The map's own Awake runs with the scene; MapController leaves its start to us. It asks for
+                // its window only if the window manager is ready, so the bay's own window is shown first.
                 yield return null;
+                while (Singleton<WindowManager>.Instance.Initialized && !Singleton<WindowManager>.Instance.IsReady)
+                {
+                    yield return null;
+                }
 
                 bay.loadedPlanet = planet;
                 if (Singleton<MapController>.IsInstanceValid)

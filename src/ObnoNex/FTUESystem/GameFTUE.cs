@@ -113,10 +113,7 @@ namespace ObnoNex.FTUESystem
             switch (tweak.gameCondition)
             {
                 case FTUEGameCondition.LockPowerUps:
-                    if (TutorialGameUIController.IsInstanceValid)
-                    {
-                        TutorialGameUIController.Instance.DeactivateAllPowerUps(true);
-                    }
+                    TutorialGameUIController.Instance.DeactivateAllPowerUps(true);
                     break;
                 case FTUEGameCondition.DisableHints:
                     if (Match3Manager.Instance.hintsController != null)

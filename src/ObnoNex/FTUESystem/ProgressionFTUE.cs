@@ -176,6 +176,9 @@ namespace ObnoNex.FTUESystem
                 case (FTUEProgressionCondition.SendAudioEvent):
                     owner.StartCoroutine(SendAudioEvent(progressionTweak));
                     break;
+                case (FTUEProgressionCondition.SendVOAudioEvent):
+                    owner.StartCoroutine(SendVOAudioEvent(progressionTweak));
+                    break;
                 case (FTUEProgressionCondition.HideAlbumButton):
                     owner.StartCoroutine(HideAlbumButton(progressionTweak));
                     break;

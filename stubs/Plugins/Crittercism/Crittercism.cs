@@ -1,4 +1,5 @@
-// Stand-in for the Crittercism (Apteligent) crash-report plug-in: breadcrumbs are recorded in memory (Crittercism.Breadcrumbs), nothing is sent.
+// Stand-in for the Crittercism (Apteligent) crash-report plug-in: breadcrumbs are recorded in memory (Crittercism.Breadcrumbs) and
+// written to the log, nothing is sent.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,5 +16,6 @@ public static class Crittercism
     public static void LeaveBreadcrumb(string breadcrumb)
     {
         Breadcrumbs.Add(breadcrumb);
+        Debug.Log("[Crittercism] breadcrumb: " + breadcrumb);
     }
 }

@@ -693,7 +693,11 @@ public class WindowManager : Singleton<WindowManager>
         raisingHidden = true;
         try
         {
-            window.RaiseHide();
+            // A window destroyed with its scene has no logic left to run its hidden hooks.
+            if (window.IsAlive)
+            {
+                window.RaiseHide();
+            }
             Window.Raise(OnWindowHidden, h => h(window));
         }
         finally
