@@ -41,19 +41,16 @@ namespace ElmeNex.Core.Utils
         }
 
         /// <summary>
-        /// Set by OnApplicationQuit; a world that starts over (frame count back below the quit
-        /// frame) clears it.
+        /// Set by OnApplicationQuit; a world that starts over clears it.
         /// </summary>
         private static bool ApplicationIsQuitting
         {
-            get
-            {
-                if (quitFrame >= 0 && Time.frameCount < quitFrame)
-                {
-                    quitFrame = -1;
-                }
-                return quitFrame >= 0;
-            }
+            get { return quitFrame >= 0; }
+        }
+
+        static Singleton()
+        {
+            EngineHost.OnReset += () => quitFrame = -1;
         }
 
         private static bool Find()
