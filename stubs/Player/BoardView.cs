@@ -9,8 +9,8 @@ namespace StandInPlayer
 {
     public static class BoardView
     {
-        /// <summary>Tile colours 1, 2, ... as letters; special tiles in capitals, other types by their number.</summary>
-        private const string COLOURS = "rgbypoct";
+        /// <summary>Tile colours 1, 2, ... as letters (the initials of the colours asset: red, blue, green, yellow, purple, orange…); special tiles in capitals, other types by their number.</summary>
+        private const string COLOURS = "rbgypoct";
 
         [Install]
         private static void Install()
