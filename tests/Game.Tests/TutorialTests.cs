@@ -59,7 +59,7 @@ namespace Game.Tests
             Assert.Same(tile, Tile(elsewhere.row, elsewhere.col));
             Assert.True(tutorials.IsPlayingTutorial());
 
-            // The move the tutorial asks for: the blue tile at (5,3) down into the row of blues.
+            // The move the tutorial asks for: the green tile at (5,3) down into the row of greens.
             Swipe(5, 3, "down");
             Assert.True(EngineHost.RunUntil(() => !tutorials.IsPlayingTutorial(), 10f));
             Assert.Equal(19, Manager.LoseCondition.RemainingMoves);
@@ -98,7 +98,7 @@ namespace Game.Tests
                 && Manager.tileSwitchInput.IsInputEnabled(), 60f), "level 2's tutorial did not start");
             EngineHost.RunSeconds(2f);
 
-            // The tutorial's blue tiles are on their cells, none taken by a match the board made by itself.
+            // The tutorial's green tiles are on their cells, none taken by a match the board made by itself.
             foreach ((int row, int col) in new[] { (6, 1), (6, 2), (5, 3) }) Assert.Equal(3, Tile(row, col).tileColor);
             Assert.Equal(20, Manager.LoseCondition.RemainingMoves);
             // A move between lit cells that is not the shown one is refused, though on this board it makes a match.
