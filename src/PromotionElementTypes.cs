@@ -4,7 +4,6 @@
 public static class DroidBayElementType
 {
 	public const PromotionsController.DroidBayElementsType Interstitial = PromotionsController.DroidBayElementsType.droidBayInterstitial;
-	public const PromotionsController.DroidBayElementsType BottomBanner = PromotionsController.DroidBayElementsType.droidBayBottomBanner;
 }
 
 /// <summary>
@@ -13,5 +12,4 @@ public static class DroidBayElementType
 public static class MapElementType
 {
 	public const PromotionsController.MapElementsType Interstitial = PromotionsController.MapElementsType.mapInterstitial;
-	public const PromotionsController.MapElementsType FloatingButton = PromotionsController.MapElementsType.mapFloatingButton;
 }

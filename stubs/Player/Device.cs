@@ -1,8 +1,8 @@
 // Stand-in for the Unity player: the device's input. A tap goes to the UI object's pointer handler through the event
 // system (or, on a world object, to the gesture library as a finger's tap), a swipe on the board is a finger dragged
 // from a cell to its neighbour (the gesture library's host input), back and keys are presses seen by Input. As the
-// event system does, a UI tap goes to the topmost object under the finger: the loading screen or a popup drawn over
-// the named object takes it instead.
+// event system does, a UI tap goes to the topmost object under the finger: the loading screen, a popup or a form's
+// backdrop drawn over the named object takes it instead.
 using System;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
@@ -122,6 +122,13 @@ namespace StandInPlayer
             {
                 return LoadingScreen.Instance.loadingScreenCanvas;
             }
+            // A graphic that takes the finger, stretched over a canvas of the scene drawn over go (a form's backdrop); the
+            // window manager's windows are drawn over the scene's canvases.
+            foreach (Graphic graphic in InWindowManager(go) ? new Graphic[0] : UnityEngine.Object.FindObjectsOfType<Graphic>())
+            {
+                if (graphic.isActiveAndEnabled && graphic.raycastTarget && Stretched(graphic.transform) && !InWindowManager(graphic.gameObject)
+                    && RootCanvas(graphic.gameObject) != RootCanvas(go) && DrawnOver(graphic.gameObject, go)) return graphic.gameObject;
+            }
             List<GameObject> roots = ScreenView.OpenWindowsTopFirst();
             for (int i = 0; i < roots.Count; i++)
             {
@@ -157,6 +164,23 @@ namespace StandInPlayer
             while (i < pathA.Count && i < pathB.Count && pathA[i] == pathB[i]) i++;
             if (i == pathA.Count || i == pathB.Count) return i == pathB.Count;
             return pathA[i].GetSiblingIndex() > pathB[i].GetSiblingIndex();
+        }
+
+        private static bool InWindowManager(GameObject go)
+        {
+            return Singleton<WindowManager>.IsInstanceValid && go.transform.IsChildOf(Singleton<WindowManager>.Instance.transform);
+        }
+
+        /// <summary>Whether t and its parents up to its canvas fill their parents.</summary>
+        private static bool Stretched(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                RectTransform rect = t as RectTransform;
+                if (rect == null || rect.anchorMin != Vector2.zero || rect.anchorMax != Vector2.one || rect.sizeDelta != Vector2.zero) return false;
+                if (t.GetComponent<Canvas>() != null) return true;
+            }
+            return false;
         }
 
         private static Canvas RootCanvas(GameObject go)

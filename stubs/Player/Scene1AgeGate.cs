@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: the scene "1_AgeGate" (DordaTo.AGEGATE_SCENE). The age gate's state machine opens the
 // age keypad window once the game is ready; the scene holds that window (named after its WindowId, with its keypad
-// wired) and the terms form that shows until the terms are accepted.
+// wired) and, over it, the terms form that shows until the terms are accepted.
 using ObnoNex.AppManager;
 using ObnoNex.UI.Windows;
 using UnityEngine;
@@ -42,14 +42,21 @@ namespace StandInPlayer
             logic.introButton = Loc.Button(keypad, "introButton", "agegate_enter", logic.Enter);
         }
 
-        /// <summary>The legal form: the terms text and the box that accepts them.</summary>
+        /// <summary>
+        /// The legal form, its backdrop over the keypad: the terms text and the toggle that accepts them, ticked as a new
+        /// toggle is, its changes sent to AcceptTerms.
+        /// </summary>
         private static void BuildTerms(GameObject canvas)
         {
             AcceptTerms terms = canvas.Add<AcceptTerms>();
             GameObject form = Make.Panel("LegalForm", canvas);
+            form.Add<Image>();
             terms.legalForm = form;
             Loc.Label(form, "Text", "terms_text");
-            Loc.Button(form, "AcceptToggle", "terms_accept", () => terms.OnToggleValueChanged(true));
+            Toggle accept = Make.Obj("AcceptToggle", form, typeof(RectTransform)).Add<Toggle>();
+            accept.isOn = true;
+            Loc.Label(accept.gameObject, "Label", "terms_accept");
+            accept.onValueChanged.AddListener(terms.OnToggleValueChanged);
         }
     }
 }

@@ -39,8 +39,6 @@ namespace StandInPlayer
 
         private static readonly Dictionary<string, Action<Scene>> builders = new Dictionary<string, Action<Scene>>(StringComparer.OrdinalIgnoreCase);
 
-        public static IEnumerable<string> Known { get { return builders.Keys; } }
-
         /// <summary>Finds the builders and hooks, sets the build settings and the host's scene builder.</summary>
         public static void Install()
         {

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: what the device's screen shows, as text. The window manager's screen and open popups
-// (and any other canvas on screen) with their texts, buttons and images' sprites, the loading screen while one is up,
-// the map's nodes while a map is shown, and the board as a grid while a level is played.
+// (and any other canvas on screen) with their texts, buttons, toggles and images' sprites, the loading screen while one
+// is up, the map's nodes while a map is shown, and the board as a grid while a level is played.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -149,6 +149,11 @@ namespace StandInPlayer
                 if (!button.IsInteractable()) sb.Append(" (disabled)");
                 sb.Append('\n');
             }
+            Toggle toggle = go.GetComponent<Toggle>();
+            if (toggle != null && toggle.isActiveAndEnabled)
+            {
+                sb.Append(indent).Append("[").Append(go.name).Append("] ").Append(toggle.isOn ? "(ticked)" : "(unticked)").Append('\n');
+            }
             string text = TextOf(go);
             if (!string.IsNullOrEmpty(text))
             {
@@ -161,7 +166,7 @@ namespace StandInPlayer
             }
             for (int i = 0; i < go.transform.childCount; i++)
             {
-                Walk(sb, go.transform.GetChild(i).gameObject, button != null ? depth + 1 : depth, shown);
+                Walk(sb, go.transform.GetChild(i).gameObject, button != null || toggle != null ? depth + 1 : depth, shown);
             }
         }
 

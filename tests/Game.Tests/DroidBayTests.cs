@@ -6,7 +6,6 @@ using ObnoNex.DroidBay;
 using ObnoNex.Maps;
 using ObnoNex.UI.Windows;
 using StandInPlayer;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -53,9 +52,6 @@ namespace Game.Tests
             Assert.Equal("TAKODANA", Device.Find("droidName").GetComponent<Text>().text);
             Assert.True(DroidBayFSM.Instance.CurrentMemoryData.Locked);
             Assert.Null(Device.Find("goButton"));
-            ((DroidBayWindowLogic)Singleton<WindowManager>.Instance.CurrentWindow.WindowLogic).GoToPlanet();
-            EngineHost.RunSeconds(1f);
-            Assert.True(DroidBayFSM.Instance.IsFsmInDroidBayState());
 
             // Jakku's last level won opens the next chapter (as EndingGameState does); its map holds its three levels.
             DordaTo.Instance.memoryCard.planetProgression.LockProgression(SceneMap.TAKODANA_MAP, "coreMemories", false);

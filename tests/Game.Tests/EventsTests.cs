@@ -129,7 +129,7 @@ namespace Game.Tests
             Assert.Equal(EVENT, events.CurrentEventChapterName);
             Assert.Same(chapter, events.CurrentEventChapter);
             // The live event's floating map button (shipped in Resources) is offered to the map.
-            chapter.mapElements.Add(new MapElement { element = MapElementType.FloatingButton, prefab = "Promotions/Outpost_EventButton" });
+            chapter.mapElements.Add(new MapElement { element = PromotionsController.MapElementsType.mapFloatingButton, prefab = "Promotions/Outpost_EventButton" });
             Assert.Single(MapButtons(events));
 
             // Starting in an hour: only its teaser time.

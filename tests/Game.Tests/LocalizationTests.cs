@@ -1,5 +1,6 @@
 using System.Globalization;
 using ObnoNex.AppManager;
+using ObnoNex.UI.Windows;
 using StandInPlayer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Job 19: Localization, the Localize labels and the romanic / non-romanic label selectors.</summary>
-    public class LocalizationTests : GameTest
+    public class LocalizationTests : MenuTest
     {
         private readonly CultureInfo deviceCulture = CultureInfo.CurrentUICulture;
 
@@ -35,7 +36,8 @@ namespace Game.Tests
         {
             // No French column ships: the English one is used.
             CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
-            DordaTo dordaTo = Boot();
+            ToMap();
+            DordaTo dordaTo = DordaTo.Instance;
             Localization localization = dordaTo.localization;
             Assert.Equal("How old are you?", localization.Get("agegate_title"));
             Assert.Equal("no_such_key", localization.Get("no_such_key"));
@@ -51,18 +53,15 @@ namespace Game.Tests
                 Assert.Equal("¿Cuántos años tienes?", localization.Get("agegate_title"));
                 Assert.Equal("SpanishCastilian", announced);
 
-                // A non-romanic language without its column: English texts, shown by the selector's legacy label.
+                // A non-romanic language without its column: English texts, which the level info's title shows in its
+                // selector's legacy label.
                 dordaTo.languangesAvailables = Localization.ForceLanguagesEnum.Japanese;
                 Assert.Equal("How old are you?", localization.Get("agegate_title"));
-                Assert.False(localization.IsRomanic);
-                GameObject go = new GameObject("Title", typeof(LocalizeNonRomanicSelector));
-                LocalizeNonRomanicSelector selector = go.GetComponent<LocalizeNonRomanicSelector>();
-                selector.romanic = new GameObject("Romanic", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
-                selector.nonRomanic = new GameObject("NonRomanic", typeof(Text)).GetComponent<Text>();
-                selector.text = localization.Get("home_play");
-                Assert.Equal("Play", selector.nonRomanic.text);
-                Assert.False(selector.romanic.gameObject.activeSelf);
-                Assert.Equal("Play", selector.text);
+                Tap(DordaTo.JAKKU_MAP + "/Nodes/1");
+                WaitFor("level info", () => Shows(WindowId.LevelInfoPopup));
+                LocalizeNonRomanicSelector title = Device.Find("NormalPanel").GetComponent<LevelInfoPanel>().titleText;
+                Assert.Equal("Level 1", title.nonRomanic.text);
+                Assert.False(title.romanic.gameObject.activeSelf);
             }
             finally
             {

@@ -62,10 +62,14 @@ namespace Game.Tests
             WaitFor("age gate", () => SceneManager.GetActiveScene().name == DordaTo.AGEGATE_SCENE && Shows(WindowId.AgeConfirmMain));
         }
 
-        /// <summary>Accepts the terms, enters an age of 25 and waits for the home screen.</summary>
+        /// <summary>
+        /// Accepts the terms (their toggle comes ticked: unticked, then ticked), enters an age of 25 and waits for the home
+        /// screen.
+        /// </summary>
         protected void ToHome()
         {
             ToAgeGate();
+            Tap("AcceptToggle");
             Tap("AcceptToggle");
             Tap("2");
             Tap("5");

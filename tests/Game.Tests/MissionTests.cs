@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.Equal(discs + 50, dordaTo.currencyController.SoftCoins);
 
             // A tap on the rewards popup ends the sequence.
-            Object.FindObjectOfType<RewardsPopupWindowLogic>().Tap();
+            Device.Tap("RewardsPopup/tapButton");
             Assert.True(EngineHost.RunUntil(() => finished != null, 10f));
             Assert.Equal("Rey", finished);
             Assert.Equal("Rey", levelUp);
@@ -126,18 +126,18 @@ namespace Game.Tests
             Assert.Equal(2, collect.GetTileTypesCollected()[0].count);
             Assert.True(collect.GetIsCompleted());
 
-            // Back on the map its reward is collected: its XP levels Unkar up and his level pays 5 gems.
+            // Back on the map, the missions popup collects its reward: its XP levels Unkar up and his level pays 5 gems.
             SceneManager.LoadScene(DordaTo.JAKKU_MAP);
             EngineHost.RunSeconds(3f);
             int gems = dordaTo.currencyController.HardCoins;
-            missions.ShowMissionsPopup();
+            Device.Tap("missionsButton");
             EngineHost.RunSeconds(1f);
-            missions.ExecuteRewardsSequenceForMissionId(collect.id);
+            Device.Tap("Collect reward");
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null, 10f));
             EngineHost.RunSeconds(1f);
             string finished = null;
             MissionsManager.OnFinishCollectRewardProcess += character => finished = character;
-            Object.FindObjectOfType<RewardsPopupWindowLogic>().Tap();
+            Device.Tap("RewardsPopup/tapButton");
             Assert.True(EngineHost.RunUntil(() => finished != null, 10f));
             Assert.Equal(gems + 5, dordaTo.currencyController.HardCoins);
             Assert.Equal(MissionState.FINISHED, collect.GetState());

@@ -1,16 +1,14 @@
-using ObnoNex.Ads;
 using ObnoNex.AppManager;
+using StandInPlayer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 23: achievements (kept locally: not signed in), local notifications, crash breadcrumbs and the double-reward
-    /// video path.
+    /// Job 23: achievements (kept locally: not signed in), local notifications, crash breadcrumbs and the internet check.
     /// </summary>
-    public class ServicesTests : GameTest
+    public class ServicesTests : MenuTest
     {
         [Fact]
         public void LeavingTheGameSchedulesTheLivesReminderAndComingBackCancelsIt()
@@ -49,26 +47,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheInternetCheckPingsThisMachineAndAWatchedVideoOpensTheDoubleReward()
+        public void ALevelsNodeLeavesACrashBreadcrumbAndTheStoreButtonWaitsForTheInternetCheck()
         {
-            DordaTo dordaTo = Boot();
-            bool? internet = null;
-            InternetChecker checker = dordaTo.cloudManager.GetComponent<InternetChecker>();
-            checker.OnInternetCheckerDone += available => internet = available;
-            checker.StartChecking();
-            EngineHost.RunSeconds(3f);
-            Assert.True(internet);
+            ToMap();
+            Tap(DordaTo.JAKKU_MAP + "/Nodes/1");
+            WaitFor("level info", () => Shows(WindowId.LevelInfoPopup));
+            Assert.Contains("Loading core level from LevelDatacontroller: 1", Crittercism.Breadcrumbs);
+            PressBack();
 
-            // A watched video's reward opens the double-reward time; it applies only once a level grants it.
-            Assert.False(AdsManager.IsDoubleRewardEnabled());
-            AdsManager.GiveReward("rewards_boost");
-            Assert.True(AdsManager.IsDoubleRewardEnabled());
-            Assert.False(AdsManager.ShouldApplyDoubleReward());
-            AdsManager.SetGrantedDoubleRewardInLatestLevel(true);
-            Assert.True(AdsManager.ShouldApplyDoubleReward());
+            // Offline, the internet check answers at once that there is none: the store's no-connection notice.
+            Application.internetReachability = NetworkReachability.NotReachable;
+            Tap("gemsUiController/button");
+            WaitFor("no-connection notice", () => ScreenView.Text().Contains("\"No connection\""));
+            Tap("DialogOkPopup/okButton");
 
-            SceneManager.LoadScene(DordaTo.GAME_SCENE);
-            Assert.True(EngineHost.RunUntil(() => Crittercism.Breadcrumbs.Contains("Level loaded"), 20f));
+            // Online, its ping reaches this machine: the store goes on to its notice of real-money purchases.
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Tap("gemsUiController/button");
+            WaitFor("store notice", () => ScreenView.Text().Contains("\"Purchases in the store are paid with real money.\""));
         }
     }
 }

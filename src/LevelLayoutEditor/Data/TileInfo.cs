@@ -12,7 +12,6 @@ namespace LevelLayoutEditor.Data
    [System.Serializable]
    public sealed class TileInfo
    {
-      public const string EMPTY_ID_TOKEN = "SWTile_Empty";
       public const string RANDOM_ID_TOKEN = "SWTile_Random";
 
       public string Id = RANDOM_ID_TOKEN;

@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// A map (chapter) of the game named by its key, e.g. "Jakku"; a map name converts to and from
-/// a Map, so the save game's current map can be read straight into one.
+/// A map (chapter) of the game named by its key, e.g. "Jakku"; a map name converts to a Map, so
+/// the save game's current map can be read straight into one.
 /// </summary>
 [Serializable]
 public class Map : IEquatable<Map>
@@ -17,11 +17,6 @@ public class Map : IEquatable<Map>
 	public static implicit operator Map(string mapName)
 	{
 		return mapName == null ? null : new Map(mapName);
-	}
-
-	public static implicit operator string(Map map)
-	{
-		return map == null ? null : map.name;
 	}
 
 	public bool Equals(Map other)

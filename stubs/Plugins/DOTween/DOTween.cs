@@ -1,6 +1,4 @@
 // Stand-in for DOTween (DG.Tweening): the DOTween statics and the settings/control extension methods.
-using System.Collections;
-using System.Collections.Generic;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;
@@ -48,13 +46,6 @@ namespace DG.Tweening
                 if (Equals(t.target, targetOrId) || Equals(t.id, targetOrId)) { t.Kill(complete); n++; }
             return n;
         }
-
-        public static int KillAll(bool complete = false)
-        {
-            List<Tween> all = TweenRunner.Snapshot();
-            foreach (Tween t in all) t.Kill(complete);
-            return all.Count;
-        }
     }
 
     public static class TweenSettingsExtensions
@@ -95,58 +86,11 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
-        {
-            if (t != null && !t.startupDone) t.isRelative = isRelative;
-            return t;
-        }
-
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            if (t != null) t.isIndependentUpdate = isIndependentUpdate;
-            return t;
-        }
-
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-        {
-            if (t != null) t.autoKill = autoKillOnCompletion;
-            return t;
-        }
-
-        public static T SetId<T>(this T t, object id) where T : Tween
-        {
-            if (t != null) t.id = id;
-            return t;
-        }
-
-        public static T SetTarget<T>(this T t, object target) where T : Tween
-        {
-            if (t != null) t.target = target;
-            return t;
-        }
-
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStart = action; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onPlay = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onKill = action; return t; }
 
         public static Sequence Append(this Sequence s, Tween t) => s?.AddTween(s.End, t);
         public static Sequence Join(this Sequence s, Tween t) => s?.AddTween(s.LastTweenStart, t);
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t) => s?.AddTween(atPosition, t);
-
-        public static Sequence Prepend(this Sequence s, Tween t)
-        {
-            if (s == null || t == null || !t.active || t.sequenceParent != null) return s;
-            return s.Shift(t.delay + t.FullDuration).AddTween(0f, t, true);
-        }
-
-        public static Sequence AppendInterval(this Sequence s, float interval) => s?.AddInterval(interval);
-        public static Sequence PrependInterval(this Sequence s, float interval) => s?.Shift(interval);
-        public static Sequence AppendCallback(this Sequence s, TweenCallback callback) => s?.AddCallback(s.End, callback);
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback) => s?.AddCallback(atPosition, callback);
-        public static Sequence PrependCallback(this Sequence s, TweenCallback callback) => s?.AddCallback(0f, callback, true);
     }
 
     /// <summary>Controls of a running tween. Tweens nested in a sequence are driven by the sequence only.</summary>
@@ -177,19 +121,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T Pause<T>(this T t) where T : Tween
-        {
-            if (Controllable(t)) t.isPlaying = false;
-            return t;
-        }
-
-        public static void TogglePause(this Tween t)
-        {
-            if (!Controllable(t)) return;
-            if (t.isPlaying) t.Pause();
-            else t.Play();
-        }
-
         /// <summary>Back to the start values, paused.</summary>
         public static void Rewind(this Tween t, bool includeDelay = true)
         {
@@ -200,37 +131,8 @@ namespace DG.Tweening
             t.isPlaying = false;
         }
 
-        public static void Restart(this Tween t, bool includeDelay = true)
-        {
-            if (!Controllable(t)) return;
-            t.Rewind(includeDelay);
-            t.isPlaying = true;
-        }
-
-        /// <summary>Jumps to a time after the delay (loops included).</summary>
-        public static void Goto(this Tween t, float to, bool andPlay = false)
-        {
-            if (!Controllable(t)) return;
-            t.elapsedDelay = t.delay;
-            t.isPlaying = andPlay;
-            t.GotoTime(to);
-        }
-
-        public static bool IsActive(this Tween t) => t != null && t.active;
-        public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
-        public static bool IsComplete(this Tween t) => t != null && t.isComplete;
-
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-            => t == null ? 0f : includeLoops ? t.ElapsedTime : t.position;
-
         /// <summary>The duration; a speed-based tween knows it once it has started.</summary>
         public static float Duration(this Tween t, bool includeLoops = true)
             => t == null ? 0f : includeLoops ? t.FullDuration : t.duration;
-
-        /// <summary>For coroutines: `yield return tween.WaitForCompletion();` waits until it completes or is killed.</summary>
-        public static IEnumerator WaitForCompletion(this Tween t)
-        {
-            while (t != null && t.active && !t.isComplete) yield return null;
-        }
     }
 }

@@ -189,27 +189,6 @@ namespace DG.Tweening
             return this;
         }
 
-        internal Sequence AddCallback(float at, TweenCallback callback, bool atFront = false)
-        {
-            if (callback != null) AddItem(new Item { start = at, callback = callback }, atFront);
-            duration = Math.Max(duration, at);
-            return this;
-        }
-
-        internal Sequence Shift(float by)
-        {
-            foreach (Item item in items) item.start += by;
-            lastTweenStart += by;
-            duration += by;
-            return this;
-        }
-
-        internal Sequence AddInterval(float interval)
-        {
-            duration += interval;
-            return this;
-        }
-
         internal float End => duration;
         internal float LastTweenStart => lastTweenStart;
 

@@ -244,11 +244,11 @@ namespace DG.Tweening.Plugins.Options
 
     public struct ColorOptions { public bool alphaOnly; }
 
-    public struct QuaternionOptions { public RotateMode rotateMode; public AxisConstraint axisConstraint; public Vector3 up; }
+    public struct QuaternionOptions { public RotateMode rotateMode; }
 
     public struct PathOptions { public PathMode mode; }
 
-    public struct Vector3ArrayOptions { public bool snapping; }
+    public struct Vector3ArrayOptions { }
 }
 
 namespace DG.Tweening.Plugins.Core.PathCore

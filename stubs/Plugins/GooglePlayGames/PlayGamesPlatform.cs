@@ -58,11 +58,6 @@ namespace GooglePlayGames
             get { return this; }
         }
 
-        public bool authenticated
-        {
-            get { return false; }
-        }
-
         public bool IsAuthenticated()
         {
             return false;

@@ -14,11 +14,6 @@ namespace TMPro
             get { return m_text; }
             set { m_text = value ?? string.Empty; }
         }
-
-        public void SetText(string sourceText)
-        {
-            text = sourceText;
-        }
     }
 
     /// <summary>A text on a UI canvas.</summary>

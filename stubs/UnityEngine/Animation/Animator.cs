@@ -27,19 +27,6 @@ namespace UnityEngine
         public float length { get { return m_Length; } }
         public bool isLooping { get { return m_Loop; } }
 
-        public AnimationEvent[] events
-        {
-            get { return m_Events != null ? (AnimationEvent[])m_Events.Clone() : new AnimationEvent[0]; }
-            set { m_Events = value != null ? (AnimationEvent[])value.Clone() : new AnimationEvent[0]; }
-        }
-
-        public void AddEvent(AnimationEvent evt)
-        {
-            List<AnimationEvent> list = new List<AnimationEvent>(events) { evt };
-            list.Sort((a, b) => a.time.CompareTo(b.time));
-            m_Events = list.ToArray();
-        }
-
         internal AnimationEvent[] Events { get { return m_Events ?? new AnimationEvent[0]; } }
     }
 
@@ -61,8 +48,6 @@ namespace UnityEngine
         [SerializeField] private string[] m_EntryStates = new string[0];
         [SerializeField] private AnimatorTransitionRule[] m_Transitions = new AnimatorTransitionRule[0];
         [SerializeField] private StateMachineBehaviour[] m_Behaviours = new StateMachineBehaviour[0];
-
-        public AnimationClip[] animationClips { get { return m_AnimationClips != null ? (AnimationClip[])m_AnimationClips.Clone() : new AnimationClip[0]; } }
 
         internal int LayerCount { get { return Math.Max(1, m_EntryStates != null ? m_EntryStates.Length : 0); } }
         internal string EntryState(int layer) { return m_EntryStates != null && layer < m_EntryStates.Length ? m_EntryStates[layer] ?? "" : ""; }
@@ -135,8 +120,6 @@ namespace UnityEngine
         // Every trigger set on this animator, in order, for tests to read.
         public List<string> FiredTriggers { get; } = new List<string>();
 
-        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; m_Behaviours = null; m_Layers.Clear(); } }
-
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
 
         // Unity's hash of a name (CRC-32 of its UTF-8 bytes).
@@ -163,10 +146,8 @@ namespace UnityEngine
         public bool GetBool(string name) { bool v; return m_PendingTriggers.Contains(name) || (m_Bools.TryGetValue(name, out v) && v); }
 
         public void SetInteger(string name, int value) { m_Ints[name] = value; }
-        public int GetInteger(string name) { int v; return m_Ints.TryGetValue(name, out v) ? v : 0; }
 
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
 
         #endregion
 

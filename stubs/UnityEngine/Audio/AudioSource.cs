@@ -10,14 +10,6 @@ namespace UnityEngine
 
         // A blank clip lasts 0 s; Create gives one of a known length (samples / frequency).
         public float length { get { return m_Length; } }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            AudioClip clip = new AudioClip();
-            clip.name = name;
-            clip.m_Length = frequency > 0 ? (float)lengthSamples / frequency : 0f;
-            return clip;
-        }
     }
 
     public class AudioSource : Behaviour

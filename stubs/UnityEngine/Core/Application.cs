@@ -35,15 +35,6 @@ namespace UnityEngine
 
         public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Assets"); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string p = Path.Combine(persistentDataPath, "Cache");
-                Directory.CreateDirectory(p);
-                return p;
-            }
-        }
 
         public static RuntimePlatform platform = RuntimePlatform.Android;
         public static bool isEditor { get { return false; } }
@@ -53,12 +44,6 @@ namespace UnityEngine
         public static bool isWebPlayer { get { return false; } }
         public static string absoluteURL { get { return ""; } }
         public static string version = "1.0.0";
-        public static string identifier = "com.example.match3";
-        public static string bundleIdentifier { get { return identifier; } }
-        public static string productName = "Match3";
-        public static string companyName = "Company";
-        public static string unityVersion { get { return "2017.4.0f1"; } }
-        public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static int targetFrameRate = -1;
         public static bool runInBackground;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -66,9 +51,6 @@ namespace UnityEngine
         public static void OpenURL(string url) { OpenedURLs.Add(url); }
 
         public static void Quit() { EngineHost.QuitRequested = true; }
-        public static void Quit(int exitCode) { Quit(); }
-
-        public static void CaptureScreenshot(string filename) { }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {

@@ -90,12 +90,6 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Creates objects with Awake/OnEnable held until build returns, as a scene load does (so references can be wired first).</summary>
-        public static void Build(Action build)
-        {
-            Lifecycle.Deferred(build);
-        }
-
         static void RunStarts()
         {
             for (int pass = 0; pass < 8; pass++)
@@ -150,7 +144,6 @@ namespace UnityEngine
         #region Application messages
 
         public static void SendApplicationPause(bool paused) { SendApplicationMessage(0, paused); }
-        public static void SendApplicationFocus(bool focused) { SendApplicationMessage(1, focused); }
 
         public static void SendApplicationQuit()
         {

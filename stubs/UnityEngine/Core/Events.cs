@@ -12,8 +12,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     public enum PersistentListenerMode { EventDefined = 0, Void = 1, Object = 2, Int = 3, Float = 4, String = 5, Bool = 6 }
 
@@ -118,17 +116,11 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount() { return calls != null ? calls.Count : 0; }
 
-        public string GetPersistentMethodName(int index) { return calls[index].method; }
-
-        public Object GetPersistentTarget(int index) { return calls[index].target; }
-
         internal void InvokePersistent(object[] args, Type[] argTypes)
         {
             if (calls == null) return;
             foreach (PersistentCall c in calls.ToArray()) c?.Invoke(args, argTypes);
         }
-
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
 
         internal void Add(Delegate d) { if (d != null) m_Listeners.Add(d); }
 
@@ -149,31 +141,12 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }, new[] { typeof(T0) }); foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 
     [Serializable]
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
         public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(new object[] { arg0, arg1 }, new[] { typeof(T0), typeof(T1) }); foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokePersistent(new object[] { arg0, arg1, arg2 }, new[] { typeof(T0), typeof(T1), typeof(T2) }); foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2); }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { InvokePersistent(new object[] { arg0, arg1, arg2, arg3 }, new[] { typeof(T0), typeof(T1), typeof(T2), typeof(T3) }); foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3); }
     }
 }

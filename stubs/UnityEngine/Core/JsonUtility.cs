@@ -1,56 +1,12 @@
-// Stand-in for UnityEngine.JsonUtility, and the JSON reading of serialized fields shared with the Resources loader
-// (Unity's field rules on top of Newtonsoft.Json).
+// Stand-in for Unity's JSON reading of serialized fields, used by the Resources loader (Unity's field rules on top of
+// Newtonsoft.Json).
 using System;
-using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using UnityEngine.Serialization;
 
 namespace UnityEngine
 {
-    public static class JsonUtility
-    {
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            StringWriter sw = new StringWriter();
-            using (JsonTextWriter writer = new JsonTextWriter(sw))
-            {
-                writer.Formatting = prettyPrint ? Formatting.Indented : Formatting.None;
-                UnityJson.WriteFields(writer, obj, UnityJson.Plain);
-            }
-            return sw.ToString();
-        }
-
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-
-        public static object FromJson(string json, Type type)
-        {
-            if (typeof(Object).IsAssignableFrom(type))
-                throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            object obj = Serialized.NewInstance(type);
-            FromJsonOverwrite(json, obj);
-            return obj;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JObject root;
-            try
-            {
-                root = JObject.Parse(json ?? "");
-            }
-            catch (JsonException e)
-            {
-                throw new ArgumentException("JSON parse error: " + e.Message);
-            }
-            UnityJson.ReadFields(root, objectToOverwrite, UnityJson.Plain);
-        }
-    }
-
     internal static class UnityJson
     {
         internal interface IObjectResolver
@@ -72,9 +28,6 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Serialized.Fields(type))
                 if (f.Name == name) return f;
-            foreach (FieldInfo f in Serialized.Fields(type))
-                foreach (FormerlySerializedAsAttribute a in f.GetCustomAttributes(typeof(FormerlySerializedAsAttribute), false))
-                    if (a.oldName == name) return f;
             return null;
         }
 

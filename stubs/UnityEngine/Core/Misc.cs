@@ -1,4 +1,4 @@
-// Stand-in for small UnityEngine core types: SendMessageOptions, HideFlags, PrimitiveType, ISerializationCallbackReceiver, GUIUtility.
+// Stand-in for small UnityEngine core types: SendMessageOptions, HideFlags, ISerializationCallbackReceiver.
 using System;
 
 namespace UnityEngine
@@ -12,17 +12,9 @@ namespace UnityEngine
         DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
     }
 
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
-
     public interface ISerializationCallbackReceiver
     {
         void OnBeforeSerialize();
         void OnAfterDeserialize();
-    }
-
-    public static class GUIUtility
-    {
-        /// <summary>The clipboard: kept in memory.</summary>
-        public static string systemCopyBuffer { get; set; } = "";
     }
 }

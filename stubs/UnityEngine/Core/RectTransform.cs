@@ -9,8 +9,6 @@ namespace UnityEngine
         internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
         internal Vector3 m_Anchored;
 
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-
         RectTransform ParentRect { get { return m_Parent as RectTransform; } }
 
         Vector2 ParentSize
@@ -61,7 +59,6 @@ namespace UnityEngine
 
         public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; hasChanged = true; } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; hasChanged = true; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; hasChanged = true; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; hasChanged = true; } }
 
         public Rect rect
@@ -97,15 +94,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            Vector2 ps = ParentSize;
-            Vector2 sd = m_SizeDelta;
-            sd[i] = size - ps[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-            sizeDelta = sd;
-        }
-
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
             Rect r = rect;
@@ -120,7 +108,5 @@ namespace UnityEngine
             GetLocalCorners(fourCornersArray);
             for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
         }
-
-        public void ForceUpdateRectTransforms() { }
     }
 }

@@ -19,7 +19,7 @@
 //   Transform, or its component of the field's type; {"$ref":"Child/Sub:TypeName"} = its component of that type;
 //   {"$res":"other/path"} = another resource loaded with the field's type; {"$res":"other/path:Type"} = that component of another prefab; {"type":..,"name":..,"fields":{..}} = an asset
 //   made in place (an AnimationClip inside its controller, ...).
-// Missing art (Sprite, Texture2D, Texture, AudioClip, Material, Font, ...) is a blank placeholder named after the path;
+// Missing art (Sprite, Texture2D, Texture, AudioClip, Material, ...) is a blank placeholder named after the path;
 // any other missing path gives null.
 using System;
 using System.Collections.Generic;
@@ -29,19 +29,13 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    public sealed class ResourceRequest : AsyncOperation
-    {
-        internal Object m_Asset;
-        public Object asset { get { return m_Asset; } }
-    }
-
     public static class Resources
     {
         static readonly string[] s_TextExtensions = { ".json", ".txt", ".csv", ".bytes", ".xml", ".html", ".htm", ".yaml" };
         static readonly HashSet<string> s_ArtTypes = new HashSet<string>
         {
             "UnityEngine.Sprite", "UnityEngine.Texture", "UnityEngine.Texture2D", "UnityEngine.AudioClip",
-            "UnityEngine.Material", "UnityEngine.Font", "UnityEngine.Mesh", "UnityEngine.RenderTexture",
+            "UnityEngine.Material", "UnityEngine.Mesh", "UnityEngine.RenderTexture",
         };
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         static string s_Root;
@@ -145,8 +139,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             string dir = Path.Combine(RootPath, (path ?? "").Replace('\\', '/').Trim('/'));
@@ -169,27 +161,11 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest r = new ResourceRequest { m_Asset = Load(path, type) };
-            r.Complete();
-            return r;
-        }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             AsyncOperation op = new AsyncOperation();
             op.Complete();
             return op;
-        }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-            foreach (KeyValuePair<string, Object> kv in new List<KeyValuePair<string, Object>>(s_Cache))
-                if (ReferenceEquals(kv.Value, assetToUnload)) s_Cache.Remove(kv.Key);
         }
 
         #endregion

@@ -16,30 +16,9 @@ namespace UnityEngine.SceneManagement
 
         internal SceneManager.SceneData Data { get { return SceneManager.DataOf(m_Handle); } }
 
-        public int handle { get { return m_Handle; } }
         public string name { get { SceneManager.SceneData d = Data; return d != null ? d.Name : null; } }
-        public string path { get { SceneManager.SceneData d = Data; return d != null ? d.Path : null; } }
-        public int buildIndex { get { SceneManager.SceneData d = Data; return d != null ? d.BuildIndex : -1; } }
         public bool isLoaded { get { SceneManager.SceneData d = Data; return d != null && d.IsLoaded; } }
 
-        public bool IsValid() { return Data != null; }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> list = new List<GameObject>();
-            GetRootGameObjects(list);
-            return list.ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            foreach (GameObject go in EngineHost.LiveObjects())
-                if (go.m_SceneHandle == m_Handle && go.m_Transform.m_Parent == null) rootGameObjects.Add(go);
-        }
-
-        public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
         public bool Equals(Scene other) { return m_Handle == other.m_Handle; }
         public override bool Equals(object other) { return other is Scene s && s.m_Handle == m_Handle; }
         public override int GetHashCode() { return m_Handle; }
@@ -143,13 +122,6 @@ namespace UnityEngine.SceneManagement
             return EngineHost.BuildScenes.Count - 1;
         }
 
-        static string NameOf(int buildIndex)
-        {
-            if (buildIndex >= 0 && buildIndex < EngineHost.BuildScenes.Count) return EngineHost.BuildScenes[buildIndex];
-            Debug.LogError("Scene with build index: " + buildIndex + " couldn't be loaded because it has not been added to the build settings.");
-            return null;
-        }
-
         static void PerformLoad(string name, LoadSceneMode mode)
         {
             if (mode == LoadSceneMode.Single)
@@ -210,23 +182,11 @@ namespace UnityEngine.SceneManagement
         #endregion
 
         public static int sceneCount { get { return s_Loaded.Count; } }
-        public static int sceneCountInBuildSettings { get { return EngineHost.BuildScenes.Count; } }
 
         public static Scene GetActiveScene()
         {
             if (s_Active == 0) HandleForNewObject();
             return new Scene(s_Active);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            SceneData d = scene.Data;
-            if (d == null || !d.IsLoaded || d.Handle == s_DontDestroy) return false;
-            if (d.Handle == s_Active) return true;
-            Scene previous = new Scene(s_Active);
-            s_Active = d.Handle;
-            activeSceneChanged?.Invoke(previous, scene);
-            return true;
         }
 
         public static Scene GetSceneAt(int index) { return new Scene(s_Loaded[index].Handle); }
@@ -239,14 +199,9 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName) { Queue(sceneName, LoadSceneMode.Single, false); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode, false); }
-        public static void LoadScene(int sceneBuildIndex) { Queue(NameOf(sceneBuildIndex), LoadSceneMode.Single, false); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Queue(NameOf(sceneBuildIndex), mode, false); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return Queue(sceneName, LoadSceneMode.Single, true); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(sceneName, mode, true); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Queue(NameOf(sceneBuildIndex), LoadSceneMode.Single, true); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Queue(NameOf(sceneBuildIndex), mode, true); }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
 

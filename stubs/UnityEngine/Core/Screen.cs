@@ -9,30 +9,14 @@ namespace UnityEngine
         public static int height { get { return s_Height; } }
         public static float dpi = 420f;
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
-        public static bool autorotateToPortrait = true;
-        public static bool autorotateToPortraitUpsideDown = true;
-        public static bool autorotateToLandscapeLeft;
-        public static bool autorotateToLandscapeRight;
         public static int sleepTimeout = SleepTimeout.SystemSetting;
         public static bool fullScreen = true;
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; }
-        }
-
-        public static Rect safeArea { get { return new Rect(0f, 0f, s_Width, s_Height); } }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             s_Width = width;
             s_Height = height;
             fullScreen = fullscreen;
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
-        {
-            SetResolution(width, height, fullscreen);
         }
 
         internal static void Reset()
@@ -48,7 +32,6 @@ namespace UnityEngine
 
     public static class SleepTimeout
     {
-        public const int NeverSleep = -1;
         public const int SystemSetting = -2;
     }
 }

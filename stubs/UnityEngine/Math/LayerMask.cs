@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.LayerMask: a 32-bit layer mask and the layer-name table (Unity's built-in layers; others settable).
+// Stand-in for UnityEngine.LayerMask: a 32-bit layer mask and the layer-name table (Unity's built-in layers).
 using System;
 
 namespace UnityEngine
@@ -23,7 +23,6 @@ namespace UnityEngine
 
         public int value { get => m_Mask; set => m_Mask = value; }
 
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
         public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? string.Empty : string.Empty;
@@ -34,25 +33,6 @@ namespace UnityEngine
             for (int i = 0; i < 32; i++)
                 if (s_Names[i] == layerName) return i;
             return -1;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null) throw new ArgumentNullException(nameof(layerNames));
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
-
-        /// <summary>Not in Unity: sets a layer's name (the project's layer table, as the editor's tag manager would hold it).</summary>
-        public static void SetLayerName(int layer, string layerName)
-        {
-            if (layer < 0 || layer >= 32) throw new ArgumentOutOfRangeException(nameof(layer));
-            s_Names[layer] = string.IsNullOrEmpty(layerName) ? null : layerName;
         }
     }
 }

@@ -21,10 +21,7 @@ namespace UnityEngine
 
         private AssetBundle() { }
 
-        public bool isStreamedSceneAssetBundle => false;
-
         public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0u, 0ul);
-        public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0ul);
 
         public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
         {
@@ -37,7 +34,6 @@ namespace UnityEngine
         }
 
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) => LoadFromFileAsync(path, 0u, 0ul);
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc) => LoadFromFileAsync(path, crc, 0ul);
         public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc, ulong offset)
             => AssetBundleCreateRequest.Later(() => LoadFromFile(path, crc, offset));
 
@@ -51,10 +47,6 @@ namespace UnityEngine
             }
             return Parse(binary, null);
         }
-
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) => LoadFromMemoryAsync(binary, 0u);
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc)
-            => AssetBundleCreateRequest.Later(() => LoadFromMemory(binary, crc));
 
         private static AssetBundle Parse(byte[] bytes, string defaultName)
         {
@@ -117,20 +109,6 @@ namespace UnityEngine
             return dot > p.LastIndexOf('/') ? p.Substring(0, dot) : p;
         }
 
-        public bool Contains(string name)
-            => Find(name) != null || (m_Manifest != null && string.Equals(name, "AssetBundleManifest", StringComparison.OrdinalIgnoreCase));
-
-        public string[] GetAllAssetNames()
-        {
-            var names = new List<string>();
-            foreach (string p in m_Paths) names.Add(("assets/resources/" + p).ToLowerInvariant());
-            if (m_Manifest != null) names.Add("assetbundlemanifest");
-            return names.ToArray();
-        }
-
-        public string[] GetAllScenePaths() => new string[0];
-
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
 
         public Object LoadAsset(string name, Type type)
@@ -143,35 +121,10 @@ namespace UnityEngine
             return path == null ? null : Resources.Load(ResourcesPath(path), type);
         }
 
-        public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
-        public AssetBundleRequest LoadAssetAsync<T>(string name) => LoadAssetAsync(name, typeof(T));
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             AssetBundle self = this;
             return AssetBundleRequest.Later(() => { Object a = self.LoadAsset(name, type); return a == null ? new Object[0] : new[] { a }; });
-        }
-
-        public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
-        public T[] LoadAllAssets<T>() where T : Object => Array.ConvertAll(LoadAllAssets(typeof(T)), o => (T)o);
-
-        public Object[] LoadAllAssets(Type type)
-        {
-            var all = new List<Object>();
-            foreach (string p in m_Paths)
-            {
-                Object o = Resources.Load(ResourcesPath(p), type);
-                if (o != null) all.Add(o);
-            }
-            if (m_Manifest != null && type.IsAssignableFrom(typeof(AssetBundleManifest))) all.Add(m_Manifest);
-            return all.ToArray();
-        }
-
-        public AssetBundleRequest LoadAllAssetsAsync() => LoadAllAssetsAsync(typeof(Object));
-        public AssetBundleRequest LoadAllAssetsAsync<T>() => LoadAllAssetsAsync(typeof(T));
-        public AssetBundleRequest LoadAllAssetsAsync(Type type)
-        {
-            AssetBundle self = this;
-            return AssetBundleRequest.Later(() => self.LoadAllAssets(type));
         }
 
         public void Unload(bool unloadAllLoadedObjects)
@@ -179,13 +132,6 @@ namespace UnityEngine
             s_Loaded.Remove(this);
             m_Destroyed = true;
         }
-
-        public static void UnloadAllAssetBundles(bool unloadAllObjects)
-        {
-            foreach (AssetBundle b in s_Loaded.ToArray()) b.Unload(unloadAllObjects);
-        }
-
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => s_Loaded.ToArray();
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -209,7 +155,6 @@ namespace UnityEngine
         private Object[] m_All = new Object[0];
 
         public Object asset => m_All.Length > 0 ? m_All[0] : null;
-        public Object[] allAssets => m_All;
 
         internal static AssetBundleRequest Later(Func<Object[]> load)
         {
@@ -238,62 +183,18 @@ namespace UnityEngine
             m_Deps[bundle] = deps;
         }
 
-        public string[] GetAllAssetBundles() => m_Names.ToArray();
-
-        public string[] GetAllAssetBundlesWithVariant()
-            => m_Names.FindAll(n => n.IndexOf('.') >= 0).ToArray();
-
         public Hash128 GetAssetBundleHash(string assetBundleName)
             => assetBundleName != null && m_Hashes.TryGetValue(assetBundleName, out Hash128 h) ? h : new Hash128();
-
-        public string[] GetDirectDependencies(string assetBundleName)
-            => assetBundleName != null && m_Deps.TryGetValue(assetBundleName, out string[] d) ? (string[])d.Clone() : new string[0];
-
-        public string[] GetAllDependencies(string assetBundleName)
-        {
-            var all = new List<string>();
-            var todo = new Queue<string>(GetDirectDependencies(assetBundleName));
-            while (todo.Count > 0)
-            {
-                string d = todo.Dequeue();
-                if (d == assetBundleName || all.Contains(d)) continue;
-                all.Add(d);
-                foreach (string dd in GetDirectDependencies(d)) todo.Enqueue(dd);
-            }
-            return all.ToArray();
-        }
     }
 
     /// <summary>The bundle cache: nothing is ever cached here (no network, nothing downloaded).</summary>
     public static class Caching
     {
-        public static bool enabled { get; set; } = true;
-        public static bool compressionEnabled { get; set; } = true;
-        public static bool ready => true;
         public static int expirationDelay { get; set; } = 150 * 24 * 60 * 60;
-        public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
-        public static long spaceOccupied => 0;
 
-        // Real free space of the drive that holds the temp folder.
-        public static long spaceFree
-        {
-            get
-            {
-                try { return new DriveInfo(Path.GetTempPath()).AvailableFreeSpace; }
-                catch (Exception) { return 0; }
-            }
-        }
-
-        public static bool ClearCache() => true;
-        public static bool ClearCache(int expiration) => true;
         public static bool CleanCache() => true;
-        public static bool IsVersionCached(string url, int version) => false;
         public static bool IsVersionCached(string url, Hash128 hash) => false;
-        public static bool MarkAsUsed(string url, int version) => false;
         public static bool MarkAsUsed(string url, Hash128 hash) => false;
-        public static bool ClearCachedVersion(string assetBundleName, Hash128 hash) => false;
-        public static bool ClearOtherCachedVersions(string assetBundleName, Hash128 hash) => false;
-        public static bool ClearAllCachedVersions(string assetBundleName) => false;
     }
 
     [Serializable]
@@ -305,8 +206,6 @@ namespace UnityEngine
         private uint m_u32_3;
 
         public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3) { m_u32_0 = u32_0; m_u32_1 = u32_1; m_u32_2 = u32_2; m_u32_3 = u32_3; }
-
-        public bool isValid => m_u32_0 != 0 || m_u32_1 != 0 || m_u32_2 != 0 || m_u32_3 != 0;
 
         // 32 hex digits, most significant word first; anything shorter is left-padded, anything unreadable gives the zero hash.
         public static Hash128 Parse(string hashString)
@@ -335,10 +234,5 @@ namespace UnityEngine
         public bool Equals(Hash128 other) => CompareTo(other) == 0;
         public override bool Equals(object obj) => obj is Hash128 h && Equals(h);
         public override int GetHashCode() => HashCode.Combine(m_u32_0, m_u32_1, m_u32_2, m_u32_3);
-
-        public static bool operator ==(Hash128 a, Hash128 b) => a.Equals(b);
-        public static bool operator !=(Hash128 a, Hash128 b) => !a.Equals(b);
-        public static bool operator <(Hash128 a, Hash128 b) => a.CompareTo(b) < 0;
-        public static bool operator >(Hash128 a, Hash128 b) => a.CompareTo(b) > 0;
     }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
             public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
 
-            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
-
             // A constant curve: Unity's constant is its upper value.
             internal float Value { get { return m_ConstantMax; } }
         }
@@ -65,7 +63,6 @@ namespace UnityEngine
         public int maxParticles { get { return m_MaxParticles; } set { m_MaxParticles = Math.Max(0, value); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
-        public bool isPlaying { get { return m_Playing && !m_Paused; } }
         public bool isPaused { get { return m_Paused; } }
 
         public void Play() { Play(true); }

@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public Material() { }
 
-        public Material(Shader shader) { m_Shader = shader; }
-
         public Material(Material source)
         {
             name = source.name;

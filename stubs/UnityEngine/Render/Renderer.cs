@@ -148,8 +148,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
-
         // As Unity: copies up to positionCount points and leaves the count as it is.
         public void SetPositions(Vector3[] positions)
         {

@@ -7,8 +7,6 @@ namespace UnityEngine
 
         static QualitySettings() { EngineHost.OnReset += () => s_Level = 0; }
 
-        public static int GetQualityLevel() { return s_Level; }
-
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = index; }
     }
 

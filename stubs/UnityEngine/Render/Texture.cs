@@ -144,8 +144,6 @@ namespace UnityEngine
 
         public Texture2D texture { get { return m_Texture; } }
 
-        public Rect rect { get { return m_Rect; } }
-
         // In sprite-local units: the pivot is the origin.
         public Bounds bounds
         {

@@ -12,7 +12,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface ILocalUser
     {
-        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 
@@ -21,11 +20,6 @@ namespace UnityEngine.SocialPlatforms
         public ILocalUser localUser
         {
             get { return this; }
-        }
-
-        public bool authenticated
-        {
-            get { return false; }
         }
 
         public void Authenticate(Action<bool> callback)

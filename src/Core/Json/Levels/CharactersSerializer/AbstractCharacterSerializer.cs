@@ -10,7 +10,7 @@ namespace Core.Json.Levels.CharactersSerializer
 	/// serializer type comes from the character's actionType in the characters configuration.
 	/// </summary>
 	[Serializable]
-	public abstract class AbstractCharacterSerializer : ICloneable
+	public abstract class AbstractCharacterSerializer
 	{
 		/// <summary>
 		/// Name of the character (its prefab) in the characters configuration.
@@ -27,11 +27,6 @@ namespace Core.Json.Levels.CharactersSerializer
 		public AbstractCharacterSerializer()
 		{
 			prefab = string.Empty;
-		}
-
-		public virtual object Clone()
-		{
-			return MemberwiseClone();
 		}
 
 		/// <summary>

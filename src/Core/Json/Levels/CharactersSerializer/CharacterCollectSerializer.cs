@@ -39,17 +39,5 @@ namespace Core.Json.Levels.CharactersSerializer
 			recipeOffset.mediumOffset = StarWarsUtils.TryGetValue<int>(characterData, "mediumOffset", -1);
 			recipeOffset.hardOffset = StarWarsUtils.TryGetValue<int>(characterData, "hardOffset", -1);
 		}
-
-		public override object Clone()
-		{
-			CharacterCollectSerializer clone = (CharacterCollectSerializer)MemberwiseClone();
-			clone.destroyTiles = new List<DestroyTilesPair>();
-			foreach (DestroyTilesPair pair in destroyTiles)
-			{
-				clone.destroyTiles.Add(pair.Clone() as DestroyTilesPair);
-			}
-			clone.recipeOffset = new CharactersRecipesOffset { mediumOffset = recipeOffset.mediumOffset, hardOffset = recipeOffset.hardOffset };
-			return clone;
-		}
 	}
 }

@@ -12,10 +12,6 @@ public class PossibleMatch
 	public DirectionToMoveTile directionToMove;
 	public List<AbstractTile> matcheableTiles = new List<AbstractTile>();
 
-	public PossibleMatch()
-	{
-	}
-
 	public PossibleMatch(AbstractTile _toMoveTile, DirectionToMoveTile _directionToMove, List<AbstractTile> _matcheableTiles)
 	{
 		toMoveTile = _toMoveTile;
