@@ -57,7 +57,7 @@ namespace Game.Tests
             Assert.Equal(discs + 50, dordaTo.currencyController.SoftCoins);
 
             // A tap on the rewards popup ends the sequence.
-            Object.FindObjectOfType<RewardsPopupWindowLogic>().Tap();
+            Device.Tap("RewardsPopup/tapButton");
             Assert.True(EngineHost.RunUntil(() => finished != null, 10f));
             Assert.Equal("Rey", finished);
             Assert.Equal("Rey", levelUp);
@@ -139,14 +139,14 @@ namespace Game.Tests
             missions.ExecuteMapMissionsProcess(true, true, true);
             Assert.True(EngineHost.RunUntil(() => flown && shown && collect.GetPercentagePrevious() == 1f, 20f));
             int gems = dordaTo.currencyController.HardCoins;
-            missions.ShowMissionsPopup();
+            Device.Tap("missionsButton");
             EngineHost.RunSeconds(1f);
-            missions.ExecuteRewardsSequenceForMissionId(collect.id);
+            Device.Tap("Collect reward");
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null, 10f));
             EngineHost.RunSeconds(1f);
             string finished = null;
             MissionsManager.OnFinishCollectRewardProcess += character => finished = character;
-            Object.FindObjectOfType<RewardsPopupWindowLogic>().Tap();
+            Device.Tap("RewardsPopup/tapButton");
             Assert.True(EngineHost.RunUntil(() => finished != null, 10f));
             Assert.Equal(gems + 5, dordaTo.currencyController.HardCoins);
             Assert.Equal(MissionState.FINISHED, collect.GetState());
