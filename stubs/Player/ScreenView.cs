@@ -141,6 +141,12 @@ namespace StandInPlayer
             {
                 return;
             }
+            // A canvas group at alpha 0 draws nothing of what it holds.
+            CanvasGroup group = go.GetComponent<CanvasGroup>();
+            if (group != null && group.enabled && group.alpha <= 0f)
+            {
+                return;
+            }
             string indent = new string(' ', depth * 2);
             Button button = go.GetComponent<Button>();
             if (button != null && button.isActiveAndEnabled)

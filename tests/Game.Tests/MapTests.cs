@@ -63,10 +63,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFirstWinOfTheChaptersLastLevelCompletesIt()
+        {
+            ToDroidBay();
+            // As the first win of level 22, the last of Jakku's 22, leaves the save and the blackboard.
+            for (int index = 0; index < 22; index++) DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", index, 1, 500);
+            BlackBoard.Instance.cameFromGame = true;
+            BlackBoard.Instance.isWin = true;
+            BlackBoard.Instance.isFarthestLevel = true;
+            BlackBoard.Instance.LevelNumber = 22;
+            BlackBoard.Instance.chapterName = DordaTo.JAKKU_MAP;
+            Tap("goButton");
+            // The map's promotion and missions popups open on the way: closed each time.
+            while (EngineHost.RunUntil(() => Shows(WindowId.NextPlanetPopup) || Shows(WindowId.InterstitialPopup) || Shows(WindowId.MissionsPopup), 10f) && !Shows(WindowId.NextPlanetPopup))
+            {
+                Tap(Shows(WindowId.InterstitialPopup) ? "InterstitialPopup/closeButton" : "MissionsPopup/closeButton");
+            }
+            Assert.True(Shows(WindowId.NextPlanetPopup));
+            Assert.Equal((int)GeotermicPlayer.AchievementState.UnlockInLocalButNotOnline, PlayerPrefs.GetInt(GPGSIdsUtils.achievement_jakku_map_complete));
+        }
+
+        [Fact]
         public void LevelsOpenUpToTheOneAfterTheFarthestWonAndTheHeroicGateHolds()
         {
             ToDroidBay();
             for (int index = 0; index < 3; index++) DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", index, 2, 1000);
+            // As a lost or left fourth level leaves the blackboard: the level stays open to try again.
+            BlackBoard.Instance.cameFromGame = true;
             Tap("goButton");
             WaitFor("map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
             EngineHost.RunSeconds(1f);
@@ -77,6 +100,11 @@ namespace Game.Tests
             // Under it, the flow's missions popup shows Rey's mission done (three levels won).
             WaitFor("missions", () => Shows(WindowId.MissionsPopup));
             Tap("MissionsPopup/closeButton");
+            // Before levels 1 to 9 are won, the gate's popup hides its skip.
+            Tap(DordaTo.JAKKU_MAP + "/Nodes/10");
+            WaitFor("heroic popup", () => Shows(WindowId.HeroicMemoryInfoPopup));
+            Assert.False(Device.Find("skipButton").GetComponent<UnityEngine.UI.Button>().IsInteractable());
+            Tap("HeroicMemoryInfoPopup/closeButton");
 
             // Back in the bay, nine levels won: the tenth, a heroic gate, stays closed and asks for memory discs.
             Tap("backButton");

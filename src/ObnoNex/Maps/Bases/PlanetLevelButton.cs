@@ -131,7 +131,7 @@ namespace ObnoNex.Maps.Bases
                     // anything further stays locked.
                     if (levelNumber - 1 == farthestLevelFinished + 1)
                     {
-                        if (Singleton<blackBoard.BlackBoard>.Instance.cameFromGame)
+                        if (Singleton<blackBoard.BlackBoard>.Instance.cameFromGame && Singleton<blackBoard.BlackBoard>.Instance.isWin)
                         {
                             if (Singleton<blackBoard.BlackBoard>.Instance.isWin)
                             {
