@@ -10,9 +10,9 @@ using UnityEngine;
 
 /// <summary>
 /// The game's side of analytics: owns the AnalyticsManager and turns what happens in the game
-/// (session start and end, a level started, won or lost, power-ups used, continues bought,
-/// shuffles and free falls) into its events, with the level's data from the BlackBoard and the
-/// memory card.
+/// (session start and end, a level started, won, lost or left, power-ups used or charged,
+/// continues offered and bought, special tiles made, shuffles and free falls) into its events,
+/// with the level's data from the BlackBoard and the memory card.
 /// </summary>
 public class AnalyticsWrapperController : MonoBehaviour
 {
@@ -31,6 +31,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 	private int continueOffers;
 	private int extraMovesBought;
 	private int reshuffles;
+	private int triggerTiles;
 	private int freeFalls;
 	private float levelStartTime;
 
@@ -61,6 +62,8 @@ public class AnalyticsWrapperController : MonoBehaviour
 			PowerUpEffect.OnPUPUsed += HandleOnPUPUsed;
 			SoftLosePanelWindowLogic.OnSoftLoseGame += HandleOnSoftLoseGame;
 			PaymentsManager.OnVirtualItemAdded += HandleOnVirtualItemAdded;
+			TriggerTilesSpawner.OnTriggerTileSpawned += HandleOnTriggerTileSpawned;
+			DialogPanelWindowLogic.OnYesButtonClicked += HandleOnYesButtonClicked;
 			initialized = true;
 			SendSessionStart();
 		}
@@ -114,6 +117,8 @@ public class AnalyticsWrapperController : MonoBehaviour
 		PowerUpEffect.OnPUPUsed -= HandleOnPUPUsed;
 		SoftLosePanelWindowLogic.OnSoftLoseGame -= HandleOnSoftLoseGame;
 		PaymentsManager.OnVirtualItemAdded -= HandleOnVirtualItemAdded;
+		TriggerTilesSpawner.OnTriggerTileSpawned -= HandleOnTriggerTileSpawned;
+		DialogPanelWindowLogic.OnYesButtonClicked -= HandleOnYesButtonClicked;
 	}
 
 	#endregion
@@ -181,6 +186,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 		continueOffers = 0;
 		extraMovesBought = 0;
 		reshuffles = 0;
+		triggerTiles = 0;
 		freeFalls = 0;
 		levelStartTime = Time.time;
 		levelRunning = true;
@@ -195,7 +201,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 		}
 		levelRunning = false;
 		analyticsManager.GameAction_Success(analyticsManager.GetUserId(), MapId, LevelNumber, RemainingMoves, Tier, powerUpsUsed, string.Empty,
-			reshuffles, 0, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
+			reshuffles, triggerTiles, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
 		SendTiming();
 	}
 
@@ -206,8 +212,23 @@ public class AnalyticsWrapperController : MonoBehaviour
 			return;
 		}
 		levelRunning = false;
-		analyticsManager.GameAction_Fail(analyticsManager.GetUserId(), MapId, LevelNumber, RemainingMoves, 0f, Tier, powerUpsUsed, string.Empty,
-			reshuffles, 0, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
+		analyticsManager.GameAction_Fail(analyticsManager.GetUserId(), MapId, LevelNumber, RemainingMoves, PercentCompleted, Tier, powerUpsUsed, string.Empty,
+			reshuffles, triggerTiles, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
+		SendTiming();
+	}
+
+	/// <summary>
+	/// The player leaves the level from the quit (or retry) question of the pause panel.
+	/// </summary>
+	private void HandleOnYesButtonClicked(WindowId windowId)
+	{
+		if (!levelRunning || windowId != WindowId.QuitLevelPopup)
+		{
+			return;
+		}
+		levelRunning = false;
+		analyticsManager.GameAction_Abandon(analyticsManager.GetUserId(), MapId, LevelNumber, RemainingMoves, PercentCompleted, Tier, powerUpsUsed, string.Empty,
+			reshuffles, triggerTiles, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
 		SendTiming();
 	}
 
@@ -221,6 +242,11 @@ public class AnalyticsWrapperController : MonoBehaviour
 		freeFalls++;
 	}
 
+	private void HandleOnTriggerTileSpawned(AbstractTile tile)
+	{
+		triggerTiles++;
+	}
+
 	private void HandleOnBoardShuffleRequired()
 	{
 		reshuffles++;
@@ -232,13 +258,18 @@ public class AnalyticsWrapperController : MonoBehaviour
 		if (levelRunning && powerUp != null)
 		{
 			analyticsManager.GameAction_UsePowerUp(analyticsManager.GetUserId(), MapId, powerUp.gameObject.name.Replace("(Clone)", string.Empty).Trim(),
-				LevelNumber, 0f, Tier, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
+				LevelNumber, PercentCompleted, Tier, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
 		}
 	}
 
+	/// <summary>
+	/// Out of moves, the player is offered to go on.
+	/// </summary>
 	private void HandleOnSoftLoseGame()
 	{
 		continueOffers++;
+		analyticsManager.GameAction_SoftFail(analyticsManager.GetUserId(), MapId, LevelNumber, PercentCompleted, Tier, powerUpsUsed, string.Empty,
+			reshuffles, triggerTiles, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
 	}
 
 	private void HandleOnVirtualItemAdded(VirtualItemData.VirtualItemIds itemId, int cost)
@@ -246,6 +277,10 @@ public class AnalyticsWrapperController : MonoBehaviour
 		if (itemId == VirtualItemData.VirtualItemIds.MOVES)
 		{
 			extraMovesBought++;
+		}
+		else if (itemId.ToString().StartsWith("PU_"))
+		{
+			analyticsManager.GameAction_ChargePowerUp(analyticsManager.GetUserId(), MapId, itemId.ToString(), LevelNumber, PercentCompleted, Tier);
 		}
 	}
 
@@ -299,6 +334,14 @@ public class AnalyticsWrapperController : MonoBehaviour
 			DynamicDifficultyController controller = Singleton<DordaTo>.IsInstanceValid ? Singleton<DordaTo>.Instance.dynamicDifficultyController : null;
 			return controller != null ? controller.CurrentSeverity : 0f;
 		}
+	}
+
+	/// <summary>
+	/// How much of the goal of the board being played is done, from 0 to 1.
+	/// </summary>
+	private static float PercentCompleted
+	{
+		get { return Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.WinConditions != null ? Singleton<Match3Manager>.Instance.WinConditions.CalculateObjectiveProgress() : 0f; }
 	}
 
 	private static int RemainingMoves

@@ -75,7 +75,7 @@ public class DynamicDifficultyController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A lost level counts one more failed try in the progression (a win resets it).
+	/// A lost level counts one more failed try in the progression (a win resets it), saved at once.
 	/// </summary>
 	private void HandleOnLoseGame()
 	{
@@ -84,6 +84,7 @@ public class DynamicDifficultyController : MonoBehaviour
 		if (blackBoard != null && dordaTo.memoryCard != null && dordaTo.memoryCard.GetProgression != null)
 		{
 			dordaTo.memoryCard.GetProgression.UpdateLevelRetryCounter(blackBoard.chapterName, "coreMemories", blackBoard.LevelNumber - 1);
+			dordaTo.SaveGame();
 		}
 	}
 

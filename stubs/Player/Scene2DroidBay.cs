@@ -23,14 +23,14 @@ namespace StandInPlayer
             bay.galaxyObject = galaxy;
             bay.memories = new List<DroidMemoryData>
             {
-                Memory(galaxy, DordaTo.JAKKU_MAP, "BB8", "MusicDroidBayJakku", "A desert planet of scavengers."),
-                Memory(galaxy, SceneMap.TAKODANA_MAP, "R2D2", "MusicDroidBayTakodana", "A green world of forests and lakes."),
+                Memory(galaxy, DordaTo.JAKKU_MAP, "BB8", "MusicDroidBayJakku"),
+                Memory(galaxy, SceneMap.TAKODANA_MAP, "R2D2", "MusicDroidBayTakodana"),
             };
             Make.Serialized(bay, "mainCamera", camera);
         }
 
         /// <summary>A memory: its planet and its droid, in front of the galaxy.</summary>
-        private static DroidMemoryData Memory(GameObject galaxy, string chapter, string droidName, string music, string description)
+        private static DroidMemoryData Memory(GameObject galaxy, string chapter, string droidName, string music)
         {
             GameObject planet = Make.Obj("Planet_" + chapter, galaxy, typeof(MeshRenderer));
             Droid droid = Make.Obj<Droid>("Droid_" + droidName, galaxy);
@@ -40,7 +40,7 @@ namespace StandInPlayer
             return new DroidMemoryData
             {
                 memoryName = chapter,
-                memoryDescription = description,
+                memoryDescription = "memory_" + chapter.ToLowerInvariant() + "_description",
                 memoryLocalizationKey = "memory_" + chapter.ToLowerInvariant(),
                 memoryPlanet = planet,
                 memoryDroid = droid,

@@ -57,6 +57,9 @@ namespace StandInPlayer
             managerObject.Add<AISearchController>();
             // The board's sounds: switches, bounces, blockers and combinations.
             managerObject.Add<SwGameplayAudioEventsBroadcaster>();
+            // The board's audio library: a combo sound for each cascade of a move, rising to the last.
+            manager.audioLibrary = managerObject.Add<ObnoNex.Audio.TorvoRoBoardAudioLibrary>();
+            manager.audioLibrary.comboAudioEvents = new[] { "Board_Combo_1", "Board_Combo_2", "Board_Combo_3" };
             // Matches of four, five and crossing lines make special tiles.
             managerObject.Add<SWTriggerTilesSpawner>();
 

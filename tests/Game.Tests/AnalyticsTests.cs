@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ObnoNex.AppManager;
+using StandInPlayer;
 using SwrveUnity.ResourceManager;
 using UnityEngine;
 using Xunit;
@@ -45,41 +46,48 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALevelEndCarriesItsResultsAndTheDynamicDifficulty()
+        public void ALevelLeftFromThePausePanelSendsItsAbandonWithTheGoalDoneSoFar()
         {
-            DordaTo dordaTo = Boot();
-            AnalyticsManager analytics = dordaTo.analyticsController.analyticsManager;
-            analytics.GameAction_Fail(analytics.GetUserId(), "Jakku", 4, 0, 0.75f, 2, 1, "m5", 3, 0, 1, 2, "retries", 0.5f, 5);
-            Dictionary<string, string> fail = Last("action.fail").Payload;
-            Assert.Equal("4", fail["level_number"]);
-            Assert.Equal("fail", fail["tier1"]);
-            Assert.StartsWith("2|m5", fail["tier2"]);
-            Assert.Equal("retries", fail["dinamic_diff"]);
-            Assert.Equal("5", fail["extra_moves"]);
+            EnterLevel(1);
+            var swap = FindSwap(true, 1).Value;
+            Swipe(swap.row, swap.col, swap.dir);
+            float progress = Manager.WinConditions.CalculateObjectiveProgress();
+            Assert.True(progress > 0f);
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("exitButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("YesButton");
+            EngineHost.RunSeconds(1f);
+
+            Dictionary<string, string> abandon = Last("action.abandon").Payload;
+            Assert.Equal("1", abandon["level_number"]);
+            Assert.Equal((Mathf.RoundToInt(progress * 10) * 10).ToString(), abandon["percent_main_goal_complete"]);
+            Assert.Equal("", abandon["dinamic_diff"]);
         }
 
         [Fact]
         public void RemoteValuesForThisVersionChangeTheConfigurationAndAreSaved()
         {
             DordaTo dordaTo = Boot();
-            Assert.False(dordaTo.configuration.settings.DynamicDifficultyEnabled);
+            Assert.True(dordaTo.configuration.settings.DynamicDifficultyEnabled);
             SwrveResourceManager resources = dordaTo.analyticsController.analyticsManager.analyticsSwerve.SDK.ResourceManager;
             resources.UserResources["ab_old"] = new SwrveResource(new Dictionary<string, string>
             {
-                { "uid", "ab_old" }, { "item_class", "value" }, { "minVersion", "0.1" }, { "maxVersion", "0.9" }, { "dynamicDifficultyEnabled", "true" },
+                { "uid", "ab_old" }, { "item_class", "value" }, { "minVersion", "0.1" }, { "maxVersion", "0.9" }, { "dynamicDifficultyEnabled", "false" },
             });
             ObnoNex.RewardsSystem.SwrveResourcesController swrve = dordaTo.externalDataController.swrveResourcesController;
             dordaTo.StartCoroutine(swrve.UpdateSwrveData());
             Assert.True(EngineHost.RunUntil(() => !swrve.isDownloading, 10f));
-            Assert.False(dordaTo.configuration.settings.DynamicDifficultyEnabled);
+            Assert.True(dordaTo.configuration.settings.DynamicDifficultyEnabled);
 
             resources.UserResources["ab_new"] = new SwrveResource(new Dictionary<string, string>
             {
-                { "uid", "ab_new" }, { "item_class", "value" }, { "minVersion", "1.0" }, { "dynamicDifficultyEnabled", "true" },
+                { "uid", "ab_new" }, { "item_class", "value" }, { "minVersion", "1.0" }, { "dynamicDifficultyEnabled", "false" },
             });
             dordaTo.StartCoroutine(swrve.UpdateSwrveData());
             Assert.True(EngineHost.RunUntil(() => !swrve.isDownloading, 10f));
-            Assert.True(dordaTo.configuration.settings.DynamicDifficultyEnabled);
+            Assert.False(dordaTo.configuration.settings.DynamicDifficultyEnabled);
             Assert.True(swrve.wasSwrveUpdated);
             Assert.True(File.Exists(Path.Combine(DordaTo.JSON_PERSISTENT_FULL_PATH, "Configuration.json")));
         }

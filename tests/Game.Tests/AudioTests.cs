@@ -35,6 +35,8 @@ namespace Game.Tests
             Swipe(swap.row, swap.col, swap.dir);
             Assert.True(Posted("Board_Switch_Forward", EventAction.PlaySound));
             Assert.True(Posted("Board_TileBounced", EventAction.PlaySound));
+            // The move's match cascades once: the board's library plays its first combo sound.
+            Assert.True(Posted("Board_Combo_1", EventAction.PlaySound));
             Assert.NotEqual(mixer.pauseSnapshotName, mixer.audioMixer.CurrentSnapshot?.name);
 
             Device.Tap("PauseButton");

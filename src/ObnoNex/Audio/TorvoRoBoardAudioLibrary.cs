@@ -13,8 +13,9 @@ namespace ObnoNex.Audio
 
 		public override void ReproduceComboClip (int combo)
 		{
-			// Wraps to 0 before incrementing, so the index runs 1..Length and never sends any
-			// event here.
+			base.ReproduceComboClip (combo);
+			// Wraps to 0 before incrementing, so the index runs 1..Length; the droid's combo
+			// events are not sent here.
 			if(droidAudioIndex >= droidCombosAudioEvents.Length){
 				droidAudioIndex = 0;
 			}

@@ -417,7 +417,7 @@ namespace ObnoNex.UI.Windows
             lockedGraphic.SetActive(isLocked);
 
             droidName.text = Singleton<DordaTo>.Instance.localization.Get(this.currentMemoryData.memoryLocalizationKey).ToUpper();
-            droidDescription.text = this.currentMemoryData.memoryDescription;
+            droidDescription.text = Singleton<DordaTo>.Instance.localization.Get(this.currentMemoryData.memoryDescription);
             string currentWorldKey = Singleton<DordaTo>.Instance.memoryCard.user.GetCurrentMap();
 
             // Icons stay disabled after a match; this loop never re-enables them.

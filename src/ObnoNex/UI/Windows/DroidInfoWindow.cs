@@ -35,7 +35,7 @@ namespace ObnoNex.UI.Windows
         {
             // Throws if the FSM has no current memory data.
             memoryName.text = Singleton<DroidBayFSM>.Instance.CurrentMemoryData.memoryName.ToUpper();
-            memoryDescription.text = Singleton<DroidBayFSM>.Instance.CurrentMemoryData.memoryDescription;
+            memoryDescription.text = Singleton<DordaTo>.Instance.localization.Get(Singleton<DroidBayFSM>.Instance.CurrentMemoryData.memoryDescription);
         }
 
 #endregion

@@ -123,6 +123,7 @@ namespace ObnoNex.UI.Windows
             ElmeNex.Core.Utils.Singleton<StarWarsUtils>.Instance.ExecuteIfHasLives(() =>
             {
                 PaymentsManager.OnVirtualStoreClosed -= HandleVirtalStoreClosed_Lives;
+                SWGame.Instance.Logic.FinishOneActionLoseConditionReached(false);
                 ElmeNex.Core.Utils.Singleton<BlackBoard>.Instance.isRestart = true;
                 LoadingScreen.Instance.LoadScene(SceneManager.GetActiveScene().name, Screen.orientation, -1, true, true);
                 return;

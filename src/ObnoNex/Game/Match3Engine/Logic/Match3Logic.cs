@@ -671,6 +671,11 @@ public class Match3Logic : MonoBehaviour
 			scoreSystem.Multiplier = wavesSinceMove + 1;
 		}
 		wavesSinceMove++;
+		// Every wave after the move's own is a combo: the second wave plays the first combo sound.
+		if (wavesSinceMove > 1 && Match3Manager.Instance.audioLibrary != null)
+		{
+			Match3Manager.Instance.audioLibrary.ReproduceComboClip(wavesSinceMove - 1);
+		}
 		matchesFinder.MarkMatches(groups);
 
 		foreach (MatchGroup group in groups)

@@ -58,6 +58,10 @@ public class Match3Manager : Singleton<Match3Manager>
 	public TriggersCombinedController triggersCombinedController;
 	public ProbabilisticSpawnController probabilisticSpawnController;
 	public ScoreSystem scoreSystem;
+	/// <summary>
+	/// The board's sounds: its combo sound plays for each cascade of a move.
+	/// </summary>
+	public Match3BoardAudioLibrary audioLibrary;
 
 	[Header("Assets")]
 	public TileTypeAsset tileTypeAsset;
