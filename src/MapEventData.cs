@@ -31,14 +31,14 @@ public class MapEventData
 
     public enum RangeType
     {
-        None = 0,
+        NONE = 0,
         OnlyOne = 1,
         Ranged = 2
     }
 
     public enum OccurrenceType
     {
-        None = 0,
+        NONE = 0,
         Once = 1
         , AnyTime = 2
         , AfterWinLastLevel = 3

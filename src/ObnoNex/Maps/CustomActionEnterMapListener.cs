@@ -270,7 +270,7 @@ namespace ObnoNex.Maps
                     return false;
                 }
             }
-            else if (customAction.ocurrence == MapEventData.OccurrenceType.None)
+            else if (customAction.ocurrence == MapEventData.OccurrenceType.NONE)
             {
                 Debug.LogError(_customAction.custom_action_key + " NOT PROPERLY CONFIGURED. OCURRENCE: " + customAction.ocurrence);
             }
@@ -307,7 +307,7 @@ namespace ObnoNex.Maps
             {
                 return EvaluateWinLoseTrigger(customAction, hasBeenWon, hasBeenLoose);
             }
-            else if (customAction.range == MapEventData.RangeType.None)
+            else if (customAction.range == MapEventData.RangeType.NONE)
             {
                 return true;
             }

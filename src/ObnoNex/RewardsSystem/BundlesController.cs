@@ -335,26 +335,6 @@ namespace ObnoNex.RewardsSystem
 					}));
 			}
 
-			// The second chapter's and the event's boards ship as the first chapter's do.
-			foreach (string shipped in new string[] { "Takodana", "Outpost" })
-			{
-				if (Directory.Exists (DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped))
-				{
-					continue;
-				}
-				string zip = shipped.ToLower() + "Levels.zip";
-				yield return StartCoroutine(DordaTo.Instance.externalDataController.DownloadFile(Utility.GetStreamingAssetsPath("/") + "/" + zip,true, (bytes, error) =>
-					{
-						if (!error)
-						{
-							File.WriteAllBytes(DordaTo.TEMP_PERSISTENT_FULL_PATH + zip, bytes);
-							Directory.CreateDirectory (DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped);
-							ZipUtility.ExtractZipFile(DordaTo.TEMP_PERSISTENT_FULL_PATH + zip, null, DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped);
-							PlayerPrefs.SetInt(shipped + "_levelsJson", 1);
-						}
-					}));
-			}
-
 			if (!Directory.Exists(DordaTo.EVENTS_PERSISTENT_FULL_PATH))
 			{
 				DordaTo.Instance.apteligentController.SendBreadCrum(string.Format("[Check Local Files] Restoring events files"));
@@ -369,6 +349,34 @@ namespace ObnoNex.RewardsSystem
                     }
                 }));
 				 
+			}
+
+			// The boards of the other chapters and of the events ship as the first chapter's do: a chapter's zip is named
+			// after it, as jakkuLevels.zip is after Jakku.
+			List<string> chapters = new Core.Json.Areas.ProgressionConf(localConfiguration.progression).GetChapters().ToList();
+			foreach (string eventPath in Directory.GetFiles(DordaTo.EVENTS_PERSISTENT_FULL_PATH, "*.json", SearchOption.AllDirectories))
+			{
+				chapters.Add(Path.GetFileNameWithoutExtension(eventPath));
+			}
+			foreach (string shipped in chapters)
+			{
+				if (Directory.Exists (DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped))
+				{
+					continue;
+				}
+				DordaTo.Instance.apteligentController.SendBreadCrum(string.Format("[Check Local Files] Restoring {0} Levels", shipped));
+				string zip = Regex.Replace(shipped, @"\s+", string.Empty);
+				zip = char.ToLower(zip[0]) + zip.Substring(1) + "Levels.zip";
+				yield return StartCoroutine(DordaTo.Instance.externalDataController.DownloadFile(Utility.GetStreamingAssetsPath("/") + "/" + zip,true, (bytes, error) =>
+					{
+						if (!error)
+						{
+							File.WriteAllBytes(DordaTo.TEMP_PERSISTENT_FULL_PATH + zip, bytes);
+							Directory.CreateDirectory (DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped);
+							ZipUtility.ExtractZipFile(DordaTo.TEMP_PERSISTENT_FULL_PATH + zip, null, DordaTo.LEVELS_PERSISTENT_FULL_PATH + shipped);
+							PlayerPrefs.SetInt(shipped + "_levelsJson", 1);
+						}
+					}));
 			}
 
 			if (!PlayerPrefs.HasKey ("Jakku_levelsJson"))

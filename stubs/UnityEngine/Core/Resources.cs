@@ -12,7 +12,7 @@
 //      "children":[ {same form} | {"prefab":"Other/Prefab", "name":.., "active":.., "transform":.., "rect":..} ]}
 //   <path>.asset.json                                -> ScriptableObject or other asset (AnimationClip, RuntimeAnimatorController, ...):
 //                                                       {"type":"Namespace.TypeName", "fields":{...}}
-// Field values: public or [SerializeField] fields (or a [FormerlySerializedAs] name), JSON of the field's type: numbers,
+// Field values: public or [SerializeField] fields (by their own name), JSON of the field's type: numbers,
 //   strings, enums (name or number), arrays/lists, objects for [Serializable] classes and structs; Vector2/3/4,
 //   Quaternion, Color(32), Rect also as arrays [x,y,(z,w)], Color also as "#RRGGBB(AA)".
 // References: {"$ref":"Child/Sub"} = the object at that path from the prefab root ("" = root): the GameObject, its

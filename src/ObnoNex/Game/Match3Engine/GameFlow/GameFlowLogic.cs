@@ -372,7 +372,7 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 		{
 			if (showLogs)
 			{
-				UnityEngine.Debug.Log("[GameFlowLogic] " + message);
+				Debug.Log("[GameFlowLogic] " + message);
 			}
 		}
 	}

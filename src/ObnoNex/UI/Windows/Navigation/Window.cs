@@ -200,7 +200,7 @@ public class Window
         }
         catch (Exception e)
         {
-            UnityEngine.Debug.LogException(e);
+            Debug.LogError(e);
         }
     }
     #endregion
