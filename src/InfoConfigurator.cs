@@ -18,14 +18,11 @@ public class InfoConfigurator : MonoBehaviour
     private bool hasEndTime;
     private DateTime endTime;
 
-    public InterstitialPopupConfigurator.InfoPromotionData PromotionData { get; private set; }
-
     /// <summary>
     /// A panel without promotion: no time is shown.
     /// </summary>
     public virtual void InitComponent()
     {
-        PromotionData = null;
         hasEndTime = false;
         SetTimeText(string.Empty);
     }
@@ -35,7 +32,6 @@ public class InfoConfigurator : MonoBehaviour
     /// </summary>
     public virtual void InitComponent(InterstitialPopupConfigurator.InfoPromotionData data)
     {
-        PromotionData = data;
         hasEndTime = data != null && data.time != null && data.time.Length >= 2 && DateTime.TryParse(data.time[1], out endTime);
         if (hasEndTime)
         {

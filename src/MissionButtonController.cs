@@ -54,7 +54,6 @@ public class MissionButtonController : MonoBehaviour
 
     #region Private Fields
     protected AbstractMission missionData;
-    protected MissionsPopupConfigurator popupConfigurator;
     private bool entryAnimationDone;
     private bool progressAnimated;
     #endregion
@@ -86,7 +85,6 @@ public class MissionButtonController : MonoBehaviour
     public virtual void Configure(AbstractMission mission, MissionsPopupConfigurator configurator)
     {
         missionData = mission;
-        popupConfigurator = configurator;
         entryAnimationDone = false;
         progressAnimated = false;
 

@@ -1,14 +1,12 @@
 using ObnoNex.UI.Windows;
 
 /// <summary>
-/// Logic of the next-planet popup: keeps the planet it announces (set by PlanetUnlockedConfigurator).
+/// Logic of the next-planet popup. PlanetUnlockedConfigurator hands it the planet it announces; nothing here reads
+/// it back: the configurator itself shows the planet.
 /// </summary>
 public class PlanetUnlockedWindowLogic : StarWarsWindowLogic
 {
-    public string Planet { get; private set; }
-
     public void SetPlanet(string planet)
     {
-        Planet = planet;
     }
 }

@@ -7,8 +7,6 @@ using UnityEngine;
 /// </summary>
 public class SWGPGS : MonoBehaviour
 {
-	public bool IsSignedIn { get; private set; }
-
 	private void Start()
 	{
 		SignIn();
@@ -26,7 +24,6 @@ public class SWGPGS : MonoBehaviour
 
 	private void HandleOnAuthenticated(bool success)
 	{
-		IsSignedIn = success;
 		if (success)
 		{
 			SendPendingAchievements();

@@ -26,8 +26,6 @@ public class UICounterPanel : MonoBehaviour
 
     private UICounterPanelData data;
 
-    public int Current { get; private set; }
-
     public void InitComponent(UICounterPanelData panelData)
     {
         data = panelData;
@@ -41,7 +39,6 @@ public class UICounterPanel : MonoBehaviour
 
     public void SetCurrentDestroyTiles(int current)
     {
-        Current = current;
         if (counterText != null)
         {
             counterText.text = current.ToString();

@@ -26,7 +26,6 @@ namespace Core.Json
         public Characters characters { get; private set; }
         public AssetsBundles assetBundles { get; private set; }
         public ProgressionConf progression { get; private set; }
-        public MissionsConf missions { get; private set; }
         public SwrvePromotionConf swrvePromotionConf { get; private set; }
 
         public DataConf(Configuration data)
@@ -42,7 +41,6 @@ namespace Core.Json
             SetCharacters(data.characters);
             assetBundles = new AssetsBundles(data.assetBundles);
             progression = new ProgressionConf(data.progression);
-            missions = new MissionsConf(data.missions);
             // The promotions list is edited in place by the promotion area, so it must exist.
             if (data.swrvePromotions == null)
             {

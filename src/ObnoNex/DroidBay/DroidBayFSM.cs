@@ -43,7 +43,6 @@ namespace ObnoNex.DroidBay
         #region MEMBERS
         [HideInInspector] public bool islockNode;
         [HideInInspector] public int lockNode;
-        [HideInInspector] public string lockNodeChapter;
 
         private FSM fsm;
         private DroidBayState droidBayState;
@@ -333,11 +332,10 @@ namespace ObnoNex.DroidBay
         }
 
         /// <summary>
-        /// The next time the chapter's map opens, its camera starts at that node.
+        /// The next map to open starts its camera at that node.
         /// </summary>
         public void LockEndNodePosition(string chapter, int node)
         {
-            lockNodeChapter = chapter;
             lockNode = node;
             islockNode = true;
         }

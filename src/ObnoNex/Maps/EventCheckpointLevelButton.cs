@@ -11,11 +11,8 @@ namespace ObnoNex.Maps
     {
         public static new event Action<int> OnOpenedLevelInfo;
 
-        public bool IsChestOpened { get; private set; }
-
         public void OpenChest()
         {
-            IsChestOpened = true;
             LevelButtonRenderer levelRenderer = abtractLevelButtonRenderer as LevelButtonRenderer;
             if (levelRenderer != null)
             {

@@ -56,8 +56,6 @@ namespace ObnoNex.UI
 
         public bool isReady { get; private set; }
 
-        public bool IsShowing { get; private set; }
-
         #region Unity
         private void Awake()
         {
@@ -161,7 +159,6 @@ namespace ObnoNex.UI
         #region Show and hide
         public void DoShowGameUI(bool animated)
         {
-            IsShowing = true;
             SetVisible(true, animated);
             if (OnGameUIPanelShowed != null)
             {
@@ -171,7 +168,6 @@ namespace ObnoNex.UI
 
         public void DoHideGameUI()
         {
-            IsShowing = false;
             SetVisible(false, true);
         }
 

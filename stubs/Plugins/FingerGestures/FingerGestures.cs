@@ -158,11 +158,6 @@ public class FingerGestures : MonoBehaviour
 		e.Hit = finger.startHit;
 		if (OnFingerEvent != null)
 			OnFingerEvent(e);
-		foreach (FingerEventDetector detector in Object.FindObjectsOfType<FingerEventDetector>())
-		{
-			if (detector.enabled && detector.Accepts(e))
-				detector.Raise(e);
-		}
 	}
 
 	private static void Recognize<T>(Gesture gesture, Finger finger, string message) where T : GestureRecognizer

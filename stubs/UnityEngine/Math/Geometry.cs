@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rect, RectOffset, Bounds, Ray, Ray2D and Plane: plain geometry as Unity defines it.
+// Stand-in for UnityEngine.Rect, Bounds and Ray: plain geometry as Unity defines it.
 using System;
 using System.Globalization;
 
@@ -46,19 +46,6 @@ namespace UnityEngine
             var c = CultureInfo.InvariantCulture;
             return "(x:" + x.ToString(format, c) + ", y:" + y.ToString(format, c) + ", width:" + width.ToString(format, c) + ", height:" + height.ToString(format, c) + ")";
         }
-    }
-
-    [Serializable]
-    public class RectOffset
-    {
-        public int left;
-        public int right;
-        public int top;
-        public int bottom;
-
-        public RectOffset() { }
-
-        public override string ToString() => "RectOffset (l:" + left + " r:" + right + " t:" + top + " b:" + bottom + ")";
     }
 
     [Serializable]
@@ -112,21 +99,5 @@ namespace UnityEngine
         public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
 
         public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
-    }
-
-    public struct Ray2D
-    {
-        private Vector2 m_Origin;
-        private Vector2 m_Direction;
-
-        public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
-    }
-
-    public struct Plane
-    {
-        private Vector3 m_Normal;
-        private float m_Distance;
-
-        public override string ToString() => "(normal:" + m_Normal + ", distance:" + m_Distance.ToString("F1", CultureInfo.InvariantCulture) + ")";
     }
 }

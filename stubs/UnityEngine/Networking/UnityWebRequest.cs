@@ -122,18 +122,6 @@ namespace UnityEngine.Networking
     {
     }
 
-    public sealed class DownloadHandlerAssetBundle : DownloadHandler
-    {
-        private AssetBundle m_Bundle;
-
-        protected override byte[] GetData() => throw new NotSupportedException("Raw data access is not supported for asset bundles");
-
-        internal override void Receive(byte[] body)
-        {
-            base.Receive(body);
-            m_Bundle = body == null ? null : AssetBundle.LoadFromMemory(body);
-        }
-    }
 
     public class UploadHandler : IDisposable
     {

@@ -27,13 +27,7 @@ namespace UnityEngine.EventSystems
         private void OnDisable() { live.Remove(this); }
     }
 
-    public abstract class AbstractEventData
-    {
-        protected bool m_Used;
-        public virtual void Reset() { m_Used = false; }
-    }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
         private readonly EventSystem system;
         public BaseEventData(EventSystem eventSystem) { system = eventSystem; }

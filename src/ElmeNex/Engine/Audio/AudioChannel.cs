@@ -20,13 +20,11 @@ namespace ElmeNex.Engine.Audio
             VO = 4,
         }
 
-        public ChannelType type;
         public float volume = 0f;
         public AudioPoolManager audioPoolManager;
 
-        public AudioChannel(ChannelType _type, GameObject holder)
+        public AudioChannel(GameObject holder)
         {
-            type = _type;
             audioPoolManager = new AudioPoolManager(holder);
         }
     }

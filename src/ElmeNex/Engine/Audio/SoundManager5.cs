@@ -30,7 +30,7 @@ namespace ElmeNex.Engine.Audio
             {
                 GameObject holder = new GameObject(type + "Channel");
                 holder.transform.SetParent(transform, false);
-                channel = new AudioChannel(type, holder);
+                channel = new AudioChannel(holder);
                 channels.Add(type, channel);
             }
             return channel;

@@ -31,10 +31,6 @@ namespace ObnoNex.Maps.Bases
         #region STATE
         public bool IsUnlockedShown { get; private set; }
         public bool IsActiveShown { get; private set; }
-        public bool IsEnabledShown { get; private set; }
-        public bool IsPurchasableShown { get; private set; }
-        public bool IsHardShown { get; private set; }
-        public bool IsChestOpened { get; private set; }
         public int TierShown { get; private set; }
         #endregion
 
@@ -44,7 +40,6 @@ namespace ObnoNex.Maps.Bases
             {
                 animator = GetComponentInChildren<Animator>();
             }
-            IsEnabledShown = true;
             Lock();
             SetTier(0);
         }
@@ -78,20 +73,17 @@ namespace ObnoNex.Maps.Bases
 
         public override void Enable()
         {
-            IsEnabledShown = true;
             SetBool("Enabled", true);
         }
 
         public override void Disable()
         {
-            IsEnabledShown = false;
             SetBool("Enabled", false);
         }
 
         public override void Unlock()
         {
             IsUnlockedShown = true;
-            IsPurchasableShown = false;
             Show(lockedGraphic, false);
             Show(unlockedGraphic, true);
             Show(purchasableGraphic, false);
@@ -128,14 +120,12 @@ namespace ObnoNex.Maps.Bases
 
         public override void SetAsPurchasable()
         {
-            IsPurchasableShown = true;
             Show(purchasableGraphic, true);
             Trigger("Purchasable");
         }
 
         public override void ShowHard()
         {
-            IsHardShown = true;
             Show(hardRibbon, true);
         }
 
@@ -158,7 +148,6 @@ namespace ObnoNex.Maps.Bases
         /// </summary>
         public void OpenChest()
         {
-            IsChestOpened = true;
             Trigger("OpenChest");
         }
 

@@ -21,9 +21,6 @@ namespace Core.Json.Levels.CharactersSerializer
 		/// </summary>
 		public int position;
 
-		[NonSerialized]
-		public CharacterInfo characterInfo;
-
 		public AbstractCharacterSerializer()
 		{
 			prefab = string.Empty;
@@ -34,7 +31,6 @@ namespace Core.Json.Levels.CharactersSerializer
 		/// </summary>
 		public AbstractCharacterSerializer Deserialize(Dictionary<string, object> characterData, CharacterInfo info, object thumbnails)
 		{
-			characterInfo = info;
 			if (characterData != null)
 			{
 				prefab = StarWarsUtils.TryGetValue<string>(characterData, "prefab", info != null ? info.name : string.Empty);

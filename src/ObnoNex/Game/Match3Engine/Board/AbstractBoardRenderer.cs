@@ -12,11 +12,6 @@ public abstract class AbstractBoardRenderer : MonoBehaviour
 	protected Board board;
 	protected bool isSetupFinished;
 
-	/// <summary>
-	/// Builds the board data of the given board from the pieces under it.
-	/// </summary>
-	public abstract BoardData SetupBoard(Board _board);
-
 	protected void RaiseOnBoardFinishedSetup()
 	{
 		isSetupFinished = true;

@@ -111,7 +111,7 @@ public class Match3BoardRenderer : AbstractBoardRenderer
 	#endregion
 
 	#region Setup
-	public override BoardData SetupBoard(Board _board)
+	public BoardData SetupBoard(Board _board)
 	{
 		board = _board;
 		isSetupFinished = false;

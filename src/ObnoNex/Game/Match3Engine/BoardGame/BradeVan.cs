@@ -9,13 +9,10 @@ public class BradeVan : Singleton<BradeVan>
 {
 	public static event EventHandler<TouchesEnabledEventArgs> OnTouchesEnabled;
 
-	private bool touchesEnabled = true;
 	private bool holdsBoardInput;
 
 	public void EnableTouches(bool enable)
 	{
-		touchesEnabled = enable;
-
 		if (Singleton<Match3Manager>.IsInstanceValid && Match3Manager.Instance.tileSwitchInput != null)
 		{
 			if (!enable && !holdsBoardInput)

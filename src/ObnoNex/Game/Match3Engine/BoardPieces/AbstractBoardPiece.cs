@@ -39,9 +39,7 @@ public abstract class AbstractBoardPiece : MonoBehaviour
 	#region Runtime data
 	protected BoardCoord boardPosition = BoardCoord.Invalid;
 	protected Board board;
-	protected AbstractBoardRenderer boardRenderer;
 	protected PieceRenderer backgroundRenderer;
-	protected bool isInitialized;
 
 	[HideInInspector]
 	public BoardCoverer coveredBy;
@@ -155,13 +153,11 @@ public abstract class AbstractBoardPiece : MonoBehaviour
 	/// </summary>
 	public virtual void InitComponent(AbstractBoardRenderer _boardRenderer)
 	{
-		boardRenderer = _boardRenderer;
 		if (_boardRenderer != null && board == null)
 		{
 			board = _boardRenderer.GetComponent<Board>();
 		}
 		UpdatePieceRenderer();
-		isInitialized = true;
 	}
 
 	/// <summary>

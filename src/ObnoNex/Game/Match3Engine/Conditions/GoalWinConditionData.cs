@@ -3,22 +3,18 @@ using Core.Json.Levels.WinConditionsSerializer;
 
 /// <summary>
 /// One goal of a level as the menus show it before and after playing (level info, objective and
-/// remaining-goal panels): its texts and one quantity with its thumbnail per objective. Built from
+/// remaining-goal panels): its title and one quantity with its thumbnail per objective. Built from
 /// the level data's goal (AbstractWinConditionSerializer.GetData).
 /// </summary>
 public class GoalWinConditionData
 {
 	public string title;
-	public string text;
-	public string icon;
 	public bool showQuantity;
 	public List<QuantitySprite> goals;
 
 	public GoalWinConditionData()
 	{
 		title = string.Empty;
-		text = string.Empty;
-		icon = string.Empty;
 		goals = new List<QuantitySprite>();
 	}
 
@@ -30,8 +26,6 @@ public class GoalWinConditionData
 		}
 
 		title = data.title;
-		text = data.text;
-		icon = data.icon;
 		showQuantity = data.showQuantity;
 		int count = data.quantity != null ? data.quantity.Length : 0;
 		for (int i = 0; i < count; i++)

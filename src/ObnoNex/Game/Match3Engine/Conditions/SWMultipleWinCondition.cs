@@ -2,12 +2,10 @@ using ElmeNex.Core.Utils;
 
 /// <summary>
 /// The goals of a level loaded from the level data (SWLevelLoader fills winConditionsList from the
-/// board's objectives). Besides the goals, it keeps the stars earned by the score so far.
+/// board's objectives). A change of score checks the goals again.
 /// </summary>
 public class SWMultipleWinCondition : MultipleWinConditions
 {
-	private int stars;
-
 	public override void InitComponent()
 	{
 		ScoreSystem.OnScoreUpdated -= HandleOnScoreUpdated;
@@ -23,7 +21,6 @@ public class SWMultipleWinCondition : MultipleWinConditions
 
 	private void HandleOnScoreUpdated()
 	{
-		stars = GetStars(CurrentScore);
 		// A level whose only goal is score is met on a score change.
 		CheckWin();
 	}

@@ -88,7 +88,6 @@ public abstract class AbstractTile : MonoBehaviour
     private bool isMatched;
     private bool isInitialized;
     private bool hasPendingAction;
-    private bool isAheadOfMask = true;
     private bool isRemoved;
 
     private static int lastBulkSoundFrame = -1;
@@ -343,11 +342,10 @@ public abstract class AbstractTile : MonoBehaviour
     }
 
     /// <summary>
-    /// Marks a just spawned tile as having left the spawner's mask.
+    /// Called when a just spawned tile has left the spawner's mask; nothing of the tile changes then.
     /// </summary>
     public void PutAheadOfMask()
     {
-        isAheadOfMask = true;
     }
 
     /// <summary>

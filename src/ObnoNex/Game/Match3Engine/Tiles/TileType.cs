@@ -28,20 +28,9 @@ public static class TileType
     public const int TimeBomb = 8;
 
     public const int Blocker = 9;
-    public const int MetalGemBlocker = 10;
-    public const int QuickSand = 11;
-    public const int SurpriseBlocker = 12;
-    public const int MSEDroid = 13;
     public const int Drop = 14;
-    public const int Pipe = 15;
-    public const int PipeSpawner = 16;
-    public const int Dianoga = 17;
     public const int Coin = 18;
-    public const int AuxiliarPanelTile = 19;
-    public const int ConveyorBeltEmptyTile = 20;
-    public const int Spawner = 21;
     public const int MissionTile = 22;
-    public const int CharacterAuxiliarTile = 23;
 }
 
 /// <summary>
@@ -63,7 +52,6 @@ public enum TileTypes
 /// </summary>
 public static class TileData
 {
-    public const int TILE_TYPE_NORMAL = TileType.Normal;
     public const int TILE_TYPE_HORIZONTAL_ARROW = TileType.HorizontalDirectional;
     public const int TILE_TYPE_VERTICAL_ARROW = TileType.VerticalDirectional;
     public const int TILE_TYPE_BOMB = TileType.Bomb;

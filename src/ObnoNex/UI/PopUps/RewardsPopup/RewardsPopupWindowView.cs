@@ -52,8 +52,6 @@ namespace ObnoNex.UI.PopUps
         private bool tapped;
         private bool exiting;
 
-        public bool IsWaitingTap { get; private set; }
-
         /// <summary>
         /// title is a localization key (the caller's chest or title name); rewards are shown in
         /// their order.
@@ -199,7 +197,6 @@ namespace ObnoNex.UI.PopUps
         private IEnumerator WaitTap()
         {
             tapped = false;
-            IsWaitingTap = true;
             if (tapToContinue != null)
             {
                 tapToContinue.SetActive(true);
@@ -209,7 +206,6 @@ namespace ObnoNex.UI.PopUps
                 yield return null;
             }
             tapped = false;
-            IsWaitingTap = false;
             if (tapToContinue != null)
             {
                 tapToContinue.SetActive(false);

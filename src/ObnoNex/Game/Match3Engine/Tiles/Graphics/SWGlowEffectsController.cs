@@ -34,8 +34,6 @@ public class SWGlowEffectsController : MonoBehaviour
 
     public List<GlowEntry> glows = new List<GlowEntry>();
 
-    public SWGlowEffectType ActiveGlow { get; private set; }
-
     private void Awake()
     {
         DeactivateGlow();
@@ -52,7 +50,6 @@ public class SWGlowEffectsController : MonoBehaviour
                 entry.glow.transform.localEulerAngles = new Vector3(0f, 0f, 90f * (int)direction);
             }
         }
-        ActiveGlow = type;
     }
 
     public void DeactivateGlow()
@@ -64,6 +61,5 @@ public class SWGlowEffectsController : MonoBehaviour
                 entry.glow.SetActive(false);
             }
         }
-        ActiveGlow = SWGlowEffectType.NONE;
     }
 }
