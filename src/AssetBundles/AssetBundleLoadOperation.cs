@@ -36,6 +36,39 @@ namespace AssetBundles
         public abstract bool Update();
 
         public abstract bool IsDone();
+
+        /// <summary>
+        /// The Update of a load that waits for its bundle: true while the bundle is loading; once it is loaded, start
+        /// makes the load's request (once: started is then true); a bundle that failed sets Error.
+        /// </summary>
+        protected bool UpdateOnBundle(string bundleName, bool started, Action<AssetBundle> start)
+        {
+            if (started || hasError())
+            {
+                return false;
+            }
+            string error;
+            AssetBundle bundle = AssetBundleDownloadManager.GetLoadedAssetBundle(bundleName, out error);
+            if (bundle != null)
+            {
+                start(bundle);
+                return false;
+            }
+            if (error != null)
+            {
+                Error = error;
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Done when the request is, or, before there is one, when the bundle failed.
+        /// </summary>
+        protected bool IsDoneWith(AsyncOperation request)
+        {
+            return request == null ? hasError() : request.isDone;
+        }
     }
 
     /// <summary>
@@ -67,32 +100,12 @@ namespace AssetBundles
 
         public override bool Update()
         {
-            if (m_Request != null || hasError())
-            {
-                return false;
-            }
-            string error;
-            AssetBundle bundle = AssetBundleDownloadManager.GetLoadedAssetBundle(m_AssetBundleName, out error);
-            if (bundle != null)
-            {
-                m_Request = bundle.LoadAssetAsync(m_AssetName, m_Type);
-                return false;
-            }
-            if (error != null)
-            {
-                Error = error;
-                return false;
-            }
-            return true;
+            return UpdateOnBundle(m_AssetBundleName, m_Request != null, bundle => m_Request = bundle.LoadAssetAsync(m_AssetName, m_Type));
         }
 
         public override bool IsDone()
         {
-            if (m_Request == null)
-            {
-                return hasError();
-            }
-            return m_Request.isDone;
+            return IsDoneWith(m_Request);
         }
     }
 
@@ -115,32 +128,12 @@ namespace AssetBundles
 
         public override bool Update()
         {
-            if (m_Request != null || hasError())
-            {
-                return false;
-            }
-            string error;
-            AssetBundle bundle = AssetBundleDownloadManager.GetLoadedAssetBundle(m_AssetBundleName, out error);
-            if (bundle != null)
-            {
-                m_Request = SceneManager.LoadSceneAsync(m_LevelName, m_IsAdditive ? LoadSceneMode.Additive : LoadSceneMode.Single);
-                return false;
-            }
-            if (error != null)
-            {
-                Error = error;
-                return false;
-            }
-            return true;
+            return UpdateOnBundle(m_AssetBundleName, m_Request != null, bundle => m_Request = SceneManager.LoadSceneAsync(m_LevelName, m_IsAdditive ? LoadSceneMode.Additive : LoadSceneMode.Single));
         }
 
         public override bool IsDone()
         {
-            if (m_Request == null)
-            {
-                return hasError();
-            }
-            return m_Request.isDone;
+            return IsDoneWith(m_Request);
         }
     }
 }

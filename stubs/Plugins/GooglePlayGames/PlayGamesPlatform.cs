@@ -1,5 +1,6 @@
 // Stand-in for Google Play Games' PlayGamesPlatform: no Play Games service on this machine, so sign-in answers
-// "not signed in" (callbacks get false), achievements fail and saved-game calls fail with an authentication error.
+// "not signed in" (callbacks get false) and achievements fail, as the engine stand-in's OfflineSocialPlatform that it
+// extends answers; saved-game calls fail with an authentication error.
 using System;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
@@ -7,7 +8,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
 {
-    public class PlayGamesPlatform : ISocialPlatform, ILocalUser
+    public class PlayGamesPlatform : OfflineSocialPlatform
     {
         private static PlayGamesPlatform instance;
         private static PlayGamesClientConfiguration configuration = new PlayGamesClientConfiguration.Builder().Build();
@@ -53,30 +54,9 @@ namespace GooglePlayGames
             get { return savedGameClient; }
         }
 
-        public ILocalUser localUser
-        {
-            get { return this; }
-        }
-
         public bool IsAuthenticated()
         {
             return false;
-        }
-
-        public void Authenticate(Action<bool> callback)
-        {
-            if (callback != null)
-            {
-                callback(false);
-            }
-        }
-
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            if (callback != null)
-            {
-                callback(false);
-            }
         }
 
         /// <summary>Every saved-game request fails: nobody is signed in.</summary>

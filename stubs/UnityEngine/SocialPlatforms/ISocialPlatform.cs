@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.SocialPlatforms.ISocialPlatform and ILocalUser, and the platform used when no
-// plug-in has activated one: no service, so the user never signs in and reports fail.
+// plug-in has activated one: no service, so the user never signs in and reports fail (the play services stand-in
+// answers so too).
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -15,7 +16,7 @@ namespace UnityEngine.SocialPlatforms
         void Authenticate(Action<bool> callback);
     }
 
-    internal class OfflineSocialPlatform : ISocialPlatform, ILocalUser
+    public class OfflineSocialPlatform : ISocialPlatform, ILocalUser
     {
         public ILocalUser localUser
         {

@@ -5,10 +5,8 @@ using UnityEngine;
 /// (DropTileDespawnerBehaviour). Each collected tile that matches a pair adds one to its current.
 /// Met when every pair is complete.
 /// </summary>
-public class DropWinCondition : AbstractWinCondition
+public class DropWinCondition : TilesPairsWinCondition
 {
-	public DestroyTilesPair[] destroyTiles = new DestroyTilesPair[0];
-
 	public override string messageError
 	{
 		get { return CheckErrors() ? "DropWinCondition: no tiles to drop" : string.Empty; }
@@ -17,10 +15,6 @@ public class DropWinCondition : AbstractWinCondition
 	public override void InitComponent()
 	{
 		base.InitComponent();
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			pair.current = 0;
-		}
 		DropTileDespawnerBehaviour.OnDropTileCollected -= HandleOnDropTileCollected;
 		DropTileDespawnerBehaviour.OnDropTileCollected += HandleOnDropTileCollected;
 	}
@@ -67,37 +61,6 @@ public class DropWinCondition : AbstractWinCondition
 		}
 	}
 
-	public override object[] GetCondition()
-	{
-		return new object[] { destroyTiles };
-	}
-
-	public override AbstractWinCondition[] GetWinConditions()
-	{
-		return new AbstractWinCondition[] { this };
-	}
-
-	public override bool CheckErrors()
-	{
-		return destroyTiles == null || destroyTiles.Length == 0;
-	}
-
-	public override bool Check()
-	{
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			if (pair.current < pair.number)
-			{
-				return false;
-			}
-		}
-		return true;
-	}
-
-	protected override void UpdateMinimumWinRequirement()
-	{
-	}
-
 	/// <summary>
 	/// Drop tiles still to collect, minus those already on the board.
 	/// </summary>
@@ -109,17 +72,5 @@ public class DropWinCondition : AbstractWinCondition
 			pending += Remaining(pair);
 		}
 		return Mathf.Max(0, pending - DropTile.aliveDropTiles);
-	}
-
-	public override float CalculateObjectiveProgress()
-	{
-		float total = 0f;
-		float done = 0f;
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			total += pair.number;
-			done += Mathf.Min(pair.current, pair.number);
-		}
-		return total > 0f ? done / total : 1f;
 	}
 }

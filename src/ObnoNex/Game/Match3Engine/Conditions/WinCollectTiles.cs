@@ -5,10 +5,8 @@ using UnityEngine;
 /// to that pair's current, until it reaches its number. Met when every pair is complete. The goal
 /// frames show what is left of each pair.
 /// </summary>
-public class WinCollectTiles : AbstractWinCondition
+public class WinCollectTiles : TilesPairsWinCondition
 {
-	public DestroyTilesPair[] destroyTiles = new DestroyTilesPair[0];
-
 	public bool tilesWillFlyToUI = true;
 
 	public override string messageError
@@ -19,10 +17,6 @@ public class WinCollectTiles : AbstractWinCondition
 	public override void InitComponent()
 	{
 		base.InitComponent();
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			pair.current = 0;
-		}
 		Match3TurnDirector.OnAnyTileDestroyed -= HandleOnAnyTileDestroyed;
 		Match3TurnDirector.OnAnyTileDestroyed += HandleOnAnyTileDestroyed;
 	}
@@ -72,48 +66,5 @@ public class WinCollectTiles : AbstractWinCondition
 		pair.current++;
 		UpdateGoalInfo(this, Remaining(pair).ToString(), "-1", tile);
 		CheckWin();
-	}
-
-	public override object[] GetCondition()
-	{
-		return new object[] { destroyTiles };
-	}
-
-	public override AbstractWinCondition[] GetWinConditions()
-	{
-		return new AbstractWinCondition[] { this };
-	}
-
-	public override bool CheckErrors()
-	{
-		return destroyTiles == null || destroyTiles.Length == 0;
-	}
-
-	public override bool Check()
-	{
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			if (pair.current < pair.number)
-			{
-				return false;
-			}
-		}
-		return true;
-	}
-
-	protected override void UpdateMinimumWinRequirement()
-	{
-	}
-
-	public override float CalculateObjectiveProgress()
-	{
-		float total = 0f;
-		float done = 0f;
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			total += pair.number;
-			done += Mathf.Min(pair.current, pair.number);
-		}
-		return total > 0f ? done / total : 1f;
 	}
 }

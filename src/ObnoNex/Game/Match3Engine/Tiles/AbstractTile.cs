@@ -282,6 +282,22 @@ public abstract class AbstractTile : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// For a helper tile that stands on its cell for something else (a panel, a character): it does not match, move,
+    /// shuffle, take a colour or fall.
+    /// </summary>
+    protected void SetAsHelperTile()
+    {
+        CanBeMatched = false;
+        IsUserMoveable = false;
+        canBeShuffled = false;
+        canHaveColor = false;
+        if (gravity != null)
+        {
+            gravity.AffectsGravity = false;
+        }
+    }
+
     #endregion
 
     #region Tile info

@@ -17,14 +17,7 @@ public class AuxiliarTile : AbstractTile
     protected override void Awake()
     {
         base.Awake();
-        CanBeMatched = false;
-        IsUserMoveable = false;
-        canBeShuffled = false;
-        canHaveColor = false;
-        if (gravity != null)
-        {
-            gravity.AffectsGravity = false;
-        }
+        SetAsHelperTile();
         allAuxiliarTiles.Add(this);
     }
 

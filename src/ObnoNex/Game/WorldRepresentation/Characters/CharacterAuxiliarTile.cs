@@ -12,14 +12,7 @@ public class CharacterAuxiliarTile : AbstractTile
     protected override void Awake()
     {
         base.Awake();
-        CanBeMatched = false;
-        IsUserMoveable = false;
-        canBeShuffled = false;
-        canHaveColor = false;
-        if (gravity != null)
-        {
-            gravity.AffectsGravity = false;
-        }
+        SetAsHelperTile();
     }
 
     protected override void TileDestroy(bool useEffect, bool usePoints = true, bool useSound = true, bool useBulkFxSound = true)
