@@ -43,8 +43,8 @@ namespace StandInPlayer
         }
 
         /// <summary>
-        /// The legal form, its backdrop over the keypad: the terms text and the toggle that accepts them, ticked as a new
-        /// toggle is, its changes sent to AcceptTerms.
+        /// The legal form, its backdrop over the keypad: the terms text and the toggle that accepts them, drawn unticked as a
+        /// terms form is, its changes sent to AcceptTerms (whose first tick hides the form).
         /// </summary>
         private static void BuildTerms(GameObject canvas)
         {
@@ -54,7 +54,7 @@ namespace StandInPlayer
             terms.legalForm = form;
             Loc.Label(form, "Text", "terms_text");
             Toggle accept = Make.Obj("AcceptToggle", form, typeof(RectTransform)).Add<Toggle>();
-            accept.isOn = true;
+            accept.isOn = false;
             Loc.Label(accept.gameObject, "Label", "terms_accept");
             accept.onValueChanged.AddListener(terms.OnToggleValueChanged);
         }

@@ -63,13 +63,11 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Accepts the terms (their toggle comes ticked: unticked, then ticked), enters an age of 25 and waits for the home
-        /// screen.
+        /// Accepts the terms (their toggle is drawn unticked: one tick), enters an age of 25 and waits for the home screen.
         /// </summary>
         protected void ToHome()
         {
             ToAgeGate();
-            Tap("AcceptToggle");
             Tap("AcceptToggle");
             Tap("2");
             Tap("5");

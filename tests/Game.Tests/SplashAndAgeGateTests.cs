@@ -21,13 +21,7 @@ namespace Game.Tests
             Assert.Contains(SwrveSDK.Records, r => r.Name == "funnel.ftue.3_title");
             Assert.True(Device.Find("LegalForm").activeInHierarchy);
 
-            // Unticked, the terms are not accepted and the form over the keypad takes the finger.
-            Tap("AcceptToggle");
-            Tap("2");
-            Assert.Equal(0, PlayerPrefs.GetInt("AcceptedTerms", -1));
-            Assert.True(Device.Find("LegalForm").activeInHierarchy);
-            Assert.Equal(string.Empty, Device.Find("display").GetComponent<Text>().text);
-
+            // The form's toggle, drawn unticked, accepts the terms with one tick and the form goes.
             Tap("AcceptToggle");
             Assert.Equal(1, PlayerPrefs.GetInt("AcceptedTerms", 0));
             Assert.False(GameObject.Find("LegalForm") != null && GameObject.Find("LegalForm").activeInHierarchy);
