@@ -12,8 +12,9 @@ namespace Game.Tests
             EnterLevel(1);
             AISearchController search = Object.FindObjectOfType<AISearchController>();
 
-            // Level 1 asks for red tiles: the goal's search aims at a red tile resting on the board.
-            AbstractTile target = search.GetTarget().Tile;
+            // Level 1 asks for red tiles: the goal's search, as a crystal bomb asks it (matches first), aims at a red tile
+            // resting on the board.
+            AbstractTile target = search.GetTarget(new AbstractAISearch.AISearchData(true)).Tile;
             Assert.NotNull(target);
             Assert.Equal(1, target.tileColor);
             Assert.Same(target, target.BoardPiece.Tile);

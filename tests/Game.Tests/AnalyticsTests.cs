@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using StandInPlayer;
 using SwrveUnity.ResourceManager;
@@ -55,10 +56,13 @@ namespace Game.Tests
             Assert.True(progress > 0f);
             Device.Tap("PauseButton");
             EngineHost.RunSeconds(1f);
+            // The exit runs once the pause panel has hidden: the question opens from there.
             Device.Tap("exitButton");
             EngineHost.RunSeconds(1f);
+            Assert.NotNull(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.QuitLevelPopup));
             Device.Tap("YesButton");
-            EngineHost.RunSeconds(1f);
+            // A move was made: leaving goes to the lose panel.
+            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup) != null, 5f));
 
             Dictionary<string, string> abandon = Last("action.abandon").Payload;
             Assert.Equal("1", abandon["level_number"]);

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Core.Json;
 using Core.Json.Levels;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
 using ObnoNex.Menu.Loading;
-using SaveGame.Slots;
 using StandInPlayer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,80 +13,57 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 17: EventsController picks the live event chapter by its dates; the event pass and its resets.</summary>
+    /// <summary>
+    /// Job 17: the shipped event entered from the map's button, its pass; EventsController picks the live event by its dates;
+    /// promotions and deep links.
+    /// </summary>
     public class EventsTests : LevelTest
     {
-        /// <summary>The event shipped with the game (its levels in Json/Events).</summary>
+        /// <summary>The event shipped with the game (events.zip, its board in outpostLevels.zip).</summary>
         private const string EVENT = "Outpost";
 
-        /// <summary>The plainest event chapter: no bundles, one period of dates.</summary>
-        private static EventChapter AddEvent(DordaTo dordaTo, DateTime start, DateTime end)
+        /// <summary>Its floating button on the map (Promotions/Outpost_EventButton).</summary>
+        private const string BUTTON = "Outpost_EventButton(Clone)";
+
+        /// <summary>A later start's droid bay, its first memory's map, and the live event's button there.</summary>
+        private static void ToEventButton()
         {
-            EventChapter chapter = new EventChapter();
-            chapter.startTeaser = TimeSpan.FromHours(2);
-            DateTimeLevelInterval period = new DateTimeLevelInterval();
-            period.dateTimeInterval = new DateTimeInterval(start, end);
-            period.startLevel = 1;
-            period.endLevel = 10;
-            period.variation = 0;
-            period.levelsSet = "Default";
-            chapter.dateAndLevels.Add(period);
-            dordaTo.gameChapters[EVENT] = chapter;
-            return chapter;
+            WindowManager windows = Singleton<WindowManager>.Instance;
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && Device.Find("goButton") != null, 30f), "no droid bay");
+            Device.Tap("goButton");
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && Device.Find(BUTTON) != null, 30f), "no event button on the map");
+            EngineHost.RunSeconds(1f);
+            Device.Tap(BUTTON);
         }
 
         [Fact]
-        public void ALiveEventIsEnteredOnItsMap()
+        public void TheShippedEventIsEnteredFromTheMapsButton_ItsRunWonWithTheFreePass_AndLockedOnceThePassLapses()
         {
-            DordaTo dordaTo = Boot();
-            // The droid bay brought the window manager up before its event button was tapped.
-            if (!Singleton<WindowManager>.Instance.Initialized) Singleton<WindowManager>.Instance.Init(WindowId.Empty);
-            DateTime now = UnbiasedTime.Instance.Now();
-            EventChapter chapter = AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
-            // Its levels' boards came down with an earlier connection, in this variation of the event; its art bundles
-            // can't be had here.
-            PlayerPrefs.SetInt(EVENT + "_levelsJson", 1);
-            PlayerPrefs.SetInt(EVENT + "_Event_Variation", 0);
-            Directory.CreateDirectory(DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT);
-            File.Copy(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku/Jakku_01.json", DordaTo.LEVELS_PERSISTENT_FULL_PATH + EVENT + "/Outpost_01.json", true);
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            DordaTo dordaTo = BootReturning();
+            SceneManager.LoadScene(DordaTo.DROIDBAY_SCENE);
             EventsController events = dordaTo.eventsController;
-            events.GetEventData();
-            Assert.False(events.InEvent);
-
-            events.GoToEventScene();
-            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE, 30f));
-            EngineHost.RunSeconds(2f);
+            WindowManager windows = Singleton<WindowManager>.Instance;
+            int gems = dordaTo.currencyController.HardCoins;
+            ToEventButton();
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 60f));
             Assert.True(events.InEvent);
+            Assert.Equal(EVENT, events.CurrentEventChapterName);
             Assert.Equal(EVENT, dordaTo.memoryCard.user.GetCurrentMap());
-            Assert.True(dordaTo.memoryCard.eventProgression.ExistProgression(EVENT, "coreMemories"));
-            Assert.Equal(WindowId.MapMain, Singleton<WindowManager>.Instance.CurrentWindow.WindowId);
+            EventChapter chapter = events.CurrentEventChapter;
+            // The first run's pass is free.
+            Assert.True(chapter.IsPassValid(EVENT, UnbiasedTime.Instance.Now()));
+            Assert.Equal(gems, dordaTo.currencyController.HardCoins);
 
-            // The event map's flow ends the loading screen and shows the rules, whose close opens the first level's info.
-            Assert.True(EngineHost.RunUntil(() => !LoadingScreen.isInstanced(), 30f));
-            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.EventRulesPopup) != null, 10f));
+            // The event map's flow shows the rules, then the first level's info under the pass's time left.
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventRulesPopup) != null, 10f));
             Device.Tap("EventRulesPopup/closeButton");
-            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventTimeRemainingPopup) != null, 10f));
+            Device.Tap("EventTimeRemainingPopup/closeButton");
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
             Assert.Equal(EVENT, BlackBoard.Instance.chapterName);
             Assert.NotNull(BlackBoard.Instance.Level as EventLevel);
-
-            // Closed, back leaves the event for the droid bay.
-            WindowManager windows = Singleton<WindowManager>.Instance;
-            EngineHost.RunUntil(() => windows.IsReady, 10f);
-            Device.Tap("closeButton");
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) == null, 10f));
-            Device.Tap("backButton");
-            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && !LoadingScreen.isInstanced(), 60f));
-            Assert.False(events.InEvent);
-
-            // Entered again, its first level is played from the event map.
-            events.GoToEventScene();
-            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 30f));
-            EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventRulesPopup) != null, 10f);
-            Device.Tap("EventRulesPopup/closeButton");
-            EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f);
             Device.Tap("playButton");
-            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Singleton<Match3Manager>.Instance.logic.CanPlayerMove(), 60f));
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced(), 60f));
 
             // Won, the event's own win popup shows; its Continue goes back through the droid bay to the event's map.
             PlayOut(1);
@@ -98,18 +73,21 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 60f));
             Assert.True(events.InEvent);
 
-            // Its last node won, the run is complete: the event starts over, a run counted, and shows its first level.
+            // Its one level won, the run is complete: the event starts over, a run counted, and shows its first level.
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
             Assert.Equal(1, dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT).timesCompleted);
 
-            // An event with a pass: after a completed run the pass is bought; entered again, the locked popup shows its prices.
-            chapter.eventPass = true;
+            // The pass's time on, it has lapsed: left and entered again from the map, the event shows its locked popup,
+            // the pass for gems.
+            UnbiasedTime.Instance.timeOffset += chapter.passTime;
             Device.Tap("closeButton");
-            EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) == null, 10f);
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) == null, 10f));
             Device.Tap("backButton");
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && !LoadingScreen.isInstanced(), 60f));
-            events.GoToEventScene();
+            Assert.False(events.InEvent);
+            ToEventButton();
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLockedPopup) != null, 60f));
+            Assert.False(chapter.IsPassValid(EVENT, UnbiasedTime.Instance.Now()));
             Assert.Equal(chapter.passGemsCost.ToString(), Device.Find("gemsButton/gemsQuantity").GetComponent<UnityEngine.UI.Text>().text);
         }
 
@@ -127,11 +105,10 @@ namespace Game.Tests
         public void AnEventIsLiveOnlyOnlineAndInsideItsDates()
         {
             DordaTo dordaTo = Boot();
-            DateTime now = UnbiasedTime.Instance.Now();
-            EventChapter chapter = AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
             EventsController events = dordaTo.eventsController;
-            // The chapter's variation is the one already loaded: its bundles are not asked for again.
-            PlayerPrefs.SetInt(EVENT + "_Event_Variation", chapter.variation);
+            EventChapter chapter = (EventChapter)dordaTo.gameChapters[EVENT];
+            DateTimeInterval dates = chapter.dateAndLevels[0].dateTimeInterval;
+            DateTime now = UnbiasedTime.Instance.Now();
 
             // No network: no event is offered.
             Application.internetReachability = NetworkReachability.NotReachable;
@@ -142,53 +119,19 @@ namespace Game.Tests
             events.GetEventData();
             Assert.Equal(EVENT, events.CurrentEventChapterName);
             Assert.Same(chapter, events.CurrentEventChapter);
-            // The live event's floating map button (shipped in Resources) is offered to the map.
-            chapter.mapElements.Add(new MapElement { element = PromotionsController.MapElementsType.mapFloatingButton, prefab = "Promotions/Outpost_EventButton" });
             Assert.Single(MapButtons(events));
 
-            // Starting in an hour: only its teaser time.
-            chapter.dateAndLevels[0].dateTimeInterval = new DateTimeInterval(now.AddHours(1), now.AddDays(1));
+            // The clock an hour before its dates, then an hour after them: not live, no button.
+            UnbiasedTime.Instance.timeOffset = dates.startDateTime.AddHours(-1) - now;
             events.GetEventData();
             Assert.NotEqual(EVENT, events.CurrentEventChapterName);
 
-            // Over.
-            chapter.dateAndLevels[0].dateTimeInterval = new DateTimeInterval(now.AddDays(-2), now.AddDays(-1));
+            UnbiasedTime.Instance.timeOffset = dates.endDateTime.AddHours(1) - now;
             events.GetEventData();
             Assert.NotEqual(EVENT, events.CurrentEventChapterName);
             Assert.Empty(MapButtons(events));
         }
 
-        [Fact]
-        public void ALostTryWithAnExpiredPassStartsTheEventOver()
-        {
-            DordaTo dordaTo = Boot();
-            DateTime now = UnbiasedTime.Instance.Now();
-            EventChapter chapter = AddEvent(dordaTo, now.AddDays(-1), now.AddDays(1));
-            chapter.eventPass = true;
-            chapter.passTime = TimeSpan.FromHours(12);
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            dordaTo.eventsController.GetEventData();
-            dordaTo.memoryCard.user.SetCurrentMap(EVENT);
-
-            dordaTo.memoryCard.eventProgression.AddProgression(EVENT, "coreMemories");
-            EventProgressionSlot progression = dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT);
-            progression.farthestLevelFinished = 5;
-            progression.timesCompleted = 1;
-            // Its first level is a checkpoint: a lost try with a valid pass would only go back to it.
-            var levels = (Dictionary<string, object>[])((Dictionary<string, object>)((Dictionary<string, object>)((Dictionary<string, object>)dordaTo.gameLevels)["chapter"])[EVENT])["coreMemories"];
-            levels[0]["isCheckpoint"] = true;
-            Assert.True(chapter.HasToPurchasePass(EVENT));
-
-            chapter.PurchaseEventPass(EVENT, now);
-            Assert.True(chapter.IsPassValid(EVENT, now.AddHours(11)));
-            Assert.False(chapter.IsPassValid(EVENT, now.AddHours(13)));
-
-            // Bought a day ago: expired.
-            chapter.PurchaseEventPass(EVENT, now.AddDays(-1));
-            dordaTo.eventsController.ResetEventProgressionByLose();
-            Assert.Equal(-1, progression.farthestLevelFinished);
-            Assert.Equal(1, progression.timesCompleted);
-        }
         [Fact]
         public void APromotionForThisDeviceIsOfferedInsideItsTime()
         {

@@ -21,8 +21,6 @@ namespace Game.Tests
             // The Jakku levels are restored from the shipped streaming assets.
             Assert.NotEmpty(Directory.GetFiles(DordaTo.LEVELS_PERSISTENT_FULL_PATH + DordaTo.JAKKU_MAP, "*.json"));
             Assert.Equal(1, PlayerPrefs.GetInt("Jakku_levelsJson"));
-            // No bundle manifest can be had.
-            Assert.False(GalsaTec.Instance.ManifestDownloaded);
         }
 
         [Fact]

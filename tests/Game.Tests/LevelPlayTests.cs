@@ -9,7 +9,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 6: playing a level (swaps, matches, refill, moves and score, goals, win and lose).</summary>
+    /// <summary>
+    /// Job 6: playing a level (swaps, matches, refill, moves and score, goals, win); a level lost is played in DifficultyTests,
+    /// one left from the pause panel in AnalyticsTests.
+    /// </summary>
     public class LevelPlayTests : LevelTest
     {
         [Fact]
@@ -129,51 +132,6 @@ namespace Game.Tests
             Assert.Equal(dordaTo.localization.GetNumberFormatted(Manager.scoreSystem.Score), Device.Find("NormalPanel/Score").GetComponent<UnityEngine.UI.Text>().text);
             Device.Tap("ContinueButton");
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == StarWarsUtils.DROID_BAY_SCENE, 30f), "continue did not leave the level");
-        }
-
-        [Fact]
-        public void ALevelPlayedOutOfMoves_IsLostAndALifeIsSpent()
-        {
-            DordaTo dordaTo = EnterLevel(7);
-            int max = dordaTo.healthController.MaxLives;
-            int moves = Manager.LoseCondition.RemainingMoves;
-
-            PlayOut(3, 4, 5);
-            Assert.False(Manager.WinConditions.IsReached);
-            Assert.Equal(0, Manager.LoseCondition.RemainingMoves);
-            EngineHost.RunSeconds(3f);
-            // The store's offer of moves for gems comes first; declined, the level is lost.
-            Device.Tap("SoftLosePopup/DeclineButton");
-            EngineHost.RunSeconds(3f);
-
-            Assert.NotNull(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup));
-            Assert.Equal(max - 1, dordaTo.healthController.GetLivesLeft());
-            var saved = dordaTo.memoryCard.planetProgression.GetLevelInfo("Jakku", "coreMemories", 6);
-            Assert.True(saved == null || saved.stars == 0);
-
-            // Retry on the lose panel plays the level again from the start.
-            Board lost = Board;
-            Device.Tap("RetryButton");
-            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Board != null && Board != lost && Manager.logic.CanPlayerMove(), 60f), "retry did not restart the level");
-            Assert.Equal(moves, Manager.LoseCondition.RemainingMoves);
-            Assert.Null(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup));
-        }
-
-        [Fact]
-        public void ThePausePanelsExitAsksFirstThenLeavesToTheLosePanelOnceAMoveWasMade()
-        {
-            EnterLevel(1);
-            var swap = FindSwap().Value;
-            Swipe(swap.row, swap.col, swap.dir);
-            Device.Tap("PauseButton");
-            EngineHost.RunSeconds(1f);
-            // The exit runs once the pause panel has hidden: the question opens from there.
-            Device.Tap("exitButton");
-            EngineHost.RunSeconds(1f);
-            Assert.NotNull(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.QuitLevelPopup));
-
-            Device.Tap("YesButton");
-            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup) != null, 5f));
         }
     }
 }

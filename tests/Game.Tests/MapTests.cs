@@ -19,20 +19,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OnAFreshMapOnlyTheFirstLevelOpens()
-        {
-            ToMap();
-            Assert.True(Node(1).IsUnlocked);
-            for (int level = 2; level <= 10; level++) Assert.False(Node(level).IsUnlocked);
-
-            Tap(DordaTo.JAKKU_MAP + "/Nodes/2");
-            EngineHost.RunSeconds(1f);
-            Assert.False(Shows(WindowId.LevelInfoPopup));
-            Tap(DordaTo.JAKKU_MAP + "/Nodes/1");
-            WaitFor("level info", () => Shows(WindowId.LevelInfoPopup));
-        }
-
-        [Fact]
         public void BackFromAWonLevelTheMapFlowOpensTheNextLevel()
         {
             ToDroidBay();
@@ -86,7 +72,15 @@ namespace Game.Tests
         [Fact]
         public void LevelsOpenUpToTheOneAfterTheFarthestWonAndTheHeroicGateHolds()
         {
-            ToDroidBay();
+            // None won: only the first level opens; a locked node's tap opens nothing.
+            ToMap();
+            for (int level = 1; level <= 10; level++) Assert.Equal(level == 1, Node(level).IsUnlocked);
+            Tap(DordaTo.JAKKU_MAP + "/Nodes/2");
+            EngineHost.RunSeconds(1f);
+            Assert.False(Shows(WindowId.LevelInfoPopup));
+
+            Tap("backButton");
+            WaitFor("droid bay", () => DroidBayFSM.Instance.IsFsmInDroidBayState() && Shows(WindowId.DroidBayMain));
             for (int index = 0; index < 3; index++) DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", index, 2, 1000);
             // As a lost or left fourth level leaves the blackboard: the level stays open to try again.
             BlackBoard.Instance.cameFromGame = true;

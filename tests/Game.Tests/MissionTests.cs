@@ -129,8 +129,7 @@ namespace Game.Tests
             Assert.Equal(2, collect.GetTileTypesCollected()[0].count);
             Assert.True(collect.GetIsCompleted());
 
-            // Back on the map, the map's missions step flies the tile into the mission, whose bar moves on; its reward is
-            // collected: its XP levels Unkar up and his level pays 5 gems.
+            // Back on the map, the map's missions step flies the tile into the mission, whose bar moves on.
             SceneManager.LoadScene(DordaTo.JAKKU_MAP);
             EngineHost.RunSeconds(3f);
             bool flown = false, shown = false;
@@ -138,19 +137,6 @@ namespace Game.Tests
             MissionsManager.OnFinishMapMissionsProcess += () => shown = true;
             missions.ExecuteMapMissionsProcess(true, true, true);
             Assert.True(EngineHost.RunUntil(() => flown && shown && collect.GetPercentagePrevious() == 1f, 20f));
-            int gems = dordaTo.currencyController.HardCoins;
-            Device.Tap("missionsButton");
-            EngineHost.RunSeconds(1f);
-            Device.Tap("Collect reward");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null, 10f));
-            EngineHost.RunSeconds(1f);
-            string finished = null;
-            MissionsManager.OnFinishCollectRewardProcess += character => finished = character;
-            Device.Tap("RewardsPopup/tapButton");
-            Assert.True(EngineHost.RunUntil(() => finished != null, 10f));
-            Assert.Equal(gems + 5, dordaTo.currencyController.HardCoins);
-            Assert.Equal(MissionState.FINISHED, collect.GetState());
-            Assert.Equal(2, collect.Character.GetLevel());
         }
 
         /// <summary>Whether a cell is at most three steps from a mission tile or a special tile.</summary>

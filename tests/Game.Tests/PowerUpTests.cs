@@ -89,23 +89,5 @@ namespace Game.Tests
             Assert.All(linked, t => Assert.Equal(colour, t.tileColor));
             Assert.Equal(0, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
         }
-
-        [Fact]
-        public void TheDroidPowerUpUsedUp_IsChargedForGemsThroughItsPopup()
-        {
-            DordaTo dordaTo = EnterLevel(1);
-            GameObject.Find("DroidButton").GetComponent<CommonPowerUp>().SetQuantity(0);
-            dordaTo.paymentsManager.GiftHardCoins(25 - dordaTo.currencyController.HardCoins);
-
-            Device.Tap("DroidButton");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ObnoNex.UI.PopUps.ChargeDroidPowerUpPopUpViewConfigurator>() != null, 5f));
-            EngineHost.RunSeconds(1f);
-            Assert.Contains("\"10\"", ScreenView.Text());
-            Device.Tap("ChargeDroidPowerUpPopup/FillButton");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ObnoNex.UI.PopUps.ChargeDroidPowerUpPopUpViewConfigurator>() == null, 5f));
-            Assert.Equal(15, dordaTo.currencyController.HardCoins);
-            Assert.Equal(1, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
-            Assert.Equal("1", GameObject.Find("DroidButton/Uses").GetComponent<Text>().text);
-        }
     }
 }

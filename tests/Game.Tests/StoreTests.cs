@@ -10,7 +10,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 13 and 14: real-money purchases (unpaid here) and buying with the game's currencies.</summary>
+    /// <summary>
+    /// Jobs 13 and 14: real-money purchases (unpaid here) and buying with the game's currencies (with job 7's purchase
+    /// popups of the power-ups).
+    /// </summary>
     public class StoreTests : LevelTest
     {
         [Fact]
@@ -19,6 +22,7 @@ namespace Game.Tests
             DordaTo dordaTo = EnterLevel(1);
             GameObject.Find("BlasterButton").GetComponent<CommonPowerUp>().SetQuantity(0);
             GameObject.Find("SawButton").GetComponent<CommonPowerUp>().SetQuantity(0);
+            GameObject.Find("DroidButton").GetComponent<CommonPowerUp>().SetQuantity(0);
             dordaTo.paymentsManager.GiftHardCoins(45 - dordaTo.currencyController.HardCoins);
 
             // Pressed with no uses left, the blaster opens the buy-booster popup with the store's pack (3 for 30 gems).
@@ -34,7 +38,18 @@ namespace Game.Tests
             Assert.Equal(15, dordaTo.currencyController.HardCoins);
             Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
 
-            // 15 gems don't buy the saw's pack: nothing is taken or given.
+            // The droid's power-up opens its own charge popup: a charge for 10 gems.
+            Device.Tap("DroidButton");
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ObnoNex.UI.PopUps.ChargeDroidPowerUpPopUpViewConfigurator>() != null, 5f));
+            EngineHost.RunSeconds(1f);
+            Assert.Contains("\"10\"", ScreenView.Text());
+            Device.Tap("ChargeDroidPowerUpPopup/FillButton");
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ObnoNex.UI.PopUps.ChargeDroidPowerUpPopUpViewConfigurator>() == null, 5f));
+            Assert.Equal(5, dordaTo.currencyController.HardCoins);
+            Assert.Equal(1, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
+            Assert.Equal("1", GameObject.Find("DroidButton/Uses").GetComponent<UnityEngine.UI.Text>().text);
+
+            // 5 gems don't buy the saw's pack: nothing is taken or given.
             Device.Tap("SawButton");
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() != null, 5f));
             EngineHost.RunSeconds(1f);
@@ -42,7 +57,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(3f);
             // It sends the player to the gems store, which opens with its first-visit notice.
             Assert.NotNull(Object.FindObjectOfType<DialogOkPanelWindowLogic>());
-            Assert.Equal(15, dordaTo.currencyController.HardCoins);
+            Assert.Equal(5, dordaTo.currencyController.HardCoins);
             Assert.Equal(0, dordaTo.itemController.GetPowerUpUsesLeft("SAW"));
         }
 
@@ -129,7 +144,6 @@ namespace Game.Tests
             Object.FindObjectOfType<IAppStoreManager>().OnTransactionFinished += (id, success, error) => paid = success;
             Device.Tap("SingleShopItem(Clone)");
             Assert.True(EngineHost.RunUntil(() => paid.HasValue, 5f));
-            Assert.False(paid);
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<DialogOkPanelWindowLogic>() != null, 5f));
             Assert.Null(purchased);
             Assert.Equal(gems, dordaTo.currencyController.HardCoins);

@@ -44,37 +44,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABoardTutorial_LocksTheBoard_WaitsForItsMove_AndIsNotShownAgain()
-        {
-            DordaTo dordaTo = EnterLevel(2);
-            TutorialsManager tutorials = dordaTo.tutorialsManager;
-            Assert.True(EngineHost.RunUntil(() => tutorials.IsPlayingTutorial() && Manager.tileSwitchInput.IsInputEnabled(), 10f));
-            EngineHost.RunSeconds(2f);
-            Assert.NotNull(Object.FindObjectOfType<MatchBoardTutorialItem>());
-
-            // A match away from the tutorial's tiles is refused while the board is locked.
-            var elsewhere = FindSwap(true, 0, (r, c) => r < 4).Value;
-            AbstractTile tile = Tile(elsewhere.row, elsewhere.col);
-            Swipe(elsewhere.row, elsewhere.col, elsewhere.dir);
-            Assert.Same(tile, Tile(elsewhere.row, elsewhere.col));
-            Assert.True(tutorials.IsPlayingTutorial());
-
-            // The move the tutorial asks for: the green tile at (5,3) down into the row of greens.
-            Swipe(5, 3, "down");
-            Assert.True(EngineHost.RunUntil(() => !tutorials.IsPlayingTutorial(), 10f));
-            Assert.Equal(19, Manager.LoseCondition.RemainingMoves);
-            Assert.True(tutorials.HasBeenExecutedTutorialGroup("Jakku_02"));
-
-            // Played again, the level has no tutorial any more.
-            Singleton<ObnoNex.Menu.Loading.LoadingScreen>.Instance.LoadScene(DordaTo.GAME_SCENE, ScreenOrientation.Portrait, -1, true, true);
-            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && Manager.LoseCondition.RemainingMoves == 20, 60f));
-            EngineHost.RunSeconds(2f);
-            Assert.False(tutorials.IsPlayingTutorial());
-            Assert.Null(Object.FindObjectOfType<MatchBoardTutorialItem>());
-        }
-
-        [Fact]
-        public void LevelTwoReachedByWinningLevelOne_ShowsItsTutorialMatchOnTheBoard()
+        public void LevelTwoReachedByWinningLevelOne_ShowsItsBoardTutorial_WhichTakesOnlyItsMove_AndIsNotShownAgain()
         {
             DordaTo dordaTo = EnterLevel(1);
             PlayOut(1);
@@ -97,18 +67,35 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.LoseCondition != null && tutorials.IsPlayingTutorial()
                 && Manager.tileSwitchInput.IsInputEnabled(), 60f), "level 2's tutorial did not start");
             EngineHost.RunSeconds(2f);
+            Assert.NotNull(Object.FindObjectOfType<MatchBoardTutorialItem>());
 
             // The tutorial's green tiles are on their cells, none taken by a match the board made by itself.
             foreach ((int row, int col) in new[] { (6, 1), (6, 2), (5, 3) }) Assert.Equal(3, Tile(row, col).tileColor);
             Assert.Equal(20, Manager.LoseCondition.RemainingMoves);
-            // A move between lit cells that is not the shown one is refused, though on this board it makes a match.
+            // While the board is locked, a match away from the tutorial's tiles is refused, and so is a move between lit
+            // cells that is not the shown one, though on this board it makes a match.
+            var elsewhere = FindSwap(true, 0, (r, c) => r < 4).Value;
+            AbstractTile tile = Tile(elsewhere.row, elsewhere.col);
+            Swipe(elsewhere.row, elsewhere.col, elsewhere.dir);
+            Assert.Same(tile, Tile(elsewhere.row, elsewhere.col));
             Assert.NotNull(FindSwap(true, 0, (r, c) => r == 6 && c >= 2 && c <= 3));
             Swipe(6, 2, "right");
             Assert.Equal(3, Tile(6, 2).tileColor);
             Assert.Equal(20, Manager.LoseCondition.RemainingMoves);
             Assert.True(tutorials.IsPlayingTutorial());
+
+            // The move the tutorial asks for: the green tile at (5,3) down into the row of greens.
             Swipe(5, 3, "down");
             Assert.True(EngineHost.RunUntil(() => !tutorials.IsPlayingTutorial(), 10f));
+            Assert.Equal(19, Manager.LoseCondition.RemainingMoves);
+            Assert.True(tutorials.HasBeenExecutedTutorialGroup("Jakku_02"));
+
+            // Played again, the level has no tutorial any more.
+            Singleton<ObnoNex.Menu.Loading.LoadingScreen>.Instance.LoadScene(DordaTo.GAME_SCENE, ScreenOrientation.Portrait, -1, true, true);
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && Manager.LoseCondition.RemainingMoves == 20, 60f));
+            EngineHost.RunSeconds(2f);
+            Assert.False(tutorials.IsPlayingTutorial());
+            Assert.Null(Object.FindObjectOfType<MatchBoardTutorialItem>());
         }
     }
 }
