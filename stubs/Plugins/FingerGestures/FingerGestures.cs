@@ -1,6 +1,6 @@
 // Stand-in for the FingerGestures input library: the host (player, tests) puts fingers down, moves and
-// lifts them on screen positions; finger events and tap/swipe gestures go to the static events and to
-// the live detectors/recognizers, which raise their C# events and send their messages, as the library does.
+// lifts them on screen positions; finger events go to OnFingerEvent, tap/swipe gestures to OnGestureEvent and to the live
+// recognizers, which raise their C# events and send their messages, as the library does.
 using System.Collections.Generic;
 using UnityEngine;
 
