@@ -88,7 +88,6 @@ public abstract class AbstractTile : MonoBehaviour
     private bool isMatched;
     private bool isInitialized;
     private bool hasPendingAction;
-    private bool isAheadOfMask = true;
     private bool isRemoved;
 
     private static int lastBulkSoundFrame = -1;
@@ -283,6 +282,22 @@ public abstract class AbstractTile : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// For a helper tile that stands on its cell for something else (a panel, a character): it does not match, move,
+    /// shuffle, take a colour or fall.
+    /// </summary>
+    protected void SetAsHelperTile()
+    {
+        CanBeMatched = false;
+        IsUserMoveable = false;
+        canBeShuffled = false;
+        canHaveColor = false;
+        if (gravity != null)
+        {
+            gravity.AffectsGravity = false;
+        }
+    }
+
     #endregion
 
     #region Tile info
@@ -343,11 +358,10 @@ public abstract class AbstractTile : MonoBehaviour
     }
 
     /// <summary>
-    /// Marks a just spawned tile as having left the spawner's mask.
+    /// Called when a just spawned tile has left the spawner's mask; nothing of the tile changes then.
     /// </summary>
     public void PutAheadOfMask()
     {
-        isAheadOfMask = true;
     }
 
     /// <summary>
