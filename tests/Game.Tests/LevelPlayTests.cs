@@ -127,6 +127,8 @@ namespace Game.Tests
             Assert.Equal(WindowId.WinPopup, windows.CurrentPopup.WindowId);
             EngineHost.RunSeconds(5f);
             Assert.Equal(dordaTo.localization.GetNumberFormatted(Manager.scoreSystem.Score), Device.Find("NormalPanel/Score").GetComponent<UnityEngine.UI.Text>().text);
+            // The line a replay of a maxed level shows is translated already, hidden until then.
+            Assert.Equal("You already have all this level's rewards.", Device.Find("NormalPanel/Rewards").transform.Find("NoRewardText").GetComponent<UnityEngine.UI.Text>().text);
             Device.Tap("ContinueButton");
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == StarWarsUtils.DROID_BAY_SCENE, 30f), "continue did not leave the level");
         }
