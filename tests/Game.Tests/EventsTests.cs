@@ -101,6 +101,7 @@ namespace Game.Tests
             // Its last node won, the run is complete: the event starts over, a run counted, and shows its first level.
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
             Assert.Equal(1, dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT).timesCompleted);
+            Assert.Contains("MapAction: ShowEventCompleteAnimation condition TRUE. Executing action.", Crittercism.Breadcrumbs);
 
             // An event with a pass: after a completed run the pass is bought; entered again, the locked popup shows its prices.
             chapter.eventPass = true;
@@ -109,6 +110,9 @@ namespace Game.Tests
             Device.Tap("backButton");
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && !LoadingScreen.isInstanced(), 60f));
             events.GoToEventScene();
+            // No pass was had since: its time-up popup comes first.
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventPassTimeUpPopup) != null, 60f));
+            Device.Tap("EventPassTimeUpPopup/closeButton");
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLockedPopup) != null, 60f));
             Assert.Equal(chapter.passGemsCost.ToString(), Device.Find("gemsButton/gemsQuantity").GetComponent<UnityEngine.UI.Text>().text);
         }

@@ -80,6 +80,9 @@ namespace Game.Tests
                 Tap(Shows(WindowId.InterstitialPopup) ? "InterstitialPopup/closeButton" : "MissionsPopup/closeButton");
             }
             Assert.True(Shows(WindowId.NextPlanetPopup));
+            // The camera stays on the level won, past the path's default limit.
+            EngineHost.RunSeconds(5f);
+            Assert.Equal(DordaTo.Instance.configuration.progression.GetNodeDistance(DordaTo.JAKKU_MAP, 21), Singleton<MapController>.Instance.moveCameraBehaviour.T_CurrentDistance);
             Assert.Equal((int)GeotermicPlayer.AchievementState.UnlockInLocalButNotOnline, PlayerPrefs.GetInt(GPGSIdsUtils.achievement_jakku_map_complete));
         }
 

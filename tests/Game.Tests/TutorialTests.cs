@@ -86,7 +86,8 @@ namespace Game.Tests
             Device.Tap("ContinueButton");
             string node = DordaTo.JAKKU_MAP + "/Nodes/2";
             Assert.True(EngineHost.RunUntil(() => (Device.Find("playButton") != null || Device.Find(node) != null) && windows.IsReady, 60f), "no map");
-            EngineHost.RunSeconds(3f);
+            // The map's flow locks the nodes while it runs.
+            Assert.True(EngineHost.RunUntil(() => Singleton<ObnoNex.Maps.MapController>.IsInstanceValid && !Singleton<ObnoNex.Maps.MapController>.Instance.flowManager.IsRunning, 30f), "map flow");
             if (Device.Find("playButton") == null) Device.Tap(node);
             Assert.True(EngineHost.RunUntil(() => Device.Find("playButton") != null && windows.IsReady, 10f), "no level info");
             EngineHost.RunSeconds(1f);
