@@ -76,6 +76,7 @@ namespace Game.Tests
             // Its one level won, the run is complete: the event starts over, a run counted, and shows its first level.
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
             Assert.Equal(1, dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT).timesCompleted);
+            Assert.Contains("MapAction: ShowEventCompleteAnimation condition TRUE. Executing action.", Crittercism.Breadcrumbs);
 
             // The pass's time on, it has lapsed: left and entered again from the map, the event shows its locked popup,
             // the pass for gems.
@@ -86,6 +87,9 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && !LoadingScreen.isInstanced(), 60f));
             Assert.False(events.InEvent);
             ToEventButton();
+            // The lapsed pass's time-up popup comes first.
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventPassTimeUpPopup) != null, 60f));
+            Device.Tap("EventPassTimeUpPopup/closeButton");
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLockedPopup) != null, 60f));
             Assert.False(chapter.IsPassValid(EVENT, UnbiasedTime.Instance.Now()));
             Assert.Equal(chapter.passGemsCost.ToString(), Device.Find("gemsButton/gemsQuantity").GetComponent<UnityEngine.UI.Text>().text);
