@@ -7,8 +7,8 @@ namespace ObnoNex.HealthSystem
 {
 	/// <summary>
 	/// The player's lives, kept in the save game (memoryCard.health). Playing a level takes a life
-	/// when the level loads and winning it gives the life back, so a lost or abandoned level costs
-	/// one. Missing lives come back one every RegenerationTimeInSeconds: the save keeps the moment
+	/// when the level loads and winning it, or leaving it before the first move, gives the life back,
+	/// so a lost level or one abandoned after a move costs one. Missing lives come back one every RegenerationTimeInSeconds: the save keeps the moment
 	/// all lives are full again (TimeToRefill), read on the unbiased clock. Unlimited lives last
 	/// until TimeToEndOfInfiniteLives and make playing free.
 	/// </summary>
@@ -189,7 +189,8 @@ namespace ObnoNex.HealthSystem
 		}
 
 		/// <summary>
-		/// Gives back the life taken when the current level loaded (a won level costs nothing).
+		/// Gives back the life taken when the current level loaded (a won level, or one left before
+		/// its first move, costs nothing).
 		/// Does nothing when no life was taken.
 		/// </summary>
 		public void UndoConsumeLife()

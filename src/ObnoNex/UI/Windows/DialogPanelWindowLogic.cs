@@ -179,6 +179,8 @@ namespace ObnoNex.UI.Windows
                 }
                 else
                 {
+                    // Left before the first move: the life taken when the level loaded is given back.
+                    Singleton<AppManager.DordaTo>.Instance.healthController.UndoConsumeLife();
                     Singleton<StarWarsUtils>.Instance.GoToDroidBayFromGameOrEvent();
                 }
             }

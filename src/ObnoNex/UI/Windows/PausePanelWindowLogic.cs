@@ -126,6 +126,7 @@ namespace ObnoNex.UI.Windows
                 else if (Singleton<SWGame>.IsInstanceValid && !Singleton<SWGame>.Instance.Logic.LifeConsumed)
                 {
                     // if no consume life then restart level
+                    Singleton<DordaTo>.Instance.healthController.UndoConsumeLife();
                     Singleton<BlackBoard>.Instance.isRestart = true;
                     // Reloads the active scene with isRestart set beforehand so the reloaded level
                     // knows it is a restart.
