@@ -9,7 +9,7 @@ namespace ObnoNex.UI.Windows
     /// Out-of-moves panel offering (the soft-lose store) moves for gems. OnSoftLoseGame is raised when
     /// it is shown; buying takes the offer shown (the store closes itself once paid
     /// and the level goes on with the moves); declining raises OnLoseGame, goes back and opens the
-    /// lose popup with the current level.
+    /// lose popup with the current level (in an event level, the event's lose popup).
     /// </summary>
     public class SoftLosePanelWindowLogic : GamePanelWindowLogic
     {
@@ -39,9 +39,17 @@ namespace ObnoNex.UI.Windows
         {
             DisableButtons();
             Singleton<WindowManager>.Instance.Back(true, NavigationActionPriority.ExecuteWhenReady);
-            List<object> parameters = new List<object>();
-            parameters.Add(ObnoNex.blackBoard.BlackBoard.Instance.Level);
-            Singleton<WindowManager>.Instance.NavigateTo(WindowId.LosePopup, new WindowViewConfiguration(WindowContext.Lose_OutOfMoves, parameters), NavigationActionPriority.ExecuteWhenReady);
+            if (DordaTo.Instance.eventsController.InEvent)
+            {
+                // Its exit resets the event's run.
+                Singleton<WindowManager>.Instance.NavigateTo(WindowId.EventLosePopup, new WindowViewConfiguration(new List<object>()), NavigationActionPriority.ExecuteWhenReady);
+            }
+            else
+            {
+                List<object> parameters = new List<object>();
+                parameters.Add(ObnoNex.blackBoard.BlackBoard.Instance.Level);
+                Singleton<WindowManager>.Instance.NavigateTo(WindowId.LosePopup, new WindowViewConfiguration(WindowContext.Lose_OutOfMoves, parameters), NavigationActionPriority.ExecuteWhenReady);
+            }
             if (OnLoseGame != null)
             {
                 OnLoseGame();
