@@ -245,6 +245,15 @@ public class EventLevelInfoPopupWindowConfigurator : WindowViewConfigurator
         // Play.
         if (BlackBoard.isLoadingLevel) return;
 
+        // The pass is a purchase: without a valid one the level doesn't start and the locked popup
+        // offers it again.
+        Core.Json.Levels.EventChapter eventChapter = Singleton<DordaTo>.Instance.eventsController.CurrentEventChapter;
+        if (eventChapter.eventPass && !eventChapter.IsPassValid(Singleton<DordaTo>.Instance.eventsController.CurrentEventChapterName, UnbiasedTime.Instance.Now()))
+        {
+            Singleton<WindowManager>.Instance.NavigateTo(WindowId.EventLockedPopup, null, NavigationActionPriority.ExecuteWhenReady);
+            return;
+        }
+
         if (!DroidBayFSM.IsInstanceValid)
         {
             // Saved only when the droid bay is absent, i.e. when launching from outside it.

@@ -104,6 +104,14 @@ namespace ObnoNex.UI.Windows
             Singleton<SWGame>.Instance.UI.TogglePausePanel();
             retryAction = () =>
             {
+                // An event level starts again only with a valid pass; without one the event's lose
+                // popup says the pass has run out, as leaving the level does.
+                EventsController events = Singleton<DordaTo>.Instance.eventsController;
+                if (events.InEvent && events.CurrentEventChapter.eventPass && !events.CurrentEventChapter.IsPassValid(events.CurrentEventChapterName, UnbiasedTime.Instance.Now()))
+                {
+                    Singleton<WindowManager>.Instance.NavigateTo(WindowId.EventLosePopup, null, NavigationActionPriority.ExecuteWhenReady);
+                    return;
+                }
                 // A popup appears only when a life has been used; with infinite lives it shows the
                 // no-life text, since no life is lost.
                 if (Singleton<SWGame>.IsInstanceValid && Singleton<SWGame>.Instance.Logic.LifeConsumed)
