@@ -175,5 +175,28 @@ namespace Game.Tests
             Device.Tap("YesButton");
             Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup) != null, 5f));
         }
+
+        [Fact]
+        public void ALevelRetriedOrLeftBeforeItsFirstMoveKeepsTheLives()
+        {
+            DordaTo dordaTo = EnterLevel(1);
+            int max = dordaTo.healthController.MaxLives;
+            // Retried from the pause panel before a move: the new load takes only the life the first one gave back.
+            Board first = Board;
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("retryButton");
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Board != null && Board != first && Manager.logic.CanPlayerMove() && !ObnoNex.Menu.Loading.LoadingScreen.isInstanced(), 60f));
+            Assert.Equal(max - 1, dordaTo.healthController.GetLivesLeft());
+
+            // Left before a move, straight to the droid bay: the life comes back.
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("exitButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("YesButton");
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == StarWarsUtils.DROID_BAY_SCENE, 30f));
+            Assert.Equal(max, dordaTo.healthController.GetLivesLeft());
+        }
     }
 }
