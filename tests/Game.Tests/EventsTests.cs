@@ -221,5 +221,61 @@ namespace Game.Tests
             deepLinks.OnAction("https://example.com/news");
             Assert.Contains("https://example.com/news", Application.OpenedURLs);
         }
+
+        [Fact]
+        public void AnEventLevelLostShowsTheEventsLosePopupAndStartsOnlyWithAValidPass()
+        {
+            DordaTo dordaTo = Boot();
+            WindowManager windows = Singleton<WindowManager>.Instance;
+            Func<WindowId, bool> shows = id => windows.IsReady && windows.GetActiveWindow(id) != null;
+            // The shipped Outpost, entered from the map's event button: its first pass is free.
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            dordaTo.eventsController.GetEventData();
+            SceneManager.LoadScene(DordaTo.JAKKU_MAP);
+            Assert.True(EngineHost.RunUntil(() => Device.Find("Outpost_EventButton(Clone)") != null && windows.IsReady, 30f));
+            Device.Tap("Outpost_EventButton(Clone)");
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventRulesPopup) && !LoadingScreen.isInstanced(), 60f));
+            Device.Tap("EventRulesPopup/closeButton");
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventTimeRemainingPopup), 10f));
+            Device.Tap("EventTimeRemainingPopup/closeButton");
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLevelInfoPopup) && windows.GetActiveWindow(WindowId.EventTimeRemainingPopup) == null, 10f));
+            Device.Tap("playButton");
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced(), 60f));
+
+            // The pass runs out during the level: the pause's retry doesn't start it again, the event's lose popup says
+            // so; its retry goes back to the level.
+            EventChapter chapter = dordaTo.eventsController.CurrentEventChapter;
+            chapter.PurchaseEventPass(EVENT, UnbiasedTime.Instance.Now().AddDays(-4));
+            Board board = Board;
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("retryButton");
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLosePopup), 10f));
+            Device.Tap("EventLosePopup/retryButton");
+            Assert.True(EngineHost.RunUntil(() => Manager.logic.CanPlayerMove(), 10f));
+            Assert.Same(board, Board);
+
+            // Lost, its retry offers moves; declined, the event's lose popup comes back, not the ordinary one.
+            PlayOut(2, 3, 4, 5);
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLosePopup), 30f));
+            Device.Tap("EventLosePopup/retryButton");
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<ObnoNex.UI.Windows.SoftLosePanelWindowLogic>() != null && windows.IsReady, 10f));
+            Device.Tap("SoftLosePopup/DeclineButton");
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLosePopup), 10f));
+            Assert.Null(windows.GetActiveWindow(WindowId.LosePopup));
+            Device.Tap("EventLosePopup/exitButton");
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && shows(WindowId.EventTryAgainPopup), 60f));
+            Device.Tap("EventTryAgainPopup/closeButton");
+
+            // Without a pass the event map's level doesn't start: the locked popup offers the pass again.
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventTryAgainPopup) == null, 10f));
+            Device.Tap(EVENT + "/Nodes/1");
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLevelInfoPopup), 10f));
+            Device.Tap("playButton");
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLockedPopup), 10f));
+            EngineHost.RunSeconds(5f);
+            Assert.False(BlackBoard.isLoadingLevel);
+            Assert.Equal(DordaTo.EVENT_SCENE, SceneManager.GetActiveScene().name);
+        }
     }
 }
