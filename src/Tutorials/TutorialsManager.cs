@@ -10,7 +10,8 @@ using SaveGame.Areas;
 /// PlayTutorial, then it waits while the item plays; a finished item is saved as executed (its id,
 /// and its group once no item of the group is left), OnStopTutorialItem is raised and the item is
 /// destroyed. An item destroyed before finishing (the scene was left) is dropped unsaved, so it
-/// runs again next time. OnStartRunningTutorials / OnFinishRunningTutorials frame each run.
+/// runs again next time. OnStartRunningTutorials / OnFinishRunningTutorials frame each run; a
+/// level load that queues no item raises OnFinishRunningTutorials alone.
 /// Lives on DordaTo beside the TutorialsItemsGenerator.
 /// </summary>
 public class TutorialsManager : MonoBehaviour
@@ -69,6 +70,7 @@ public class TutorialsManager : MonoBehaviour
 	private void OnDestroy()
 	{
 		TutorialMapController.OnActivateMapTutorial -= HandleOnActivateMapTutorial;
+		Match3Logic.OnLevelLoaded -= HandleOnLevelLoaded;
 		StopAllCoroutines();
 	}
 	#endregion
@@ -82,6 +84,7 @@ public class TutorialsManager : MonoBehaviour
 		}
 		initialized = true;
 		TutorialMapController.OnActivateMapTutorial += HandleOnActivateMapTutorial;
+		Match3Logic.OnLevelLoaded += HandleOnLevelLoaded;
 	}
 
 	public bool IsPlayingTutorial()
@@ -230,6 +233,18 @@ public class TutorialsManager : MonoBehaviour
 		{
 			initializedMapController = mapController;
 			mapController.InitComponent();
+		}
+	}
+
+	/// <summary>
+	/// A level whose load queued no item (it lists none, or all of them were played before) runs
+	/// no tutorial: OnFinishRunningTutorials follows at once, as after a run.
+	/// </summary>
+	private void HandleOnLevelLoaded()
+	{
+		if (!running)
+		{
+			StartCoroutine(FinishWithoutItems());
 		}
 	}
 

@@ -71,6 +71,10 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
             Assert.False(tutorials.IsPlayingTutorial());
             Assert.Null(Object.FindObjectOfType<MatchBoardTutorialItem>());
+            // Its power-ups are not held locked for a tutorial that does not come.
+            Device.Tap("DroidButton");
+            EngineHost.RunSeconds(0.5f);
+            Assert.True(GameObject.Find("DroidButton").GetComponent<ObnoNex.PowerUps.Abstract.CommonPowerUp>().isSelected);
         }
 
         [Fact]
