@@ -58,6 +58,7 @@ namespace Game.Tests
             Assert.False(GameObject.Find("SawButton").GetComponent<Button>().interactable);
             Device.Tap("BlasterButton");
             EngineHost.RunSeconds(0.5f);
+            Assert.Null(GameObject.Find("PowerUpCancelButton"));
             FingerGestures.Tap(Device.CellToScreen(4, 4).Value);
             Assert.True(EngineHost.RunUntil(() => !dordaTo.tutorialsManager.IsPlayingTutorial(), 20f));
             Assert.True(dordaTo.tutorialsManager.HasBeenExecutedTutorialGroup("Jakku_03"));

@@ -67,7 +67,7 @@ namespace ObnoNex.UI
                 uiCamera = GetComponentInChildren<Camera>(true);
             }
             AbstractWinCondition.OnCreateGoalInfo += HandleOnCreateGoalInfo;
-            AbstractPowerUp.OnSelectedPowerUp += HandleOnSelectedPowerUp;
+            CommonPowerUp.OnCommonPowerUpToggled += HandleOnCommonPowerUpToggled;
             AbstractPowerUp.OnCancelPowerUp += HandleOnPowerUpDone;
             AbstractPowerUp.OnLaunchedPowerUp += HandleOnPowerUpDone;
             Match3Logic.OnWinGame += HandleOnWinGame;
@@ -78,7 +78,7 @@ namespace ObnoNex.UI
         private void OnDestroy()
         {
             AbstractWinCondition.OnCreateGoalInfo -= HandleOnCreateGoalInfo;
-            AbstractPowerUp.OnSelectedPowerUp -= HandleOnSelectedPowerUp;
+            CommonPowerUp.OnCommonPowerUpToggled -= HandleOnCommonPowerUpToggled;
             AbstractPowerUp.OnCancelPowerUp -= HandleOnPowerUpDone;
             AbstractPowerUp.OnLaunchedPowerUp -= HandleOnPowerUpDone;
             Match3Logic.OnWinGame -= HandleOnWinGame;
@@ -353,9 +353,16 @@ namespace ObnoNex.UI
             }
         }
 
-        private void HandleOnSelectedPowerUp(AbstractPowerUp powerUp)
+        /// <summary>
+        /// A press that will select the power-up shows the button. The toggle is raised before the
+        /// selection, and a tutorial's handler of it (subscribed later) may hide the button again.
+        /// </summary>
+        private void HandleOnCommonPowerUpToggled(CommonPowerUp powerUp)
         {
-            ShowPowerUpCancelButton();
+            if (!powerUp.isSelected)
+            {
+                ShowPowerUpCancelButton();
+            }
         }
 
         private void HandleOnPowerUpDone(AbstractPowerUp powerUp)
