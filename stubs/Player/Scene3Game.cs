@@ -65,9 +65,12 @@ namespace StandInPlayer
 
             Make.Obj<SWLevelLoader>("LevelLoader");
 
-            // The board tutorials' helper: locks the board around the match a tutorial asks for.
+            // The board tutorials' helper: locks the board around the match a tutorial asks for; a locked cell's layer takes
+            // the finger.
             GameObject tutorialBoard = Make.Obj("TutorialBoard");
-            tutorialBoard.Add<TutorialBoardController>().tilesLayerController = tutorialBoard.Add<TutorialBoardTilesLayerController>();
+            TutorialBoardTilesLayerController tilesLayer = tutorialBoard.Add<TutorialBoardTilesLayerController>();
+            tilesLayer.tileLayerPrefab = Resources.Load<GameObject>(ASSETS + "TutorialTileLayer");
+            tutorialBoard.Add<TutorialBoardController>().tilesLayerController = tilesLayer;
 
             GameUiController ui = BuildGameUi();
 

@@ -108,5 +108,26 @@ namespace Game.Tests
             Assert.Equal(1, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
             Assert.Equal("1", GameObject.Find("DroidButton/Uses").GetComponent<Text>().text);
         }
+
+        [Fact]
+        public void TheDroidTutorialOnLevelFour_RefusesATileOutsideItsLitCells()
+        {
+            DordaTo dordaTo = EnterLevel(4);
+            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.PowerUpAchievePopup) != null, 10f));
+            Device.Tap("closeButton");
+            EngineHost.RunSeconds(3f);
+            Device.Tap("DroidButton");
+            EngineHost.RunSeconds(0.5f);
+            int charges = dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP");
+
+            FingerGestures.Tap(Device.CellToScreen(0, 0).Value);
+            EngineHost.RunSeconds(3f);
+            Assert.Equal(charges, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
+            Assert.True(dordaTo.tutorialsManager.IsPlayingTutorial());
+
+            FingerGestures.Tap(Device.CellToScreen(6, 1).Value);
+            Assert.True(EngineHost.RunUntil(() => !dordaTo.tutorialsManager.IsPlayingTutorial()
+                && dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP") == charges - 1, 20f));
+        }
     }
 }

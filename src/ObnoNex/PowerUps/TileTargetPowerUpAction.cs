@@ -56,6 +56,11 @@ namespace ObnoNex.PowerUps
             }
 
             AbstractTile tile = fingerEvent.Selection != null ? fingerEvent.Selection.GetComponentInParent<AbstractTile>() : null;
+            // A tutorial's locked cell: its layer takes the finger, the tile under it is not aimed at.
+            if (fingerEvent.Selection != null && fingerEvent.Selection.GetComponent<TutorialTileLayer>() != null)
+            {
+                return;
+            }
             if (tile == null)
             {
                 tile = Singleton<Match3Manager>.Instance.tileSwitchInput.GetTileAtScreenPosition(fingerEvent.Position);
