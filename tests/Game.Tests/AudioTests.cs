@@ -25,6 +25,8 @@ namespace Game.Tests
         [Fact]
         public void ALevelPlaysItsMusicAndTileSoundsThePauseSwitchesTheMixerAndLeavingStopsTheMusic()
         {
+            // A seed whose first move's match cascades once.
+            UnityEngine.Random.InitState(6);
             EnterLevel(1);
             Assert.True(PostedMusic("Jakku_Board_Music_1", EventAction.SetSwitch));
             // The configuration's audio assets are loaded: the music plays through a source into the music channel.

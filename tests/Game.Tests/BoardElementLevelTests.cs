@@ -30,6 +30,8 @@ namespace Game.Tests
         [Fact]
         public void ADropReachingTheBottomRow_IsTakenOffAndCounted()
         {
+            // A seed whose first drop reaches the bottom alone.
+            UnityEngine.Random.InitState(1);
             EnterLevel(11);
             SWDropWinCondition goal = Goal<SWDropWinCondition>();
             Assert.Equal(2, goal.destroyTiles[0].number);

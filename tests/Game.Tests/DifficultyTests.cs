@@ -12,6 +12,8 @@ namespace Game.Tests
         [Fact]
         public void ALevelLostThenRetriedStartsAgainWithTheSeverityOfItsFailedTry()
         {
+            // A seed whose board the moves below do not win.
+            UnityEngine.Random.InitState(3);
             DordaTo dordaTo = EnterLevel(7);
             // The six levels before it were won, as the map asks.
             for (int level = 0; level < 6; level++) dordaTo.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", level, 1, 100);

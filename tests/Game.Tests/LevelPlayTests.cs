@@ -134,6 +134,8 @@ namespace Game.Tests
         [Fact]
         public void ALevelPlayedOutOfMoves_IsLostAndALifeIsSpent()
         {
+            // A seed whose board the moves below do not win.
+            UnityEngine.Random.InitState(3);
             DordaTo dordaTo = EnterLevel(7);
             int max = dordaTo.healthController.MaxLives;
             int moves = Manager.LoseCondition.RemainingMoves;

@@ -106,7 +106,7 @@ namespace Game.Tests
         {
             // Unkar's collect mission (2 mission tiles in level 6) is active from the start; the map sends the player in.
             // A seed whose board lets the swaps below line the mission tiles up (matches of four leave special tiles about).
-            UnityEngine.Random.InitState(1);
+            UnityEngine.Random.InitState(3);
             DordaTo dordaTo = EnterLevel(6, map: DordaTo.JAKKU_MAP);
             MissionsManager missions = dordaTo.missionsManager;
             MissionCollectTiles collect = (MissionCollectTiles)missions.GetMission("Unkar_collect_1");

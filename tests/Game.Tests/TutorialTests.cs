@@ -38,6 +38,8 @@ namespace Game.Tests
             // Won, the next start goes from the splashes to the age gate.
             PlayOut(1);
             Assert.True(EngineHost.RunUntil(() => Singleton<BlackBoard>.Instance.isWin, 60f), "Level 0 lost");
+            // The loading screen's tips: the power-ups' one stays locked through the level's scenes.
+            for (int i = 0; i < 10; i++) Assert.NotEqual("PowerUps", Singleton<DordaTo>.Instance.tipsController.GetValidTip().name);
             Restart.QuitAndStartAgain();
             Boot();
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.AGEGATE_SCENE, 30f));
