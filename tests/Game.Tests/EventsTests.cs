@@ -203,6 +203,7 @@ namespace Game.Tests
             Assert.Same(board, Board);
 
             // Lost, its retry offers moves; declined, the event's lose popup comes back, not the ordinary one.
+            Manager.LoseCondition.RemainingMoves = 1;
             PlayOut(2, 3, 4, 5);
             Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLosePopup), 30f));
             Device.Tap("EventLosePopup/retryButton");

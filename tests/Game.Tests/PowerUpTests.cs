@@ -58,6 +58,7 @@ namespace Game.Tests
             Assert.False(GameObject.Find("SawButton").GetComponent<Button>().interactable);
             Device.Tap("BlasterButton");
             EngineHost.RunSeconds(0.5f);
+            Assert.Null(GameObject.Find("PowerUpCancelButton"));
             FingerGestures.Tap(Device.CellToScreen(4, 4).Value);
             Assert.True(EngineHost.RunUntil(() => !dordaTo.tutorialsManager.IsPlayingTutorial(), 20f));
             Assert.True(dordaTo.tutorialsManager.HasBeenExecutedTutorialGroup("Jakku_03"));
@@ -88,6 +89,27 @@ namespace Game.Tests
             Assert.Same(touched, linked[0]);
             Assert.All(linked, t => Assert.Equal(colour, t.tileColor));
             Assert.Equal(0, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
+        }
+
+        [Fact]
+        public void TheDroidTutorialOnLevelFour_RefusesATileOutsideItsLitCells()
+        {
+            DordaTo dordaTo = EnterLevel(4);
+            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.PowerUpAchievePopup) != null, 10f));
+            Device.Tap("closeButton");
+            EngineHost.RunSeconds(3f);
+            Device.Tap("DroidButton");
+            EngineHost.RunSeconds(0.5f);
+            int charges = dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP");
+
+            FingerGestures.Tap(Device.CellToScreen(0, 0).Value);
+            EngineHost.RunSeconds(3f);
+            Assert.Equal(charges, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
+            Assert.True(dordaTo.tutorialsManager.IsPlayingTutorial());
+
+            FingerGestures.Tap(Device.CellToScreen(6, 1).Value);
+            Assert.True(EngineHost.RunUntil(() => !dordaTo.tutorialsManager.IsPlayingTutorial()
+                && dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP") == charges - 1, 20f));
         }
     }
 }
