@@ -227,6 +227,9 @@ namespace UnityEngine
                 c.m_Awoken = true;
                 Call(c, m.Awake, null);
                 if (c.m_Destroyed || !go.m_ActiveInHierarchy) return;
+                // As Unity does, a script hears OnApplicationPause(false) while it initialises, just after Awake.
+                Call(c, m.OnApplicationPause, s_False);
+                if (c.m_Destroyed || !go.m_ActiveInHierarchy) return;
             }
             if (c.IsEnabledFlag && !c.m_OnEnableCalled)
             {
