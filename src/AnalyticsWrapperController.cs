@@ -2,17 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using Core.Json;
+using Core.Json.Missions;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
+using ObnoNex.Missions;
 using ObnoNex.UI.Windows;
 using UnityEngine;
 
 /// <summary>
 /// The game's side of analytics: owns the AnalyticsManager and turns what happens in the game
 /// (session start and end, a level started, won, lost or left, power-ups used or charged,
-/// continues offered and bought, special tiles made, shuffles and free falls) into its events,
-/// with the level's data from the BlackBoard and the memory card.
+/// continues offered and bought, special tiles made, shuffles and free falls; the store visited,
+/// currencies spent, earned and bought, power-ups earned, missions and characters' levels, the age
+/// given, the rate popup and the windows shown) into its events, with the level's data from the
+/// BlackBoard and the memory card, whose analytics area it keeps (levels and tiers played and won,
+/// consecutive fails, step timings sent).
 /// </summary>
 public class AnalyticsWrapperController : MonoBehaviour
 {
@@ -34,6 +40,14 @@ public class AnalyticsWrapperController : MonoBehaviour
 	private int triggerTiles;
 	private int freeFalls;
 	private float levelStartTime;
+	private int hardCoinsAdded;
+	private string lastPage = string.Empty;
+
+	/// <summary>
+	/// PlayerPrefs key (+ mission id) of the percent of a mission last sent, so that a mission is
+	/// assigned, progresses and completes once whatever the missions manager reports again.
+	/// </summary>
+	private const string MISSION_SENT_KEY = "AnalyticsMission_";
 
 	#endregion
 
@@ -64,6 +78,18 @@ public class AnalyticsWrapperController : MonoBehaviour
 			PaymentsManager.OnVirtualItemAdded += HandleOnVirtualItemAdded;
 			TriggerTilesSpawner.OnTriggerTileSpawned += HandleOnTriggerTileSpawned;
 			DialogPanelWindowLogic.OnYesButtonClicked += HandleOnYesButtonClicked;
+			PaymentsManager.OnInitStoreShowing += HandleOnInitStoreShowing;
+			PaymentsManager.OnVirtualProductPurchased += HandleOnVirtualProductPurchased;
+			PaymentsManager.OnPurchasedSoftGate += HandleOnPurchasedSoftGate;
+			PaymentsManager.OnAppStoreProductPurchased += HandleOnAppStoreProductPurchased;
+			PaymentsManager.OnGiftHardCoins += HandleOnGiftHardCoins;
+			PaymentsManager.OnGiftSoftCoins += HandleOnGiftSoftCoins;
+			PaymentsManager.OnGiftPowerUp += HandleOnGiftPowerUp;
+			MissionsManager.OnActivateMission += HandleOnMissionsChanged;
+			MissionsManager.OnCompletedMission += HandleOnMissionsChanged;
+			MissionsManager.OnCollectReward += HandleOnCollectReward;
+			MissionsManager.OnCharacterLevelUp += HandleOnCharacterLevelUp;
+			RenneZoWindowLogic.OnEnter += HandleOnWindowEnter;
 			initialized = true;
 			SendSessionStart();
 		}
@@ -119,6 +145,18 @@ public class AnalyticsWrapperController : MonoBehaviour
 		PaymentsManager.OnVirtualItemAdded -= HandleOnVirtualItemAdded;
 		TriggerTilesSpawner.OnTriggerTileSpawned -= HandleOnTriggerTileSpawned;
 		DialogPanelWindowLogic.OnYesButtonClicked -= HandleOnYesButtonClicked;
+		PaymentsManager.OnInitStoreShowing -= HandleOnInitStoreShowing;
+		PaymentsManager.OnVirtualProductPurchased -= HandleOnVirtualProductPurchased;
+		PaymentsManager.OnPurchasedSoftGate -= HandleOnPurchasedSoftGate;
+		PaymentsManager.OnAppStoreProductPurchased -= HandleOnAppStoreProductPurchased;
+		PaymentsManager.OnGiftHardCoins -= HandleOnGiftHardCoins;
+		PaymentsManager.OnGiftSoftCoins -= HandleOnGiftSoftCoins;
+		PaymentsManager.OnGiftPowerUp -= HandleOnGiftPowerUp;
+		MissionsManager.OnActivateMission -= HandleOnMissionsChanged;
+		MissionsManager.OnCompletedMission -= HandleOnMissionsChanged;
+		MissionsManager.OnCollectReward -= HandleOnCollectReward;
+		MissionsManager.OnCharacterLevelUp -= HandleOnCharacterLevelUp;
+		RenneZoWindowLogic.OnEnter -= HandleOnWindowEnter;
 	}
 
 	#endregion
@@ -133,7 +171,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 		}
 		if (paused)
 		{
-			SendSessionEnd();
+			SendUserData(true);
 		}
 		else
 		{
@@ -149,12 +187,17 @@ public class AnalyticsWrapperController : MonoBehaviour
 			return;
 		}
 		string map = dordaTo.memoryCard.user.GetCurrentMap();
-		int farthest = FarthestLevel(map);
+		SaveGame.Areas.Analytics saved = dordaTo.memoryCard.analytics;
 		analyticsManager.Session_Start(analyticsManager.GetUserId(), dordaTo.memoryCard.currency.GetHardCoins(), dordaTo.memoryCard.currency.GetSoftCoins(),
-			new Dictionary<string, int>(), farthest + 1, 0, 0, 0, false, map, true, false, false, farthest + 1);
+			PowerUpsBalance(), saved.MaxLevelPlaying, MaxLevelTier, saved.OverallTierTally, saved.ConsecutiveFailCount, false, map, false,
+			!AndroidPermissions.notificationsGranted, AndroidPermissions.notificationsGranted, saved.LastLevelPlaying);
 	}
 
-	private void SendSessionEnd()
+	/// <summary>
+	/// The player's data as the save keeps it: at the session's end, or as an update after a level
+	/// (with the player's wallet).
+	/// </summary>
+	private void SendUserData(bool sessionEnd)
 	{
 		DordaTo dordaTo = Singleton<DordaTo>.Instance;
 		if (dordaTo == null || dordaTo.memoryCard == null || dordaTo.memoryCard.user == null)
@@ -162,18 +205,42 @@ public class AnalyticsWrapperController : MonoBehaviour
 			return;
 		}
 		string map = dordaTo.memoryCard.user.GetCurrentMap();
-		int farthest = FarthestLevel(map);
-		analyticsManager.Session_End(dordaTo.memoryCard.currency.GetHardCoins(), dordaTo.memoryCard.currency.GetSoftCoins(),
-			new Dictionary<string, int>(), farthest + 1, 0, 0, 0, false, map, true, false, false, farthest + 1);
+		SaveGame.Areas.Analytics saved = dordaTo.memoryCard.analytics;
+		int hardCoins = dordaTo.memoryCard.currency.GetHardCoins();
+		int softCoins = dordaTo.memoryCard.currency.GetSoftCoins();
+		Dictionary<string, int> powerUps = PowerUpsBalance();
+		if (sessionEnd)
+		{
+			analyticsManager.Session_End(hardCoins, softCoins, powerUps, saved.MaxLevelPlaying, MaxLevelTier, saved.OverallTierTally, saved.ConsecutiveFailCount, false, map, false,
+				!AndroidPermissions.notificationsGranted, AndroidPermissions.notificationsGranted, saved.LastLevelPlaying);
+			return;
+		}
+		analyticsManager.UserData(hardCoins, softCoins, powerUps, saved.MaxLevelPlaying, MaxLevelTier, saved.OverallTierTally, saved.ConsecutiveFailCount, false, map, false,
+			!AndroidPermissions.notificationsGranted, AndroidPermissions.notificationsGranted, saved.LastLevelPlaying);
+		int powerUpsCount = 0;
+		foreach (int quantity in powerUps.Values)
+		{
+			powerUpsCount += quantity;
+		}
+		analyticsManager.PlayerInfo_SendPlayerInfo(analyticsManager.GetUserId(), powerUpsCount, hardCoins, softCoins, saved.LastLevelPlaying, map);
 	}
 
-	private static int FarthestLevel(string map)
+	private static Dictionary<string, int> PowerUpsBalance()
 	{
-		if (string.IsNullOrEmpty(map) || Singleton<DordaTo>.Instance.memoryCard.GetProgression == null)
+		Dictionary<string, int> balance = new Dictionary<string, int>();
+		foreach (ObnoNex.ItemSystem.PowerUp powerUp in Singleton<DordaTo>.Instance.memoryCard.items.powerUps.GetAllPowerUps())
 		{
-			return -1;
+			balance[powerUp.name] = powerUp.quantity;
 		}
-		return Singleton<DordaTo>.Instance.memoryCard.GetProgression.FarthestLevelFinished(map, "coreMemories");
+		return balance;
+	}
+
+	/// <summary>
+	/// The tier of the farthest level played, as it was last played.
+	/// </summary>
+	private static int MaxLevelTier
+	{
+		get { return Saved.GetLevelPlayingTier(Singleton<DordaTo>.Instance.memoryCard.user.GetCurrentMap(), DordaTo.CORE_MEMORY_KEY, Saved.MaxLevelPlaying); }
 	}
 
 	#endregion
@@ -190,6 +257,9 @@ public class AnalyticsWrapperController : MonoBehaviour
 		freeFalls = 0;
 		levelStartTime = Time.time;
 		levelRunning = true;
+		Saved.LastLevelPlaying = LevelNumber;
+		Saved.MaxLevelPlaying = Mathf.Max(Saved.MaxLevelPlaying, LevelNumber);
+		Saved.SetLevelPlayingTier(MapId, DordaTo.CORE_MEMORY_KEY, LevelNumber, Tier);
 		analyticsManager.GameAction_Start(analyticsManager.GetUserId(), MapId, LevelNumber, Tier, powerUpsUsed, string.Empty, continueOffers);
 	}
 
@@ -202,7 +272,17 @@ public class AnalyticsWrapperController : MonoBehaviour
 		levelRunning = false;
 		analyticsManager.GameAction_Success(analyticsManager.GetUserId(), MapId, LevelNumber, RemainingMoves, Tier, powerUpsUsed, string.Empty,
 			reshuffles, triggerTiles, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
+		// The tally adds up the best tier won of every level.
+		int wonTier = Saved.GetLevelWinTier(MapId, DordaTo.CORE_MEMORY_KEY, LevelNumber);
+		if (Tier > wonTier)
+		{
+			Saved.OverallTierTally += Tier - wonTier;
+			Saved.SetLevelWinTier(MapId, DordaTo.CORE_MEMORY_KEY, LevelNumber, Tier);
+		}
+		Saved.ConsecutiveFailCount = 0;
 		SendTiming();
+		Singleton<DordaTo>.Instance.SaveGame(false, null);
+		SendUserData(false);
 	}
 
 	private void HandleOnLoseGame()
@@ -214,7 +294,9 @@ public class AnalyticsWrapperController : MonoBehaviour
 		levelRunning = false;
 		analyticsManager.GameAction_Fail(analyticsManager.GetUserId(), MapId, LevelNumber, RemainingMoves, PercentCompleted, Tier, powerUpsUsed, string.Empty,
 			reshuffles, triggerTiles, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
-		SendTiming();
+		Saved.ConsecutiveFailCount++;
+		Singleton<DordaTo>.Instance.SaveGame(false, null);
+		SendUserData(false);
 	}
 
 	/// <summary>
@@ -229,11 +311,18 @@ public class AnalyticsWrapperController : MonoBehaviour
 		levelRunning = false;
 		analyticsManager.GameAction_Abandon(analyticsManager.GetUserId(), MapId, LevelNumber, RemainingMoves, PercentCompleted, Tier, powerUpsUsed, string.Empty,
 			reshuffles, triggerTiles, freeFalls, continueOffers, DynamicDifficultyMode, DynamicDifficultySeverity, extraMovesBought);
-		SendTiming();
 	}
 
+	/// <summary>
+	/// The time a level took the first time it was won at its tier (the save keeps which were sent).
+	/// </summary>
 	private void SendTiming()
 	{
+		if (Saved.IsExecutedStepTiming(MapId, DordaTo.CORE_MEMORY_KEY, LevelNumber, Tier))
+		{
+			return;
+		}
+		Saved.SetExecutedStepTiming(MapId, DordaTo.CORE_MEMORY_KEY, LevelNumber, Tier);
 		analyticsManager.Timing_Step_Timing(analyticsManager.GetUserId(), Mathf.RoundToInt(Time.time - levelStartTime), MapId, LevelNumber, Tier);
 	}
 
@@ -274,7 +363,11 @@ public class AnalyticsWrapperController : MonoBehaviour
 
 	private void HandleOnVirtualItemAdded(VirtualItemData.VirtualItemIds itemId, int cost)
 	{
-		if (itemId == VirtualItemData.VirtualItemIds.MOVES)
+		if (itemId == VirtualItemData.VirtualItemIds.HARD_COIN)
+		{
+			hardCoinsAdded += cost;
+		}
+		else if (itemId == VirtualItemData.VirtualItemIds.MOVES)
 		{
 			extraMovesBought++;
 		}
@@ -286,7 +379,194 @@ public class AnalyticsWrapperController : MonoBehaviour
 
 	#endregion
 
+	#region Economy
+
+	/// <summary>
+	/// The store opens, from the window on screen.
+	/// </summary>
+	private void HandleOnInitStoreShowing()
+	{
+		analyticsManager.GameAction_Store_Visited(analyticsManager.GetUserId(), Location, MapId, Saved.MaxLevelPlaying);
+	}
+
+	/// <summary>
+	/// A package of the virtual store (moves, lives, power-up charges) bought with gems or discs.
+	/// </summary>
+	private void HandleOnVirtualProductPurchased(string virtualPaymentId, int cost)
+	{
+		hardCoinsAdded = 0;
+		VirtualPaymentConfig config = Singleton<DordaTo>.Instance.paymentsManager.GetVirtualProductConfig(virtualPaymentId);
+		if (config != null)
+		{
+			SendCurrencyUsed(config.currencyType, cost, config.virtualPayments[0].virtualItemId.ToString());
+		}
+	}
+
+	private void HandleOnPurchasedSoftGate(VirtualPaymentCurrencyType currencyType, string chapterName, int levelNumber, int cost)
+	{
+		SendCurrencyUsed(currencyType, cost, VirtualItemData.VirtualItemIds.GATE.ToString());
+	}
+
+	/// <summary>
+	/// Gems or discs spent on an item (its VirtualItemIds name, or what the game calls it), with the
+	/// balance left. An item that is not a power-up is also an item purchase.
+	/// </summary>
+	public void SendCurrencyUsed(VirtualPaymentCurrencyType currencyType, int cost, string item)
+	{
+		bool gems = currencyType == VirtualPaymentCurrencyType.HARD_CURRENCY;
+		string currency = gems ? DordaTo.HARD_COIN_KEY : DordaTo.SOFT_COIN_KEY;
+		int balance = gems ? Singleton<DordaTo>.Instance.memoryCard.currency.GetHardCoins() : Singleton<DordaTo>.Instance.memoryCard.currency.GetSoftCoins();
+		string durability = item == VirtualItemData.VirtualItemIds.GATE.ToString() ? "permanent" : "consumable";
+		analyticsManager.VirtualEconomy_CurrencyUsed(analyticsManager.GetUserId(), currency, LevelNumber, Location, cost, item, item, balance, durability, Location, MapId, Tier);
+		analyticsManager.VirtualEconomy_UserPurchase(item, currency, cost, 1);
+		if (!item.StartsWith("PU_"))
+		{
+			analyticsManager.VirtualEconomy_ItemPurchase(item, LevelNumber, Location);
+		}
+	}
+
+	/// <summary>
+	/// A real-money product paid (its gems were added just before).
+	/// </summary>
+	private void HandleOnAppStoreProductPurchased(string productId)
+	{
+		ProductInfo product = Singleton<DordaTo>.Instance.paymentsManager.GetProductInfo(productId);
+		int gems = hardCoinsAdded;
+		hardCoinsAdded = 0;
+		if (product == null)
+		{
+			return;
+		}
+		double price = GetFormatPriceToDoublePrice(product.price);
+		analyticsManager.PaymentAction(analyticsManager.GetUserId(), MapId, Location, Tier, 1, productId, product.title, price, product.currencyCode, (float)price, true,
+			LevelNumber, product.countryCode, string.Empty);
+		analyticsManager.VirtualEconomy_CurrencyPurchase(analyticsManager.GetUserId(), DordaTo.HARD_COIN_KEY, LevelNumber, Location, gems, productId,
+			Singleton<DordaTo>.Instance.memoryCard.currency.GetHardCoins(), product.formattedPrice, product.currencyCode, Application.platform.ToString(), "consumable", Location, MapId, Tier);
+	}
+
+	private void HandleOnGiftHardCoins(int amount)
+	{
+		SendCurrencyEarned(DordaTo.HARD_COIN_KEY, amount, Singleton<DordaTo>.Instance.memoryCard.currency.GetHardCoins());
+	}
+
+	private void HandleOnGiftSoftCoins(int amount)
+	{
+		SendCurrencyEarned(DordaTo.SOFT_COIN_KEY, amount, Singleton<DordaTo>.Instance.memoryCard.currency.GetSoftCoins());
+	}
+
+	/// <summary>
+	/// Gems or discs given to the player (a reward, a gift), with the new balance.
+	/// </summary>
+	private void SendCurrencyEarned(string currency, int amount, int balance)
+	{
+		analyticsManager.VirtualEconomy_CurrencyEarned(analyticsManager.GetUserId(), currency, LevelNumber, Location, amount, balance, Location, MapId, Tier, "gift");
+		analyticsManager.VirtualEconomy_CurrencyGiven(currency, amount, Location);
+	}
+
+	private void HandleOnGiftPowerUp(string powerUpName, int amount)
+	{
+		analyticsManager.VirtualEconomy_BoosterEarned(analyticsManager.GetUserId(), powerUpName, LevelNumber, Location, amount, Location, MapId, Tier, "gift");
+	}
+
+	#endregion
+
+	#region Missions
+
+	/// <summary>
+	/// The missions manager reports the active and completed missions of the map each time it
+	/// looks at them; each mission is sent as assigned, then as it progresses, then completed, once.
+	/// </summary>
+	private void HandleOnMissionsChanged(List<string> missionIds)
+	{
+		foreach (string missionId in missionIds)
+		{
+			AbstractMission mission = Singleton<DordaTo>.Instance.missionsManager.GetMission(missionId);
+			if (mission == null)
+			{
+				continue;
+			}
+			int percent = Mathf.Min(Mathf.FloorToInt(mission.GetPercentageCompleted() * 100f), 100);
+			bool assigned = PlayerPrefs.HasKey(MISSION_SENT_KEY + missionId);
+			int sent = PlayerPrefs.GetInt(MISSION_SENT_KEY + missionId, 0);
+			if (assigned && percent <= sent)
+			{
+				continue;
+			}
+			PlayerPrefs.SetInt(MISSION_SENT_KEY + missionId, percent);
+			if (!assigned)
+			{
+				analyticsManager.GameAction_Mission_Assigned(analyticsManager.GetUserId(), mission.Character.chapterId, mission.orderId, mission.Character.characterName, mission.GetMissionType().ToString(), Saved.MaxLevelPlaying, LevelNumber);
+			}
+			if (percent >= 100)
+			{
+				analyticsManager.GameAction_Mission_Complete(analyticsManager.GetUserId(), mission.Character.chapterId, mission.orderId, mission.Character.characterName, mission.GetMissionType().ToString(), Saved.MaxLevelPlaying, LevelNumber);
+			}
+			else if (percent > sent)
+			{
+				analyticsManager.GameAction_Mission_Progress(analyticsManager.GetUserId(), mission.Character.chapterId, mission.orderId, mission.Character.characterName, mission.GetMissionType().ToString(), Saved.MaxLevelPlaying, LevelNumber, percent / 100f);
+			}
+		}
+	}
+
+	private void HandleOnCollectReward(string missionId)
+	{
+		AbstractMission mission = Singleton<DordaTo>.Instance.missionsManager.GetMission(missionId);
+		analyticsManager.GameAction_Mission_RewardCollect(analyticsManager.GetUserId(), mission.Character.chapterId, mission.orderId, mission.Character.characterName, mission.GetMissionType().ToString(), Saved.MaxLevelPlaying, LevelNumber);
+	}
+
+	private void HandleOnCharacterLevelUp(string characterName, string missionId)
+	{
+		AbstractMission mission = Singleton<DordaTo>.Instance.missionsManager.GetMission(missionId);
+		analyticsManager.GameAction_Character_LevelUp(analyticsManager.GetUserId(), mission.Character.chapterId, mission.Character.GetLevel(), characterName, mission.orderId, Saved.MaxLevelPlaying, LevelNumber);
+	}
+
+	#endregion
+
+	#region Player's answers and screens
+
+	public void SendAgeGate(int age)
+	{
+		analyticsManager.GameAction_AgeGate(analyticsManager.GetUserId(), age);
+	}
+
+	/// <summary>
+	/// The rate popup shown after a won level ("show") and the player going to rate ("rate").
+	/// </summary>
+	public void SendRateUs(string action)
+	{
+		analyticsManager.AdAction_RateUs(analyticsManager.GetUserId(), MapId, action);
+	}
+
+	private void HandleOnWindowEnter(WindowId windowId)
+	{
+		analyticsManager.Page_View(windowId.ToString(), lastPage);
+		lastPage = windowId.ToString();
+	}
+
+	#endregion
+
 	#region Level data
+
+	private static SaveGame.Areas.Analytics Saved
+	{
+		get { return Singleton<DordaTo>.Instance.memoryCard.analytics; }
+	}
+
+	/// <summary>
+	/// Where the player is: the popup on top, else the window on screen.
+	/// </summary>
+	private static string Location
+	{
+		get
+		{
+			if (!Singleton<WindowManager>.IsInstanceValid)
+			{
+				return string.Empty;
+			}
+			Window window = Singleton<WindowManager>.Instance.CurrentPopup ?? Singleton<WindowManager>.Instance.CurrentWindow;
+			return window != null ? window.WindowId.ToString() : string.Empty;
+		}
+	}
 
 	private static string MapId
 	{

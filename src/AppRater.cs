@@ -62,6 +62,7 @@ public static class AppRater
         PlayerPrefs.SetInt(WINS_KEY, 0);
         PlayerPrefs.SetString(LAST_SHOWN_KEY, UnbiasedTime.Instance.Now().ToString("o", CultureInfo.InvariantCulture));
         PlayerPrefs.Save();
+        DordaTo.Instance.analyticsController.SendRateUs("show");
         Singleton<WindowManager>.Instance.NavigateTo(WindowId.RatePopup, null, NavigationActionPriority.ExecuteWhenReady);
     }
 
@@ -77,6 +78,7 @@ public static class AppRater
         }
         PlayerPrefs.SetInt(RATED_VERSION_KEY, settings.minVersion);
         PlayerPrefs.Save();
+        DordaTo.Instance.analyticsController.SendRateUs("rate");
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
             Application.OpenURL("itms-apps://itunes.apple.com/app/id" + settings.iosAppId);

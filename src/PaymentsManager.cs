@@ -506,6 +506,7 @@ public class PaymentsManager : MonoBehaviour
 		    bool purchaseResult = PurchaseVirtualProductByCurrency(currencyType, cost, () =>
 		    {
 			    currentEventChapter.PurchaseEventPass(chapterName, dateTime);
+			    Singleton<DordaTo>.Instance.analyticsController.SendCurrencyUsed(currencyType, cost, "EVENT_PASS");
 		    }, false);
 		    return purchaseResult;
 	    }
@@ -521,6 +522,7 @@ public class PaymentsManager : MonoBehaviour
 		PurchaseVirtualProductWithHardCurrency(price, () =>
 		{
 			AddCoins(VirtualPaymentCurrencyType.SOFT_CURRENCY, amount);
+			Singleton<DordaTo>.Instance.analyticsController.SendCurrencyUsed(VirtualPaymentCurrencyType.HARD_CURRENCY, price, VirtualItemData.VirtualItemIds.SOFT_COIN.ToString());
 		});
 	}
 	

@@ -121,6 +121,7 @@ namespace ObnoNex.UI.Windows
       }
 
       Singleton<DordaTo>.Instance.memoryCard.user.SetAge(ageConfirmed);
+      Singleton<DordaTo>.Instance.analyticsController.SendAgeGate(ageConfirmed);
 
       // The age is saved before navigating away, so it persists even if the scene load fails.
       Save();
