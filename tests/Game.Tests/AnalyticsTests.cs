@@ -37,12 +37,26 @@ namespace Game.Tests
             Assert.True(movesAtWin > 0);
             Assert.Equal(movesAtWin.ToString(), success["moves_remaining"]);
             Assert.NotNull(Last("timing"));
+            Assert.NotNull(Last("funnel.ftue.2_logos"));
 
             SwrveSDK.Records.Clear();
             EngineHost.SendApplicationPause(true);
             SwrveSDK.Record session = SwrveSDK.Records.Single();
             Assert.Equal("user_update", session.Kind);
             Assert.Contains(DordaTo.JAKKU_MAP, session.Payload.Values);
+
+            // A later start: its session carries what the save kept of the level won, with the power-ups held, and the
+            // first-time funnel goes on without the logos step sent on the first.
+            Restart.QuitAndStartAgain();
+            Boot();
+            EngineHost.RunSeconds(10f);
+            Assert.Null(Last("funnel.ftue.2_logos"));
+            Dictionary<string, string> later = SwrveSDK.Records.First(r => r.Kind == "user_update").Payload;
+            Assert.Equal("1", later["last_level"]);
+            Assert.Equal("1", later["max_level_tier"]);
+            Assert.Equal("1", later["overall_tier_tally"]);
+            Assert.Equal("0", later["consecutive_fail_count"]);
+            Assert.Equal("1", later["Droid_balance"]);
         }
 
         [Fact]

@@ -61,6 +61,7 @@ namespace Game.Tests
             WaitFor("Takodana's map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
             Assert.Equal(SceneMap.TAKODANA_MAP, Singleton<MapController>.Instance.pathDrawer.name);
             Assert.Equal(3, Singleton<MapController>.Instance.pathDrawer.GetComponentsInChildren<ObnoNex.Maps.Bases.Abstract.AbstractLevelButton>().Length);
+            WaitFor("Takodana's music", () => ScreenView.Text().Contains("sound \"MusicDroidBayTakodana\" on Music"));
         }
 
         [Fact]

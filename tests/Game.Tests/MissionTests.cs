@@ -64,6 +64,11 @@ namespace Game.Tests
             Assert.Equal(MissionState.FINISHED, reach3.GetState());
             Assert.Equal(2, reach3.Character.GetLevel());
             Assert.Equal(discs + 50, dordaTo.currencyController.SoftCoins);
+            // Analytics hears Rey's first mission completed, its reward collected and her level-up.
+            foreach (string sent in new[] { "action.mission_complete", "action.mission_reward_collect", "action.character_level_up" })
+            {
+                Assert.StartsWith("Rey|1|", System.Linq.Enumerable.Last(SwrveSDK.Records, r => r.Name == sent).Payload["tier2"]);
+            }
         }
 
         [Fact]

@@ -28,6 +28,13 @@ namespace Game.Tests
             EngineHost.SendApplicationPause(false);
             Assert.Empty(AndroidLocalNotification.Scheduled);
             Assert.Contains(1, AndroidLocalNotification.Cancelled);
+
+            // Quit with lives short (the reminder is scheduled), the next session's leaving schedules it again.
+            dordaTo.SaveGame(true);
+            Restart.QuitAndStartAgain();
+            Boot();
+            EngineHost.SendApplicationPause(true);
+            Assert.True(AndroidLocalNotification.Scheduled.ContainsKey(1));
         }
 
         [Fact]
@@ -74,6 +81,7 @@ namespace Game.Tests
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Tap("gemsUiController/button");
             WaitFor("store notice", () => ScreenView.Text().Contains("\"Purchases in the store are paid with real money.\""));
+            Assert.Equal("MapMain", System.Linq.Enumerable.Last(SwrveSDK.Records, r => r.Name == "action.store_launch").Payload["location_where_store_was_launched"]);
         }
     }
 }

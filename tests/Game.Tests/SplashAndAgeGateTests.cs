@@ -38,6 +38,7 @@ namespace Game.Tests
             WaitFor("home screen", () => SceneManager.GetActiveScene().name == DordaTo.MAIN_SCENE && Shows(WindowId.Splash));
             Assert.Equal(25, DordaTo.Instance.memoryCard.user.GetAge());
             Assert.True(DordaTo.Instance.memoryCard.user.IsAdult());
+            Assert.Contains(SwrveSDK.Records, r => r.Name == "agegate.pass");
         }
 
         [Fact]

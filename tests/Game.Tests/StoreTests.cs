@@ -65,6 +65,9 @@ namespace Game.Tests
             Assert.Equal(5, Manager.LoseCondition.RemainingMoves);
             Assert.Equal(1, dordaTo.currencyController.HardCoins);
             Assert.Null(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup));
+            // Analytics hears the gems spent, on what and where.
+            System.Collections.Generic.Dictionary<string, string> spent = System.Linq.Enumerable.Last(SwrveSDK.Records, r => r.Name == "purchase_custom").Payload;
+            Assert.Equal(new[] { "MOVES", "9", "Gems", "SoftLosePopup" }, new[] { spent["item"], spent["cost"], spent["currency"], spent["context"] });
         }
 
         [Fact]
