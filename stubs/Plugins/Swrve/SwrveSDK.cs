@@ -1,5 +1,5 @@
 // Stand-in for the Swrve Unity SDK's SwrveSDK: events, purchases, currency given and user updates are recorded in
-// SwrveSDK.Records (nothing is sent); user resources come from Assets/Resources/Swrve/resources.json; no in-app messages.
+// SwrveSDK.Records and written to the log (nothing is sent); user resources come from Assets/Resources/Swrve/resources.json; no in-app messages.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -104,5 +104,6 @@ public class SwrveSDK
     private static void Add(string kind, string name, Dictionary<string, string> payload)
     {
         Records.Add(new Record { Kind = kind, Name = name, Payload = payload });
+        Debug.Log("[Swrve] " + kind + " " + name + (payload == null ? "" : " {" + string.Join("; ", System.Linq.Enumerable.Select(payload, p => p.Key + "=" + p.Value)) + "}"));
     }
 }
