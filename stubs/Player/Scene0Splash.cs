@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: the first scene, "0_Splash" (DordaTo.SPLASH_SCENE). It holds the game manager DordaTo
-// (kept across scenes) with every controller its inspector names, the window manager's start, the BlackBoard with the
-// event system, the main camera and the splash sequence that loads the age gate.
+// (kept across scenes) with every controller its inspector names, the window manager's start, the input manager (kept
+// across scenes: it locks the game's buttons while a window opens or closes), the BlackBoard with the event system, the
+// main camera and the splash sequence that loads the age gate.
 using ElmeNex.Engine.Splashes;
 using ObnoNex.AppManager;
 using ObnoNex.Audio;
@@ -42,6 +43,7 @@ namespace StandInPlayer
             // The window manager is up from the splash on (on the empty screen), for the crash breadcrumbs and the cloud
             // save's conflict popup at boot.
             Make.Obj<InitWindowManager>("InitWindowManager").initWindow = WindowId.Empty;
+            Make.Obj<InputManager>("InputManager");
             BuildBlackBoard();
             BuildDordaTo();
             BuildSplashes();

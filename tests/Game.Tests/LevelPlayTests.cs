@@ -121,9 +121,12 @@ namespace Game.Tests
             // The life taken when the level started is given back.
             Assert.Equal(lives + 1, dordaTo.healthController.GetLivesLeft());
 
-            // The win panel opens with the level and its final score; its continue button leads to the droid bay.
+            // The win panel opens with the level and its final score (a tap while it opens is taken by nothing); its
+            // continue button leads to the droid bay.
             WindowManager windows = Singleton<WindowManager>.Instance;
-            Assert.True(EngineHost.RunUntil(() => windows.CurrentPopup != null && windows.IsReady, 10f), "no win panel");
+            Assert.True(EngineHost.RunUntil(() => windows.GetActiveWindow(WindowId.WinPopup) != null, 10f), "no win panel");
+            Device.Tap("ContinueButton");
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady, 10f));
             Assert.Equal(WindowId.WinPopup, windows.CurrentPopup.WindowId);
             EngineHost.RunSeconds(5f);
             Assert.Equal(dordaTo.localization.GetNumberFormatted(Manager.scoreSystem.Score), Device.Find("NormalPanel/Score").GetComponent<UnityEngine.UI.Text>().text);
