@@ -64,6 +64,8 @@ namespace Game.Tests
             Assert.Equal(MissionState.FINISHED, reach3.GetState());
             Assert.Equal(2, reach3.Character.GetLevel());
             Assert.Equal(discs + 50, dordaTo.currencyController.SoftCoins);
+            // Nothing is left to collect: the missions button shows no count.
+            Assert.Null(Device.Find("missionsButtonNotificationsCountText"));
         }
 
         [Fact]
