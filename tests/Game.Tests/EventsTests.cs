@@ -101,6 +101,11 @@ namespace Game.Tests
             // Its last node won, the run is complete: the event starts over, a run counted, and shows its first level.
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
             Assert.Equal(1, dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT).timesCompleted);
+            // Its time left counts down, as on a first entry.
+            UnityEngine.UI.Text timer = UnityEngine.Object.FindObjectOfType<TimerEventUIController>().GetComponentInChildren<UnityEngine.UI.Text>(true);
+            string left = timer.text;
+            EngineHost.RunSeconds(2f);
+            Assert.NotEqual(left, timer.text);
 
             // An event with a pass: after a completed run the pass is bought; entered again, the locked popup shows its prices.
             chapter.eventPass = true;
@@ -111,6 +116,8 @@ namespace Game.Tests
             events.GoToEventScene();
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLockedPopup) != null, 60f));
             Assert.Equal(chapter.passGemsCost.ToString(), Device.Find("gemsButton/gemsQuantity").GetComponent<UnityEngine.UI.Text>().text);
+            // Without a valid pass the map hides its time left.
+            Assert.False(UnityEngine.Object.FindObjectOfType<TimerEventUIController>().GetComponentInChildren<UnityEngine.UI.Text>(true).gameObject.activeInHierarchy);
         }
 
         /// <summary>The buttons the events controller offers the map.</summary>

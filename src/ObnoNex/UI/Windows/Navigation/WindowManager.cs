@@ -487,6 +487,7 @@ public class WindowManager : Singleton<WindowManager>
 
         // History: a screen that can't be gone back to is forgotten when left; going to a screen
         // already in the history cuts the history back to it.
+        List<Window> before = new List<Window>(history);
         if (forward)
         {
             if (current != null && current.Data.cantGoBack)
@@ -508,6 +509,14 @@ public class WindowManager : Singleton<WindowManager>
         {
             int index = history.IndexOf(window);
             history.RemoveRange(index + 1, history.Count - index - 1);
+        }
+        // A hidden screen the history forgets is released as one hidden outside the history is.
+        for (int i = 0; i < before.Count; i++)
+        {
+            if (before[i] != current && !history.Contains(before[i]))
+            {
+                Release(before[i]);
+            }
         }
         Activate(window);
         window.Configure(configuration);
@@ -704,7 +713,15 @@ public class WindowManager : Singleton<WindowManager>
         {
             raisingHidden = false;
         }
+        Release(window);
+    }
 
+    /// <summary>
+    /// Destroys the instance of a hidden window when the database or the unload settings ask for
+    /// it; one found in a scene or still in the history is kept.
+    /// </summary>
+    private void Release(Window window)
+    {
         if (!window.IsAlive || sceneWindows.Contains(window) || history.Contains(window))
         {
             return;
