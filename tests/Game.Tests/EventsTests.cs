@@ -77,6 +77,11 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
             Assert.Equal(1, dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT).timesCompleted);
             Assert.Contains("MapAction: ShowEventCompleteAnimation condition TRUE. Executing action.", Crittercism.Breadcrumbs);
+            // Its time left counts down, as on a first entry.
+            UnityEngine.UI.Text timer = UnityEngine.Object.FindObjectOfType<TimerEventUIController>().GetComponentInChildren<UnityEngine.UI.Text>(true);
+            string left = timer.text;
+            EngineHost.RunSeconds(2f);
+            Assert.NotEqual(left, timer.text);
 
             // The pass's time on, it has lapsed: left and entered again from the map, the event shows its locked popup,
             // the pass for gems.
@@ -93,6 +98,8 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLockedPopup) != null, 60f));
             Assert.False(chapter.IsPassValid(EVENT, UnbiasedTime.Instance.Now()));
             Assert.Equal(chapter.passGemsCost.ToString(), Device.Find("gemsButton/gemsQuantity").GetComponent<UnityEngine.UI.Text>().text);
+            // Without a valid pass the map hides its time left.
+            Assert.False(UnityEngine.Object.FindObjectOfType<TimerEventUIController>().GetComponentInChildren<UnityEngine.UI.Text>(true).gameObject.activeInHierarchy);
         }
 
         /// <summary>The buttons the events controller offers the map.</summary>

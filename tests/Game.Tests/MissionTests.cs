@@ -69,6 +69,8 @@ namespace Game.Tests
             {
                 Assert.StartsWith("Rey|1|", System.Linq.Enumerable.Last(SwrveSDK.Records, r => r.Name == sent).Payload["tier2"]);
             }
+            // Nothing is left to collect: the missions button shows no count.
+            Assert.Null(Device.Find("missionsButtonNotificationsCountText"));
         }
 
         [Fact]
