@@ -44,7 +44,7 @@ public class ShowComingSoon : FlowAction {
 		// it.
 		WindowManager.Instance.OnWindowShown += OnWindowShown;
 		DordaTo.Instance.achievementController.LaunchNewAchievement (BlackBoard.Instance.chapterName, AchievementController.AchievementsTypes.Map);
-		WindowManager.Instance.NavigateTo(WindowId.ComingSoonPopup, null, NavigationActionPriority.ExecuteWhenReady);
+		WindowManager.Instance.NavigateTo(WindowId.ComingSoonPopup, new WindowViewConfiguration(new System.Collections.Generic.List<object>{ false }), NavigationActionPriority.ExecuteWhenReady);
 	}
 
 	private void OnWindowShown (Window window)

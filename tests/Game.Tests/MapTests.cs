@@ -59,12 +59,19 @@ namespace Game.Tests
             BlackBoard.Instance.isFarthestLevel = true;
             BlackBoard.Instance.LevelNumber = 22;
             BlackBoard.Instance.chapterName = DordaTo.JAKKU_MAP;
+            // The configuration's end game at Jakku's last level.
+            DordaTo.Instance.configuration.settings.ComingSoon.chapterName = DordaTo.JAKKU_MAP;
+            DordaTo.Instance.configuration.settings.ComingSoon.levelNumber = 22;
+            DordaTo.Instance.configuration.settings.ComingSoon.endgame = true;
             Tap("goButton");
-            // The map's promotion and missions popups open on the way: closed each time.
-            while (EngineHost.RunUntil(() => Shows(WindowId.NextPlanetPopup) || Shows(WindowId.InterstitialPopup) || Shows(WindowId.MissionsPopup), 10f) && !Shows(WindowId.NextPlanetPopup))
+            // The map's promotion and missions popups open on the way, and the coming-soon popup that opens the end-game one: closed each time by its button.
+            System.Collections.Generic.List<WindowId> closed = new System.Collections.Generic.List<WindowId>();
+            while (EngineHost.RunUntil(() => Shows(WindowId.NextPlanetPopup) || Shows(WindowId.InterstitialPopup) || Shows(WindowId.MissionsPopup) || Shows(WindowId.ComingSoonPopup) || Shows(WindowId.EndGamePopup), 10f) && !Shows(WindowId.NextPlanetPopup))
             {
-                Tap(Shows(WindowId.InterstitialPopup) ? "InterstitialPopup/closeButton" : "MissionsPopup/closeButton");
+                closed.Add(Windows.CurrentPopup.WindowId);
+                Tap(Windows.CurrentPopup.WindowId + "/closeButton");
             }
+            Assert.Equal(new[] { WindowId.ComingSoonPopup, WindowId.EndGamePopup }, closed.FindAll(id => id == WindowId.ComingSoonPopup || id == WindowId.EndGamePopup));
             Assert.True(Shows(WindowId.NextPlanetPopup));
             // The camera stays on the level won, past the path's default limit.
             EngineHost.RunSeconds(5f);
@@ -114,6 +121,10 @@ namespace Game.Tests
             Assert.False(Node(10).IsUnlocked);
             // The flow's missions popup opens for each mission news (a new collect mission, missions done): closed each time.
             while (EngineHost.RunUntil(() => Shows(WindowId.MissionsPopup), 5f)) Tap("MissionsPopup/closeButton");
+            // The discs counter's popup closes by its button, and the map takes taps again.
+            Tap("memoryShardUiController/button");
+            WaitFor("memory locked popup", () => Shows(WindowId.MemoryLockedPopup));
+            Tap("MemoryLockedPopup/closeButton");
             Tap(DordaTo.JAKKU_MAP + "/Nodes/10");
             WaitFor("heroic popup", () => Shows(WindowId.HeroicMemoryInfoPopup));
             Assert.False(Shows(WindowId.LevelInfoPopup));
