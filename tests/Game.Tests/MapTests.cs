@@ -29,7 +29,9 @@ namespace Game.Tests
             BlackBoard.Instance.isFarthestLevel = true;
             // The first win of level 1 plays Jakku's map event, whose cinematic reports its key when done.
             System.Collections.Generic.List<string> played = new System.Collections.Generic.List<string>();
-            System.Action<string> completed = played.Add;
+            // The flow locks the map's top buttons while its cinematic plays.
+            bool locked = false;
+            System.Action<string> completed = key => { played.Add(key); locked = !Device.Find("MapMain/optionsButton").GetComponent<UnityEngine.UI.Button>().interactable; };
             CustomActionEnterMapListener.OnActionCompleted += completed;
             try
             {
@@ -43,6 +45,8 @@ namespace Game.Tests
                 CustomActionEnterMapListener.OnActionCompleted -= completed;
             }
             Assert.Equal(new[] { "jakku_scavenger_greets" }, played);
+            Assert.True(locked);
+            Assert.True(Device.Find("MapMain/optionsButton").GetComponent<UnityEngine.UI.Button>().interactable);
             Assert.Equal(1, Node(1).GetComponentInChildren<ObnoNex.Maps.Bases.LevelButtonRenderer>().TierShown);
             Assert.True(Node(2).IsUnlocked);
             Assert.False(Node(3).IsUnlocked);
