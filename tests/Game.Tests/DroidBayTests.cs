@@ -73,6 +73,9 @@ namespace Game.Tests
             Assert.False(SceneManager.GetSceneByName(DordaTo.JAKKU_MAP).isLoaded);
             Assert.False(Singleton<MapController>.IsInstanceValid);
             Assert.True(Device.Find("goButton").activeInHierarchy);
+            // In the bay the back key asks to quit the game.
+            PressBack();
+            WaitFor("quit dialog", () => Shows(WindowId.DialogPopup));
         }
     }
 }
