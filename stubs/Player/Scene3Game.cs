@@ -111,7 +111,11 @@ namespace StandInPlayer
             ui.goalsContainer = Make.Panel("Goals", upper.gameObject).transform as RectTransform;
             ui.countersContainer = Make.Panel("Counters", upper.gameObject).transform as RectTransform;
             ui.goalFramePrefab = Resources.Load<GoalFrame>(ASSETS + "GoalFrame");
-            Make.Button(upper.gameObject, "PauseButton", null, ui.TogglePausePanel);
+            // The pause button is the game's input button: a tap, or the back key in the playing state with no popup open.
+            InputUnityAction pauseButton = Make.Button(upper.gameObject, "PauseButton", null, null).gameObject.Add<InputUnityAction>();
+            pauseButton.isBackButton = true;
+            pauseButton.isPauseButton = true;
+            pauseButton.action.AddListener(ui.TogglePausePanel);
 
             Canvas bottom = Make.Canvas("BottomCanvas", root, 5);
             ui.bottomCanvas = bottom.gameObject;

@@ -152,8 +152,8 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Board != null && Board != first && Manager.logic.CanPlayerMove() && !ObnoNex.Menu.Loading.LoadingScreen.isInstanced(), 60f));
             Assert.Equal(max - 1, dordaTo.healthController.GetLivesLeft());
 
-            // Left before a move, straight to the droid bay: the life comes back.
-            Device.Tap("PauseButton");
+            // Left before a move (the back key opens the pause panel), straight to the droid bay: the life comes back.
+            Device.Key("Escape");
             EngineHost.RunSeconds(1f);
             Device.Tap("exitButton");
             EngineHost.RunSeconds(1f);
