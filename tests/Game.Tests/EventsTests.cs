@@ -62,7 +62,8 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
             Assert.Equal(EVENT, BlackBoard.Instance.chapterName);
             Assert.NotNull(BlackBoard.Instance.Level as EventLevel);
-            Device.Tap("playButton");
+            // Its Play button, tapped by its label.
+            Device.Tap("Play");
             Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced(), 60f));
 
             // Won, the event's own win popup shows; its Continue goes back through the droid bay to the event's map.
