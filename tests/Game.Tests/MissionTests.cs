@@ -49,6 +49,13 @@ namespace Game.Tests
             Assert.Contains("popup MissionsPopup", ScreenView.Text());
             Device.Tap("InterstitialPopup/closeButton");
             EngineHost.RunSeconds(1f);
+            // Opened again from its button, the popup hides the button with its count.
+            Device.Tap("MissionsPopup/closeButton");
+            EngineHost.RunSeconds(3f);
+            Assert.NotNull(Device.Find("missionsButtonNotificationsCountText"));
+            Device.Tap("missionsButton");
+            EngineHost.RunSeconds(1f);
+            Assert.Null(Device.Find("missionsButtonNotificationsCountText"));
             Device.Tap("Collect reward");
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CharacterProgressPopupWindowLogic>() != null, 10f));
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null, 10f));
