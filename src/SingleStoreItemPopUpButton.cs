@@ -51,9 +51,9 @@ public class SingleStoreItemPopUpButton : MonoBehaviour
         {
             bestOffer.SetActive (itemInfo.bestOffer);
         }
-        if (bestOffer != null)
+        if (mostPopular != null)
         {
-            bestOffer.SetActive (itemInfo.bestOffer);
+            mostPopular.SetActive (itemInfo.mostPopular);
         }
         if (promotion != null)
         {

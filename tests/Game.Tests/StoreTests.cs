@@ -131,9 +131,11 @@ namespace Game.Tests
             string purchased = null;
             PaymentsManager.OnAppStoreProductPurchased += id => purchased = id;
 
-            // On the map, the store (after its first-visit notice) lists the shipped packs with the billing's prices.
+            // On the map, the store (after its first-visit notice) lists the shipped packs with the billing's prices; a
+            // pack the configuration marks most popular shows its label.
             UnityEngine.SceneManagement.SceneManager.LoadScene(DordaTo.JAKKU_MAP);
             EngineHost.RunSeconds(3f);
+            dordaTo.configuration.store.GetAppPaymentsConfigFromPopUp("main")[0].mostPopular = true;
             dordaTo.paymentsManager.ShowMainStorePopUp();
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<DialogOkPanelWindowLogic>() != null, 5f));
             EngineHost.RunSeconds(1f);
@@ -141,6 +143,7 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<SingleStoreItemPopUpButton>() != null, 5f));
             EngineHost.RunSeconds(1f);
             Assert.Contains("\"$0.99\"", ScreenView.Text());
+            Assert.Contains("\"Most popular\"", ScreenView.Text());
 
             // A pack's button asks billing, which answers unpaid: the game's failure popup, nothing granted.
             bool? paid = null;
