@@ -90,6 +90,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 			MissionsManager.OnCollectReward += HandleOnCollectReward;
 			MissionsManager.OnCharacterLevelUp += HandleOnCharacterLevelUp;
 			RenneZoWindowLogic.OnEnter += HandleOnWindowEnter;
+			RenneZoWindowLogic.OnExit += HandleOnWindowExit;
 			initialized = true;
 			SendSessionStart();
 		}
@@ -157,6 +158,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 		MissionsManager.OnCollectReward -= HandleOnCollectReward;
 		MissionsManager.OnCharacterLevelUp -= HandleOnCharacterLevelUp;
 		RenneZoWindowLogic.OnEnter -= HandleOnWindowEnter;
+		RenneZoWindowLogic.OnExit -= HandleOnWindowExit;
 	}
 
 	#endregion
@@ -541,6 +543,18 @@ public class AnalyticsWrapperController : MonoBehaviour
 	{
 		analyticsManager.Page_View(windowId.ToString(), lastPage);
 		lastPage = windowId.ToString();
+	}
+
+	/// <summary>
+	/// The popup on top closing leaves the window under it as the last page.
+	/// </summary>
+	private void HandleOnWindowExit(WindowId windowId)
+	{
+		List<PopupWindow> popups = Singleton<WindowManager>.Instance.PopupStack;
+		if (popups.Count > 0 && popups[popups.Count - 1].WindowId == windowId)
+		{
+			lastPage = (popups.Count > 1 ? popups[popups.Count - 2] : Singleton<WindowManager>.Instance.CurrentWindow).WindowId.ToString();
+		}
 	}
 
 	#endregion

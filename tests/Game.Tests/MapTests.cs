@@ -106,6 +106,8 @@ namespace Game.Tests
             // Back in the bay, nine levels won: the tenth, a heroic gate, stays closed and asks for memory discs.
             Tap("backButton");
             WaitFor("droid bay", () => DroidBayFSM.Instance.IsFsmInDroidBayState() && Shows(WindowId.DroidBayMain));
+            // Its page view names the map, the window under the popup closed.
+            Assert.Equal("MapMain", System.Linq.Enumerable.Last(SwrveSDK.Records, r => r.Name == "action.page_view.DroidBayMain").Payload["from_location"]);
             for (int index = 3; index < 9; index++) DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, "coreMemories", index, 2, 1000);
             Tap("goButton");
             WaitFor("map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
