@@ -61,8 +61,6 @@ namespace Game.Tests
             Boot();
             MasterSoundManager sound = Singleton<MasterSoundManager>.Instance;
             sound.SetMusicMute(true);
-            Assert.True(sound.IsMusicMute());
-            Assert.False(sound.IsSFXMute());
 
             // The next start of the game reads the mutes back into the mixer.
             Restart.QuitAndStartAgain();

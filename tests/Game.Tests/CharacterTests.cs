@@ -16,7 +16,9 @@ namespace Game.Tests
             CollectTilesActionController collect = character.GetComponent<CollectTilesActionController>();
             Assert.Equal(3, collect.Remaining);
             bool acted = false;
-            AbstractBaseBehaviour.OnActionFinished += b => acted |= b.myCharacterBehaviour == character;
+            System.Action<AbstractBaseBehaviour> onAction = b => acted |= b.myCharacterBehaviour == character;
+            AbstractBaseBehaviour.OnActionFinished += onAction;
+            Ended += () => AbstractBaseBehaviour.OnActionFinished -= onAction;
 
             // Level 3's character wants three green tiles; then it throws a crystal bomb onto the board.
             while (!acted && Manager.logic.IsPlaying)
@@ -26,19 +28,17 @@ namespace Game.Tests
                 EngineHost.RunUntil(() => acted || Manager.logic.CanPlayerMove(), 30f);
             }
             Assert.True(acted);
-            Assert.True(EngineHost.RunUntil(() => Manager.logic.CanPlayerMove(), 30f));
-            AbstractTile bomb = null;
-            for (int r = 0; r < Board.boardData.numRows; r++)
-                for (int c = 0; c < Board.boardData.numColumns; c++) bomb = Tile(r, c) != null && Tile(r, c).tileType == TileType.CrystalBomb ? Tile(r, c) : bomb;
+            Until(() => Manager.logic.CanPlayerMove());
+            AbstractTile bomb = Board.boardData.GetAllTilesInBoard().FindLast(t => t.tileType == TileType.CrystalBomb);
             Assert.NotNull(bomb);
 
             // The bomb keeps the colour of the tile it landed on; set off, it sends its trail at a target and breaks it.
             Assert.NotEqual(0, bomb.tileColor);
             var destroyed = new System.Collections.Generic.List<AbstractTile>();
             Match3TurnDirector.OnAnyTileDestroyed += destroyed.Add;
+            Ended += () => Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
             bomb.Destroy();
-            Assert.True(EngineHost.RunUntil(() => destroyed.Exists(t => !ReferenceEquals(t, bomb)) && Manager.logic.CanPlayerMove(), 30f));
-            Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
+            Until(() => destroyed.Exists(t => !ReferenceEquals(t, bomb)) && Manager.logic.CanPlayerMove());
         }
 
         [Fact]
@@ -49,26 +49,24 @@ namespace Game.Tests
             BattleController battle = (BattleController)Board.abstractBoardControllers.Find(c => c is BattleController);
             Assert.Equal(20, goal.GetCurrentTilesToReach());
             bool enemyTurn = false;
-            BattleController.OnTurnChanged += turn => enemyTurn |= turn == BattleController.TurnStates.enemyTurn;
+            System.Action<BattleController.TurnStates> onTurn = turn => enemyTurn |= turn == BattleController.TurnStates.enemyTurn;
+            BattleController.OnTurnChanged += onTurn;
+            Ended += () => BattleController.OnTurnChanged -= onTurn;
 
             // A match on the battle pieces (rows 2 to 6) wins them for the player; then the enemy plays its own match.
             var swap = FindSwap(true, 0, (r, c) => r >= 2 && r <= 6 && c >= 1 && c <= 7).Value;
             Swipe(swap.row, swap.col, swap.dir, 0.5f);
-            Assert.True(EngineHost.RunUntil(() => enemyTurn, 30f), "the enemy never took its turn");
+            Until(() => enemyTurn, "the enemy never took its turn");
             Assert.True(goal.GetCurrentTilesToReach() < 20);
-            Assert.True(EngineHost.RunUntil(() => battle.turn == BattleController.TurnStates.playerTurn && Manager.logic.CanPlayerMove(), 30f));
-            int enemy = 0;
-            for (int r = 0; r < Board.boardData.numRows; r++)
-                for (int c = 0; c < Board.boardData.numColumns; c++)
-                    enemy += Board.boardData[r, c] is BattleBoardPiece piece && piece.ownedBy == BattleBoardPiece.PieceOwnedBy.enemy ? 1 : 0;
-            Assert.True(enemy > 0);
+            Until(() => battle.turn == BattleController.TurnStates.playerTurn && Manager.logic.CanPlayerMove());
+            Assert.Contains(Board.boardData.GetAllPieces(), p => p is BattleBoardPiece piece && piece.ownedBy == BattleBoardPiece.PieceOwnedBy.enemy);
             Assert.Equal(24, Manager.LoseCondition.RemainingMoves);
 
             // The last move played, the loss held back through the enemy's turn is seen once it is over.
             Manager.LoseCondition.RemainingMoves = 1;
             swap = FindSwap(true).Value;
             Swipe(swap.row, swap.col, swap.dir, 0.5f);
-            Assert.True(EngineHost.RunUntil(() => Manager.logic.fsm.GetCurrentState() == Manager.logic.loseConditionReachedGameState, 30f), "the lost battle never ended");
+            Until(() => Manager.logic.fsm.GetCurrentState() == Manager.logic.loseConditionReachedGameState, "the lost battle never ended");
         }
     }
 }

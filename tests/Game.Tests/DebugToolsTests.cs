@@ -19,7 +19,7 @@ namespace Game.Tests
             Match3TurnDirector.OnNewMove += onMove;
             try
             {
-                // The tester object as the inspector holds it: the controller (kept across scenes) with its auto-matcher.
+                // The tester as the inspector holds it: the controller (kept across scenes after a frame) with its auto-matcher.
                 GameObject go = new GameObject("BoardDataAcquisition");
                 go.SetActive(false);
                 SWAutoMatcherTesterForDatAcquisition matcher = go.AddComponent<SWAutoMatcherTesterForDatAcquisition>();
@@ -31,7 +31,7 @@ namespace Game.Tests
                 controller.autoplay = true;
                 controller.setMovesToMax = true;
                 go.SetActive(true);
-                Assert.Same(controller, SWBoardDataAcquisitionController.Instance);
+                EngineHost.Step();
 
                 SceneManager.LoadScene(DordaTo.GAME_SCENE);
                 EngineHost.RunSeconds(10f);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Core.Json;
+using Core.Json.Levels;
 using ObnoNex.AppManager;
 using ObnoNex.HealthSystem;
 using ObnoNex.RewardsSystem;
@@ -20,28 +21,30 @@ namespace Game.Tests
             int gems = dordaTo.currencyController.HardCoins;
             int discs = dordaTo.currencyController.SoftCoins;
             bool completed = false;
-            RewardController.OnRewardsCompleted += () => completed = true;
+            Action onCompleted = () => completed = true;
+            RewardController.OnRewardsCompleted += onCompleted;
+            Ended += () => RewardController.OnRewardsCompleted -= onCompleted;
 
-            // As EndingGameState.SaveRewards sends a won level's rewards; the same name adds up.
-            dordaTo.rewardController.SendRewardToInbox(new Reward(DordaTo.HARD_COIN_KEY, 3, "Currency"), map);
-            dordaTo.rewardController.SendRewardToInbox(new Reward(DordaTo.HARD_COIN_KEY, 2, "Currency"), map);
-            dordaTo.rewardController.SendRewardToInbox(new Reward(DordaTo.SOFT_COIN_KEY, 100, "Currency"), map);
-            dordaTo.rewardController.SendRewardToInbox(new Reward(DordaTo.EXTRAMOVES_KEY, 2, "Consumible"), map);
+            // As EndingGameState.SaveRewards sends won levels' rewards: Jakku's levels 1 and 2 (25 gems and 10 discs each,
+            // three Blasters on 2); the same name adds up.
+            for (int index = 0; index < 2; index++)
+                foreach (Reward reward in ((PlanetLevel)LevelDataController.GetAbstractLevel(dordaTo.gameLevels, DordaTo.JAKKU_MAP, index)).tier1)
+                    dordaTo.rewardController.SendRewardToInbox(reward, map);
             Assert.Equal(3, dordaTo.memoryCard.inbox.GetRewardsFromLocation(map).Count);
             Assert.Equal(gems, dordaTo.currencyController.HardCoins);
 
             // On the map, its flow's ShowRewards action grants them.
             UnityEngine.SceneManagement.SceneManager.LoadScene(DordaTo.JAKKU_MAP);
-            Assert.True(EngineHost.RunUntil(() => completed, 30f));
-            Assert.Equal(gems + 5, dordaTo.currencyController.HardCoins);
-            Assert.Equal(discs + 100, dordaTo.currencyController.SoftCoins);
-            Assert.Equal(2, dordaTo.itemController.GetConsumibleQuantiy(DordaTo.EXTRAMOVES_KEY));
+            Until(() => completed);
+            Assert.Equal(gems + 50, dordaTo.currencyController.HardCoins);
+            Assert.Equal(discs + 20, dordaTo.currencyController.SoftCoins);
+            Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
             Assert.Empty(dordaTo.memoryCard.inbox.GetRewardsFromLocation(map) ?? new List<Reward>());
 
             // The saved file holds the grant.
             var saved = dordaTo.memoryCard.GetDeserializedSlotFromFileContent(dordaTo.memoryCard.GetLocalFileContent());
-            Assert.Equal(gems + 5, saved.currencies.hardCoins);
-            Assert.Equal(discs + 100, saved.currencies.softCoins);
+            Assert.Equal(gems + 50, saved.currencies.hardCoins);
+            Assert.Equal(discs + 20, saved.currencies.softCoins);
             Assert.DoesNotContain(saved.inbox, i => i.location == map && i.rewards.Count > 0);
         }
 
@@ -62,7 +65,9 @@ namespace Game.Tests
 
             // One refill time of the game's clock later one life is back, counted by the controller's frame.
             bool reachedZero = false;
-            HealthController.OnTimerReachedZero += () => reachedZero = true;
+            Action onZero = () => reachedZero = true;
+            HealthController.OnTimerReachedZero += onZero;
+            Ended += () => HealthController.OnTimerReachedZero -= onZero;
             EngineHost.RunSeconds(regen + 1);
             Assert.True(reachedZero);
             Assert.Equal(1, dordaTo.memoryCard.health.Lives);
@@ -113,7 +118,9 @@ namespace Game.Tests
             int gems = dordaTo.currencyController.HardCoins;
             int discs = dordaTo.currencyController.SoftCoins;
             var opened = new List<string>();
-            RewardController.OnChestOpened += (name, contents) => opened.Add(name + ":" + contents.Count);
+            Action<string, List<Reward>> onOpened = (name, contents) => opened.Add(name + ":" + contents.Count);
+            RewardController.OnChestOpened += onOpened;
+            Ended += () => RewardController.OnChestOpened -= onOpened;
 
             // A chest won as a plain reward is known by its name; one draw takes the weighted reward.
             dordaTo.rewardController.SendRewardToInbox(new Reward("SmallChest", 1, "Currency"), map);

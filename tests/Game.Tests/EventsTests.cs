@@ -29,11 +29,17 @@ namespace Game.Tests
         private static void ToEventButton()
         {
             WindowManager windows = Singleton<WindowManager>.Instance;
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && Device.Find("goButton") != null, 30f), "no droid bay");
+            Until(() => windows.IsReady && Device.Find("goButton") != null, "no droid bay");
             Device.Tap("goButton");
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && Device.Find(BUTTON) != null, 30f), "no event button on the map");
+            Until(() => windows.IsReady && Device.Find(BUTTON) != null, "no event button on the map");
             EngineHost.RunSeconds(1f);
             Device.Tap(BUTTON);
+        }
+
+        private static bool Shows(WindowId id)
+        {
+            WindowManager windows = Singleton<WindowManager>.Instance;
+            return windows.IsReady && windows.GetActiveWindow(id) != null;
         }
 
         [Fact]
@@ -45,7 +51,7 @@ namespace Game.Tests
             WindowManager windows = Singleton<WindowManager>.Instance;
             int gems = dordaTo.currencyController.HardCoins;
             ToEventButton();
-            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 60f));
+            Until(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced());
             Assert.True(events.InEvent);
             Assert.Equal(EVENT, events.CurrentEventChapterName);
             Assert.Equal(EVENT, dordaTo.memoryCard.user.GetCurrentMap());
@@ -55,26 +61,26 @@ namespace Game.Tests
             Assert.Equal(gems, dordaTo.currencyController.HardCoins);
 
             // The event map's flow shows the rules, then the first level's info under the pass's time left.
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventRulesPopup) != null, 10f));
+            Until(() => Shows(WindowId.EventRulesPopup));
             Device.Tap("EventRulesPopup/closeButton");
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventTimeRemainingPopup) != null, 10f));
+            Until(() => Shows(WindowId.EventTimeRemainingPopup));
             Device.Tap("EventTimeRemainingPopup/closeButton");
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
+            Until(() => Shows(WindowId.EventLevelInfoPopup));
             Assert.Equal(EVENT, BlackBoard.Instance.chapterName);
             Assert.NotNull(BlackBoard.Instance.Level as EventLevel);
             Device.Tap("playButton");
-            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced(), 60f));
+            Until(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced());
 
             // Won, the event's own win popup shows; its Continue goes back through the droid bay to the event's map.
             PlayOut(1);
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.WinPopup) != null, 60f));
+            Until(() => Shows(WindowId.WinPopup));
             Assert.IsType<EventWinPopupWindowLogic>(windows.GetActiveWindow(WindowId.WinPopup).WindowLogic);
             Device.Tap("ContinueButton");
-            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced(), 60f));
+            Until(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && !LoadingScreen.isInstanced());
             Assert.True(events.InEvent);
 
             // Its one level won, the run is complete: the event starts over, a run counted, and shows its first level.
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) != null, 10f));
+            Until(() => Shows(WindowId.EventLevelInfoPopup));
             Assert.Equal(1, dordaTo.memoryCard.eventProgression.GetEventProgression(EVENT).timesCompleted);
             Assert.Contains("MapAction: ShowEventCompleteAnimation condition TRUE. Executing action.", Crittercism.Breadcrumbs);
             // Its time left counts down, as on a first entry.
@@ -87,15 +93,15 @@ namespace Game.Tests
             // the pass for gems.
             UnbiasedTime.Instance.timeOffset += chapter.passTime;
             Device.Tap("closeButton");
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) == null, 10f));
+            Until(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLevelInfoPopup) == null);
             Device.Tap("backButton");
-            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && !LoadingScreen.isInstanced(), 60f));
+            Until(() => SceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && !LoadingScreen.isInstanced());
             Assert.False(events.InEvent);
             ToEventButton();
             // The lapsed pass's time-up popup comes first.
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventPassTimeUpPopup) != null, 60f));
+            Until(() => Shows(WindowId.EventPassTimeUpPopup));
             Device.Tap("EventPassTimeUpPopup/closeButton");
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventLockedPopup) != null, 60f));
+            Until(() => Shows(WindowId.EventLockedPopup));
             Assert.False(chapter.IsPassValid(EVENT, UnbiasedTime.Instance.Now()));
             Assert.Equal(chapter.passGemsCost.ToString(), Device.Find("gemsButton/gemsQuantity").GetComponent<UnityEngine.UI.Text>().text);
             // Without a valid pass the map hides its time left.
@@ -108,7 +114,7 @@ namespace Game.Tests
             var buttons = new Dictionary<InterstitialPopupConfigurator.InfoPromotionData, GameObject>();
             bool done = false;
             events.StartCoroutine(events.PopulateMapInfo(buttons, () => done = true));
-            Assert.True(EngineHost.RunUntil(() => done, 5f));
+            Until(() => done);
             return buttons;
         }
 
@@ -144,25 +150,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APromotionForThisDeviceIsOfferedInsideItsTime()
+        public void TheShippedPromotionIsOfferedInsideItsTime()
         {
             DordaTo dordaTo = Boot();
-            DateTime now = UnbiasedTime.Instance.Now();
-            Func<string, int, SwrvePromotionJson> promotion = (uid, days) => new SwrvePromotionJson
-            {
-                uid = uid,
-                bundle = "promotions/" + uid,
-                time = new[] { now.AddDays(days - 2).ToString("s"), now.AddDays(days + 2).ToString("s") },
-                devicesConfig = new[] { new StoreDeviceConfig { deviceId = dordaTo.configuration.store.GetDeviceId() } },
-            };
+            // The shipped welcome pack: the map's interstitial once two Jakku levels are won.
+            SwrvePromotionJson welcome = dordaTo.configuration.swrvePromotionConf.GetPromotions().Find(p => p.uid == "welcome_pack");
+            for (int index = 0; index < 2; index++) dordaTo.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, DordaTo.CORE_MEMORY_KEY, index, 3, 1000);
             PromotionsController promotions = dordaTo.promotionsController;
-            promotions.AddPromotions(new List<SwrvePromotionJson> { promotion("old_offer", -10) });
-            Assert.False(promotions.HasPromotion);
+            Func<bool> offered = () =>
+            {
+                promotions.RequestMapPromotions();
+                Until(() => !promotions.isRequestingMapPromotions);
+                return promotions.mapInterstitials.Count == 1;
+            };
+            Assert.True(offered());
 
-            promotions.AddPromotions(new List<SwrvePromotionJson> { promotion("spring_offer", 0) });
-            Assert.True(promotions.HasPromotion);
-            Assert.Equal("spring_offer", promotions.CurrentPromotion.uid);
-            Assert.Equal("spring_offer", promotions.CurrentPromotionData.name);
+            // The clock an hour before its time, then an hour after it: not offered.
+            foreach (DateTime outside in new[] { DateTime.Parse(welcome.time[0]).AddHours(-1), DateTime.Parse(welcome.time[1]).AddHours(1) })
+            {
+                UnbiasedTime.Instance.timeOffset += outside - UnbiasedTime.Instance.Now();
+                Assert.False(offered());
+            }
         }
 
         [Fact]
@@ -181,20 +189,19 @@ namespace Game.Tests
         {
             DordaTo dordaTo = Boot();
             WindowManager windows = Singleton<WindowManager>.Instance;
-            Func<WindowId, bool> shows = id => windows.IsReady && windows.GetActiveWindow(id) != null;
             // The shipped Outpost, entered from the map's event button: its first pass is free.
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             dordaTo.eventsController.GetEventData();
             SceneManager.LoadScene(DordaTo.JAKKU_MAP);
-            Assert.True(EngineHost.RunUntil(() => Device.Find("Outpost_EventButton(Clone)") != null && windows.IsReady, 30f));
+            Until(() => Device.Find("Outpost_EventButton(Clone)") != null && windows.IsReady);
             Device.Tap("Outpost_EventButton(Clone)");
-            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventRulesPopup) && !LoadingScreen.isInstanced(), 60f));
+            Until(() => Shows(WindowId.EventRulesPopup) && !LoadingScreen.isInstanced());
             Device.Tap("EventRulesPopup/closeButton");
-            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventTimeRemainingPopup), 10f));
+            Until(() => Shows(WindowId.EventTimeRemainingPopup));
             Device.Tap("EventTimeRemainingPopup/closeButton");
-            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLevelInfoPopup) && windows.GetActiveWindow(WindowId.EventTimeRemainingPopup) == null, 10f));
+            Until(() => Shows(WindowId.EventLevelInfoPopup) && windows.GetActiveWindow(WindowId.EventTimeRemainingPopup) == null);
             Device.Tap("playButton");
-            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced(), 60f));
+            Until(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced());
 
             // The pass runs out during the level: the pause's retry doesn't start it again, the event's lose popup says
             // so; its retry goes back to the level.
@@ -204,33 +211,33 @@ namespace Game.Tests
             Device.Tap("PauseButton");
             EngineHost.RunSeconds(1f);
             Device.Tap("retryButton");
-            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLosePopup), 10f));
+            Until(() => Shows(WindowId.EventLosePopup));
             Device.Tap("EventLosePopup/retryButton");
-            Assert.True(EngineHost.RunUntil(() => Manager.logic.CanPlayerMove(), 10f));
+            Until(() => Manager.logic.CanPlayerMove());
             Assert.Same(board, Board);
 
             // Lost, its retry offers moves; declined, the event's lose popup comes back, not the ordinary one.
             Manager.LoseCondition.RemainingMoves = 1;
             PlayOut(2, 3, 4, 5);
-            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLosePopup), 30f));
+            Until(() => Shows(WindowId.EventLosePopup));
             Device.Tap("EventLosePopup/retryButton");
-            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<ObnoNex.UI.Windows.SoftLosePanelWindowLogic>() != null && windows.IsReady, 10f));
+            Until(() => UnityEngine.Object.FindObjectOfType<ObnoNex.UI.Windows.SoftLosePanelWindowLogic>() != null && windows.IsReady);
             Device.Tap("SoftLosePopup/DeclineButton");
-            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLosePopup), 10f));
+            Until(() => Shows(WindowId.EventLosePopup));
             Assert.Null(windows.GetActiveWindow(WindowId.LosePopup));
             Device.Tap("EventLosePopup/exitButton");
             // The pass ran out: its time-up popup says so.
-            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && shows(WindowId.EventPassTimeUpPopup), 60f));
+            Until(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && Shows(WindowId.EventPassTimeUpPopup));
             Device.Tap("EventPassTimeUpPopup/closeButton");
-            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventTryAgainPopup), 10f));
+            Until(() => Shows(WindowId.EventTryAgainPopup));
             Device.Tap("EventTryAgainPopup/closeButton");
 
             // Without a pass the event map's level doesn't start: the locked popup offers the pass again.
-            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventTryAgainPopup) == null, 10f));
+            Until(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventTryAgainPopup) == null);
             Device.Tap(EVENT + "/Nodes/1");
-            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLevelInfoPopup), 10f));
+            Until(() => Shows(WindowId.EventLevelInfoPopup));
             Device.Tap("playButton");
-            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLockedPopup), 10f));
+            Until(() => Shows(WindowId.EventLockedPopup));
             EngineHost.RunSeconds(5f);
             Assert.False(BlackBoard.isLoadingLevel);
             Assert.Equal(DordaTo.EVENT_SCENE, SceneManager.GetActiveScene().name);

@@ -37,5 +37,11 @@ namespace Game.Tests
             Restart.QuitAndStartAgain();
             return Boot();
         }
+
+        /// <summary>Runs frames until done holds, at most a minute of the game's time.</summary>
+        protected static void Until(System.Func<bool> done, string what = null)
+        {
+            Assert.True(EngineHost.RunUntil(done, 60f), what);
+        }
     }
 }

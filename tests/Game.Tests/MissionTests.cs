@@ -41,8 +41,11 @@ namespace Game.Tests
             Assert.Equal(MissionState.ACTIVE, reach3.GetState());
             int discs = dordaTo.currencyController.SoftCoins;
             string levelUp = null, finished = null;
-            MissionsManager.OnCharacterLevelUp += (character, mission) => levelUp = character;
-            MissionsManager.OnFinishCollectRewardProcess += character => finished = character;
+            System.Action<string, string> onLevelUp = (character, mission) => levelUp = character;
+            System.Action<string> onFinished = character => finished = character;
+            MissionsManager.OnCharacterLevelUp += onLevelUp;
+            MissionsManager.OnFinishCollectRewardProcess += onFinished;
+            Ended += () => { MissionsManager.OnCharacterLevelUp -= onLevelUp; MissionsManager.OnFinishCollectRewardProcess -= onFinished; };
 
             // The map's flow opens the missions popup on the completed mission (the welcome pack's interstitial comes
             // over it and is closed); its collect button is tapped: Rey's progress popup shows her XP, then her rewards.
@@ -50,15 +53,15 @@ namespace Game.Tests
             Device.Tap("InterstitialPopup/closeButton");
             EngineHost.RunSeconds(1f);
             Device.Tap("Collect reward");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CharacterProgressPopupWindowLogic>() != null, 10f));
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null, 10f));
+            Until(() => Object.FindObjectOfType<CharacterProgressPopupWindowLogic>() != null);
+            Until(() => Object.FindObjectOfType<RewardsPopupWindowLogic>() != null);
             EngineHost.RunSeconds(1f);
             Assert.Contains("\"50\"", ScreenView.Text());
             Assert.Equal(discs + 50, dordaTo.currencyController.SoftCoins);
 
             // A tap on the rewards popup ends the sequence.
             Device.Tap("RewardsPopup/tapButton");
-            Assert.True(EngineHost.RunUntil(() => finished != null, 10f));
+            Until(() => finished != null);
             Assert.Equal("Rey", finished);
             Assert.Equal("Rey", levelUp);
             Assert.Equal(MissionState.FINISHED, reach3.GetState());
@@ -95,7 +98,9 @@ namespace Game.Tests
 
             // Collected once: its XP levels Unkar up, a second collection gives nothing.
             int levelUps = 0;
-            MissionsManager.OnCharacterLevelUp += (character, mission) => levelUps++;
+            System.Action<string, string> onLevelUp = (character, mission) => levelUps++;
+            MissionsManager.OnCharacterLevelUp += onLevelUp;
+            Ended += () => MissionsManager.OnCharacterLevelUp -= onLevelUp;
             missions.SetMissionAsCollected(unkar.id);
             missions.SetMissionAsCollected(unkar.id);
             Assert.Equal(1, levelUps);
@@ -132,7 +137,7 @@ namespace Game.Tests
 
             // Counted when the level is won: the mission is complete.
             PlayOut(5);
-            Assert.True(EngineHost.RunUntil(() => Singleton<BlackBoard>.Instance.isWin, 60f));
+            Until(() => Singleton<BlackBoard>.Instance.isWin);
             Assert.Equal(2, collect.GetTileTypesCollected()[0].count);
             Assert.True(collect.GetIsCompleted());
 
@@ -140,10 +145,12 @@ namespace Game.Tests
             SceneManager.LoadScene(DordaTo.JAKKU_MAP);
             EngineHost.RunSeconds(3f);
             bool flown = false, shown = false;
-            CollectTilesReward.OnFinishedMovement += () => flown = true;
-            MissionsManager.OnFinishMapMissionsProcess += () => shown = true;
+            System.Action onFlown = () => flown = true, onShown = () => shown = true;
+            CollectTilesReward.OnFinishedMovement += onFlown;
+            MissionsManager.OnFinishMapMissionsProcess += onShown;
+            Ended += () => { CollectTilesReward.OnFinishedMovement -= onFlown; MissionsManager.OnFinishMapMissionsProcess -= onShown; };
             missions.ExecuteMapMissionsProcess(true, true, true);
-            Assert.True(EngineHost.RunUntil(() => flown && shown && collect.GetPercentagePrevious() == 1f, 20f));
+            Until(() => flown && shown && collect.GetPercentagePrevious() == 1f);
         }
 
         /// <summary>Whether a cell is at most three steps from a mission tile or a special tile.</summary>

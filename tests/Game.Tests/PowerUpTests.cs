@@ -29,7 +29,7 @@ namespace Game.Tests
 
             AbstractTile tile = Tile(3, 3);
             FingerGestures.Tap(Device.CellToScreen(3, 3).Value);
-            Assert.True(EngineHost.RunUntil(() => Manager.logic.CanPlayerMove() && Manager.tileSwitchInput.IsInputEnabled(), 20f));
+            Until(() => Manager.logic.CanPlayerMove() && Manager.tileSwitchInput.IsInputEnabled());
 
             Assert.NotSame(tile, Tile(3, 3));
             Assert.NotNull(Tile(3, 3));
@@ -49,7 +49,7 @@ namespace Game.Tests
             dordaTo.rewardController.GiveReward(level2.tier1.Find(r => r.name == "BLASTER"));
             EngineHost.RunSeconds(1f);
             Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
-            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.PowerUpUnlockedPopup) != null, 10f));
+            Until(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.PowerUpUnlockedPopup) != null);
             Assert.Equal("Blaster unlocked!", GameObject.Find("PowerUpUnlockedPopup/unlockedText/romanic").GetComponent<TMPro.TMP_Text>().text);
             Device.Tap("closeButton");
             EngineHost.RunSeconds(1f);
@@ -60,10 +60,14 @@ namespace Game.Tests
             EngineHost.RunSeconds(0.5f);
             Assert.Null(GameObject.Find("PowerUpCancelButton"));
             FingerGestures.Tap(Device.CellToScreen(4, 4).Value);
-            Assert.True(EngineHost.RunUntil(() => !dordaTo.tutorialsManager.IsPlayingTutorial(), 20f));
+            Until(() => !dordaTo.tutorialsManager.IsPlayingTutorial());
             Assert.True(dordaTo.tutorialsManager.HasBeenExecutedTutorialGroup("Jakku_03"));
             Assert.True(GameObject.Find("SawButton").GetComponent<Button>().interactable);
             Assert.Equal(2, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
+            // Out of the tutorial, a press shows the cancel button.
+            Device.Tap("BlasterButton");
+            EngineHost.RunSeconds(0.5f);
+            Assert.NotNull(GameObject.Find("PowerUpCancelButton"));
         }
 
         [Fact]
@@ -95,7 +99,7 @@ namespace Game.Tests
         public void TheDroidTutorialOnLevelFour_RefusesATileOutsideItsLitCells()
         {
             DordaTo dordaTo = EnterLevel(4);
-            Assert.True(EngineHost.RunUntil(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.PowerUpAchievePopup) != null, 10f));
+            Until(() => Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.PowerUpAchievePopup) != null);
             Device.Tap("closeButton");
             EngineHost.RunSeconds(3f);
             Device.Tap("DroidButton");

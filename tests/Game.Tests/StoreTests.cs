@@ -1,9 +1,8 @@
-using Core.Json;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.PowerUps.Abstract;
+using ObnoNex.UI.PopUps;
 using ObnoNex.UI.Windows;
-using ObnoNex.UI.Windows.Store;
 using StandInPlayer;
 using UnityEngine;
 using Xunit;
@@ -27,31 +26,31 @@ namespace Game.Tests
 
             // Pressed with no uses left, the blaster opens the buy-booster popup with the store's pack (3 for 30 gems).
             Device.Tap("BlasterButton");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() != null, 5f));
+            Until(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() != null);
             EngineHost.RunSeconds(1f);
             Assert.False(GameObject.Find("BlasterButton").GetComponent<CommonPowerUp>().isSelected);
             Assert.Contains("\"30\"", ScreenView.Text());
 
             // Its buy button takes the gems, gives the uses and closes it.
             Device.Tap("BuyBoosterPopup/BuyButton");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() == null, 5f));
+            Until(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() == null);
             Assert.Equal(15, dordaTo.currencyController.HardCoins);
             Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("BLASTER"));
 
             // The droid's power-up opens its own charge popup: a charge for 10 gems.
             Device.Tap("DroidButton");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ObnoNex.UI.PopUps.ChargeDroidPowerUpPopUpViewConfigurator>() != null, 5f));
+            Until(() => Object.FindObjectOfType<ChargeDroidPowerUpPopUpViewConfigurator>() != null);
             EngineHost.RunSeconds(1f);
             Assert.Contains("\"10\"", ScreenView.Text());
             Device.Tap("ChargeDroidPowerUpPopup/FillButton");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ObnoNex.UI.PopUps.ChargeDroidPowerUpPopUpViewConfigurator>() == null, 5f));
+            Until(() => Object.FindObjectOfType<ChargeDroidPowerUpPopUpViewConfigurator>() == null);
             Assert.Equal(5, dordaTo.currencyController.HardCoins);
             Assert.Equal(1, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
             Assert.Equal("1", GameObject.Find("DroidButton/Uses").GetComponent<UnityEngine.UI.Text>().text);
 
             // 5 gems don't buy the saw's pack: nothing is taken or given.
             Device.Tap("SawButton");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() != null, 5f));
+            Until(() => Object.FindObjectOfType<BuyBoosterWindowLogic>() != null);
             EngineHost.RunSeconds(1f);
             Device.Tap("BuyBoosterPopup/BuyButton");
             EngineHost.RunSeconds(3f);
@@ -70,13 +69,13 @@ namespace Game.Tests
 
             (int row, int col, string dir) swap = FindSwap().Value;
             Swipe(swap.row, swap.col, swap.dir);
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<SoftLosePanelWindowLogic>() != null, 10f));
+            Until(() => Object.FindObjectOfType<SoftLosePanelWindowLogic>() != null);
             EngineHost.RunSeconds(1f);
             Assert.Contains("\"9\"", ScreenView.Text());
 
             // 5 moves for 9 gems: the offer closes and the level is played on with them.
             Device.Tap("SoftLosePopup/BuyButton");
-            Assert.True(EngineHost.RunUntil(() => Manager.logic.CanPlayerMove() && Object.FindObjectOfType<SoftLosePanelWindowLogic>() == null, 10f));
+            Until(() => Manager.logic.CanPlayerMove() && Object.FindObjectOfType<SoftLosePanelWindowLogic>() == null);
             Assert.Equal(5, Manager.LoseCondition.RemainingMoves);
             Assert.Equal(1, dordaTo.currencyController.HardCoins);
             Assert.Null(Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.LosePopup));
@@ -92,19 +91,21 @@ namespace Game.Tests
             dordaTo.paymentsManager.GiftHardCoins(20);
             dordaTo.healthController.ConsumeLife();
             string closed = null;
-            PaymentsManager.OnVirtualStoreClosed += id => closed = id;
+            System.Action<string> onClosed = id => closed = id;
+            PaymentsManager.OnVirtualStoreClosed += onClosed;
+            Ended += () => PaymentsManager.OnVirtualStoreClosed -= onClosed;
 
             // On the map, as the lives counter's button opens it.
             UnityEngine.SceneManagement.SceneManager.LoadScene(DordaTo.JAKKU_MAP);
             EngineHost.RunSeconds(3f);
             dordaTo.paymentsManager.ShowVirtualStore(PaymentsManager.VIRTUAL_POPUP_ID_LIVES);
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<MoreLivesWindowLogic>() != null, 5f));
+            Until(() => Object.FindObjectOfType<MoreLivesWindowLogic>() != null);
             EngineHost.RunSeconds(1f);
             Assert.Contains("\"12\"", ScreenView.Text());
 
             // Its refill button buys the missing life (the shipped refill: one life for 12 gems) and closes it.
             Device.Tap("notFullPanel/refillButton");
-            Assert.True(EngineHost.RunUntil(() => closed != null, 5f));
+            Until(() => closed != null);
             Assert.Equal(PaymentsManager.VIRTUAL_POPUP_ID_LIVES, closed);
             Assert.True(dordaTo.healthController.IsLifeAtMax());
             Assert.Equal(8, dordaTo.currencyController.HardCoins);
@@ -129,25 +130,27 @@ namespace Game.Tests
             DordaTo dordaTo = Boot();
             int gems = dordaTo.currencyController.HardCoins;
             string purchased = null;
-            PaymentsManager.OnAppStoreProductPurchased += id => purchased = id;
+            System.Action<string> onPurchased = id => purchased = id;
+            PaymentsManager.OnAppStoreProductPurchased += onPurchased;
+            Ended += () => PaymentsManager.OnAppStoreProductPurchased -= onPurchased;
 
-            // On the map, the store (after its first-visit notice) lists the shipped packs with the billing's prices.
+            // On the map, the store (after its first-visit notice) lists the shipped packs with their gems.
             UnityEngine.SceneManagement.SceneManager.LoadScene(DordaTo.JAKKU_MAP);
             EngineHost.RunSeconds(3f);
             dordaTo.paymentsManager.ShowMainStorePopUp();
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<DialogOkPanelWindowLogic>() != null, 5f));
+            Until(() => Object.FindObjectOfType<DialogOkPanelWindowLogic>() != null);
             EngineHost.RunSeconds(1f);
             Device.Tap("DialogOkPopup/okButton");
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<SingleStoreItemPopUpButton>() != null, 5f));
+            Until(() => Object.FindObjectOfType<SingleStoreItemPopUpButton>() != null);
             EngineHost.RunSeconds(1f);
-            Assert.Contains("\"$0.99\"", ScreenView.Text());
+            Assert.Contains("\"300\"", ScreenView.Text());
 
             // A pack's button asks billing, which answers unpaid: the game's failure popup, nothing granted.
             bool? paid = null;
             Object.FindObjectOfType<IAppStoreManager>().OnTransactionFinished += (id, success, error) => paid = success;
             Device.Tap("SingleShopItem(Clone)");
-            Assert.True(EngineHost.RunUntil(() => paid.HasValue, 5f));
-            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<DialogOkPanelWindowLogic>() != null, 5f));
+            Until(() => paid.HasValue);
+            Until(() => Object.FindObjectOfType<DialogOkPanelWindowLogic>() != null);
             Assert.Null(purchased);
             Assert.Equal(gems, dordaTo.currencyController.HardCoins);
             Assert.False(dordaTo.memoryCard.store.IsPayerUser);

@@ -24,8 +24,12 @@ namespace Game.Tests
             EngineHost.Reset();
         }
 
+        /// <summary>Run when the test ends: takes off the handlers it added to static events.</summary>
+        protected Action Ended = () => { };
+
         public virtual void Dispose()
         {
+            Ended();
             EngineHost.Reset();
         }
     }
