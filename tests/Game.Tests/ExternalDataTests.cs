@@ -34,6 +34,13 @@ namespace Game.Tests
 
             Boot();
             Assert.DoesNotContain("[Check Local Files] Error loading local files", Crittercism.Breadcrumbs);
+
+            // Cut short, the saved configuration can't be decrypted: it is replaced by the shipped one, as damaged data is.
+            Restart.QuitAndStartAgain();
+            Assert.True(ExternalDataController.IsEncryptedFile(DordaTo.JSON_PERSISTENT_FULL_PATH, "Configuration.json"));
+            using (FileStream file = File.OpenWrite(DordaTo.JSON_PERSISTENT_FULL_PATH + "Configuration.json")) file.SetLength(300);
+            Assert.NotNull(Boot().configuration);
+            Assert.Contains("[Check Local Files] Error loading local files", Crittercism.Breadcrumbs);
         }
 
         [Fact]

@@ -286,6 +286,7 @@ namespace ObnoNex.RewardsSystem
 			{
 				jsonData = ExternalDataController.LoadDataInPath(DordaTo.JSON_PERSISTENT_FULL_PATH, configurationFileName, true);
 				localConfiguration = JsonReader.Deserialize<Configuration>(jsonData);
+				if (localConfiguration == null) throw new JsonDeserializationException("[Check Local Files] Unreadable " + configurationFileName, null);
 
 				jsonData = ExternalDataController.LoadDataInPath(DordaTo.JSON_PERSISTENT_FULL_PATH, levelsFileName, true);
 
