@@ -39,6 +39,18 @@ namespace Game.Tests
             bomb.Destroy();
             Assert.True(EngineHost.RunUntil(() => destroyed.Exists(t => !ReferenceEquals(t, bomb)) && Manager.logic.CanPlayerMove(), 30f));
             Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
+
+            // Won, it collects no more: it takes no turn in the end-of-level free fall.
+            bool won = false, actedAfterWin = false;
+            System.Action onWin = () => won = true;
+            System.Action<AbstractBaseBehaviour> onStarted = b => actedAfterWin |= won && b.myCharacterBehaviour == character;
+            Match3Logic.OnWinGame += onWin;
+            AbstractBaseBehaviour.OnActionStarted += onStarted;
+            PlayOut(2);
+            Assert.True(EngineHost.RunUntil(() => ElmeNex.Core.Utils.Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.WinPopup) != null, 60f));
+            Match3Logic.OnWinGame -= onWin;
+            AbstractBaseBehaviour.OnActionStarted -= onStarted;
+            Assert.False(actedAfterWin);
         }
 
         [Fact]

@@ -23,6 +23,7 @@ public class CollectTilesActionController : MonoBehaviour
 	private UICounterPanelConfigurator counterPanel;
 	private int boardNumber;
 	private bool initialized;
+	private bool gameEnded;
 
 	public int Remaining
 	{
@@ -33,6 +34,8 @@ public class CollectTilesActionController : MonoBehaviour
 	{
 		allCollectTilesActionController.Remove(this);
 		Match3TurnDirector.OnAnyTileDestroyed -= HandleOnAnyTileDestroyed;
+		Match3Logic.OnWinGame -= Match3Logic_OnEndGame;
+		Match3Logic.OnLoseGame -= Match3Logic_OnEndGame;
 	}
 
 	public void InitComponent(AbstractCharacterSerializer jsonData, int boardNumber)
@@ -58,6 +61,8 @@ public class CollectTilesActionController : MonoBehaviour
 			initialized = true;
 			allCollectTilesActionController.Add(this);
 			Match3TurnDirector.OnAnyTileDestroyed += HandleOnAnyTileDestroyed;
+			Match3Logic.OnWinGame += Match3Logic_OnEndGame;
+			Match3Logic.OnLoseGame += Match3Logic_OnEndGame;
 		}
 		UpdateCounter();
 	}
@@ -71,9 +76,14 @@ public class CollectTilesActionController : MonoBehaviour
 		UpdateCounter();
 	}
 
+	private void Match3Logic_OnEndGame()
+	{
+		gameEnded = true;
+	}
+
 	private void HandleOnAnyTileDestroyed(AbstractTile tile)
 	{
-		if (tile == null || tilePair == null || tilePair.number <= 0 || !tilePair.Matches(tile) || !IsOnActiveBoard())
+		if (gameEnded || tile == null || tilePair == null || tilePair.number <= 0 || !tilePair.Matches(tile) || !IsOnActiveBoard())
 		{
 			return;
 		}
