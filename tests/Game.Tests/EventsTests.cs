@@ -100,6 +100,16 @@ namespace Game.Tests
             Assert.Equal(chapter.passGemsCost.ToString(), Device.Find("gemsButton/gemsQuantity").GetComponent<UnityEngine.UI.Text>().text);
             // Without a valid pass the map hides its time left.
             Assert.False(UnityEngine.Object.FindObjectOfType<TimerEventUIController>().GetComponentInChildren<UnityEngine.UI.Text>(true).gameObject.activeInHierarchy);
+
+            // The event-over popup, opened as the map's flow opens it (with no configuration), shows with no error.
+            var errors = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error && text.Contains("Exception")) errors.Add(text); };
+            Application.logMessageReceived += onLog;
+            Device.Tap("EventLockedPopup/closeButton");
+            windows.NavigateTo(WindowId.EventComingSoonAfterPopup);
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventComingSoonAfterPopup) != null, 10f));
+            Application.logMessageReceived -= onLog;
+            Assert.Empty(errors);
         }
 
         /// <summary>The buttons the events controller offers the map.</summary>

@@ -341,7 +341,8 @@ public class WindowManager : Singleton<WindowManager>
             Discard(action, "not allowed from the window on display");
             return;
         }
-        WindowViewConfiguration configuration = action.Configuration ?? new WindowViewConfiguration(new List<object>());
+        // Navigated with no configuration: the view gets one without parameters, as the configurators' guards expect.
+        WindowViewConfiguration configuration = action.Configuration ?? new WindowViewConfiguration(null) { parameters = null };
 
         if (data.windowType == WindowType.Popup)
         {
