@@ -71,6 +71,12 @@ public class EventLosePopupWindowLogic : ObnoNex.UI.Windows.GamePanelWindowLogic
 
 		Singleton<ObnoNex.AppManager.DordaTo>.Instance.eventsController.ResetEventProgressionByLose();
 
+		// Left before the first move: the life taken when the level loaded is given back, as outside an event.
+		if (!Singleton<SWGame>.Instance.Logic.LifeConsumed)
+		{
+			Singleton<DordaTo>.Instance.healthController.UndoConsumeLife();
+		}
+
 		// Runs once Back has closed the window, taking the player to the droid bay.
 		exitAction = delegate 
 		{ 

@@ -206,6 +206,24 @@ namespace Game.Tests
             Device.Tap("playButton");
             Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced(), 60f));
 
+            // Left before its first move (the pause's exit, then the event's lose popup's): the life its load took comes back.
+            int lives = dordaTo.healthController.GetLivesLeft();
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("exitButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("YesButton");
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLosePopup), 10f));
+            Device.Tap("EventLosePopup/exitButton");
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && shows(WindowId.EventKeepPlayingPopup), 60f));
+            Assert.Equal(lives + 1, dordaTo.healthController.GetLivesLeft());
+            Device.Tap("EventKeepPlayingPopup/closeButton");
+            Assert.True(EngineHost.RunUntil(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventKeepPlayingPopup) == null, 10f));
+            Device.Tap(EVENT + "/Nodes/1");
+            Assert.True(EngineHost.RunUntil(() => shows(WindowId.EventLevelInfoPopup), 10f));
+            Device.Tap("playButton");
+            Assert.True(EngineHost.RunUntil(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced(), 60f));
+
             // The pass runs out during the level: the pause's retry doesn't start it again, the event's lose popup says
             // so; its retry goes back to the level.
             EventChapter chapter = dordaTo.eventsController.CurrentEventChapter;
