@@ -39,6 +39,17 @@ namespace Game.Tests
             Ended += () => Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
             bomb.Destroy();
             Until(() => destroyed.Exists(t => !ReferenceEquals(t, bomb)) && Manager.logic.CanPlayerMove());
+
+            // Won, it collects no more: it takes no turn in the end-of-level free fall.
+            bool won = false, actedAfterWin = false;
+            System.Action onWin = () => won = true;
+            System.Action<AbstractBaseBehaviour> onStarted = b => actedAfterWin |= won && b.myCharacterBehaviour == character;
+            Match3Logic.OnWinGame += onWin;
+            AbstractBaseBehaviour.OnActionStarted += onStarted;
+            Ended += () => { Match3Logic.OnWinGame -= onWin; AbstractBaseBehaviour.OnActionStarted -= onStarted; };
+            PlayOut(2);
+            Until(() => ElmeNex.Core.Utils.Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.WinPopup) != null);
+            Assert.False(actedAfterWin);
         }
 
         [Fact]

@@ -107,6 +107,16 @@ namespace Game.Tests
             Assert.Equal(chapter.passGemsCost.ToString(), Device.Find("gemsButton/gemsQuantity").GetComponent<UnityEngine.UI.Text>().text);
             // Without a valid pass the map hides its time left.
             Assert.False(UnityEngine.Object.FindObjectOfType<TimerEventUIController>().GetComponentInChildren<UnityEngine.UI.Text>(true).gameObject.activeInHierarchy);
+
+            // The event-over popup, opened as the map's flow opens it (with no configuration), shows with no error.
+            var errors = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error && text.Contains("Exception")) errors.Add(text); };
+            Application.logMessageReceived += onLog;
+            Ended += () => Application.logMessageReceived -= onLog;
+            Device.Tap("EventLockedPopup/closeButton");
+            windows.NavigateTo(WindowId.EventComingSoonAfterPopup);
+            Until(() => Shows(WindowId.EventComingSoonAfterPopup));
+            Assert.Empty(errors);
         }
 
         /// <summary>The buttons the events controller offers the map.</summary>
@@ -201,6 +211,24 @@ namespace Game.Tests
             Until(() => Shows(WindowId.EventTimeRemainingPopup));
             Device.Tap("EventTimeRemainingPopup/closeButton");
             Until(() => Shows(WindowId.EventLevelInfoPopup) && windows.GetActiveWindow(WindowId.EventTimeRemainingPopup) == null);
+            Device.Tap("playButton");
+            Until(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced());
+
+            // Left before its first move (the pause's exit, then the event's lose popup's): the life its load took comes back.
+            int lives = dordaTo.healthController.GetLivesLeft();
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("exitButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("YesButton");
+            Until(() => Shows(WindowId.EventLosePopup));
+            Device.Tap("EventLosePopup/exitButton");
+            Until(() => SceneManager.GetActiveScene().name == DordaTo.EVENT_SCENE && Shows(WindowId.EventKeepPlayingPopup));
+            Assert.Equal(lives + 1, dordaTo.healthController.GetLivesLeft());
+            Device.Tap("EventKeepPlayingPopup/closeButton");
+            Until(() => windows.IsReady && windows.GetActiveWindow(WindowId.EventKeepPlayingPopup) == null);
+            Device.Tap(EVENT + "/Nodes/1");
+            Until(() => Shows(WindowId.EventLevelInfoPopup));
             Device.Tap("playButton");
             Until(() => Singleton<Match3Manager>.IsInstanceValid && Manager.logic.CanPlayerMove() && !LoadingScreen.isInstanced());
 
