@@ -57,8 +57,15 @@ namespace Game.Tests
             DordaTo.Instance.memoryCard.planetProgression.LockProgression(SceneMap.TAKODANA_MAP, "coreMemories", false);
             Tap("leftArrow");
             Tap("rightArrow");
+            var errors = new List<string>();
+            UnityEngine.Application.LogCallback onLog = (text, stack, type) => { if (text.Contains("Exception")) errors.Add(text); };
+            UnityEngine.Application.logMessageReceived += onLog;
+            Ended += () => UnityEngine.Application.logMessageReceived -= onLog;
             Tap("goButton");
             WaitFor("Takodana's map", () => DroidBayFSM.Instance.IsFsmInPlanetState() && Shows(WindowId.MapMain));
+            // Its first map's flow opens the share popup with no configuration: it shows with no error.
+            WaitFor("share popup", () => Shows(WindowId.SharePowerUpPopup));
+            Assert.Empty(errors);
             Assert.Equal(SceneMap.TAKODANA_MAP, Singleton<MapController>.Instance.pathDrawer.name);
             Assert.Equal(3, Singleton<MapController>.Instance.pathDrawer.GetComponentsInChildren<ObnoNex.Maps.Bases.Abstract.AbstractLevelButton>().Length);
             WaitFor("Takodana's music", () => ScreenView.Text().Contains("sound \"MusicDroidBayTakodana\" on Music"));

@@ -21,7 +21,7 @@ namespace ObnoNex.UI.PopUps
 
         protected override void DynamicConfigure(WindowViewConfiguration conf)
         {
-            object parameter = conf != null && conf.parameters.Count > 0 ? conf.parameters[0] : null;
+            object parameter = conf != null && conf.parameters != null && conf.parameters.Count > 0 ? conf.parameters[0] : null;
             VirtualStorePopUpInfo popUpInfo = parameter as VirtualStorePopUpInfo;
             VirtualStorePopUpItemInfo itemInfo = parameter as VirtualStorePopUpItemInfo;
             if (popUpInfo != null)
