@@ -180,7 +180,7 @@ public class WindowManager : Singleton<WindowManager>
     }
 
     /// <summary>
-    /// Opens the screen or popup with that id, configured with configuration (none: an empty one).
+    /// Opens the screen or popup with that id, configured with configuration (none: one without parameters).
     /// </summary>
     public NavigationAction NavigateTo(WindowId windowId, WindowViewConfiguration configuration = null,
         NavigationActionPriority priority = NavigationActionPriority.ExecuteWhenReady)
