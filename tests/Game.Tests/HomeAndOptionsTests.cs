@@ -1,5 +1,7 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
+using ObnoNex.Maps;
 using StandInPlayer;
 using UnityEngine;
 using Xunit;
@@ -27,8 +29,11 @@ namespace Game.Tests
 
             Tap("aboutButton");
             WaitFor("about", () => Shows(WindowId.AboutPopup));
-            Tap("webLinkButton");
-            Assert.Contains("https://cytera.example/", Application.OpenedURLs);
+            // The website's link asks first; answered yes, the device opens the game's localized address.
+            Tap("websiteButton");
+            WaitFor("dialog", () => Shows(WindowId.DialogPopup));
+            Tap("YesButton");
+            WaitFor("website", () => Application.OpenedURLs.Contains("https://cytera.example/"));
 
             PressBack();
             WaitFor("about closed", () => !Shows(WindowId.AboutPopup));
@@ -50,11 +55,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheRatePopupOpensTheStorePageAndRemembersTheRating()
+        public void AfterLevelTwosWinTheMapAsksForARating_WhichOpensTheStorePageAndIsRemembered()
         {
-            ToHome();
-            AppRater.ShowRate();
-            WaitFor("rate popup", () => Shows(WindowId.RatePopup));
+            ToDroidBay();
+            // Back on the map after a win (as a won level leaves the save and the blackboard), the map's flow counts it; its
+            // rule (the configuration's rateSettings) asks from level 2 on, once 2 wins are counted: after level 2's win.
+            for (int level = 1; level <= 2; level++)
+            {
+                DordaTo.Instance.memoryCard.planetProgression.AddOrUpdateProgression(DordaTo.JAKKU_MAP, DordaTo.CORE_MEMORY_KEY, level - 1, 1, 500);
+                BlackBoard.Instance.cameFromGame = BlackBoard.Instance.isWin = true;
+                BlackBoard.Instance.LevelNumber = level;
+                if (level == 2) Tap("backButton");
+                Tap("goButton");
+                WaitFor("map flow", () => Shows(WindowId.RatePopup) || (Singleton<MapController>.IsInstanceValid && !Singleton<MapController>.Instance.flowManager.IsRunning));
+                Assert.Equal(level == 2, Shows(WindowId.RatePopup));
+            }
             Tap("rateButton");
             Assert.Contains(Application.OpenedURLs, url => url.StartsWith("market://details?id="));
             Assert.True(PlayerPrefs.HasKey("AppRater_RatedVersion"));
