@@ -10,16 +10,15 @@ namespace Game.Tests
         public void TheHelperAimsAtWhatTheLevelsGoalAsksFor()
         {
             EnterLevel(1);
-            AISearchController search = Object.FindObjectOfType<AISearchController>();
 
-            // Level 1 asks for red tiles: a crystal bomb landed on the board as a character throws one hands itself to the
-            // helper's search, which aims it at a red tile resting on the board.
+            // Level 1 asks for red tiles: a crystal bomb set off hands itself to the helper's search, which aims its trail
+            // at a red tile resting on the board and marks it so nothing else aims at it.
             AbstractTile landed = Tile(0, 0);
-            CrystalBombTile bomb = (CrystalBombTile)Board.boardRenderer.SpawnSpecificTileAt(new BoardCoord(0, 0), TileType.CrystalBomb, landed.tileColor);
+            AbstractTile bomb = Board.boardRenderer.SpawnSpecificTileAt(new BoardCoord(0, 0), TileType.CrystalBomb, landed.tileColor);
             landed.DestroyGameObject();
-            AbstractTile target = bomb.GetBestTarget().Tile;
-            Assert.Same(bomb, search.OwnerTile);
-            Assert.NotNull(target);
+            bomb.Destroy();
+            AbstractTile target = null;
+            Until(() => (target = System.Array.Find(Object.FindObjectsOfType<AbstractTile>(), t => t.cantBeTarget)) != null);
             Assert.Equal(1, target.tileColor);
             Assert.Same(target, target.BoardPiece.Tile);
         }
