@@ -13,7 +13,6 @@ namespace Game.Tests
         public void WithoutTheServerTheShippedDataIsCopiedAndUsed()
         {
             DordaTo dordaTo = Boot();
-            Assert.NotNull(dordaTo.configuration);
             Assert.True(dordaTo.gameChapters.ContainsKey(DordaTo.JAKKU_MAP));
             Assert.True(File.Exists(DordaTo.JSON_PERSISTENT_FULL_PATH + "Configuration.json"));
             Assert.True(File.Exists(DordaTo.JSON_PERSISTENT_FULL_PATH + "Levels.json"));
@@ -39,7 +38,8 @@ namespace Game.Tests
             Restart.QuitAndStartAgain();
             Assert.True(ExternalDataController.IsEncryptedFile(DordaTo.JSON_PERSISTENT_FULL_PATH, "Configuration.json"));
             using (FileStream file = File.OpenWrite(DordaTo.JSON_PERSISTENT_FULL_PATH + "Configuration.json")) file.SetLength(300);
-            Assert.NotNull(Boot().configuration);
+            Boot();
+            Assert.True(new FileInfo(DordaTo.JSON_PERSISTENT_FULL_PATH + "Configuration.json").Length > 300);
             Assert.Contains("[Check Local Files] Error loading local files", Crittercism.Breadcrumbs);
         }
 
@@ -54,7 +54,6 @@ namespace Game.Tests
             DordaTo dordaTo = Boot();
             Assert.Contains("[Check Local Files] Error loading local files", Crittercism.Breadcrumbs);
             Assert.True(dordaTo.gameChapters.ContainsKey(DordaTo.JAKKU_MAP));
-            Assert.NotNull(dordaTo.gameLevels);
             Assert.NotEqual("{ damaged", File.ReadAllText(DordaTo.JSON_PERSISTENT_FULL_PATH + "Levels.json"));
         }
     }

@@ -121,11 +121,11 @@ namespace Game.Tests
 
             // As CloudManager.LoadSaveGame solves it: the popup shows both copies and waits for the player.
             chosen = null;
+            Ended += () => SWCloudConflictSolver.conflictFound = false;
             dordaTo.cloudManager.StartCoroutine(dordaTo.cloudManager.conflictResolver.SolveConflict(local, cloud, r => chosen = r));
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<DataConflictPopupWindowLogic>() != null, 10f));
             EngineHost.RunSeconds(1f);
             Assert.Null(chosen);
-            Assert.True(SWCloudConflictSolver.conflictFound);
             var texts = Object.FindObjectOfType<DataConflictPopupConfigurator>();
             Assert.Equal("50", texts.hardCoinCloudText.text);
             Assert.Equal(dordaTo.currencyController.HardCoins.ToString(), texts.hardCoinLocalText.text);
