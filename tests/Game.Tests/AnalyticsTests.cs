@@ -31,8 +31,8 @@ namespace Game.Tests
             int movesAtWin = -1;
             System.Action onWin = () => movesAtWin = Manager.LoseCondition.RemainingMoves;
             Match3Logic.OnWinGame += onWin;
+            Ended += () => Match3Logic.OnWinGame -= onWin;
             PlayOut(1);
-            Match3Logic.OnWinGame -= onWin;
             Dictionary<string, string> success = Last("action.success").Payload;
             Assert.Equal("1", success["level_number"]);
             Assert.True(movesAtWin > 0);

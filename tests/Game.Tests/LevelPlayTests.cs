@@ -71,8 +71,8 @@ namespace Game.Tests
             EngineHost.RunSeconds(1f);
             var destroyed = new System.Collections.Generic.List<AbstractTile>();
             Match3TurnDirector.OnAnyTileDestroyed += destroyed.Add;
+            Ended += () => Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
             Swipe(3, col, "down", 2f);
-            Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
             Assert.Contains(line, destroyed);
             Assert.Contains(bomb, destroyed);
             Assert.True(((TriggerTile)line).isTriggerCombined);

@@ -78,6 +78,7 @@ namespace Game.Tests
             Assert.Equal(1, dordaTo.itemController.GetPowerUpUsesLeft("PU_BB8POWERUP"));
             var destroyed = new System.Collections.Generic.List<AbstractTile>();
             Match3TurnDirector.OnAnyTileDestroyed += destroyed.Add;
+            Ended += () => Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
 
             Device.Tap("DroidButton");
             EngineHost.RunSeconds(0.5f);
@@ -85,7 +86,6 @@ namespace Game.Tests
             int colour = touched.tileColor;
             FingerGestures.Tap(Device.CellToScreen(3, 3).Value);
             EngineHost.RunSeconds(3f);
-            Match3TurnDirector.OnAnyTileDestroyed -= destroyed.Add;
 
             var linked = destroyed.FindAll(t => t.destroyedBy == "Link");
             Assert.True(linked.Count > 3);
