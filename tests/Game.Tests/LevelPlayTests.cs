@@ -161,5 +161,20 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == StarWarsUtils.DROID_BAY_SCENE, 30f));
             Assert.Equal(max, dordaTo.healthController.GetLivesLeft());
         }
+
+        [Fact]
+        public void ALevelLeftBeforeItsFirstMoveAfterTheTimerRefilledTheLivesKeepsTheMaximum()
+        {
+            DordaTo dordaTo = EnterLevel(1);
+            // The timer brings back the life the load took before the first move: leaving gives nothing more.
+            UnbiasedTime.Instance.timeOffset += System.TimeSpan.FromSeconds(dordaTo.configuration.settings.RegenerationTimeInSeconds);
+            Device.Tap("PauseButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("exitButton");
+            EngineHost.RunSeconds(1f);
+            Device.Tap("YesButton");
+            Until(() => SceneManager.GetActiveScene().name == StarWarsUtils.DROID_BAY_SCENE);
+            Assert.Equal(dordaTo.healthController.MaxLives, dordaTo.healthController.GetLivesLeft());
+        }
     }
 }

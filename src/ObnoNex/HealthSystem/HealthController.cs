@@ -26,7 +26,8 @@ namespace ObnoNex.HealthSystem
 
 		private bool initialized;
 		/// <summary>
-		/// True from the life taken at a level load until it is given back or the next level loads.
+		/// True from the life taken at a level load until it is given back, the timer refills the lives
+		/// to the maximum, or the next level loads.
 		/// </summary>
 		private bool lifeConsumedInCurrentLevel;
 		private bool wasInfiniteLivesActive;
@@ -191,10 +192,12 @@ namespace ObnoNex.HealthSystem
 		/// <summary>
 		/// Gives back the life taken when the current level loaded (a won level, or one left before
 		/// its first move, costs nothing).
-		/// Does nothing when no life was taken.
+		/// Does nothing when no life was taken, or when the timer has refilled the lives to the maximum
+		/// since: the life is back already, and giving it again would go above the maximum.
 		/// </summary>
 		public void UndoConsumeLife()
 		{
+			RefreshLives();
 			if (!lifeConsumedInCurrentLevel)
 			{
 				return;
@@ -292,6 +295,7 @@ namespace ObnoNex.HealthSystem
 			DateTime refill = health.TimeToRefill;
 			health.Lives = livesNow;
 			health.TimeToRefill = refill;
+			lifeConsumedInCurrentLevel &= livesNow < maxLives;
 
 			Singleton<DordaTo>.Instance.SaveGame(false, null);
 			if (OnTimerReachedZero != null)
