@@ -111,6 +111,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CellsEmptiedUnderABlocker_FillFromTheSide()
+        {
+            // A seed whose level 5 has reds at (5,2), (6,2) and (7,1), under the wall's first blocker.
+            UnityEngine.Random.InitState(159);
+            EnterLevel(5);
+            Swipe(7, 1, "right");
+
+            Assert.Equal(19, Manager.LoseCondition.RemainingMoves);
+            Assert.IsType<BlockerTile>(Tile(4, 2));
+            for (int row = 5; row <= 7; row++) Assert.NotNull(Tile(row, 2));
+        }
+
+        [Fact]
         public void ALevelPlayedToItsGoal_IsWonAndSavedWithItsStars()
         {
             DordaTo dordaTo = EnterLevel(1);

@@ -98,6 +98,22 @@ public class Match3BoardPiece : AbstractBoardPiece
 		set { base.IsEmpty = value; }
 	}
 
+	/// <summary>
+	/// A blocker tile that does not fall blocks its piece while it holds it, as cages and hidden cells
+	/// block theirs, so the cells below it fill from the sides. A block set on the piece meanwhile (a
+	/// cage, a hidden cell) is not kept: the piece opens when the blocker breaks.
+	/// </summary>
+	public override bool IsBlocked
+	{
+		get { return base.IsBlocked || HoldsStillBlocker; }
+		set { base.IsBlocked = value && !HoldsStillBlocker; }
+	}
+
+	private bool HoldsStillBlocker
+	{
+		get { return tile != null && tile.IsBlocker && tile.gravity != null && !tile.gravity.AffectsGravity; }
+	}
+
 	public bool IsCompacted
 	{
 		get { return isCompacted; }
