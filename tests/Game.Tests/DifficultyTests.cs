@@ -13,7 +13,7 @@ namespace Game.Tests
         [Fact]
         public void ALevelLostSpendsALife_AndRetriedStartsAgainWithTheSeverityOfItsFailedTry()
         {
-            // A seed whose board the moves below do not win.
+            // Moves kept in the top rows, away from the blockers the goal asks for, do not win.
             UnityEngine.Random.InitState(3);
             DordaTo dordaTo = EnterLevel(7);
             // The six levels before it were won, as the map asks.
@@ -23,7 +23,7 @@ namespace Game.Tests
             int max = dordaTo.healthController.MaxLives;
             int moves = Manager.LoseCondition.RemainingMoves;
 
-            PlayOut(3, 4, 5);
+            PlayOut((row, col) => row < 3, 3, 4, 5);
             Assert.False(Manager.WinConditions.IsReached);
             Assert.Equal(0, Manager.LoseCondition.RemainingMoves);
             EngineHost.RunSeconds(3f);

@@ -95,10 +95,17 @@ namespace Game.Tests
         /// <summary>Plays the swaps chosen (matches of the colours given first, in that order) until the level ends.</summary>
         protected void PlayOut(params int[] colours)
         {
+            PlayOut(null, colours);
+        }
+
+        /// <summary>As PlayOut, the swaps chosen first among the cells where holds.</summary>
+        protected void PlayOut(System.Func<int, int, bool> where, params int[] colours)
+        {
             while (Manager.logic.IsPlaying)
             {
                 (int row, int col, string dir)? swap = null;
-                foreach (int colour in colours) swap = swap ?? FindSwap(true, colour);
+                foreach (int colour in colours) swap = swap ?? FindSwap(true, colour, where);
+                swap = swap ?? FindSwap(true, 0, where);
                 swap = swap ?? FindSwap(true);
                 Assert.True(swap != null, "no move left on the board");
                 Swipe(swap.Value.row, swap.Value.col, swap.Value.dir, 0.5f);
