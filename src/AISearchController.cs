@@ -207,9 +207,8 @@ public class AISearchController : MonoBehaviour
         foreach (var aiSearch in aiSearchs)
         {
             var result = aiSearch.GetCandidates();
-            // Reads result.Count before the null check below, so a search returning null throws
-            // here.
-            Log("------ DEFAULT: " + result.Count + " founded by Default '" + aiSearch.GetTypeName() + "'");
+            // Logs zero when a search returns null.
+            Log("------ DEFAULT: " + (result != null ? result.Count : 0) + " founded by Default '" + aiSearch.GetTypeName() + "'");
             if (result != null && result.Count > 0)
             {
                 target = GetTargetFromResult(result, searchData);
