@@ -300,7 +300,7 @@ public abstract class AbstractAction : MonoBehaviour
 						}
 					}else
 					{
-						if (myDict [listFieldName] != null && ((object[])myDict[listFieldName]).Length > 0) 
+						if (myDict [listFieldName] is List<TileSpawnInfo>) 
 						{
 							List<TileSpawnInfo> aux2 = (List<TileSpawnInfo>)myDict [listFieldName];
 							if (aux2 != null) 
