@@ -184,6 +184,7 @@ public class ActionsGroup : AbstractAction
     /// </summary>
     protected int currentActionIndex = -1;
     protected int executedLoops;
+    private int skippedByKey;
 
     protected ActionsGroupData Data
     {
@@ -278,9 +279,12 @@ public class ActionsGroup : AbstractAction
     public override void ForcedStateExit() 
     {
         base.ForcedStateExit();
-        CurrentAction.ForcedStateExit();
-        CurrentAction.OnExit();     
-        CurrentAction.OnFinishAction -= HandleOnFinishActionsGroup;        
+        if (CurrentAction != null)
+        {
+            CurrentAction.ForcedStateExit();
+            CurrentAction.OnExit();     
+            CurrentAction.OnFinishAction -= HandleOnFinishActionsGroup;        
+        }
         currentActionIndex = -1;
     }
 
@@ -303,6 +307,7 @@ public class ActionsGroup : AbstractAction
             currentActionIndex = -1;
             executedLoops ++;
             if (Data.loop == false) {
+                skippedByKey = 0;
                 this.RaiseOnFinishAction();
                 return;
             } else {
@@ -311,20 +316,40 @@ public class ActionsGroup : AbstractAction
         }        
         
         // A child keyed to a flag that is not set counts as finished straight away, so the group
-        // moves on without running it.
+        // moves on without running it; once every child was skipped so, the next step waits a
+        // frame, so a looping group checks the flags each frame instead of recursing.
         if (string.IsNullOrEmpty(CurrentAction.data.executeOnKey) || GetTemporalData(CurrentAction.data.executeOnKey,false)) {
             // Children with executeAfterLoops are skipped until that many full passes have run;
             // this recurses to the next child.
             if (CurrentAction.data.executeAfterLoops > -1 && executedLoops < CurrentAction.data.executeAfterLoops) {
                 NextActionInActionGroup();
             } else {
+                skippedByKey = 0;
                 StartCoroutine(ExecuteNextAction());
             }
         }
         else 
         {
-          HandleOnFinishActionsGroup();
+          skippedByKey++;
+          if (skippedByKey >= Data.actions.Count)
+          {
+              skippedByKey = 0;
+              StartCoroutine(FinishSkippedNextFrame(CurrentAction));
+          }
+          else
+          {
+              HandleOnFinishActionsGroup();
+          }
         }                        
+    }
+
+    private IEnumerator FinishSkippedNextFrame(AbstractAction skipped)
+    {
+        yield return null;
+        if (CurrentAction == skipped)
+        {
+            HandleOnFinishActionsGroup();
+        }
     }
 
     /// <summary>
@@ -412,8 +437,9 @@ public class ActionsGroup : AbstractAction
 
 
     /// <summary>
-    /// Jumps to the child named stateName, exiting the running one first; setting the index to i-1
-    /// makes the next step land on i.
+    /// Jumps to the child named stateName, exiting the running one first; setting the index to one
+    /// before the target's place, taken after a destroyed child is removed, makes the next step land
+    /// on the target.
     /// </summary>
     public void ChangeState(string stateName)
     {
@@ -432,7 +458,7 @@ public class ActionsGroup : AbstractAction
                     Data.actions.Remove(CurrentAction);
                     currentActionIndex--;
                 } 
-                currentActionIndex = i-1;
+                currentActionIndex = Data.actions.Contains(action) ? Data.actions.IndexOf(action) - 1 : i - 1;
                 NextActionInActionGroup();
             }
         }
