@@ -355,7 +355,10 @@ public abstract class BattleController : AbstractBoardController
 
             yield return StartCoroutine(CheckForEnemyActions());
 
-            yield return StartCoroutine(ExecuteActions());
+            if (turn == TurnStates.enemyTurn)
+            {
+                yield return StartCoroutine(ExecuteActions());
+            }
 
             while (enemyHasExtraMove && (maxEnemyExtraMoves == -1 || currentEnemyExtraMoves < maxEnemyExtraMoves))
             {
@@ -390,8 +393,10 @@ public abstract class BattleController : AbstractBoardController
                         }
                     }
                 }
-                ChangeTurnToPlayer();
             }
+            // Without an enemy action this turn the player keeps it, and what the move blocked is
+            // released here too.
+            ChangeTurnToPlayer();
         }
         else
         {
@@ -504,6 +509,7 @@ public abstract class BattleController : AbstractBoardController
 
         Debug.Log("TURNO DEL JUGADOR", Color.cyan);
 
+        bool turnChanged = turn != TurnStates.playerTurn;
         turn = TurnStates.playerTurn;
 
         if (Match3Manager.Instance.tileSwitchInput != null && isBlockingInput)
@@ -529,7 +535,7 @@ public abstract class BattleController : AbstractBoardController
         enemyHasExtraMove = false;
 
         SWGame.Instance.UI.EnablePowerUpsInput(this);
-        if (OnTurnChanged != null)
+        if (turnChanged && OnTurnChanged != null)
         {
             OnTurnChanged.Invoke(turn);
         }
