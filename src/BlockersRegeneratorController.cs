@@ -216,7 +216,7 @@ public class BlockersRegeneratorController : AbstractBoardController
             {               
                 // checkedTiles prevents a blocker already placed in an island from starting a
                 // second island.
-                if(board[i, j] != null && board[i, j].Tile != null && board[i, j].Tile is BlockerTile && !checkedTiles.Contains(board[i, j].Tile as BlockerTile))
+                if(board[i, j] != null && board[i, j].Tile != null && board[i, j].Tile is BlockerTile && board[i, j].Tile.tileType == tileTypeToRegen && !checkedTiles.Contains(board[i, j].Tile as BlockerTile))
                 {
                     blockerIslands.Add(new BlockerTilesIsland(FindFullIsland(board[i,j].Tile as BlockerTile)));
 
