@@ -216,15 +216,13 @@ public abstract class BoardModificatorController : AbstractBoardController
         {
             case BoardModificatorSense.TOP:
             case BoardModificatorSense.BOTTOM:
-                // This checks the total board size, not the edge. An edge with no reduction can
-                // pass when the opposite edge is reduced; its index then falls outside the board
-                // (-1 for TOP, numRows for BOTTOM).
-                can = (CurrentRows + 1) <= Board.numRows;
+                // This checks the total board size and that this edge has removed a line.
+                can = (CurrentRows + 1) <= Board.numRows && sensesReduction[sense] > 0;
                 break;
 
             case BoardModificatorSense.RIGHT:
             case BoardModificatorSense.LEFT:
-                can = (CurrentCols + 1) <= Board.numColumns;
+                can = (CurrentCols + 1) <= Board.numColumns && sensesReduction[sense] > 0;
                 break;
         }
         return can;
