@@ -261,6 +261,8 @@ public class CagePanel : BoardCoverer
 
                         foreach (NeighbourMatchesListener listener in listeners)
                         {
+                            if (listener == null)
+                                continue;
                             neighborTile = listener.GetComponent<AbstractTile>();
                             if (neighborTile == null)
                                 neighborMatch3BoardPiece = listener.GetComponent<Match3BoardPiece>();
