@@ -167,12 +167,13 @@ public class ChangeStateAction : AbstractAction
         }
 
         /// <summary>
-        /// The list is copied, but the entries are shared with the editor data; loop and index are
-        /// not copied, so they start at their defaults.
+        /// The list is copied, but the entries are shared with the editor data; index is not
+        /// copied, so it starts at its default.
         /// </summary>
         public ChangeStateActionData(ChangeStateActionData other) : base(other)
         {
             changeState = new List<CharacterState>(other.changeState);
+            loop = other.loop;
         }
 
         public CharacterState CurrentChangeState
@@ -235,7 +236,7 @@ public class ChangeStateAction : AbstractAction
                     }
                 }
             }
-            else
+            else if (deserObjects == null)
             {
                 List<CharacterState> deser = (List<CharacterState>)dataList["changeStates"];
 
