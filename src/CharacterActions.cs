@@ -32,6 +32,7 @@ public class CharacterActions : CharacterController
 
     protected int currentActionIndex = -1;
     protected int executedLoops;
+    private int skippedActions;
 
     private bool initAndReady;
     private bool gameEnded;
@@ -112,20 +113,43 @@ public class CharacterActions : CharacterController
         {
             if (string.IsNullOrEmpty(CurrentAction.data.executeOnKey) || GetTemporalData(CurrentAction.data.executeOnKey,false)) {
                 if (CurrentAction.data.executeAfterLoops > -1 && executedLoops < CurrentAction.data.executeAfterLoops) {
-                    HandleOnFinishAction();
+                    SkipAction();
                 } else {
                     // Actions that are not initiated are not started, and nothing else advances,
                     // so the sequence stops on them.
                     if (CurrentAction != null && CurrentAction.IsInitiated) {
+                        skippedActions = 0;
                         StartCoroutine(ExecuteNextAction());
                     }
                 }
             }
             else 
             {
-                HandleOnFinishAction();
+                SkipAction();
             }            
         } 
+    }
+
+    private void SkipAction()
+    {
+        if (++skippedActions >= actions.Count)
+        {
+            skippedActions = 0;
+            StartCoroutine(SkipActionNextFrame(CurrentAction));
+        }
+        else
+        {
+            HandleOnFinishAction();
+        }
+    }
+
+    private IEnumerator SkipActionNextFrame(AbstractAction skipped)
+    {
+        yield return null;
+        if (CurrentAction == skipped)
+        {
+            HandleOnFinishAction();
+        }
     }
 
     IEnumerator ExecuteNextAction() 
@@ -309,6 +333,7 @@ public class CharacterActions : CharacterController
                 CurrentAction.ForcedStateExit();
                 if (CurrentAction.data.destroyAfterExecute)
                 {
+                    if (currentActionIndex < i) i--;
                     CurrentAction.DestroyComponent();
                     actions.Remove(CurrentAction);
                     currentActionIndex--;
