@@ -20,7 +20,7 @@ public class CheckEventPassTimeUpProgression : FlowAction
     {
         hasToRun(eventChapter.eventPass
                  && !eventChapter.IsPassValid(Singleton<DordaTo>.Instance.eventsController.CurrentEventChapterName, UnbiasedTime.Instance.Now())
-                 && (!Singleton<MapController>.Instance.cameFromGameBlackBoardCached || (!Singleton<MapController>.Instance.cameFromGameBlackBoardCached && !Singleton<MapController>.Instance.isWinBlackboardCached)));
+                 && (!Singleton<MapController>.Instance.cameFromGameBlackBoardCached || (Singleton<MapController>.Instance.cameFromGameBlackBoardCached && !Singleton<MapController>.Instance.isWinBlackboardCached)));
         yield return null;
     }
 
