@@ -46,8 +46,8 @@ public class CinematicActorsLoader : MonoBehaviour
                         canContinue = true;
                     }));
 
-            // If the bundle path gets no asset, CreateInstance is never called and the callback
-            // never fires, so this loop waits forever and AllActorsLoaded stays false.
+            // Every load path runs the callback, even when no asset is found, so this loop
+            // moves on to the next entry.
             while (!canContinue)
             {
                 yield return null;
@@ -93,15 +93,17 @@ public class CinematicActorsLoader : MonoBehaviour
                 else
                 {
                     Debug.LogError("Actor " + loadInfo.prefabName + " doesn't loaded from " + loadInfo.bundle);
+                    if (callback != null) callback();
                 }
 
             }));
         }
         else
         {
-            // A missing Resources prefab gives null, and instantiating null throws before the
-            // callback can run.
-            instance = Instantiate<GameObject>(Resources.Load(loadInfo.prefabName) as GameObject, transform.position, transform.rotation);
+            // A missing Resources prefab gives null; the instance then stays null and
+            // CreateInstance still runs the callback.
+            GameObject prefab = Resources.Load(loadInfo.prefabName) as GameObject;
+            if (prefab != null) instance = Instantiate<GameObject>(prefab, transform.position, transform.rotation);
             CreateInstance(loadInfo, instance, callback);
         }
     }
