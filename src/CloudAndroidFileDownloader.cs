@@ -33,7 +33,7 @@ public class CloudAndroidFileDownloader : IFileDownloader
     bool saving;
     /// <summary>
     /// The open snapshot is cached between calls. Load, save and exists only reopen it when it is
-    /// missing or no longer open.
+    /// missing, no longer open or of another name.
     /// </summary>
     ISavedGameMetadata savedGameMetadata;
     SavedGameRequestStatus lastSaveRedquestStatus;
@@ -111,7 +111,7 @@ public class CloudAndroidFileDownloader : IFileDownloader
             }
         }
 
-        if (savedGameMetadata == null || !savedGameMetadata.IsOpen)
+        if (savedGameMetadata == null || !savedGameMetadata.IsOpen || savedGameMetadata.Filename != fileName)
         {
             openingSavedGame = true;
             if (logCloud)
@@ -154,14 +154,14 @@ public class CloudAndroidFileDownloader : IFileDownloader
             Debug.Log("[CloudAndroidFileDownloader] Reading saved game");
         }
 
+        data = null;
         PlayGamesPlatform.Instance.SavedGame.ReadBinaryData(savedGameMetadata, OnSavedGameDataRead);
         while (readingSavedGame)
         {
             yield return wait;
         }
 
-        // The field keeps the bytes from the previous successful read, because a failed read does
-        // not overwrite it.
+        // The field is cleared before the read, so it stays null when the read fails.
         if (data == null || data.Length == 0)
         {
             if (logCloud)
@@ -257,7 +257,7 @@ public class CloudAndroidFileDownloader : IFileDownloader
             yield break;
         }
 
-        if (savedGameMetadata == null || !savedGameMetadata.IsOpen)
+        if (savedGameMetadata == null || !savedGameMetadata.IsOpen || savedGameMetadata.Filename != fileName)
         {
             openingSavedGame = true;
 
@@ -359,13 +359,14 @@ public class CloudAndroidFileDownloader : IFileDownloader
             return false;
         }
 
-        if (savedGameMetadata == null || !savedGameMetadata.IsOpen)
+        if (savedGameMetadata == null || !savedGameMetadata.IsOpen || savedGameMetadata.Filename != fileName)
         {
             PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution(fileName, DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseUnmerged, DeleteSavedGame);
         }
         else
         {
             PlayGamesPlatform.Instance.SavedGame.Delete(savedGameMetadata);
+            savedGameMetadata = null;
             isWorking = false;
         }
         return true;
@@ -432,9 +433,8 @@ public class CloudAndroidFileDownloader : IFileDownloader
             }
         }
 
-        // Reuses the cached snapshot when it is still open. Because of this, a later LoadFile on
-        // another name can read this file's snapshot.
-        if (savedGameMetadata == null || !savedGameMetadata.IsOpen)
+        // Reuses the cached snapshot when it is still open and belongs to this name.
+        if (savedGameMetadata == null || !savedGameMetadata.IsOpen || savedGameMetadata.Filename != fileName)
         {
             openingSavedGame = true;
             if (logCloud)
@@ -473,6 +473,7 @@ public class CloudAndroidFileDownloader : IFileDownloader
             Debug.Log("[CloudAndroidFileDownloader] Reading saved game");
         }
 
+        data = null;
         PlayGamesPlatform.Instance.SavedGame.ReadBinaryData(savedGameMetadata, OnSavedGameDataRead);
 
         while (readingSavedGame)

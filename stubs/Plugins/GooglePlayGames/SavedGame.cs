@@ -23,6 +23,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public interface ISavedGameMetadata
     {
         bool IsOpen { get; }
+        string Filename { get; }
     }
 
     public interface ISavedGameClient
