@@ -57,6 +57,10 @@ public class CloudManager : MonoBehaviour
 
     Coroutine storeCoroutine;
 
+    Coroutine loadTimeoutCoroutine;
+
+    Coroutine storeTimeoutCoroutine;
+
     private InternetChecker internetChecker;
     private bool internetChecking;
     private bool internetOK;
@@ -274,7 +278,11 @@ public class CloudManager : MonoBehaviour
         }
 
         // Start timeout checking
-        StartCoroutine(StartStoreSaveGameTimeoutChecking());
+        if (storeTimeoutCoroutine != null)
+        {
+            StopCoroutine(storeTimeoutCoroutine);
+        }
+        storeTimeoutCoroutine = StartCoroutine(StartStoreSaveGameTimeoutChecking());
 
 
         savingFileInCloud = true;
@@ -384,7 +392,11 @@ public class CloudManager : MonoBehaviour
         }
 
         // Start timeout checking
-        StartCoroutine(StartLoadSaveGameTimeoutChecking());
+        if (loadTimeoutCoroutine != null)
+        {
+            StopCoroutine(loadTimeoutCoroutine);
+        }
+        loadTimeoutCoroutine = StartCoroutine(StartLoadSaveGameTimeoutChecking());
 
         if (logCloud)
         {
