@@ -304,12 +304,14 @@ public class CollectTileAction : AbstractAction, IUICounterOwner
 
         /// <summary>
         /// Shares destroyData with the editor data, so progress written at runtime also changes
-        /// editorData. recipeOffset and the sprite name are not copied.
+        /// editorData. recipeOffset and the sprite name are copied too.
         /// </summary>
         public CollectTileActionData(CollectTileActionData other)
         {
             destroyData = other.destroyData;
             destroyAfterExecute = other.destroyAfterExecute;
+            recipeOffset = other.recipeOffset;
+            spriteName = other.spriteName;
         }
 
         public string SpriteName
