@@ -217,6 +217,11 @@ public class CollectTilesReward : MonoBehaviour
 		// clone.
 		tileMaterialInstance = Instantiate(particleSystemRenderer.material);
 		particleSystemRenderer.material = tileMaterialInstance;
+		Texture2D atlasTexture = sprite.texture;
+		Rect spriteRect = sprite.textureRect;
+		tileMaterialInstance.mainTexture = atlasTexture;
+		tileMaterialInstance.mainTextureScale = new Vector2(spriteRect.width / atlasTexture.width, spriteRect.height / atlasTexture.height);
+		tileMaterialInstance.mainTextureOffset = new Vector2(spriteRect.x / atlasTexture.width, spriteRect.y / atlasTexture.height);
 
 
 		return true;

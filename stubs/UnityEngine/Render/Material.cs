@@ -45,6 +45,9 @@ namespace UnityEngine
         public Color GetColor(string name) { Color v; return m_Colors.TryGetValue(name, out v) ? v : new Color(0f, 0f, 0f, 0f); }
 
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
+        public Texture mainTexture { get { Texture t; return m_Textures.TryGetValue("_MainTex", out t) ? t : null; } set { SetTexture("_MainTex", value); } }
+        public Vector2 mainTextureScale { get; set; } = Vector2.one;
+        public Vector2 mainTextureOffset { get; set; }
     }
 
     public class Shader : Object

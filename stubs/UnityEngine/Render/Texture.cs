@@ -143,6 +143,7 @@ namespace UnityEngine
         }
 
         public Texture2D texture { get { return m_Texture; } }
+        public Rect textureRect { get { return m_Rect; } }
 
         // In sprite-local units: the pivot is the origin.
         public Bounds bounds
