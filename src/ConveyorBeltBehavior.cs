@@ -167,6 +167,10 @@ public class ConveyorBeltBehavior : MonoBehaviour
 
     protected virtual void UpdateGraphics()
     {
+        if ( renderer == null )
+        {
+            return;
+        }
         renderer.InitComponent();
         renderer.UpdateRenderer(this);
     }
