@@ -642,9 +642,12 @@ namespace Core.Json.Areas {
 			List<LevelMissions> levelMissionsList = chapterOut.levelMissions;
 			for( int i = 0; i < levelMissionsList.Count; i++ ) {
 				LevelMissions levelMissions = levelMissionsList[ i ];
+				if( levelMissions == null ) {
+					continue;
+				}
 				
-				// Unlike GetMissionInfo, this loop does not guard against null levels or null
-				// mission lists.
+				// Unlike GetMissionInfo, this loop does not guard against null progress lists
+				// or null missions.
 				List<ProgressMission> progressMissions = levelMissions.progressMissions;
 				for( int j = 0; j < progressMissions.Count; j++ ) {
 					Mission mission = progressMissions[j];
@@ -657,7 +660,7 @@ namespace Core.Json.Areas {
 					}
 				}
 				List<ExpertMission> expertMissions = levelMissions.expertMissions;
-				for( int j = 0; j < expertMissions.Count && !found; j++ ) {
+				for( int j = 0; expertMissions != null && j < expertMissions.Count && !found; j++ ) {
 					Mission mission = expertMissions[j];
 					index++;
 					if( mission.id == missionId ) {
@@ -667,7 +670,7 @@ namespace Core.Json.Areas {
 				}
 
 				List<CollectTileMission> collectTileMissions = levelMissions.collectTileMissions;
-				for( int j = 0; j < collectTileMissions.Count && !found; j++ ) {
+				for( int j = 0; collectTileMissions != null && j < collectTileMissions.Count && !found; j++ ) {
 					Mission mission = collectTileMissions[j];
 					index++;
 					if( mission.id == missionId ) {
