@@ -172,7 +172,7 @@ namespace Core.Json.Levels
 				// This covers a date that falls in a gap between intervals. It returns the
 				// interval before the next one to start, which means the levels stay at the last
 				// interval that ended. It assumes the intervals are sorted by start date.
-				for (int i = dateAndLevels.Count - 1; i >= 0; --i)
+				for (int i = 0; i < dateAndLevels.Count; ++i)
 				{
 					var value = dateAndLevels[i];
 
@@ -280,9 +280,9 @@ namespace Core.Json.Levels
 					return null;
 				}
 
-				// Scanning from the end, this returns the earliest interval that starts after the
+				// Scanning from the start, this returns the earliest interval that starts after the
 				// date. It relies on the intervals being in date order.
-				for (int i = dateAndLevels.Count - 1; i >= 0; --i)
+				for (int i = 0; i < dateAndLevels.Count; ++i)
 				{
 					var value = dateAndLevels[i];
 
