@@ -529,9 +529,9 @@ namespace Core.Json.Levels
         }
 
         /// <summary>
-        /// The level comes from the chapter's active level set. An active set that is null reads
-        /// coreMemories, while any other value, including an empty string, searches levelsSets
-        /// only.
+        /// The level comes from the chapter's active level set. An active set that is null, or
+        /// empty for a planet chapter, reads coreMemories, while any other value searches
+        /// levelsSets only.
         /// </summary>
         public static AbstractLevel GetAbstractLevel(object father, string chapter, int index)
         {
@@ -543,7 +543,7 @@ namespace Core.Json.Levels
             // null and only logs.
             if(abstractChapter is PlanetChapter)
             {
-                level = GetPlanetLevel(father, chapter, index, abstractChapter.activeLevelsSet);
+                level = GetPlanetLevel(father, chapter, index, string.IsNullOrEmpty(abstractChapter.activeLevelsSet) ? null : abstractChapter.activeLevelsSet);
             }
             if (abstractChapter is EventChapter)
             {
