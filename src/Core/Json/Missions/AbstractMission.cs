@@ -420,9 +420,9 @@ namespace Core.Json.Missions
 				}
 			}
 			mission.keyVOWhenFinishCompletedDialogs = missionDict.TryGetValue<string>("keyVOWhenFinishCompletedDialogs", string.Empty);
-			// A missing key defaults to 0 here, not to the -1 set by InitComponent, so a
-			// configured mission without this key activates as soon as the progression exists.
-			mission.activationLevelNumber = missionDict.TryGetValue<int>("activationLevelNumber", 0);
+			// A missing key defaults to -1, as in InitComponent, so a configured mission without
+			// this key never activates.
+			mission.activationLevelNumber = missionDict.TryGetValue<int>("activationLevelNumber", -1);
 			mission.XPObtained = missionDict.TryGetValue<int>("XPObtained", 0);
 			mission.isAutoCollectedWhenCompleted = missionDict.TryGetValue<bool>("isAutoCollectedWhenCompleted", false);
 			mission.showCompletedMotivator = missionDict.TryGetValue<bool>("showCompletedMotivator", false);
