@@ -213,7 +213,7 @@ namespace Core.Json.MissionsV2.CustomMissions
 		}
 
 		/// <summary>
-		/// Colour 0 matches a slot of any colour. Only the first matching slot receives the count.
+		/// Colour 0, on the tile or on the slot, matches any colour. Only the first matching slot receives the count.
 		/// </summary>
 		private void AddTilesCollectedToTilesCollection(global::System.Collections.Generic.List<global::Core.Json.MissionsV2.CustomMissions.CollectTileSlotV2> tilesCollected, int tileType, int tileColor, int count)
 		{
@@ -224,7 +224,7 @@ namespace Core.Json.MissionsV2.CustomMissions
 			for (int i = 0; i < tilesCollected.Count; i++)
 			{
 				global::Core.Json.MissionsV2.CustomMissions.CollectTileSlotV2 collectTileSlotV = tilesCollected[i];
-				if (collectTileSlotV != null && collectTileSlotV.tileType == tileType && (tileColor == 0 || collectTileSlotV.color == tileColor))
+				if (collectTileSlotV != null && collectTileSlotV.tileType == tileType && (tileColor == 0 || collectTileSlotV.color == 0 || collectTileSlotV.color == tileColor))
 				{
 					collectTileSlotV.count += count;
 					break;
@@ -270,7 +270,7 @@ namespace Core.Json.MissionsV2.CustomMissions
 			for (int i = 0; i < tilesCollected.Count; i++)
 			{
 				global::Core.Json.MissionsV2.CustomMissions.CollectTileSlotV2 collectTileSlotV = tilesCollected[i];
-				if (collectTileSlotV != null && collectTileSlotV.tileType == tileType && (tileColor == 0 || collectTileSlotV.color == tileColor))
+				if (collectTileSlotV != null && collectTileSlotV.tileType == tileType && (tileColor == 0 || collectTileSlotV.color == 0 || collectTileSlotV.color == tileColor))
 				{
 					result = collectTileSlotV.count;
 					break;
