@@ -61,9 +61,9 @@ namespace Core.Performance
                 myCamera = ObnoNex.Maps.MapController.Instance.cameraMap;
             }
             UpdateCurrentDistance();
-            isNear = currentSqrDistance < sqrDistance;
+            isNear = isBehindCamera() || (enableCloserThan ? currentSqrDistance < sqrDistance : currentSqrDistance > sqrDistance);
             // Seeding wasNear opposite to isNear makes the first pass apply state when it gets the
-            // same closer-than result.
+            // same near result.
             wasNear = !isNear;
             StartCoroutine(SlowUpdate());
         }
