@@ -122,6 +122,8 @@ public class DianogaTile : SpecialTile {
     {
         base.OnDestroy();
 
+        TurnBoardModificatorController.OnFullTurnModificator -= HandleOnFullTurnModificator;
+
         if (movesListener != null)
         {
             movesListener.OnStableBoardMovesCompleted -= HandleAction;
