@@ -86,10 +86,10 @@ public class FindTileAction : AbstractAction
                 var obj = dic["excludeZones"] as object[];
                 if (obj != null && obj.Length > 0)
                 { 
-                    var exeluded = (Dictionary<string, object>[])dic["excludeZones"];
+                    var exeluded = obj;
                     if (exeluded != null)
                     {
-                        foreach (var item in exeluded)
+                        foreach (Dictionary<string, object> item in exeluded)
                         {
                             // Missing bounds default to -1.
                             int rangeOriginRow = StarWarsUtils.TryGetValue<int>(item, "rangeOriginRow", -1);
@@ -343,8 +343,13 @@ public class FindTileAction : AbstractAction
     public override void DestroyComponent()
     {
         base.DestroyComponent();
-        // Stops a pending clear, which would leave cachedTile marked.
+        // Stops a pending clear on this object, so the utils object runs it instead: the mark on
+        // cachedTile still lasts until the frame ends.
         StopAllCoroutines();
+        if (cachedTile != null && cachedTile.cantBeTarget && StarWarsUtils.IsInstanceValid)
+        {
+            StarWarsUtils.Instance.StartCoroutine(CheckTileCantBeTarget());
+        }
     }
 
     public override Dictionary<string, object> Serialize()
