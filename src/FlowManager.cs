@@ -42,6 +42,18 @@ public class FlowManager : MonoBehaviour
 				UnityEngine.Object.Destroy(flowAction.gameObject);
 			}
 		}
+		foreach (KeyValuePair<FlowAction, KeyValuePair<Type, int>> entry in this.originalCompletedJumps)
+		{
+			entry.Key.ActionWhenCompleted = entry.Value.Key;
+			entry.Key.ActionWhenCompletedID = entry.Value.Value;
+		}
+		foreach (KeyValuePair<FlowAction, KeyValuePair<Type, int>> entry in this.originalConditionNotMetJumps)
+		{
+			entry.Key.ActionWhenConditionNotMet = entry.Value.Key;
+			entry.Key.ActionWhenConditionNotMetID = entry.Value.Value;
+		}
+		this.originalCompletedJumps.Clear();
+		this.originalConditionNotMetJumps.Clear();
 		this.actionsToProcess.Clear();
 		this.currentActionIndex = 0;
 		this.actionsToProcess = new List<FlowAction>(this.mapFlowActionsReference);
@@ -116,11 +128,19 @@ public class FlowManager : MonoBehaviour
 			this.actionsToProcess.Insert(num2, component);
 			if (insertAsCompleted)
 			{
+				if (!this.originalCompletedJumps.ContainsKey(flowAction))
+				{
+					this.originalCompletedJumps.Add(flowAction, new KeyValuePair<Type, int>(flowAction.ActionWhenCompleted, flowAction.ActionWhenCompletedID));
+				}
 				flowAction.ActionWhenCompleted = component.GetType();
 				flowAction.ActionWhenCompletedID = component.ActionID;
 			}
 			if (insertAsConditionNotMet)
 			{
+				if (!this.originalConditionNotMetJumps.ContainsKey(flowAction))
+				{
+					this.originalConditionNotMetJumps.Add(flowAction, new KeyValuePair<Type, int>(flowAction.ActionWhenConditionNotMet, flowAction.ActionWhenConditionNotMetID));
+				}
 				flowAction.ActionWhenConditionNotMet = component.GetType();
 				flowAction.ActionWhenConditionNotMetID = component.ActionID;
 			}
@@ -267,4 +287,8 @@ public class FlowManager : MonoBehaviour
 	private List<FlowAction> actionsToProcess = new List<FlowAction>();
 
 	private List<FlowAction> actionsBatch = new List<FlowAction>();
+
+	private Dictionary<FlowAction, KeyValuePair<Type, int>> originalCompletedJumps = new Dictionary<FlowAction, KeyValuePair<Type, int>>();
+
+	private Dictionary<FlowAction, KeyValuePair<Type, int>> originalConditionNotMetJumps = new Dictionary<FlowAction, KeyValuePair<Type, int>>();
 }
