@@ -18,7 +18,7 @@ public class GPGSScreenshotsUtil : MonoBehaviour
         lastScreenshotTime = -MIN_TIME_BETWEEN_SCREENSHOTS;      
         // The height keeps a 540:960 ratio from the screen width. For example, a width of 1080
         // gives 1080/540*960 = 1920.
-        screenRect = new Rect(0f, 0f, Screen.width, Screen.width / 540 * 960);
+        screenRect = new Rect(0f, 0f, Screen.width, Screen.width / 540f * 960f);
     }
 
     void OnPostRender()
