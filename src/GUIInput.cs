@@ -37,7 +37,10 @@ public abstract class GUIInput : MonoBehaviour
 
     public virtual void Start()
     {
-        restrictions = new List<InputManager.InputRestriction>();
+        if (restrictions == null)
+        {
+            restrictions = new List<InputManager.InputRestriction>();
+        }
     }
 
     /// <summary>
