@@ -191,7 +191,7 @@ public class GalsaTec : Singleton<GalsaTec>
         // Reissues the load for the bundle at the current index only.
         if (!downloading && assetBundlesToDownload != null && assetBundleDownloadingIndex >= 0 && assetBundleDownloadingIndex < assetBundlesToDownload.Length)
         {
-            AssetBundleDownloadManager.LoadAssetBundle(assetBundlesToDownload[assetBundleDownloadingIndex], false);
+            AssetBundleDownloadManager.LoadAssetBundle(assetBundlesToDownload[assetBundleDownloadingIndex], false, OnDownloadDone);
             downloading = true;
         }
     }
@@ -207,7 +207,11 @@ public class GalsaTec : Singleton<GalsaTec>
         downloading = true;
         AssetBundleLoadOperation request = AssetBundleDownloadManager.LoadLevelAsync(assetBundleName, levelName, isAdditive, progressCallback);
         if (request == null)
+        {
+            assetBundleToDownload = null;
+            downloading = false;
             yield break;
+        }
         yield return StartCoroutine(request);
 
         assetBundleToDownload = null;
