@@ -34,6 +34,7 @@ public class GrummgarDrinkAnimationsBaseBehaviourActor : AbstractBaseBehaviourAc
     public override void DoAction()
     {
         base.DoAction();
+        isFinishedActionCalled = false;
         StartCoroutine(LogicChain());
     }
 
