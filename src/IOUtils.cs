@@ -99,8 +99,8 @@ public static class IOUtils
 		{
 			if (ExistFile(filename))
 			{
-				// Read as ASCII, so any non-ASCII characters come back as '?'.
-				data = File.ReadAllText(filename, Encoding.ASCII);
+				// Read as UTF-8, matching the encoding used by WriteFile.
+				data = File.ReadAllText(filename, Encoding.UTF8);
 				return true;
 			}
 		}
