@@ -120,11 +120,14 @@ public class InternetChecker : MonoBehaviour
 
 			bool delete = true;
 
-			// Any finished ping counts as success, whatever its time.
+			// A finished ping counts as success only when its time is not negative.
 			if (ping.isDone)
 			{
 				Debug.Log ("UpdateIpMode isDone");
-				InternetAvailable ();
+				if (ping.time >= 0)
+					InternetAvailable ();
+				else
+					InternetIsNotAvailable ();
 			} else if (Time.time - pingStartTime < waitingTime)
 			{
 				delete = false;
@@ -151,7 +154,10 @@ public class InternetChecker : MonoBehaviour
 
 			if (www.isDone)
 			{
-				InternetAvailable ();
+				if (string.IsNullOrEmpty (www.error))
+					InternetAvailable ();
+				else
+					InternetIsNotAvailable ();
 			} else if (Time.time - pingStartTime < waitingTime)
 			{
 				delete = false;

@@ -73,6 +73,8 @@ namespace UnityEngine
 
         public string ip { get; }
         public bool isDone => m_Local && Time.frameCount > m_Frame;
+        // The round trip in milliseconds once answered, -1 until then.
+        public int time => isDone ? 0 : -1;
 
         private static bool IsThisMachine(string address)
         {
