@@ -455,7 +455,7 @@ public class IrregularCagePanel : MonoBehaviour {
                         alreadyBlockedPieces.Add( _boardData[row, col] as Match3BoardPiece );
                      }
                   }
-                  else
+                  else if( _boardData[ row, col ] == null )
                   {
                      // Any missing board cell stops collection; pieces already gathered stay in
                      // allCoveredPieces, but nothing is blocked.
@@ -495,7 +495,7 @@ public class IrregularCagePanel : MonoBehaviour {
                   alreadyBlockedPieces.Add( piece as Match3BoardPiece );
                }
             }
-            else
+            else if( piece == null )
             {
                Debug.Log( "This panel is out of bounds", Debug.Priority.HIGH );
                this.affectedPieces.Clear();
