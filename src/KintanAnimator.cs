@@ -139,9 +139,10 @@ public class KintanAnimator : CharacterAnimator
             // The first configured board position replaces the next piece for the initial arrow
             // direction.
             nextPos = action.editorData.positionsOnBoard[0];
-            // Vector2.Angle is unsigned, so the arrow angle is 0–180° from the left; e.g. current
-            // (2,0), next (0,0) gives (2,0) and 180°.
-            UiCounterKintan.SetArrowRotation(Vector2.Angle(Vector2.left, new Vector2(currentPos.x - nextPos.x, currentPos.y - nextPos.y)));
+            // Board rows grow downward, so the row difference is flipped; Vector2.SignedAngle then
+            // gives the arrow angle, -180–180° counter-clockwise from the left; e.g. current (2,0),
+            // next (0,0) gives (2,0) and 180°.
+            UiCounterKintan.SetArrowRotation(Vector2.SignedAngle(Vector2.left, new Vector2(currentPos.x - nextPos.x, nextPos.y - currentPos.y)));
         }
         return true;
     }
@@ -177,7 +178,7 @@ public class KintanAnimator : CharacterAnimator
             UiCounterKintan.Idle();
             UpdatePositions();
 
-            UiCounterKintan.SetArrowRotation(Vector2.Angle(Vector2.left, new Vector2(currentPos.x - nextPos.x, currentPos.y - nextPos.y)));
+            UiCounterKintan.SetArrowRotation(Vector2.SignedAngle(Vector2.left, new Vector2(currentPos.x - nextPos.x, nextPos.y - currentPos.y)));
         });
     }
 
