@@ -331,7 +331,7 @@ namespace LevelLayoutEditor.Data
                continue;
             }
 
-            _go_current.AddComponent<SWConnectionSpawner>();
+            _go_current.AddComponent<DropTileDespawnerBehaviour>();
          }
 
          return _go;
