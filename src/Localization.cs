@@ -197,9 +197,8 @@ public class Localization : MonoBehaviour
 
         for (int i = 0; i < knownLanguages.Length; ++i)
         {
-            // This assumes every row has at least as many cells as the header; a shorter row would
-            // read past its end.
-            if (!string.IsNullOrEmpty(csvLine[i + 2]))
+            // A row shorter than the header treats its missing cells as empty.
+            if (i + 2 < csvLine.size && !string.IsNullOrEmpty(csvLine[i + 2]))
             {
                 langs[i] = csvLine[i + 2].Replace("\"\"", "\"");
             }
