@@ -75,8 +75,8 @@ public class Localize : MonoBehaviour
 
     /// <summary>
     /// Looks for components in a fixed order: UI Text, TextMesh, then the TMP types and the
-    /// selector. For non-Latin languages the object is hidden before any TMP type is looked at, so
-    /// TMP-only objects never show non-Latin text.
+    /// selector. For non-Latin languages the object is hidden, unless it has the selector, before any
+    /// TMP type is looked at, so TMP-only objects never show non-Latin text.
     /// </summary>
     bool GetTextComponent()
     {
@@ -95,6 +95,11 @@ public class Localize : MonoBehaviour
 
         if(!textIsRomanic)
         {
+            myLocalizeNonRomanicSelector = this.GetComponent<LocalizeNonRomanicSelector>();
+            if (myLocalizeNonRomanicSelector != null)
+            {
+                return true;
+            }
             this.gameObject.SetActive(false);
             return false;
         }
