@@ -44,6 +44,7 @@ public class LocalizeNonRomanicSelector : MonoBehaviour
                 if (romanic != null)
                 {
                     romanic.text = value;
+                    romanic.gameObject.SetActive(true);
                 }
 
                 if (nonRomanic != null)
@@ -56,6 +57,7 @@ public class LocalizeNonRomanicSelector : MonoBehaviour
                 if (nonRomanic != null)
                 {
                     nonRomanic.text = value;
+                    nonRomanic.gameObject.SetActive(true);
                 }
 
                 if (romanic != null)

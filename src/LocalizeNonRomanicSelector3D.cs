@@ -13,7 +13,8 @@ public class LocalizeNonRomanicSelector3D : MonoBehaviour
     public TextMesh nonRomanic;
 
     /// <summary>
-    /// The label that is not in use is hidden on every write and never shown again here.
+    /// The label that is not in use is hidden on every write, and the one in use is shown, so a
+    /// language switch changes which label is seen.
     /// </summary>
     public string text
     {
@@ -43,6 +44,7 @@ public class LocalizeNonRomanicSelector3D : MonoBehaviour
                 if (romanic != null)
                 {
                     romanic.text = value;
+                    romanic.gameObject.SetActive(true);
                 }
 
                 if (nonRomanic != null)
@@ -55,6 +57,7 @@ public class LocalizeNonRomanicSelector3D : MonoBehaviour
                 if (nonRomanic != null)
                 {
                     nonRomanic.text = value;
+                    nonRomanic.gameObject.SetActive(true);
                 }
 
                 if (romanic != null)
