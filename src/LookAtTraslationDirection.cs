@@ -20,9 +20,10 @@ public class LookAtTraslationDirection : MonoBehaviour {
 
 		if(direction != Vector3.zero)
 		{
-			// Nothing writes previousPosition after Start, so this faces away from the starting
-			// point, not along the last frame's movement.
+			// Faces along the last frame's movement.
 			transform.LookAt(transform.position + direction, worldUp);
 		}
+
+		previousPosition = transform.position;
 	}
 }
