@@ -5,8 +5,7 @@ using ObnoNex.Maps;
 using ObnoNex.AppManager;
 
 /// <summary>
-/// Plays every queued custom action except EventComplete ones, including EventStart and
-/// EventStartSlow, and waits for all.
+/// Plays every queued Planet and Event custom action and waits for all.
 /// </summary>
 public class MapAnimation : FlowAction
 {
@@ -22,9 +21,8 @@ public class MapAnimation : FlowAction
         animationsToPlay.Clear();
         foreach (CustomActionEnterMapListener.CustomActionEnterMap action in Singleton<MapController>.Instance.QueuedCustomActions)
         {
-            // Anything other than EventComplete is selected, so this step also picks up actions
-            // owned by the event start steps.
-            if (action.progresionValidation.flowAction != MapEventData.FlowAction.EventComplete)
+            // Only Planet and Event entries are selected; actions owned by other steps are left to them.
+            if (action.progresionValidation.flowAction == MapEventData.FlowAction.Planet || action.progresionValidation.flowAction == MapEventData.FlowAction.Event)
             {
                 animationsToPlay.Add(action);
             }
@@ -45,6 +43,9 @@ public class MapAnimation : FlowAction
         foreach (CustomActionEnterMapListener.CustomActionEnterMap unityEvents in animationsToPlay)
         {
             animationsPlaying.Add(unityEvents.custom_action_key);
+        }
+        foreach (CustomActionEnterMapListener.CustomActionEnterMap unityEvents in animationsToPlay)
+        {
             unityEvents.unityEvent.Invoke();
         }
     }
@@ -60,7 +61,7 @@ public class MapAnimation : FlowAction
         if (animationsPlaying.Count == 0)
         {
             CustomActionEnterMapListener.OnActionCompleted -= OnCustomActionCompleted;
-            // Only Planet and Event entries are cleared; other selected tags stay queued for their
+            // Only Planet and Event entries are cleared; other tags stay queued for their
             // own steps.
             Singleton<MapController>.Instance.ClearQueuedCustomActions(new List<MapEventData.FlowAction>() { MapEventData.FlowAction.Planet, MapEventData.FlowAction.Event });
             // Releases the lock taken in Action only after every key reported back.
