@@ -282,9 +282,7 @@ public class MapHologramEffect : FlowAction {
 
 	private void ActivateDroidProjector () {
 
-		if (DroidBayFSM.IsInstanceValid) {
-			// projectorBeam is dereferenced here before the null check below, so with the droid
-			// bay present it must be assigned.
+		if (DroidBayFSM.IsInstanceValid && projectorBeam != null) {
 			projectorBeam.FollowTransform (DroidBayFSM.Instance.CurrentMemoryData.memoryDroid.projectorPoint.transform);
 		}
 
@@ -312,7 +310,8 @@ public class MapHologramEffect : FlowAction {
 				floorRenderer.materials [floorRenderer.materials.Length - 1].SetFloat ("_FadeDistance", fadeDistance);
 			}
 
-			projectorBeam.UpdateSpeed (MapController.Instance.moveCameraBehaviour.DiffTime);
+			if (projectorBeam != null)
+				projectorBeam.UpdateSpeed (MapController.Instance.moveCameraBehaviour.DiffTime);
 
 			yield return null;
 		}	
