@@ -248,7 +248,7 @@ public class MatchesListenerAction : AbstractAction, IUICounterOwner
 
 	private void HandleOnDestroyEffectEnter (DestroyEffect destroyEffect)
 	{
-		if(IsExecuting && !destroyEffectAffected.Contains(destroyEffect)){
+		if(IsExecuting && (destroyEffect is CrossDirectionalSawDestroy || !destroyEffectAffected.Contains(destroyEffect))){
 			
 			if(destroyEffect is BlasterDestroy){
 				destroyEffectAffected.Add(destroyEffect);
