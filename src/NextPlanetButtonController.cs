@@ -15,7 +15,7 @@ public class NextPlanetButtonController : MissionButtonController
     private void Start()
     {
         this.nextPlanetName = LevelDataController.GetNextPlanet(Singleton<DordaTo>.Instance.memoryCard.user.GetCurrentMap());
-        if (this.descriptionText != null)
+        if (this.descriptionText != null && !string.IsNullOrEmpty(this.nextPlanetName))
         {
             // "DeathStarI" has no lowercase key of its own, so it maps to the "memory_deathstar1"
             // entry.
