@@ -50,16 +50,18 @@ namespace ObnoNex.Audio
 			// stored choice always wins.
 			bool exitsKey = PlayerPrefs.HasKey(playerPrefskey_VO);
 			if(!exitsKey){
+				bool muteByLanguage = false;
 				for (int i = 0; i < disableOnLanguage.Count; i++) {
 					Localization.ForceLanguagesEnum _enum = disableOnLanguage [i];
 					if(_enum.ToString().Equals(language)){
 						isEnabled=false;
+						muteByLanguage = true;
 						Debug.LogWarning("DISABLE VO BY LANGUAGE!!!!!");
 						break;
 					}
 				}
 				if(Singleton<MasterSoundManager>.IsInstanceValid){
-					Singleton<MasterSoundManager>.Instance.SetVOMute(false);
+					Singleton<MasterSoundManager>.Instance.SetVOMute(muteByLanguage);
 				}
 			}else{
 				//set value: muted
