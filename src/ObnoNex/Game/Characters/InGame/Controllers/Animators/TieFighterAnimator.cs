@@ -196,6 +196,7 @@ namespace ObnoNex.Game.Characters.InGame.Controllers.Animators
         private void ForceFinish()
         {
             LockCharacterChangeState(true);
+            attacking = false;
             RaiseManualFinish();
         }
 
