@@ -322,8 +322,8 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
         {
             wasAlreadyComplete = false;
             int _maxtier = LevelDataController.GetChapterMaxTierInt(chapter);
-            // A first clear of an event level grants the max tier at once. A replay keeps stars at
-            // the passed-in 0, so the cap below never marks it as already complete.
+            // A first clear of an event level grants the max tier at once. A replay gains one tier
+            // from its stored stars, so the cap below marks a maxed level as already complete.
             if (levelIndex > Singleton<DordaTo>.Instance.memoryCard.eventProgression.FarthestLevelFinished(chapter, progression))
             {
                 EventLevel _currentEventLevel = Singleton<BlackBoard>.Instance.Level as EventLevel;
@@ -335,6 +335,11 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
                 {
                     Debug.LogError("Current level is not a EventLevel");
                 }
+            }
+            else
+            {
+                stars = Singleton<DordaTo>.Instance.memoryCard.eventProgression
+                    .GetLevelInfo(chapter, progression, levelIndex).stars + 1;
             }
 
             if (stars > _maxtier)
