@@ -79,9 +79,11 @@ namespace ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles
         private IEnumerator WaitUntilFinishMatchAnimation()
         {
             bool keepWaiting = false;
+            hasToWait = true;
             while (hasToWait)
             {
                 yield return null;
+                keepWaiting = false;
                 foreach (var matchTile in matchedWithTiles)
                 {
                     if (matchTile.tileModelTransform.localScale != originalTileScale ||
