@@ -121,19 +121,23 @@ namespace ObnoNex.Game.Turns
                         // Registered before invoking, so a character that finishes synchronously
                         // is still found in HandleOnCharacterDone.
                         currentActionReservations.Add(actionsReservedPool[i]);
+                        if (actionsReservedPool[i].actsAlone) {
+                            actionBlocksFlow = true;
+                        }
                         InvokeAction(actionsReservedPool[i].action);
                         toRemoveActionReservations.Add(actionsReservedPool[i]);
                         if (actionsReservedPool[i].actsAlone) {
-                            actionBlocksFlow = true;
                             break;
                         }
                     } else if (actionsReservedPool[i].GetIfWaitForStableBoard() && Singleton<Match3Manager>.Instance.logic.IsBoardStable) {
                         currentActionPriority = actionsReservedPool[i].priority;
                         currentActionReservations.Add(actionsReservedPool[i]);
+                        if (actionsReservedPool[i].actsAlone) {
+                            actionBlocksFlow = true;
+                        }
                         InvokeAction(actionsReservedPool[i].action);
                         toRemoveActionReservations.Add(actionsReservedPool[i]);
                         if (actionsReservedPool[i].actsAlone) {
-                            actionBlocksFlow = true;
                             break;
                         }
                     }
