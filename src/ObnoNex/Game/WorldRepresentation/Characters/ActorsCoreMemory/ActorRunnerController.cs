@@ -248,6 +248,7 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory
       if (Singleton<StarWarsUtils>.IsInstanceValid && this != null)
       {
         Singleton<StarWarsUtils>.Instance.CancelInvoke(this, DoBounce);
+        Singleton<StarWarsUtils>.Instance.CancelInvoke(this, DoLookAtCameraWorried);
       }
     }
 
