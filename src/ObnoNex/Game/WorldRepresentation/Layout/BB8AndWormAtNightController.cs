@@ -140,6 +140,7 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
             {
                 ShowWorm2();
             }
+            actionFlag = !actionFlag;
         }
         
         protected void ShowWorm1()
