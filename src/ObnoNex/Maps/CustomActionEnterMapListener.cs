@@ -350,7 +350,7 @@ namespace ObnoNex.Maps
 
         System.Collections.IEnumerator PlayProgrammedEvents(List<CustomActionEnterMap> _actions, Action _lastAction)
         {
-            foreach (var mapAction in _actions)
+            foreach (var mapAction in _actions.ToList())
             {
                 currentActionKey = mapAction.custom_action_key;
                 currenActionCompleted = false;
