@@ -407,8 +407,8 @@ namespace ObnoNex.Maps
 
         void HandleOnEnterWindow(WindowId windowId)
         {
-            // The tutorial popup and the missions popup leave map input running. Their exit still
-            // calls EnableInput, and the clamp at zero absorbs the unmatched release.
+            // The tutorial popup and the missions popup leave map input running. Their exit
+            // skips EnableInput as well, so the counter stays balanced.
             if (windowId == WindowId.BoxUpTutorialPopup)
             {
                 return;
@@ -424,6 +424,10 @@ namespace ObnoNex.Maps
 
         void HandleOnExitWindow(WindowId windowId)
         {
+            if (windowId == WindowId.BoxUpTutorialPopup || windowId == WindowId.MissionsPopup)
+            {
+                return;
+            }
             StartCoroutine(ExitWindowDelayed());
         }
 
@@ -486,6 +490,7 @@ namespace ObnoNex.Maps
         {
             EnableInput(this);
             AbstractLevelButton button = MapController.Instance.pathDrawer.GetAbstractLevelButtonFromLevelIndex(forcedPrelevelLevelIndex);
+            button.OpenButtonLevelInfo();
             AbstractPathDrawer.OnLineAnimationEnded -= PathDrawerOnLineAnimationEnded;
         }
 
