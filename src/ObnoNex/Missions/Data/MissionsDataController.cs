@@ -142,7 +142,7 @@ namespace ObnoNex.Missions.Data
                 (string.IsNullOrEmpty(characterName) || data.Character != null &&
                 data.Character.characterName == characterName) &&
                 (string.IsNullOrEmpty(chapterName) ||
-                data.Character.Chapter != null && data.Character.Chapter.chapterId == chapterName) &&
+                data.Character.Chapter != null && data.Character.Chapter.chapterName == chapterName) &&
                 (type == MissionType.NONE || data.GetMissionType() == type) &&
                 (status == MissionState.NONE || data.GetState() == status) &&
                 (!onlyCompleted || data.GetIsCompleted()) &&
