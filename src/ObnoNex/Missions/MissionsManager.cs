@@ -411,6 +411,11 @@ namespace ObnoNex.Missions
 					continue;
 				}
 
+				if (ignoreCompleted && activeCollectTileMission.GetIsCompleted())
+				{
+					continue;
+				}
+
 				if (activeCollectTileMission.levelTargetNumbers != null && 
 					activeCollectTileMission.levelTargetNumbers.Contains(levelNumber))
 				{
@@ -1170,13 +1175,13 @@ namespace ObnoNex.Missions
 				return;
 			}
 
-			this.activeCollectTileMissionDatas = activeCollectTileMissions;
-
 			MissionTileData missionTileData = this.GenerateFirstMissionTileData(activeCollectTileMissions);
 			if (missionTileData == null)
 			{
 				return;
 			}
+
+			this.activeCollectTileMissionDatas = activeCollectTileMissions;
 			
 			// A new spawner GameObject is created on every matching level load. This class never
 			// destroys it.

@@ -226,7 +226,7 @@ namespace ObnoNex.UI.Windows
             WinPanelReferences missionPanel = GetPanelReferences(MISSION_PANEL_ID);
 
             int collectedTilesAmount = DordaTo.Instance.missionsManager.GetCurrentCollectedTilesNotSaved();
-            var missions = DordaTo.Instance.missionsManager.GetActiveCollectTileMissionsForLevel(map, level);
+            var missions = DordaTo.Instance.missionsManager.GetActiveCollectTileMissionsForLevel(map, level, false);
             hasMission = missions != null && missions.Count > 0 && collectedTilesAmount > 0;
             
             if(hasMission)
@@ -296,7 +296,7 @@ namespace ObnoNex.UI.Windows
         {
             string map = DordaTo.Instance.memoryCard.user.GetCurrentMap();
             int level = BlackBoard.Instance.LevelNumber;
-            List<Json.MissionsV2.CustomMissions.MissionCollectTiles> missions = DordaTo.Instance.missionsManager.GetActiveCollectTileMissionsForLevel(map, level);
+            List<Json.MissionsV2.CustomMissions.MissionCollectTiles> missions = DordaTo.Instance.missionsManager.GetActiveCollectTileMissionsForLevel(map, level, false);
 
             bool haveMissionActive = missions != null && missions.Count > 0;
             if (!haveMissionActive)
