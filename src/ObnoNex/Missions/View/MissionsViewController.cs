@@ -834,6 +834,7 @@ namespace ObnoNex.Missions.View
             bool isShowingMissions = DordaTo.Instance.missionsManager.HasActiveMissions(); 
 
             MapMainViewConfigurator configurator = GetMapMainConfigurator();
+            if (configurator == null) return;
             // The mission button is refreshed while any mission is active. Otherwise the popup is
             // hidden if open, or else the button is hidden.
             if (isShowingMissions)
