@@ -106,8 +106,8 @@ namespace ObnoNex.PowerUps.Abstract
         }
 
         /// <summary>
-        /// Only the action handlers are removed here; the Match3Logic and tutorial subscriptions
-        /// are left in place.
+        /// The action handlers and Match3Logic subscriptions are removed here; the tutorial
+        /// subscriptions are left in place.
         /// </summary>
         protected virtual void OnDestroy()
         {
@@ -116,6 +116,10 @@ namespace ObnoNex.PowerUps.Abstract
                 powerUpActionInst.OnActionComplete -= HandleOnActionComplete;
                 powerUpActionInst.OnManualPartEnded -= HandleOnManualPartEnded;
             }
+
+            Match3Logic.OnLoseConditionReached -= HandleOnLoseConditionReached;
+            Match3Logic.OnLoseConditionReachedSolved -= HandleOnLoseConditionReachedSolved;
+            Match3Logic.OnFreeFall -= HandleOnFreeFall;
         }
 
         /// <summary>
