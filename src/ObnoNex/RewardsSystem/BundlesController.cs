@@ -87,6 +87,7 @@ namespace ObnoNex.RewardsSystem
 					StopCoroutine(loadConfiguration);
 					LoadLocalData();
 					configurationLoaded = true;
+					localConfigurationLoaded = true;
 				}
 				yield return null;
 			}
@@ -197,6 +198,9 @@ namespace ObnoNex.RewardsSystem
 				{
 					DordaTo.Instance.configuration = new DataConf(localConfiguration);
 					DordaTo.Instance.SetGameLevels(localLevels);					
+					string translationsPath = DordaTo.TRANSLATION_PERSISTENT_FULL_PATH + "translations.csv";
+					DordaTo.Instance.localization.Reset();
+					DordaTo.Instance.localization.SetLoadedText(File.Exists(translationsPath) ? ExternalDataController.LoadDataInPath(DordaTo.TRANSLATION_PERSISTENT_FULL_PATH, "translations.csv", false) : (Resources.Load("Localization/translations") as TextAsset).text);
 				}
 				try
 				{
@@ -754,8 +758,8 @@ namespace ObnoNex.RewardsSystem
 
 		public IEnumerator DownloadLevel(string chapter, Action <bool> callback)
 		{
-			if(isDownloadingLevel)
-				yield break;
+			while(isDownloadingLevel)
+				yield return null;
 			
 			string chapterWithOutSpaces = string.Empty;
 			int currentVersion = 1;
