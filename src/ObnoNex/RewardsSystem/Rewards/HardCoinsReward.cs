@@ -91,7 +91,7 @@ namespace ObnoNex.RewardsSystem.Rewards
                 yield return null;
             }
 
-            if (disableAnimation) yield break;
+            if (disableAnimation) { LaunchFinishAsyncExecution(); yield break; }
 
             Camera canvasCamera = Singleton<WindowManager>.Instance.Canvas.worldCamera;
             Camera mapCamera = Singleton<MapController>.Instance.cameraMap;
@@ -105,6 +105,7 @@ namespace ObnoNex.RewardsSystem.Rewards
 
             if (go == null || gemsUiController == null)
             {
+                LaunchFinishAsyncExecution();
                 yield break;
             }
 
@@ -114,8 +115,8 @@ namespace ObnoNex.RewardsSystem.Rewards
             //SOUND HARDCOINS STARTS LAUNCHING
             AudioEventsBroadcaster.SendAudioEvent("UI_GemsReward_launched");
 
-            // This is reached only when the animation is launched; the early exits before it skip
-            // the finish call.
+            // This is reached only when the animation is launched; the early exits before it make
+            // their own finish call.
             LaunchFinishAsyncExecution();
         }
 
