@@ -348,9 +348,10 @@ namespace ObnoNex.RewardsSystem.Rewards
 			DordaTo.Instance.SaveGame();
 			LaunchInitAsyncExecution();
 
-			// With animations disabled, the grant and save still happen, but
-			// LaunchFinishAsyncExecution is never called on this path.
+			// With animations disabled, the grant and save still happen, and the async
+			// execution finishes right away.
 			if (disableAnimation) {
+				LaunchFinishAsyncExecution();
 				return true;
 			}
 
