@@ -181,12 +181,15 @@ namespace ObnoNex.RewardsSystem
                     fileVersion     = 0;
                 }
 
-                // fileVersion is never assigned from any attribute, so this always stores 0 under
-                // the uid.
+                // fileVersion is never assigned from any attribute, so this stores 0 under the uid.
+                // Promotions are skipped, since that key holds their downloaded version.
                 if (uid != string.Empty)
                 {
-                    PlayerPrefs.SetInt(uid, fileVersion);
-                    PlayerPrefs.Save();
+                    if (item_class != "promotion")
+                    {
+                        PlayerPrefs.SetInt(uid, fileVersion);
+                        PlayerPrefs.Save();
+                    }
 
                     uid             = string.Empty;
                     fileVersion     = 0;
@@ -506,9 +509,8 @@ namespace ObnoNex.RewardsSystem
         }
 
         /// <summary>
-        /// Keys are compared in lowercase, because callers lowercase them. The
-        /// "costHardCoinsPerTime" case has uppercase letters, so a lowercased key can never match
-        /// it. Unknown keys are ignored.
+        /// Keys are compared in lowercase, because callers lowercase them. Unknown keys are
+        /// ignored.
         /// </summary>
         private void UpdateData(string data, string key)
         {
@@ -550,14 +552,14 @@ namespace ObnoNex.RewardsSystem
             case "events":
                 object eve = JsonFx.Json.JsonReader.Deserialize(data);
                 List<string> chapterName = Core.Json.Levels.LevelDataController.GetChaptersName(eve);
-                // The name is formatted from the List object, not from its items.
-                ExternalDataController.SaveDataInPath(DordaTo.EVENTS_PERSISTENT_FULL_PATH, string.Format("{0}{1}", chapterName, ".json"), data, true);
+                // The name is formatted from the chapter names in the list.
+                ExternalDataController.SaveDataInPath(DordaTo.EVENTS_PERSISTENT_FULL_PATH, string.Format("{0}{1}", string.Join("_", chapterName.ToArray()), ".json"), data, true);
                 DordaTo.Instance.SetEventLevels(eve);
                 break;
             case "mapnodessettings":
                 confController.SetMapNodeSettings(confController.progression.DeserializeNodesFromJson(data)) ;
                 break;
-            case "costHardCoinsPerTime":
+            case "costhardcoinspertime":
                 confController.settings.CostHardCoinsPerTime = confController.settings.DeserializeCostHardCoinsPerTime(data);
                 break;
             }
