@@ -11,8 +11,8 @@ using ElmeNex.Core.Utils;
 namespace ObnoNex.UI.Album
 {
     /// <summary>
-    /// One reward slot group. The reward at index i goes into containers[i], so rewards beyond the
-    /// container count go past the end of the array.
+    /// One reward slot group. The reward at index i goes into containers[i], and rewards beyond the
+    /// container count are skipped.
     /// </summary>
     public class AlbumDetailItem : MonoBehaviour
     {
@@ -36,7 +36,7 @@ namespace ObnoNex.UI.Album
             if (albumSprite != null) this.albumSprite = albumSprite;
             this.wasOpened = wasOpened;
 
-            int total = rewards.Count;
+            int total = Mathf.Min(rewards.Count, containers.Length);
             for (int i = 0; i < total; i++)
             {
                 switch (rewards[i].family)
