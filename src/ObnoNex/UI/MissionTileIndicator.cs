@@ -79,8 +79,8 @@ namespace ObnoNex.UI
 
 		/// <summary>
 		/// Lerps from the current fill to the target over duration seconds; 0.5 s at 60 fps takes
-		/// about 30 steps. The loop ends before lerpVal reaches 1, so the last value can fall a
-		/// frame short.
+		/// about 30 steps. The loop ends before lerpVal reaches 1, so the target is set once it
+		/// ends.
 		/// </summary>
 		private System.Collections.IEnumerator AnimateBarProgress(float fillAmount, float duration)
 		{
@@ -93,6 +93,7 @@ namespace ObnoNex.UI
 				time -= Time.deltaTime;
 				yield return null;
 			}
+			barProgress.fillAmount = fillAmount;
 
 			if(OnProgressbarUpdated != null)
 			{
