@@ -30,6 +30,7 @@ namespace ObnoNex.UI.Planet
 
 		List<Animator> animators;
 		Dictionary<Animator, string> animatorStates;
+		List<GameObject> spawnedIcons;
 
 		/// <summary>
 		/// Editor defaults: mirrored x offsets for the two-reward layout.
@@ -118,6 +119,9 @@ namespace ObnoNex.UI.Planet
 				if(right_RewardUi != null)
 					right_RewardUi.rectTransform.anchoredPosition3D = new Vector3 (rewardsDetailedPositions [1].x, right_RewardUi.rectTransform.anchoredPosition3D.y, right_RewardUi.rectTransform.anchoredPosition3D.z);
 
+				if (right_RewardUi != null)
+					right_RewardUi.rectTransform.gameObject.SetActive (true);
+
 				if (separator)
 					separator.SetActive (true);
 			} else {
@@ -133,6 +137,13 @@ namespace ObnoNex.UI.Planet
 			int count = 0;
 			RectTransform current_reward_icon = left_big_reward_icon;
 			animatorStates = new Dictionary<Animator, string> ();
+			if (spawnedIcons != null) {
+				foreach (GameObject old in spawnedIcons) {
+					if (old != null)
+						Destroy (old);
+				}
+			}
+			spawnedIcons = new List<GameObject> ();
 			foreach (ObnoNex.RewardsSystem.Reward r in tier) {
 				if (count == 0) 
 					current_reward_icon = left_big_reward_icon;
@@ -141,9 +152,10 @@ namespace ObnoNex.UI.Planet
 
 				if (current_reward_icon != null) {
 					string iconName = Singleton<DordaTo>.Instance.configuration.settings.GetIconFromKeyAndQuantity(r.name, r.quantity);
-					// Each call instantiates new icons under the slots without removing earlier
-					// ones.
+					// Each call instantiates new icons under the slots; icons from an earlier
+					// call are destroyed first.
 					GameObject go = GameObject.Instantiate (Resources.Load ("Game/Items/" + iconName) as GameObject);
+					spawnedIcons.Add (go);
 					go.transform.SetParent (current_reward_icon);
 					(go.transform as RectTransform).anchoredPosition3D = Vector3.zero;
 					go.transform.localScale = Vector3.one;
@@ -175,6 +187,8 @@ namespace ObnoNex.UI.Planet
 				if (right_big_reward_icon)
 					(right_big_reward_icon.transform as RectTransform).anchoredPosition3D = new Vector3 (rewardsIconsPositions [1].x, (right_big_reward_icon.transform as RectTransform).anchoredPosition3D.y, (right_big_reward_icon.transform as RectTransform).anchoredPosition3D.z);
 			
+				if (right_big_reward_icon)
+					right_big_reward_icon.gameObject.SetActive (true);
 			} else {
 				if (right_big_reward_icon)
 					right_big_reward_icon.gameObject.SetActive (false);
