@@ -68,11 +68,19 @@ namespace ObnoNex.UI.Planet
         }
 
         /// <summary>
-        /// Starts a new animator list; reward objects from earlier calls are still kept.
+        /// Starts a new animator list; reward objects from earlier calls are destroyed.
         /// </summary>
         public void Configure(LevelInfoRewardContainerV2.TierState state, List<RewardsSystem.Reward> tier)
         {
             this.animators = new List<Animator>();
+            foreach (GameObject instance in this.rewardsInstances)
+            {
+                if (instance != null)
+                {
+                    GameObject.Destroy(instance);
+                }
+            }
+            this.rewardsInstances.Clear();
             this.CheckDetailedRewards(state, tier);
         }
 
@@ -154,6 +162,7 @@ namespace ObnoNex.UI.Planet
             GameObject separator = GameObject.Instantiate(this.separatorPrefab);
             separator.transform.SetParent(this.rewardInfoContainer);
             separator.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+            this.rewardsInstances.Add(separator);
         }
 
         /// <summary>
