@@ -24,6 +24,7 @@ namespace ObnoNex.UI.PopUps
         
         private List<MissionDialogConfig> characterDialogsConfigs;
         private List<GameObject> characterDialogsInstances = new List<GameObject>();
+        private List<MissionDialogConfig> characterDialogsLoadedConfigs = new List<MissionDialogConfig>();
         private int currentCharacterDialogIndex = -1;
         private string audioVOKey = string.Empty;
         
@@ -57,7 +58,7 @@ namespace ObnoNex.UI.PopUps
         private IEnumerator LoadDialogsBundlesAndPlay(List<MissionDialogConfig> activationDialogs)
         {
             // Entries without a prefab name are skipped, and failed loads add no instance, so
-            // instance indexes can drift from config indexes after a skip.
+            // each loaded instance keeps its config at the same index in a separate list.
             for (int i = 0; i < activationDialogs.Count; i++)
             {
                 MissionDialogConfig dialogConfig = activationDialogs[i];
@@ -66,7 +67,12 @@ namespace ObnoNex.UI.PopUps
                     continue;
                 }
                 
+                int loadedCount = characterDialogsInstances.Count;
                 yield return StartCoroutine(LoadBundle(dialogConfig.bundle, dialogConfig.prefabName));
+                if (characterDialogsInstances.Count > loadedCount)
+                {
+                    characterDialogsLoadedConfigs.Add(dialogConfig);
+                }
             }
 
             // Wait for Unity to instantiate the avatars
@@ -191,7 +197,7 @@ namespace ObnoNex.UI.PopUps
         /// </summary>
         private void GetCharacterDialogInfo(int characterIndex, out GameObject characterInstance, out MissionDialogConfig dialogConfig)
         {
-            if (characterIndex < 0 || characterIndex >= characterDialogsInstances.Count || characterIndex >= characterDialogsConfigs.Count)
+            if (characterIndex < 0 || characterIndex >= characterDialogsInstances.Count || characterIndex >= characterDialogsLoadedConfigs.Count)
             {
                 characterInstance = null;
                 dialogConfig = null;
@@ -199,7 +205,7 @@ namespace ObnoNex.UI.PopUps
             }
             
             characterInstance = characterDialogsInstances[characterIndex];
-            dialogConfig = characterDialogsConfigs[characterIndex];
+            dialogConfig = characterDialogsLoadedConfigs[characterIndex];
         }
 
         private void SetMessageDialog(string message)
