@@ -104,9 +104,10 @@ namespace ObnoNex.UI.PopUps
         {
             // Toggle the back button
             MapMainViewConfigurator mapView = WindowManager.Instance.CurrentWindow.WindowViewConfigurator as MapMainViewConfigurator;
-            // The cast assumes the current window is the map view; any other window gives null
-            // here.
-            mapView.EnableBackButton();
+            // Only the map view has this back button; any other window gives null here and is
+            // left as it is.
+            if (mapView != null)
+                mapView.EnableBackButton();
 
             // Without parameters there is no data to show, so the popup is closed right away.
             if (conf == null || conf.parameters == null || conf.parameters.Count == 0)
