@@ -474,8 +474,9 @@ namespace ObnoNex.UI.PopUps
 				if (mission == null)
 					continue;
 
-				// Destroy is deferred to the end of the frame, so the old objects still count as
-				// children during this frame's CheckContentsActivation.
+				// Destroy is deferred to the end of the frame, so the old objects are detached
+				// first to keep them out of this frame's CheckContentsActivation child count.
+				mission.transform.SetParent(null);
 				GameObject.Destroy(mission);
 			}
 
