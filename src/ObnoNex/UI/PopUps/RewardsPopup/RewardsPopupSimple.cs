@@ -112,15 +112,16 @@ namespace ObnoNex.UI.PopUps.RewardsPopup
         {
 
             // Iterates backwards because the completion callbacks remove entries from the list.
-            for (int i = simpleRewards.Count - 1; i >= 0; i--)
+            List<SimpleReward> pendingRewards = new List<SimpleReward>(simpleRewards);
+            for (int i = pendingRewards.Count - 1; i >= 0; i--)
             {
-                SimpleReward simpleReward = simpleRewards[i];
+                SimpleReward simpleReward = pendingRewards[i];
                 BaseReward.Cases case_ = CheckExitCase(simpleReward);
                 simpleReward.MoveTo(configuration, case_, Singleton<WindowManager>.Instance.Canvas.worldCamera, () =>
                     {
-                        simpleRewards.Remove(simpleReward);
+                        pendingRewards.Remove(simpleReward);
                         // When the last move finishes, the list empties and the popup exits.
-                        if (simpleRewards.Count == 0)
+                        if (pendingRewards.Count == 0)
                         {
 
                             var popUpWindowView = Singleton<WindowManager>.Instance.CurrentPopup.GameObject.GetComponent<RewardsPopupWindowView>();
