@@ -411,9 +411,8 @@ namespace ObnoNex.UI.Windows
             }
 
 
-            // This overrides the coming soon state set earlier, so the final visibility follows
-            // the lock state.
-            commingSoon.gameObject.SetActive(isLocked);
+            // The coming soon marker follows the chapter's coming soon flag.
+            commingSoon.gameObject.SetActive(currentChapterSettings.isComingSoon);
             lockedGraphic.SetActive(isLocked);
 
             droidName.text = Singleton<DordaTo>.Instance.localization.Get(this.currentMemoryData.memoryLocalizationKey).ToUpper();
