@@ -566,10 +566,10 @@ namespace ObnoNex.UI.Windows
             }
             Singleton<MapController>.Instance.moveCameraBehaviour.StartAutoMove(Singleton<DordaTo>.Instance.configuration.progression.GetNodeDistance(Singleton<MapController>.Instance.pathDrawer.name, heroicMemoryConfiguration.levelNumber - 1), 1);
 
-            // For gates from another chapter nothing more happens, so the popup stays open because
-            // canClose is false.
+            // For gates from another chapter nothing more happens beyond closing the popup.
             if (heroicMemoryConfiguration.isFromOtherChapter)
             {
+                Back(true);
             }
             else
             {
