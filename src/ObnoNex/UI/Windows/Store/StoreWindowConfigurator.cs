@@ -237,6 +237,7 @@ namespace ObnoNex.UI.Windows.Store
                 GenerateBundleStoreItem(bundlesStoreInfoList[index], bundleShopItemsContent);
             }
             bundleShopItemsContent.gameObject.SetActive(false);
+            firstBundleShopItemsContent.gameObject.SetActive(true);
         }
         /// <summary>
         /// Swaps the single-bundle slot for the full list and hides the button, since nothing more
