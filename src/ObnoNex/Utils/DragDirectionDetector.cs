@@ -69,7 +69,7 @@ namespace ObnoNex.Utils
             // the threshold value is checked at 45 degrees since we want 3 options, so we have +45 and -45 degrees
             // if the dragged vector creates a 90 degree angle with the other positions of the board and it is
             // left as 45 degrees it creates that threshold
-            float threshold = allowDiagonals ? 30f : 45f;
+            float threshold = allowDiagonals ? 22.5f : 45f;
 
             // Count acts as the "no direction" marker.
             Match3BoardPiece.LinkType directionType = Match3BoardPiece.LinkType.Count;
