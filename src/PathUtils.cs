@@ -38,7 +38,8 @@ public static class PathUtils
         {
             return null;
         }
-        return fullPath.Substring(0, fullPath.LastIndexOf("/"));
+        int lastSlash = fullPath.LastIndexOf("/");
+        return lastSlash < 0 ? string.Empty : fullPath.Substring(0, lastSlash);
     }
 
     public static string GetFileName(string fullPath)
