@@ -69,6 +69,7 @@ public class PortalBoardPiece : EmptyBoardPiece
     public override void OnDestroy()
     {
         base.OnDestroy();
+        Match3Logic.OnStartGame -= Match3Logic_OnStartGame;
         StopAllCoroutines();
     }
 

@@ -47,6 +47,7 @@ public class PortalBoardPieceRenderer : PieceRenderer
 
     private void OnDestroy()
     {
+        Match3Logic.OnStartGame -= Match3Logic_OnStartGame;
         if(owner != null)
         {
             owner.OnTeleportFrom -= HandleTeleportFromCallback;
