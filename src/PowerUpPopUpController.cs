@@ -101,7 +101,7 @@ public class PowerUpPopUpController : MonoBehaviour
     #region PUBLIC FUNCTIONS
 
     /// <summary>
-    /// Each call adds the handlers again; DeactivatePopUp removes one subscription of each.
+    /// Each call leaves one subscription of each handler; DeactivatePopUp removes them.
     /// </summary>
     public void InitComponent(AbstractPowerUp _powerUp, Sprite powerUpSprite, string title, string text)
     {
@@ -114,6 +114,11 @@ public class PowerUpPopUpController : MonoBehaviour
         {
             OnPowerUpPopUpActivated(this);
         }
+
+        AbstractPowerUp.OnLaunchedPowerUp -= HandleOnLaunchedPowerUp;
+        AbstractPowerUp.OnPowerUpManualPartEnded -= HandleOnPowerUpManualPartEnded;
+        Match3Logic.OnFreeFall -= HandleOnFreeFall;
+        Match3Logic.OnLoseConditionReached -= HandleOnLoseConditionReached;
 
         AbstractPowerUp.OnLaunchedPowerUp += HandleOnLaunchedPowerUp;
         AbstractPowerUp.OnPowerUpManualPartEnded += HandleOnPowerUpManualPartEnded;
