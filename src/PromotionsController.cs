@@ -312,21 +312,30 @@ public class PromotionsController : MonoBehaviour
 
 	/// <summary>
 	/// Walks every promotion in priority order. When several are in their date window, each later
-	/// one overwrites currentPromotion, so the last ready one wins. A ready promotion that is
-	/// already current returns true at once, which keeps its merged store config from being built
-	/// again.
+	/// one overwrites currentPromotion, so the last ready one wins. When that one is already
+	/// current, it returns true at once, which keeps its merged store config from being built
+	/// again; otherwise the store config is merged anew.
 	/// </summary>
 	private bool CheckPromotions()
 	{
 		bool result = false;
+		SwrvePromotionJson lastReady = null;
 		for (int i = 0; i < promotions.Count; i++)
 		{
 			if (promotions[i].devicesConfig.Length > 0 && IsPromotionReady(promotions[i]))
 			{
-				if (promotions[i] == currentPromotion)
-				{
-					return true;
-				}
+				lastReady = promotions[i];
+			}
+		}
+		if (lastReady != null && lastReady == currentPromotion)
+		{
+			return true;
+		}
+		currentStoreDevice = null;
+		for (int i = 0; i < promotions.Count; i++)
+		{
+			if (promotions[i].devicesConfig.Length > 0 && IsPromotionReady(promotions[i]))
+			{
 				currentPromotion = promotions[i];
 				currentPromotionData = new InterstitialPopupConfigurator.InfoPromotionData
 				{
@@ -738,7 +747,10 @@ public class PromotionsController : MonoBehaviour
 	private void LaunchDroidBayBanner()
 	{
 		DroidBayWindow droidBayWindow = Singleton<WindowManager>.Instance.CurrentWindow.WindowViewConfigurator as DroidBayWindow;
-		droidBayWindow.AddPromotionBanners(droidBayBottomBanner);
+		if (droidBayWindow != null)
+		{
+			droidBayWindow.AddPromotionBanners(droidBayBottomBanner);
+		}
 	}
 
 	/// <summary>
