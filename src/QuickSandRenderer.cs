@@ -260,7 +260,8 @@ public class QuickSandRenderer : AbstractBlockerRenderer
 
         // Reads layersRegen when the coroutine ends, so a hit during the fade changes which sprite
         // is shown.
-        spriteRenderer.sprite = sandSprites[layersRegen - 1];
+        if (layersRegen > 0)
+            spriteRenderer.sprite = sandSprites[layersRegen - 1];
         if (topLayerAppearRenderer != null && topLayerAppearRenderer.material != null)
         {
             topLayerAppearRenderer.material.SetFloat("_Alpha", 0f);
