@@ -71,8 +71,8 @@ public class DestroyTilesAction : AbstractAction
     }
     
     /// <summary>
-    /// Waves run one after another. waves is 1 by default but loads as 0 when the key is absent,
-    /// and 0 waves run nothing.
+    /// Waves run one after another, and the finish is raised once, after the last. waves is 1 by
+    /// default but loads as 0 when the key is absent, and 0 waves run nothing.
     /// </summary>
     private IEnumerator DoWaveDestroy(Vector2 boardPos, Vector2 size)
     {
@@ -80,6 +80,7 @@ public class DestroyTilesAction : AbstractAction
         {
             yield return StartCoroutine(DestroyTilesAsync(boardPos, size));
         }
+        RaiseOnFinishAction();
     }
     
     private IEnumerator DestroyTilesAsync(Vector2 boardPos, Vector2 size)
@@ -121,9 +122,6 @@ public class DestroyTilesAction : AbstractAction
             Match3BoardRenderer.LaunchEventBordersNeedRecalculation();
 
         Singleton<Match3Manager>.Instance.logic.TryCheckStableBoard();
-
-        // Called once per wave, so with several waves the finish is raised several times.
-        RaiseOnFinishAction();
     }
 
     private void DestroyPieceAndTile(AbstractBoardPiece piece)

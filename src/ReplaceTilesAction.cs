@@ -180,6 +180,7 @@ public class ReplaceTilesAction : AbstractAction
         for (int i = 0; i < this.Data.waves; i++) {
             yield return StartCoroutine(ReplaceTilesAsync(pieces));
         }
+        RaiseOnFinishAction();
     }
 
     private IEnumerator ReplaceTilesAsync(List<AbstractBoardPiece> affectedPieces) {
@@ -213,10 +214,6 @@ public class ReplaceTilesAction : AbstractAction
         // resolved.
         Singleton<Match3Manager>.Instance.logic.IsBoardStable = false;
         Singleton<Match3Manager>.Instance.logic.TryCheckStableBoard();
-        
-        // This runs at the end of every wave, so with more than one wave the finish event is
-        // raised once per wave.
-        RaiseOnFinishAction();
     }
 
     private void ReplaceTile(AbstractBoardPiece piece) {
