@@ -66,6 +66,7 @@ public class SWAutoMatcherTesterForDatAcquisition : MonoBehaviour
         isDoingSwitches = false;
         currentTotalSwitches = 0;
         currentTotalSeconds = 0;
+        originalTimeScale = Time.timeScale;
         // Stable-board handling is only hooked once the board is shown, so no swaps start before
         // that point.
         Match3Logic.OnShowBoard += HandleOnShowBoard;
@@ -361,9 +362,13 @@ public class SWAutoMatcherTesterForDatAcquisition : MonoBehaviour
                 return null;
             }
             
-            // An invalid pick leaves both lists unchanged, so this can keep choosing the same
-            // invalid match forever.
+            // An invalid pick is removed from both lists, so it is not chosen again.
             chosenPossibleMatchStillValid = CheckIfPossibleMatchIsStillValid(chosenPossibleMatch);//chequeo de que no me haya dado null
+            if (!chosenPossibleMatchStillValid)
+            {
+                possibleMatchesWithTriggers.Remove(chosenPossibleMatch);
+                possibleMatchesWithNoTrigger.Remove(chosenPossibleMatch);
+            }
         }
 
         chosenPossibleMatches.Add(chosenPossibleMatch);
