@@ -44,9 +44,8 @@ public class SWBattleModeWinSerializer : AbstractWinConditionSerializer, IClonea
         quantity = (winConditionSerializer as Dictionary<string, object>).ContainsKey("quantity") ? (int)(winConditionSerializer as Dictionary<string, object>)["quantity"] : 0;
         player01Key = (winConditionSerializer as Dictionary<string, object>).ContainsKey("player01Key") ? (string)(winConditionSerializer as Dictionary<string, object>)["player01Key"] : "Rey";
         player02Key = (winConditionSerializer as Dictionary<string, object>).ContainsKey("player02Key") ? (string)(winConditionSerializer as Dictionary<string, object>)["player02Key"] : "Teedo";
-        // Indexes "thumbnail" directly, so a dictionary without that key throws instead of
-        // skipping the thumbnail.
-        if ((winConditionSerializer as Dictionary<string, object>)["thumbnail"] != null)
+        // A dictionary without a "thumbnail" key skips the thumbnail.
+        if ((winConditionSerializer as Dictionary<string, object>).ContainsKey("thumbnail") && (winConditionSerializer as Dictionary<string, object>)["thumbnail"] != null)
         {
             if (thumbnailsPath is string)
                 thumbnail = Resources.Load<Sprite>((thumbnailsPath as string) + ((winConditionSerializer as Dictionary<string, object>)["thumbnail"] as Dictionary<string, object>)["name"]);
