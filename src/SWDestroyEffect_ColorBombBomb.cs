@@ -98,6 +98,7 @@ public class SWDestroyEffect_ColorBombBomb : AbstractSWDestroyEffect_ColorBomb
 
         // In the meantime another effect could destroy the tile, so a null check is necessary
         if (tile != null &&
+            tile.BoardPiece != null &&
             Singleton<Match3Manager>.IsInstanceValid &&
             Singleton<Match3Manager>.Instance.ActiveBoard != null &&
             Singleton<Match3Manager>.Instance.ActiveBoard.boardRenderer != null)

@@ -98,6 +98,7 @@ public class SWDestroyEffect_ColorBombCrystalBomb : AbstractSWDestroyEffect_Colo
 
         // In the meantime another effect could destroy the tile, so a null check is necessary
         if (tile != null &&
+            tile.BoardPiece != null &&
             Singleton<Match3Manager>.IsInstanceValid &&
             Singleton<Match3Manager>.Instance.ActiveBoard != null &&
             Singleton<Match3Manager>.Instance.ActiveBoard.boardRenderer != null)
@@ -120,8 +121,8 @@ public class SWDestroyEffect_ColorBombCrystalBomb : AbstractSWDestroyEffect_Colo
 
         yield return new WaitForSeconds(detonationDelay + destructionDelay); // Time for the destroy effect to activate!
 
-        // newTile is null only when the tile or board was gone after the first wait; that case is
-        // logged as an error.
+        // newTile is null only when the tile, its board piece or the board was gone after the
+        // first wait; that case is logged as an error.
         if (newTile != null)
         {
             newTile.isDestructible = true;

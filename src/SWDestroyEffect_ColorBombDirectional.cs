@@ -96,7 +96,7 @@ public class SWDestroyEffect_ColorBombDirectional : AbstractSWDestroyEffect_Colo
         yield return new WaitForSeconds(effectOnTileDelay);
 
         // In the meantime another effect could destroy the tile, so a null check is necessary
-        if (tile != null)
+        if (tile != null && tile.BoardPiece != null)
         {
             // The direction is chosen randomly for every converted tile
             int directionalTileType;
