@@ -19,6 +19,7 @@ public class SWFastForward : MonoBehaviour
 	void OnDestroy()
 	{
 		DesubscribeFreeFall();
+		DesubscribeInput();
 	}
 
 	void SubscribeFreeFall()
