@@ -18,7 +18,7 @@ public class SWTileRendererAnimatorOptimization : StateMachineBehaviour
 		if (!endStateReached)
 		{
 			// Runs only once per state entry because of endStateReached.
-			if (stateInfo.normalizedTime >= stateInfo.length)
+			if (stateInfo.normalizedTime >= 1f)
 			{
 				endStateReached = true;
 
