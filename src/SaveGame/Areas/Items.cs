@@ -90,6 +90,7 @@ namespace SaveGame.Areas
 				if (slot.items.consumibles [i].name == key)
 				{
 					slot.items.consumibles [i].quantity += value;
+					return;
 				}
 			}
 
