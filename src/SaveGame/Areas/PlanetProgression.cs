@@ -279,7 +279,8 @@ namespace SaveGame.Areas
 			int totalSum = 0;
 			for (int i = 0; i <= farthestLevelIndex; i++) {
 				LevelSlot levelSlot = GetLevelInfo (chapter, progressionKey, i) as LevelSlot;
-				totalSum += levelSlot.stars;
+				if (levelSlot != null)
+					totalSum += levelSlot.stars;
 			}
 			
 			return totalSum;
