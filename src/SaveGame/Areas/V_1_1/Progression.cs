@@ -443,7 +443,7 @@ namespace SaveGame.Areas.V_1_1
             {
                 ProgressionSlot progression = GetProgression(chapter, progressionKey);
 
-                if (progression.gatesWithSkip.Count > 0) { return true; }
+                if (progression != null && progression.gatesWithSkip.Count > 0) { return true; }
 
                 return false;
             }
