@@ -139,8 +139,8 @@ public class SelectTargetsBaseBehaviourActor : AbstractBaseBehaviourActor
                 if (!tile.isDestructible || tile.cantBeTarget || tile.IsMoving)
                     continue;
 
-                // A tile matching several entries is added once per entry, so it can appear more
-                // than once in the candidate list.
+                // A tile matching several entries is added only once, for the first entry it
+                // matches.
                 foreach (SpecificSenderData data in seekTargetsData)
                 {
                     if (data.isByColor)
@@ -150,12 +150,14 @@ public class SelectTargetsBaseBehaviourActor : AbstractBaseBehaviourActor
                             if (!data.ifByColorOnlyNormals || tile.tileType == TileType.Normal)
                             {
                                 possiblePieces.Add(tile.BoardPiece);
+                                break;
                             }
                         }
                     }
                     else if (tile.tileType == data.tileType)
                     {
                         possiblePieces.Add(tile.BoardPiece);
+                        break;
                     }
                 }
 
@@ -196,12 +198,14 @@ public class SelectTargetsBaseBehaviourActor : AbstractBaseBehaviourActor
                 {
                     index = UnityEngine.Random.Range(0, priorityPieces.Count);
                     selectedPieces.Add(priorityPieces[index]);
+                    normalPieces.Remove(priorityPieces[index]);
                     priorityPieces.RemoveAt(index);
                 }
                 else if (possiblePieces.Count > 0)
                 {
                     index = UnityEngine.Random.Range(0, possiblePieces.Count);
                     selectedPieces.Add(possiblePieces[index]);
+                    normalPieces.Remove(possiblePieces[index]);
                     possiblePieces.RemoveAt(index);
                 }
                 else if (targetNormalTilesWhenNoTarget && normalPieces.Count > 0)
@@ -246,9 +250,9 @@ public class SelectTargetsBaseBehaviourActor : AbstractBaseBehaviourActor
             if (zoneCandidates.Count > 0)
             {
                 bool isDone = false;
-                // The loop ends only through the break when candidates run out, since isDone never
-                // becomes true; duplicates already selected are skipped.
-                while (selectedPieces.Count < ammountOfTargets || !isDone)
+                // The loop ends when enough pieces are selected or through the break when
+                // candidates run out; duplicates already selected are skipped.
+                while (selectedPieces.Count < ammountOfTargets && !isDone)
                 {
                     AbstractBoardPiece candidate = zoneCandidates[UnityEngine.Random.Range(0, zoneCandidates.Count)];
                     zoneCandidates.Remove(candidate);
@@ -295,7 +299,7 @@ public class SelectTargetsBaseBehaviourActor : AbstractBaseBehaviourActor
             if (typeCandidates.Count > 0)
             {
                 bool isDone = false;
-                while (selectedPieces.Count < ammountOfTargets || !isDone)
+                while (selectedPieces.Count < ammountOfTargets && !isDone)
                 {
                     AbstractBoardPiece candidate = typeCandidates[UnityEngine.Random.Range(0, typeCandidates.Count)];
                     typeCandidates.Remove(candidate);
