@@ -16,17 +16,18 @@ public class SendAudioEvent : MonoBehaviour {
 	public bool loop;
 	public float delayLoop;
 	protected GameObject cachedGO;
+	private bool loopPending;
+	private bool loopPaused;
 
 	public void Awake()
 	{
+		this.cachedGO = this.gameObject;
+
 		if (this.playOnAwake)
 		{
-			// When playing from Awake the 3D send happens before cachedGO is assigned, so it gets
-			// a null object.
+			// cachedGO is assigned before playing from Awake, so the 3D send gets this object.
 			this.PlaySound();
 		}
-
-		this.cachedGO = this.gameObject;
 	}
 
 	public void Start()
@@ -39,8 +40,9 @@ public class SendAudioEvent : MonoBehaviour {
 
 	public void OnEnable()
 	{
-		if (this.playOnEnable)
+		if (this.playOnEnable || this.loopPaused)
 		{
+			this.loopPaused = false;
 			this.PlaySound();
 		}
 	}
@@ -66,11 +68,16 @@ public class SendAudioEvent : MonoBehaviour {
 				{
 					PlayerPrefs.SetInt(keyForPlayerPrefs,1);
 				}
-				if(loop){
+				if(loop && !this.loopPending){
 					// Each loop pass re-checks the once-only key, so a looping sound with a key
-					// plays just once; looping has no stop and keeps going after this object is
-					// gone.
-					Singleton<StarWarsUtils>.Instance.DoAfterSeconds(delayLoop, ()=>{PlaySound();});
+					// plays just once; looping pauses while this object is disabled and ends
+					// when it is destroyed.
+					this.loopPending = true;
+					Singleton<StarWarsUtils>.Instance.DoAfterSeconds(delayLoop, ()=>{
+						this.loopPending = false;
+						if (this == null) { return; }
+						if (this.isActiveAndEnabled) { PlaySound(); } else { this.loopPaused = true; }
+					});
 				}
 			}
 	}
