@@ -51,13 +51,13 @@ public class SetPowerUpAmountTutorialItem : AbstractTutorialItem
 	}
 
 	/// <summary>
-	/// Ends early on an empty name or an amount below 1; updatedPowerUp then stays false, so the
-	/// item never finishes.
+	/// Ends early on an empty name or an amount below 1; the item is then marked as finished
+	/// without changing any stock.
 	/// </summary>
 	IEnumerator UpdatePowerUp()
 	{
 		// Check not valid values
-		if (string.IsNullOrEmpty(powerUpName) || amount < 1) yield break;
+		if (string.IsNullOrEmpty(powerUpName) || amount < 1) { updatedPowerUp = true; yield break; }
 
 		// Wait for SW Manager to start
 		while(!Singleton<DordaTo>.IsInstanceValid || !DordaTo.isReady)
