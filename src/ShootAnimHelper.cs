@@ -124,8 +124,7 @@ public class ShootAnimHelper : AnimHelper
     }
     
     /// <summary>
-    /// OnFinish is only called when a shot was spawned, so a missing prefab leaves the caller
-    /// waiting.
+    /// OnFinish is called once the shot lands, or straight away when no shot was spawned.
     /// </summary>
     public void DoShootAnim(Vector3 shotStartPos, Vector3 piecePos, Action OnFinish)
     {
@@ -163,6 +162,18 @@ public class ShootAnimHelper : AnimHelper
                     OnFinish();
                 }
             });
+        }
+        else
+        {
+            if (targetEffect != null)
+            {
+                UnityEngine.Object.Destroy(targetEffect);
+            }
+
+            if (OnFinish != null)
+            {
+                OnFinish();
+            }
         }
 
     }
