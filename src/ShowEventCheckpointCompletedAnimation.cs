@@ -53,6 +53,9 @@ public class ShowEventCheckpointCompletedAnimation : FlowAction
         foreach (CustomActionEnterMapListener.CustomActionEnterMap act in animationsToPlay)
         {
             animationsPlaying.Add(act.custom_action_key);
+        }
+        foreach (CustomActionEnterMapListener.CustomActionEnterMap act in animationsToPlay)
+        {
             act.unityEvent.Invoke();
         }           
     }

@@ -47,6 +47,9 @@ public class ShowEventCompleteAnimation : FlowAction
         foreach (CustomActionEnterMapListener.CustomActionEnterMap act in animationsToPlay)
         {
             animationsPlaying.Add(act.custom_action_key);
+        }
+        foreach (CustomActionEnterMapListener.CustomActionEnterMap act in animationsToPlay)
+        {
             act.unityEvent.Invoke();
         }
     }
