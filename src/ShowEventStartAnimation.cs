@@ -49,6 +49,9 @@ public class ShowEventStartAnimation : FlowAction
         foreach (CustomActionEnterMapListener.CustomActionEnterMap unityEvents in animationsToPlay)
         {
             animationsPlaying.Add(unityEvents.custom_action_key);
+        }
+        foreach (CustomActionEnterMapListener.CustomActionEnterMap unityEvents in animationsToPlay)
+        {
             unityEvents.unityEvent.Invoke();
         }
     }
