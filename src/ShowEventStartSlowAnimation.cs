@@ -43,6 +43,9 @@ public class ShowEventStartSlowAnimation : FlowAction
         foreach (CustomActionEnterMapListener.CustomActionEnterMap unityEvents in animationsToPlay)
         {
             animationsPlaying.Add(unityEvents.custom_action_key);
+        }
+        foreach (CustomActionEnterMapListener.CustomActionEnterMap unityEvents in animationsToPlay)
+        {
             unityEvents.unityEvent.Invoke();
         }
     }
