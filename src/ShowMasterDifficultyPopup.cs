@@ -79,8 +79,8 @@ public class ShowMasterDifficultyPopup : FlowAction {
 	private void SetShowed(string chapterName) {
 		string showedChapter = PlayerPrefs.GetString (PP_PARAM_SHOWED_MASTERDIFFICULTY_PARAM, string.Empty);
 
-		// Only the first chapter ever shown is stored; later chapters never overwrite it.
-		if (string.IsNullOrEmpty(showedChapter)) {
+		// The latest chapter shown is stored, replacing any earlier one.
+		if (showedChapter != chapterName) {
 			PlayerPrefs.SetString(PP_PARAM_SHOWED_MASTERDIFFICULTY_PARAM, chapterName);
 		}
 	}
