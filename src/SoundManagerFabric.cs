@@ -154,8 +154,8 @@ public class SoundManagerFabric : SoundManagerBase
                 }
                 else
                 {
-					// This branch loads from Resources and returns early, so it skips parenting,
-					// the Fabric load and event registration below.
+					// This branch loads from Resources; the object is then parented and
+					// registered below.
 					if(DebugController.IsInstanceValid && DebugController.Instance.ShowLogs("SoundFabric"))
 					{
 						Debug.Log("SoundManagerFabric - LoadAssetAsync (installed, not loaded)- "+asset.assetName+" -- YA ESTA EN LOCAL NO HAY QUE DESCARGARLO, LO CARGO....");
@@ -169,11 +169,6 @@ public class SoundManagerFabric : SoundManagerBase
 					{
 						Debug.LogError("Resources.Load of "+asset.assetName+" is null");
 					}
-					if(OnLoaded != null)
-					{
-						OnLoaded();
-					}
-					yield break;
                 }
             }
             else
@@ -240,6 +235,18 @@ public class SoundManagerFabric : SoundManagerBase
 						Debug.LogError("The prefab "+prefab+" with the bundle "+bundle+" is null");
 					}
 				});
+            }
+            else
+            {
+                var fresObj = Resources.Load(asset.assetName);
+				if(fresObj != null)
+				{
+					fabricAudio = Instantiate(fresObj) as GameObject;
+				}
+				else
+				{
+					Debug.LogError("Resources.Load of "+asset.assetName+" is null");
+				}
             }
         }
         if (fabricAudio != null)
@@ -576,7 +583,10 @@ public class SoundManagerFabric : SoundManagerBase
 		if(!lastMusic.Equals (stateName) || (option == MasterSoundManager.EventOption.STOP && IsPlaying(stateName)))
 		{
         	EventManager.Instance.PostEvent("Music", GetFabricEventFromEventOption(option), stateName);
-			EventManager.Instance.PostEvent("Music");
+			if(option != MasterSoundManager.EventOption.STOP)
+			{
+				EventManager.Instance.PostEvent("Music");
+			}
 			lastMusic = stateName;
 		}
 
