@@ -206,7 +206,7 @@ public class SpawnerTile : SpecialTile
                     }
                     else
                     {
-                        pendingSpawned = 0;
+                        pendingSpawned--;
                     }
                 }
 
@@ -279,7 +279,7 @@ public class SpawnerTile : SpecialTile
             var tileRenderer = newTile.tileGraphicController.GetRendererComponent();
             effectRederer.sprite = tileRenderer.spriteRenderer.sprite;
             effect.transform.localScale = tileRenderer.transform.localScale;
-            Destroy(newTile);
+            Destroy(newTile.gameObject);
             yield return StartCoroutine(MoveScaleAndDestroy(effect.transform, tileTarget.transform, duration));
         }
 
