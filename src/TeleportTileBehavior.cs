@@ -127,9 +127,9 @@ public class TeleportTileBehavior : MonoBehaviour
 		{
 			if (waitForNullOnTo)
 			{
-				// The loop leaves only while To holds a settled tile, the same state that led
+				// The loop waits while To holds a settled tile, the same state that led
 				// here.
-				while (To.Piece.Tile == null || To.Piece.Tile.IsMoving)
+				while (To.Piece.Tile != null && !To.Piece.Tile.IsMoving)
 				{
 					Log("WAITING FOR VALID NULL TILE AT " + From.Piece.BoardPosition);
 					yield return null;
