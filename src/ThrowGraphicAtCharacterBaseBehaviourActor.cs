@@ -117,7 +117,7 @@ public class ThrowGraphicAtCharacterBaseBehaviourActor : AbstractBaseBehaviourAc
 			indexOffset = currentTargetIndex;
 			if (indexOffset >= targetTransforms.Count) {
 				// Handles a target list that shrank since the last action.
-				indexOffset = Mathf.Abs(targetTransforms.Count - currentTargetIndex);
+				indexOffset = currentTargetIndex % targetTransforms.Count;
 			}
 			graphic = SpawnGraphic();
 			ThrowGraphic(graphic, targetTransforms[indexOffset]);
