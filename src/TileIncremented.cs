@@ -86,6 +86,9 @@ public class TileIncremented : MonoBehaviour
         }
         else
         {
+            incrementedAmmount = 1;
+            ownerTile.TileValue = incrementedAmmount;
+            ownerTile.numPoints = originalNumPoints;
             Destroy( gameObject );
         }
     
