@@ -84,9 +84,10 @@ public class TravelAnimHelper : AnimHelper
 
         // Path runs entry node, target piece, exit node; the traveller is destroyed only at the
         // end of the path.
+        GameObject traveller = obj;
         obj.transform.DOPath(wayPoints.ToArray(), moveSpeed, PathType.CatmullRom, PathMode.Full3D, 10).SetEase(moveAnimCurve).SetSpeedBased().OnComplete(() =>
         {
-            GameObject.Destroy(obj);
+            GameObject.Destroy(traveller);
         });
 
         // OnFinish fires when the traveller comes within distanceToFinish of the target, not at
