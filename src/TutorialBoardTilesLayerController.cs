@@ -315,7 +315,8 @@ public class TutorialBoardTilesLayerController : MonoBehaviour
 
     private void GenerateLayer(bool applyDarkness)
     {
-        // Destroys the old layer container before allocating a matrix sized to the current board.
+        // Destroys the old layer container and background before allocating a matrix sized to the
+        // current board.
         DestroyAll();
 
         BoardData boardRoot = Singleton<Match3Manager>.Instance.boardData;
@@ -360,6 +361,8 @@ public class TutorialBoardTilesLayerController : MonoBehaviour
         tileLayerControllers.Clear();
         tileLayersMatrix = null;
         DestroyImmediate(tutorialTileLayersContent);
+        if (backgroundLayer != null) DestroyImmediate(backgroundLayer.gameObject);
+        backgroundLayer = null;
     }
 
     private void GenerateTileLayer(AbstractTile boardTile, Camera camera, GameObject parent, int row, int col)
