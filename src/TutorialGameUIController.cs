@@ -40,9 +40,24 @@ public class TutorialGameUIController : Singleton<TutorialGameUIController>
         }
     }
 
+    private IEnumerator DelayedDeactivatePowerUp(bool force)
+    {
+        yield return new WaitUntil(() => SWGame.Instance.UI != null);
+        for (int i = 0; i < SWGame.Instance.UI.GetPowerUpGameObjectCount(); i++)
+        {
+            DeactivatePowerUp(i, force);
+        }
+    }
+
     public void DeactivateAllPowerUps(bool force = false)
     {
         if (!SWGame.IsInstanceValid) return;
+        // If the UI does not exist yet, deactivation is retried once it appears.
+        if (SWGame.Instance.UI == null)
+        {
+            StartCoroutine(DelayedDeactivatePowerUp(force));
+            return;
+        }
         for (int i = 0; i < SWGame.Instance.UI.GetPowerUpGameObjectCount(); i++)
         {
             DeactivatePowerUp(i, force);
