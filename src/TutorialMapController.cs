@@ -282,7 +282,7 @@ public class TutorialMapController : Singleton<TutorialMapController>
 
         if (OnCameraMovementEnded != null) OnCameraMovementEnded();
         isGoingToNode = false;
-        MapController.Instance.EnableInput(this);
+        UnlockInputMap();
     }
 
     private void HandleOnBeforePlayTutorialItem(AbstractTutorialItem tutorialItem)
