@@ -14,7 +14,7 @@ public class UIHighlightMissionTileIndicatorTutorialItem : UIHandTutorialItem
 		Camera uiCamera = SWGame.Instance.UI.uiCamera;
 
 		MissionTileIndicator missionTileIndicator = DordaTo.Instance.missionsManager.GetMissionTileIndicator();
-		GameObject missionTileIndicatorGameObject = missionTileIndicator.gameObject;
+		GameObject missionTileIndicatorGameObject = missionTileIndicator != null ? missionTileIndicator.gameObject : null;
 		if(missionTileIndicatorGameObject == null)
 		{
 			return defaultPosition;
