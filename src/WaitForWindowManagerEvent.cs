@@ -17,6 +17,8 @@ public class WaitForWindowManagerEvent : AbstractTutorialItem
 
 	private bool tutorialFinished;
 
+	private bool tutorialPlayed;
+
 	protected override void Awake()
 	{
 		base.Awake();
@@ -43,9 +45,12 @@ public class WaitForWindowManagerEvent : AbstractTutorialItem
 
 	public override void PlayTutorial()
 	{
-		// Resets so a replayed step waits again, although events handled before playing have
-		// already unsubscribed.
-		tutorialFinished = false;
+		// Resets only on a replay, so events handled before the first play still finish the step.
+		if (tutorialPlayed)
+		{
+			tutorialFinished = false;
+		}
+		tutorialPlayed = true;
 	}
 
 	public override bool IsPlayingTutorial()
