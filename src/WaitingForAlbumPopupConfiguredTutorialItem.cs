@@ -84,10 +84,11 @@ public class WaitingForAlbumPopupConfiguredTutorialItem : AbstractTutorialItem
 			yield return null;
 		}
 		yield return new WaitForSeconds(timeAfterConfigure);
-		// Only the back button is restored; card interaction stays disabled.
+		// The back button and card interaction are restored.
 		if (lockBackInTransition && albumPopupWindowConfigurator != null)
 		{
 			albumPopupWindowConfigurator.backButton.interactable = true;
+			albumPopupWindowLogic.DisableCardInteraction = false;
 		}
 		tutorialFinished = true;
 		yield return null;
