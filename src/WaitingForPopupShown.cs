@@ -43,8 +43,12 @@ public class WaitingForPopupShown : AbstractTutorialItem
 
 	public override void PlayTutorial()
 	{
-		// The map stays locked from here until one of the handlers below sees the window open.
-		TutorialMapController.Instance.LockMap();
+		// Unless the window has already opened, the map stays locked from here until one of the
+		// handlers below sees the window open.
+		if(!eventThrowed)
+		{
+			TutorialMapController.Instance.LockMap();
+		}
 		this.StartCoroutine(LogicChain());
 	}
 	
