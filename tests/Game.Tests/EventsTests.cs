@@ -161,6 +161,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BetweenAnEventsIntervalsItKeepsTheEndedIntervalsLevelsAndWaitsForTheNextOne()
+        {
+            // Three intervals of two days, a day apart between them: levels 1 to 5, 6 to 10, 11 to 15.
+            DateTime start = new DateTime(2030, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            var chapter = new EventChapter();
+            for (int i = 0; i < 3; i++)
+            {
+                chapter.dateAndLevels.Add(new DateTimeLevelInterval { dateTimeInterval = new DateTimeInterval(start.AddDays(3 * i), start.AddDays(3 * i + 2)), startLevel = 5 * i + 1, endLevel = 5 * i + 5 });
+            }
+
+            // Half a day after the first interval ended: its levels stay, the next one starts in half a day.
+            DateTime gap = start.AddDays(2.5);
+            Assert.Equal(new List<int> { 0, 4 }, chapter.GetCurrentLevelRangeByDate(gap));
+            Assert.Equal(TimeSpan.FromDays(0.5), chapter.GetTimeUntilNextIntervalActivation(gap));
+        }
+
+        [Fact]
         public void TheShippedPromotionIsOfferedInsideItsTime()
         {
             DordaTo dordaTo = Boot();
