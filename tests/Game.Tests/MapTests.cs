@@ -53,6 +53,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMissionsPopupOpenedAndClosedOverALevelsInfoLeavesTheMapLockedUnderIt()
+        {
+            ToMap();
+            MapController map = Singleton<MapController>.Instance;
+            Tap(DordaTo.JAKKU_MAP + "/Nodes/1");
+            WaitFor("level info", () => Shows(WindowId.LevelInfoPopup));
+            Assert.True(map.IsInputLock);
+            // The missions popup, as the map window opens it, over the level's info; then closed.
+            UnityEngine.Object.FindObjectOfType<ObnoNex.UI.Windows.MapMainWindowLogic>().ShowMissionsPopup(false);
+            WaitFor("missions", () => Shows(WindowId.MissionsPopup));
+            Tap("MissionsPopup/closeButton");
+            WaitFor("missions closed", () => !Shows(WindowId.MissionsPopup));
+            EngineHost.RunSeconds(1f);
+            // The level's info still open, the map and its camera stay locked under it.
+            Assert.True(Shows(WindowId.LevelInfoPopup));
+            Assert.True(map.IsInputLock);
+            Assert.False(map.moveCameraBehaviour.isEnable);
+        }
+
+        [Fact]
         public void TheFirstWinOfTheChaptersLastLevelCompletesIt()
         {
             ToDroidBay();
