@@ -72,6 +72,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALockedChapterThatIsNotComingSoonShowsNoComingSoonMarker()
+        {
+            ToDroidBay();
+            Tap("rightArrow");
+            Assert.True(DroidBayFSM.Instance.CurrentMemoryData.Locked);
+            Assert.NotNull(Device.Find("lockedGraphic"));
+            Assert.Null(Device.Find("commingSoon"));
+        }
+
+        [Fact]
         public void LeavingTheMapUnloadsThePlanetAndReturnsToTheBay()
         {
             ToMap();
