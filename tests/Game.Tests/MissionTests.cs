@@ -160,6 +160,28 @@ namespace Game.Tests
             Until(() => flown && shown && collect.GetPercentagePrevious() == 1f);
         }
 
+        [Fact]
+        public void ACompletedCollectTilesMissionNotYetCollectedPutsNoMoreMissionTilesInItsLevel()
+        {
+            // Unkar's collect mission got its 2 tiles on an earlier start, but its reward is not collected: it stays active.
+            DordaTo dordaTo = Boot();
+            ((MissionCollectTiles)dordaTo.missionsManager.GetMission("Unkar_collect_1")).AddTileTypesCollected(
+                new System.Collections.Generic.List<CollectTileData> { new CollectTileData(TileType.MissionTile, 0, 2) });
+            dordaTo.SaveGame(true);
+            Restart.QuitAndStartAgain();
+
+            // Its level 6, entered from the map, makes no mission tiles, before or after a move.
+            dordaTo = EnterLevel(6, map: DordaTo.JAKKU_MAP);
+            MissionCollectTiles collect = (MissionCollectTiles)dordaTo.missionsManager.GetMission("Unkar_collect_1");
+            Assert.True(collect.GetIsCompleted());
+            Assert.Equal(MissionState.ACTIVE, collect.GetState());
+            Assert.Null(GameObject.Find(MissionsManager.GO_NAME_MISSION_SPAWNER));
+            var swap = FindSwap().Value;
+            Swipe(swap.row, swap.col, swap.dir, 0.5f);
+            EngineHost.RunUntil(() => Manager.logic.CanPlayerMove(), 30f);
+            Assert.DoesNotContain(Board.boardData.GetAllTilesInBoard(), tile => tile != null && tile.tileType == TileType.MissionTile);
+        }
+
         /// <summary>Whether a cell is at most three steps from a mission tile or a special tile.</summary>
         private bool Near(int row, int col)
         {
