@@ -153,6 +153,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEventLevelWonAgain_KeepsItsTier()
+        {
+            // The shipped event's level, won, then played again from its loading screen and won while it counts as finished.
+            const string EVENT = "Outpost";
+            DordaTo dordaTo = EnterLevel(1, EVENT);
+            int maxTier = Core.Json.Levels.LevelDataController.GetChapterMaxTierInt(EVENT);
+            PlayOut(1);
+            Until(() => Singleton<BlackBoard>.Instance.isWin, "the free fall never finished");
+            Assert.Equal(maxTier, dordaTo.memoryCard.eventProgression.GetLevelInfo(EVENT, DordaTo.CORE_MEMORY_KEY, 0).stars);
+
+            // Back on the map the win is cleared; the level is loaded again.
+            Singleton<BlackBoard>.Instance.isWin = false;
+            Board first = Board;
+            BlackBoard.isLoadingLevel = ObnoNex.Menu.Loading.LoadingScreen.Instance.LoadScene(DordaTo.GAME_SCENE, ScreenOrientation.Portrait, -1, true, true);
+            Until(() => Singleton<Match3Manager>.IsInstanceValid && Board != null && Board != first && Manager.logic.CanPlayerMove() && !ObnoNex.Menu.Loading.LoadingScreen.isInstanced());
+            PlayOut(1);
+            Until(() => Singleton<BlackBoard>.Instance.isWin, "the free fall never finished");
+            Assert.Equal(maxTier, dordaTo.memoryCard.eventProgression.GetLevelInfo(EVENT, DordaTo.CORE_MEMORY_KEY, 0).stars);
+        }
+
+        [Fact]
         public void ALevelRetriedOrLeftBeforeItsFirstMoveKeepsTheLives()
         {
             DordaTo dordaTo = EnterLevel(1);
