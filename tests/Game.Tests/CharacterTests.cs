@@ -79,5 +79,30 @@ namespace Game.Tests
             Swipe(swap.row, swap.col, swap.dir, 0.5f);
             Until(() => Manager.logic.fsm.GetCurrentState() == Manager.logic.loseConditionReachedGameState, "the lost battle never ended");
         }
+
+        [Fact]
+        public void InBattleMode_AnEnemyActingEveryOtherTurn_LetsThePlayerMoveAgainBeforeItsTurn()
+        {
+            EnterLevel(17);
+            BattleController battle = (BattleController)Board.abstractBoardControllers.Find(c => c is BattleController);
+            battle.turnsBeforeActing = 2;
+            int enemyTurns = 0;
+            System.Action<BattleController.TurnStates> onTurn = turn => enemyTurns += turn == BattleController.TurnStates.enemyTurn ? 1 : 0;
+            BattleController.OnTurnChanged += onTurn;
+            Ended += () => BattleController.OnTurnChanged -= onTurn;
+
+            // The first move is not followed by the enemy's: it makes no move, and the player moves again.
+            var swap = FindSwap(true, 0, (r, c) => r >= 2 && r <= 6 && c >= 1 && c <= 7).Value;
+            Swipe(swap.row, swap.col, swap.dir);
+            Until(() => Manager.logic.CanPlayerMove() && Manager.tileSwitchInput.IsInputEnabled(), "the player never got the board back");
+            EngineHost.RunSeconds(3f);
+            Assert.Equal(0, enemyTurns);
+            Assert.Equal(24, Manager.LoseCondition.RemainingMoves);
+
+            // The second move is.
+            swap = FindSwap(true).Value;
+            Swipe(swap.row, swap.col, swap.dir, 0.5f);
+            Until(() => enemyTurns == 1, "the enemy never took its turn");
+        }
     }
 }
