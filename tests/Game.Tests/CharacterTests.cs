@@ -53,6 +53,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACharacterFindingNoTargetInItsZone_TakesOnlyAsManyZonePiecesAsItWants()
+        {
+            EnterLevel(3);
+            SelectTargetsBaseBehaviourActor select = Object.FindObjectOfType<SelectTargetsBaseBehaviourActor>();
+            Assert.Equal(1, select.ammountOfTargets);
+            // It seeks crystal bombs in the top left 3x3 cells only; finding none there, it falls back to any piece of the zone.
+            select.useAllBoard = false;
+            select.targetNormalTilesWhenNoTarget = false;
+            select.zoneFilters = new System.Collections.Generic.List<FilterInZone> { new FilterInZone { zone = new BoardZone(0, 0, 2, 2) } };
+            select.seekTargetsData = new System.Collections.Generic.List<SpecificSenderData> { new SpecificSenderData { tileType = TileType.CrystalBomb } };
+            System.Collections.Generic.List<AbstractBoardPiece> targets = null;
+            System.Action<System.Collections.Generic.List<AbstractBoardPiece>> onSelected = t => targets = new System.Collections.Generic.List<AbstractBoardPiece>(t);
+            SelectTargetsBaseBehaviourActor.OnTargetsSelected += onSelected;
+            Ended += () => SelectTargetsBaseBehaviourActor.OnTargetsSelected -= onSelected;
+
+            while (targets == null && Manager.logic.IsPlaying)
+            {
+                var swap = FindSwap(true, 2).Value;
+                Swipe(swap.row, swap.col, swap.dir);
+                EngineHost.RunUntil(() => targets != null || Manager.logic.CanPlayerMove(), 30f);
+            }
+            Assert.NotNull(targets);
+            AbstractBoardPiece target = Assert.Single(targets);
+            Assert.True(target.BoardPosition.row <= 2 && target.BoardPosition.col <= 2);
+        }
+
+        [Fact]
         public void InBattleMode_TheEnemyTakesItsTurnAndWinsPiecesBack()
         {
             EnterLevel(17);
