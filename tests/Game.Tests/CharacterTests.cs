@@ -53,6 +53,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACharacterFindingNoTargetInItsZone_TakesOnlyAsManyZonePiecesAsItWants()
+        {
+            EnterLevel(3);
+            SelectTargetsBaseBehaviourActor select = Object.FindObjectOfType<SelectTargetsBaseBehaviourActor>();
+            Assert.Equal(1, select.ammountOfTargets);
+            // It seeks crystal bombs in the top left 3x3 cells only; finding none there, it falls back to any piece of the zone.
+            select.useAllBoard = false;
+            select.targetNormalTilesWhenNoTarget = false;
+            select.zoneFilters = new System.Collections.Generic.List<FilterInZone> { new FilterInZone { zone = new BoardZone(0, 0, 2, 2) } };
+            select.seekTargetsData = new System.Collections.Generic.List<SpecificSenderData> { new SpecificSenderData { tileType = TileType.CrystalBomb } };
+            System.Collections.Generic.List<AbstractBoardPiece> targets = null;
+            System.Action<System.Collections.Generic.List<AbstractBoardPiece>> onSelected = t => targets = new System.Collections.Generic.List<AbstractBoardPiece>(t);
+            SelectTargetsBaseBehaviourActor.OnTargetsSelected += onSelected;
+            Ended += () => SelectTargetsBaseBehaviourActor.OnTargetsSelected -= onSelected;
+
+            while (targets == null && Manager.logic.IsPlaying)
+            {
+                var swap = FindSwap(true, 2).Value;
+                Swipe(swap.row, swap.col, swap.dir);
+                EngineHost.RunUntil(() => targets != null || Manager.logic.CanPlayerMove(), 30f);
+            }
+            Assert.NotNull(targets);
+            AbstractBoardPiece target = Assert.Single(targets);
+            Assert.True(target.BoardPosition.row <= 2 && target.BoardPosition.col <= 2);
+        }
+
+        [Fact]
         public void InBattleMode_TheEnemyTakesItsTurnAndWinsPiecesBack()
         {
             EnterLevel(17);
@@ -78,6 +105,31 @@ namespace Game.Tests
             swap = FindSwap(true).Value;
             Swipe(swap.row, swap.col, swap.dir, 0.5f);
             Until(() => Manager.logic.fsm.GetCurrentState() == Manager.logic.loseConditionReachedGameState, "the lost battle never ended");
+        }
+
+        [Fact]
+        public void InBattleMode_AnEnemyActingEveryOtherTurn_LetsThePlayerMoveAgainBeforeItsTurn()
+        {
+            EnterLevel(17);
+            BattleController battle = (BattleController)Board.abstractBoardControllers.Find(c => c is BattleController);
+            battle.turnsBeforeActing = 2;
+            int enemyTurns = 0;
+            System.Action<BattleController.TurnStates> onTurn = turn => enemyTurns += turn == BattleController.TurnStates.enemyTurn ? 1 : 0;
+            BattleController.OnTurnChanged += onTurn;
+            Ended += () => BattleController.OnTurnChanged -= onTurn;
+
+            // The first move is not followed by the enemy's: it makes no move, and the player moves again.
+            var swap = FindSwap(true, 0, (r, c) => r >= 2 && r <= 6 && c >= 1 && c <= 7).Value;
+            Swipe(swap.row, swap.col, swap.dir);
+            Until(() => Manager.logic.CanPlayerMove() && Manager.tileSwitchInput.IsInputEnabled(), "the player never got the board back");
+            EngineHost.RunSeconds(3f);
+            Assert.Equal(0, enemyTurns);
+            Assert.Equal(24, Manager.LoseCondition.RemainingMoves);
+
+            // The second move is.
+            swap = FindSwap(true).Value;
+            Swipe(swap.row, swap.col, swap.dir, 0.5f);
+            Until(() => enemyTurns == 1, "the enemy never took its turn");
         }
     }
 }
