@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 9: helper aiming (AISearchController and the searches it builds from the level).</summary>
+    /// <summary>Helper aiming (AISearchController and the searches it builds from the level).</summary>
     public class AISearchTests : LevelTest
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 15: the album shows a card per character of the chapters; an unlocked card opens its detail.</summary>
+    /// <summary>The album shows a card per character of the chapters; an unlocked card opens its detail.</summary>
     public class AlbumTests : MenuTest
     {
         [Fact]

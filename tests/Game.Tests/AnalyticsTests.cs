@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 21: AnalyticsManager and AnalyticsSwrve (records of the Swrve stand-in), remote A/B values.</summary>
+    /// <summary>AnalyticsManager and AnalyticsSwrve (records of the Swrve stand-in), remote A/B values.</summary>
     public class AnalyticsTests : LevelTest
     {
         private static SwrveSDK.Record Last(string name)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 20: MasterSoundManager, the Fabric sound manager and the mixer manager.</summary>
+    /// <summary>MasterSoundManager, the Fabric sound manager and the mixer manager.</summary>
     public class AudioTests : LevelTest
     {
         private static bool Posted(string name, EventAction action)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 6: the goals of the shipped levels 11 to 14 (drop, find symbols, illuminate, collect in sequence), level 15's portal.</summary>
+    /// <summary>The goals of the shipped levels 11 to 14 (drop, find symbols, illuminate, collect in sequence), level 15's portal.</summary>
     public class BoardElementLevelTests : LevelTest
     {
         private T Goal<T>() where T : AbstractWinCondition

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 1: DordaTo boots from the splash scene (external data, save game, controllers) up to isReady and OnDordaToReady.</summary>
+    /// <summary>DordaTo boots from the splash scene (external data, save game, controllers) up to isReady and OnDordaToReady.</summary>
     public class BootTests : GameTest
     {
         [Fact]

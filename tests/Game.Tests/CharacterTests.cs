@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 8: characters on the board (a level's character collects its tiles, then acts in its turn; its crystal bomb hits a target) and battle mode.</summary>
+    /// <summary>Characters on the board (a level's character collects its tiles, then acts in its turn; its crystal bomb hits a target) and battle mode.</summary>
     public class CharacterTests : LevelTest
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 25: the board data acquisition tester plays a level by itself with the moves set to the maximum.</summary>
+    /// <summary>The board data acquisition tester plays a level by itself with the moves set to the maximum.</summary>
     public class DebugToolsTests : GameTest
     {
         [Fact]

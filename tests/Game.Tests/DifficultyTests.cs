@@ -6,10 +6,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 24: DynamicDifficultyController eases a level by the player's failed tries.</summary>
+    /// <summary>DynamicDifficultyController eases a level by the player's failed tries.</summary>
     public class DifficultyTests : LevelTest
     {
-        /// <summary>Also job 6's loss: out of moves, the offer declined, the level is lost, a life spent, and retried.</summary>
+        /// <summary>Also losing a level: out of moves, the offer declined, the level is lost, a life spent, and retried.</summary>
         [Fact]
         public void ALevelLostSpendsALife_AndRetriedStartsAgainWithTheSeverityOfItsFailedTry()
         {

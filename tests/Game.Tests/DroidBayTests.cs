@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 16: the droid bay shows the chapter (memory) and its go button loads the chapter's map on top.</summary>
+    /// <summary>The droid bay shows the chapter (memory) and its go button loads the chapter's map on top.</summary>
     public class DroidBayTests : MenuTest
     {
         [Fact]

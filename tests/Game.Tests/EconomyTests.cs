@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 12: rewards, currencies, lives and items.</summary>
+    /// <summary>Rewards, currencies, lives and items.</summary>
     public class EconomyTests : GameTest
     {
         [Fact]

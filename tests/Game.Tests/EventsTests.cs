@@ -14,7 +14,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 17: the shipped event entered from the map's button, its pass; EventsController picks the live event by its dates;
+    /// The shipped event entered from the map's button, its pass; EventsController picks the live event by its dates;
     /// promotions and deep links.
     /// </summary>
     public class EventsTests : LevelTest

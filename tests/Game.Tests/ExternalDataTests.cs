@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 22: ExternalDataController, BundlesController and GalsaTec without the game's server.</summary>
+    /// <summary>ExternalDataController, BundlesController and GalsaTec without the game's server.</summary>
     public class ExternalDataTests : GameTest
     {
         [Fact]

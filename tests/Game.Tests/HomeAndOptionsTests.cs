@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 3: the home screen's options popup (sound toggles, about with its links) and the rate popup.</summary>
+    /// <summary>The home screen's options popup (sound toggles, about with its links) and the rate popup.</summary>
     public class HomeAndOptionsTests : MenuTest
     {
         [Fact]

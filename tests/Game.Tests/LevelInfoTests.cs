@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 5: a map node's level info popup shows the level's tiers and its play button starts the level.</summary>
+    /// <summary>A map node's level info popup shows the level's tiers and its play button starts the level.</summary>
     public class LevelInfoTests : MenuTest
     {
         private static bool Active(string path)

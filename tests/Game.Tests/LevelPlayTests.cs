@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 6: playing a level (swaps, matches, refill, moves and score, goals, win); a level lost is played in DifficultyTests,
+    /// Playing a level (swaps, matches, refill, moves and score, goals, win); a level lost is played in DifficultyTests,
     /// one left from the pause panel in AnalyticsTests.
     /// </summary>
     public class LevelPlayTests : LevelTest

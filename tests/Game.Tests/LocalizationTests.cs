@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 19: Localization, the Localize labels and the romanic / non-romanic label selectors.</summary>
+    /// <summary>Localization, the Localize labels and the romanic / non-romanic label selectors.</summary>
     public class LocalizationTests : MenuTest
     {
         private readonly CultureInfo deviceCulture = CultureInfo.CurrentUICulture;

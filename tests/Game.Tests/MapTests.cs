@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 4: the planet map's level buttons open up to the farthest level won; a heroic gate holds.</summary>
+    /// <summary>The planet map's level buttons open up to the farthest level won; a heroic gate holds.</summary>
     public class MapTests : MenuTest
     {
         private static AbstractLevelButton Node(int level)

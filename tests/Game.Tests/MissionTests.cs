@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 11: missions, their progress and their rewards (the shipped Jakku missions).</summary>
+    /// <summary>Missions, their progress and their rewards (the shipped Jakku missions).</summary>
     public class MissionTests : LevelTest
     {
         private const string CORE = DordaTo.CORE_MEMORY_KEY;

@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 7: power-ups in a level (CommonPowerUp on the HUD's buttons: press, use on the board through the game's
+    /// Power-ups in a level (CommonPowerUp on the HUD's buttons: press, use on the board through the game's
     /// power-up action, uses saved).
     /// </summary>
     public class PowerUpTests : LevelTest

@@ -12,7 +12,7 @@ using Old = SaveGame.Slots.V_1_1;
 
 namespace Game.Tests
 {
-    /// <summary>Job 18: the save game through the memory card, its version conversions and the cloud.</summary>
+    /// <summary>The save game through the memory card, its version conversions and the cloud.</summary>
     public class SaveGameTests : GameTest
     {
         private const string CORE = DordaTo.CORE_MEMORY_KEY;

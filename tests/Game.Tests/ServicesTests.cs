@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 23: achievements (kept locally: not signed in), local notifications, crash breadcrumbs and the internet check.
+    /// Achievements (kept locally: not signed in), local notifications, crash breadcrumbs and the internet check.
     /// </summary>
     public class ServicesTests : MenuTest
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 2: the splashes lead to the age gate, whose terms form and age keypad lead to the home screen.</summary>
+    /// <summary>The splashes lead to the age gate, whose terms form and age keypad lead to the home screen.</summary>
     public class SplashAndAgeGateTests : MenuTest
     {
         [Fact]

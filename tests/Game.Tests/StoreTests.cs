@@ -10,8 +10,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs 13 and 14: real-money purchases (unpaid here) and buying with the game's currencies (with job 7's purchase
-    /// popups of the power-ups).
+    /// Real-money purchases (unpaid here) and buying with the game's currencies (with the power-ups' purchase
+    /// popups).
     /// </summary>
     public class StoreTests : LevelTest
     {

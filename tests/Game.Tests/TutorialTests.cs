@@ -11,7 +11,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 10: tutorials (a level's board tutorial queued by the TutorialsItemsGenerator, played by the TutorialsManager) and the
+    /// Tutorials (a level's board tutorial queued by the TutorialsItemsGenerator, played by the TutorialsManager) and the
     /// first-time experience (the FTUEController's progression and game tweaks).
     /// </summary>
     public class TutorialTests : LevelTest
