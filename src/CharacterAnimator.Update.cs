@@ -3,7 +3,7 @@ using ElmeNex.Core.Utils;
 
 /// <summary>
 /// The update subscription and teardown of CharacterAnimator; the rest of the class, MyAnimator
-/// among it, is in CharacterAnimator.2.cs.
+/// among it, is in CharacterAnimator.cs.
 /// </summary>
 public abstract partial class CharacterAnimator
 {
