@@ -163,8 +163,7 @@ public class LockUnlockBoardAction : AbstractAction
 			setEmpty =  StarWarsUtils.TryGetValue<bool>(serializeObject, "setEmpty",false);
 			updateRender =  StarWarsUtils.TryGetValue<bool>(serializeObject, "updateRender",true);
 			size = new SizeOnBoard();
-			// The size is read from the same dictionary as the other fields, not from a nested
-			// "size" entry.
+			// The whole dictionary goes in: SizeOnBoard.Deserialize reads its nested "size" entry.
 			size.Deserialize(jsonData);
 		}
 
