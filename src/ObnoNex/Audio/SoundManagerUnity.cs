@@ -338,11 +338,11 @@ namespace ObnoNex.Audio
 
 		public override void SetMusicMute(bool muted)
 		{
-            // -80 is the muted level; mute state is read back by comparing volumes to exactly -80.
+            // MIN_VOLUME (-80) is the muted level; mute state is read back by comparing volumes to it exactly.
             if (!muted)
                 SoundManager5.Instance.ResetMusicVolume();
             else
-                SoundManager5.Instance.SetMusicVolume(-80f);
+                SoundManager5.Instance.SetMusicVolume(SoundManager5.MIN_VOLUME);
 
 			// Master mute follows the two channels: it is on only when both music and SFX are
 			// muted.
@@ -354,7 +354,7 @@ namespace ObnoNex.Audio
             if (!muted)
                 SoundManager5.Instance.ResetSFXVolume();
             else
-                SoundManager5.Instance.SetMasterSFXVolume(-80f);
+                SoundManager5.Instance.SetMasterSFXVolume(SoundManager5.MIN_VOLUME);
 
 			SetMasterMute (IsMusicMute () && IsSFXMute ());
 		}
@@ -364,7 +364,7 @@ namespace ObnoNex.Audio
             if (!muted)
                 SoundManager5.Instance.ResetMasterVolume();
             else
-                SoundManager5.Instance.SetMasterVolume(-80f);
+                SoundManager5.Instance.SetMasterVolume(SoundManager5.MIN_VOLUME);
         }
 
 		public override bool IsVOMute()
@@ -374,12 +374,12 @@ namespace ObnoNex.Audio
 
 		public override bool IsMusicMute()
 		{
-			return SoundManager5.Instance.GetMusicVolume () == -80f;
+			return SoundManager5.Instance.GetMusicVolume () == SoundManager5.MIN_VOLUME;
 		}
 
 		public override bool IsSFXMute()
 		{
-			return SoundManager5.Instance.GetSFXVolume () == -80f;
+			return SoundManager5.Instance.GetSFXVolume () == SoundManager5.MIN_VOLUME;
 		}
 
         public override bool Enable3DAudio(GameObject listener)

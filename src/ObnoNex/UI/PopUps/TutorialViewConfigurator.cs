@@ -89,7 +89,7 @@ namespace ObnoNex.UI.PopUps
 			}
 			// The button is only ever hidden here, never re-enabled, so a reused view keeps it
 			// hidden once a configuration passed false.
-			if (configuration.parameters.Count > 2 && continueButton != null)
+			if (configuration.parameters.Count > HAS_CONTINUE_BUTTON_PARAM_INDEX && continueButton != null)
 			{
 				bool isContinueButtonActive = (bool)configuration.parameters[HAS_CONTINUE_BUTTON_PARAM_INDEX];
 				if(!isContinueButtonActive)
@@ -104,7 +104,7 @@ namespace ObnoNex.UI.PopUps
 			background.raycastTarget = true;
 			// With the dark overlay on, the background stops catching raycasts so touches reach
 			// what lies beneath.
-			if (configuration.parameters.Count > 3 && (bool)configuration.parameters[DARK_BACK_PARAM_INDEX])
+			if (configuration.parameters.Count > DARK_BACK_PARAM_INDEX && (bool)configuration.parameters[DARK_BACK_PARAM_INDEX])
 			{
 				for (int i = 0; i < darkBackgroundPowerup.Length; i++)
 				{
@@ -113,7 +113,7 @@ namespace ObnoNex.UI.PopUps
 				background.raycastTarget = false;
 			}
 			// As with the continue button, the hand is only ever switched on here.
-			if (configuration.parameters.Count > 4 && (bool)configuration.parameters[HELPER_HAND_PARAM_INDEX])
+			if (configuration.parameters.Count > HELPER_HAND_PARAM_INDEX && (bool)configuration.parameters[HELPER_HAND_PARAM_INDEX])
 			{
 				helperHand.gameObject.SetActive(true);
 			}

@@ -182,7 +182,7 @@ namespace ObnoNex.UI.Windows
             
             // The ribbon shows for level difficulty 2 and above and hides otherwise, including
             // when no level is set.
-            if (level != null && level.difficulty >= 2)
+            if (level != null && level.difficulty >= DordaTo.HARD_DIFFICULTY)
             {
                 if (this.hardRibborn != null)
                 {

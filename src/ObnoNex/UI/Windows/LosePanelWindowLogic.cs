@@ -86,7 +86,7 @@ namespace ObnoNex.UI.Windows
             AbstractLevel level = ElmeNex.Core.Utils.Singleton<BlackBoard>.Instance.Level;
 
             // A difficulty of 2 or more counts as hard. A null level hides the ribbon.
-            if (level != null && level.difficulty >= 2)
+            if (level != null && level.difficulty >= DordaTo.HARD_DIFFICULTY)
             {
                 if (hardRibbon != null)
                 {

@@ -46,7 +46,7 @@ namespace ObnoNex.UI.Windows
             // A level with difficulty 2 or higher shows the hard ribbon, and a null level hides
             // it.
             if (level != null
-                && level.difficulty >= 2)
+                && level.difficulty >= ObnoNex.AppManager.DordaTo.HARD_DIFFICULTY)
             {
                 if (hardRibbon != null)
                 {

@@ -576,7 +576,7 @@ namespace ObnoNex.UI.Windows
         {
             Json.Levels.AbstractLevel levelData = BlackBoard.Instance.Level;
             // The ribbon is shown for level difficulty 2 and above.
-            if (levelData != null && levelData.difficulty >= 2)
+            if (levelData != null && levelData.difficulty >= DordaTo.HARD_DIFFICULTY)
             {
                 if (hardRibbon != null)
                     hardRibbon.SetActive(true);

@@ -411,7 +411,7 @@ namespace SaveGame.Areas.V_1_1
 
             // Spans above int.MaxValue seconds fall back to 1800, which keeps Convert.ToInt32 from
             // overflowing.
-            if (timeToWaitNextHeart > 2147483647) { return 1800; }
+            if (timeToWaitNextHeart > int.MaxValue) { return 1800; }
 
             if (timeToWaitNextHeart <= 0) { return 0; }
 

@@ -318,7 +318,7 @@ namespace ObnoNex.Maps.Bases.Abstract
             // Level numbers start at 1, so the difficulty lookup uses levelNumber - 1; the
             // grandparent's name is the map key.
             int difficulty = LevelDataController.GetLevelDifficulty(Singleton<DordaTo>.Instance.gameLevels, transform.parent.parent.name, levelNumber - 1);
-            if (difficulty >= 2)
+            if (difficulty >= DordaTo.HARD_DIFFICULTY)
             {
                 abtractLevelButtonRenderer.ShowHard();
             }
