@@ -81,7 +81,6 @@ public class CustomRecipeActionForCrystalBomb : AbstractCustomActionForCrystalBo
 
     bool IsValidTarget(AbstractTile tile)
     {
-		AbstractTile t = tile as AbstractTile;
-        return t != null && t.isDestructible && !t.isDestroying && !t.isBroken && !t.cantBeTarget;
+        return tile != null && tile.isDestructible && !tile.isDestroying && !tile.isBroken && !tile.cantBeTarget;
     }
 }

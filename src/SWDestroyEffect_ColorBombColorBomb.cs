@@ -72,13 +72,12 @@ public class SWDestroyEffect_ColorBombColorBomb : AbstractSWDestroyEffect_ColorB
 	 */
     protected override bool IsValidTarget(AbstractTile tile, int destroyColor)
     {
-        AbstractTile t = tile as AbstractTile;
-        return (t != null &&
-                t.isDestructible &&
-                !t.isDestroying &&
-                t.canHaveColor && 
-                !t.isBroken &&
-                !t.cantBeTarget);
+        return (tile != null &&
+                tile.isDestructible &&
+                !tile.isDestroying &&
+                tile.canHaveColor && 
+                !tile.isBroken &&
+                !tile.cantBeTarget);
     }
 
     protected override void LaunchWaitForEffectFinish()

@@ -75,13 +75,12 @@ public class SWDestroyEffect_ColorBombCrystalBomb : AbstractSWDestroyEffect_Colo
     {
         // cantBeTarget is checked so a tile already claimed by this or another effect is never
         // counted twice.
-        AbstractTile t = tile as AbstractTile;
-        return (t != null &&
-                t.isDestructible &&
-                t.tileColor == destroyColor &&
-                !t.isDestroying &&
-                !t.isBroken &&
-                !t.cantBeTarget);
+        return (tile != null &&
+                tile.isDestructible &&
+                tile.tileColor == destroyColor &&
+                !tile.isDestroying &&
+                !tile.isBroken &&
+                !tile.cantBeTarget);
     }
 
     protected override void LaunchWaitForEffectFinish()
