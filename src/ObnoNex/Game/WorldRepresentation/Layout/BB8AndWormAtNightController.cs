@@ -53,15 +53,15 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
         {
             // The bool cast uses Unity's object test, which is false for unassigned or destroyed
             // loaders.
-            if ((bool) worm1Loader)
+            if (worm1Loader)
             {
                 worm1Loader.OnLoadedActor += HandleOnWorm1Loaded;
             }
-            if ((bool)worm2Loader)
+            if (worm2Loader)
             {
                 worm2Loader.OnLoadedActor += HandleOnWorm2Loaded;
             }
-            if ((bool)actorLoader)
+            if (actorLoader)
             {
                 actorLoader.OnLoadedActor += HandleOnActorLoaded;
             }
@@ -69,15 +69,15 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
 
         private void OnDestroy()
         {
-            if ((bool) worm1Loader)
+            if (worm1Loader)
             {
                 worm1Loader.OnLoadedActor -= HandleOnWorm1Loaded;
             }
-            if ((bool)worm2Loader)
+            if (worm2Loader)
             {
                 worm2Loader.OnLoadedActor -= HandleOnWorm2Loaded;
             }
-            if ((bool)actorLoader)
+            if (actorLoader)
             {
                 actorLoader.OnLoadedActor -= HandleOnActorLoaded;
             }

@@ -26,12 +26,12 @@ namespace ObnoNex.Game.WorldRepresentation.Layout.DeathStar
     #region PRIVATE_METHODS
         private void Awake()
         {
-            if ((bool) actor1Loader)
+            if (actor1Loader)
             {
                 actor1Loader.OnLoadedActor += HandleOnActor1Loaded;
             }
 
-            if ((bool) actor2Loader)
+            if (actor2Loader)
             {
                 actor2Loader.OnLoadedActor += HandleOnActor2Loaded;
             }
@@ -41,12 +41,12 @@ namespace ObnoNex.Game.WorldRepresentation.Layout.DeathStar
 
         private void OnDestroy()
         {
-            if ((bool) actor1Loader)
+            if (actor1Loader)
             {
                 actor1Loader.OnLoadedActor -= HandleOnActor1Loaded;
             }
 
-            if ((bool) actor2Loader)
+            if (actor2Loader)
             {
                 actor2Loader.OnLoadedActor -= HandleOnActor2Loaded;
             }
