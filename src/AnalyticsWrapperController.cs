@@ -646,7 +646,7 @@ public class AnalyticsWrapperController : MonoBehaviour
 			{
 				return 0;
 			}
-			LoseMoves loseMoves = Singleton<Match3Manager>.Instance.LoseCondition as LoseMoves;
+			LoseMoves loseMoves = Singleton<Match3Manager>.Instance.LoseCondition;
 			return loseMoves != null ? loseMoves.RemainingMoves : 0;
 		}
 	}

@@ -39,7 +39,7 @@ public class PopupMapInputController : MonoBehaviour, IPointerDownHandler, IPoin
 
   public void OnPointerClick(PointerEventData eventData)
   {
-    if ((UnityEngine.Object) tapReceiver == (UnityEngine.Object) null)
+    if (tapReceiver == null)
       return;
     // Map input is reopened just for the propagated click and closed again, so the map's tap
     // handling can act on it.

@@ -171,12 +171,12 @@ public class SetCharacterOnBoardAction : AbstractAction
             // (0.5, -0.5) board units.
             Vector2 tileSize = Character.Animator.sizeOnBoard * 0.25f;
             pos = new Vector2(pos.x + tileSize.x, pos.y - tileSize.y);
-            Camera cam = StarWarsUtils.Instance.GetCameraLayer(((Component)Character.Animator).transform.gameObject.layer);
+            Camera cam = StarWarsUtils.Instance.GetCameraLayer(Character.Animator.transform.gameObject.layer);
             // Projects from the game camera to screen, then back out through the character's layer
             // camera at the same distance. This keeps the character visually over the cell
             // although it is rendered by another camera.
             Vector3 screenPos = Match3Manager.Instance.gameCamera.WorldToScreenPoint(pos);
-            screenPos.z = Vector3.Distance(((Component)cam).transform.position, pos);
+            screenPos.z = Vector3.Distance(cam.transform.position, pos);
             Vector3 finalPos = cam.ScreenToWorldPoint(screenPos);
 
             Character.transform.position = finalPos;

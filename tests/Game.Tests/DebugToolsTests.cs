@@ -35,7 +35,7 @@ namespace Game.Tests
 
                 SceneManager.LoadScene(DordaTo.GAME_SCENE);
                 EngineHost.RunSeconds(10f);
-                LoseMoves loseMoves = (LoseMoves)Singleton<Match3Manager>.Instance.LoseCondition;
+                LoseMoves loseMoves = Singleton<Match3Manager>.Instance.LoseCondition;
                 Assert.True(moves >= 3, "moves played: " + moves);
                 Assert.Equal(int.MaxValue - moves, loseMoves.RemainingMoves);
                 // The tester holds the level open: it is neither won nor lost while it plays.

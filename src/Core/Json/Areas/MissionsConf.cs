@@ -235,7 +235,7 @@ namespace Core.Json.Areas {
 				for( int i = 0; i < progressMissionsList.Count; i++ ) {
 					// A null entry in a mission list is added as is, so the result may contain
 					// nulls.
-					missions.Add( (Mission) progressMissionsList[i] );
+					missions.Add( progressMissionsList[i] );
 				}
 			}
 
@@ -243,7 +243,7 @@ namespace Core.Json.Areas {
 			List<ExpertMission> expertMissionsList = levelMissions.expertMissions;
 			if( expertMissionsList != null ) {
 				for( int i = 0; i < expertMissionsList.Count; i++ ) {
-					missions.Add( (Mission) expertMissionsList[i] );
+					missions.Add( expertMissionsList[i] );
 				}
 			}
 			
@@ -251,7 +251,7 @@ namespace Core.Json.Areas {
 			List<CollectTileMission> collectTileMissionList = levelMissions.collectTileMissions;
 			if( collectTileMissionList != null ) {
 				for( int i = 0; i < collectTileMissionList.Count; i++ ) {
-					missions.Add( (Mission) collectTileMissionList[i] );
+					missions.Add( collectTileMissionList[i] );
 				}
 			}
 
@@ -290,21 +290,21 @@ namespace Core.Json.Areas {
 				progressMissionsList = levelMissions.progressMissions;
 				if( progressMissionsList != null ) {
 					for( int j = 0; j < progressMissionsList.Count; j++ ) {
-						missions.Add( (Mission) progressMissionsList[ j ] );
+						missions.Add( progressMissionsList[ j ] );
 					}
 				}
 				
 				expertMissionsList = levelMissions.expertMissions;
 				if( expertMissionsList != null ) {
 					for( int j = 0; j < expertMissionsList.Count; j++ ) {
-						missions.Add( (Mission) expertMissionsList[ j ] );
+						missions.Add( expertMissionsList[ j ] );
 					}
 				}
 				
 				collectTileMissionsList = levelMissions.collectTileMissions;
 				if( collectTileMissionsList != null ) {
 					for( int j = 0; j < collectTileMissionsList.Count; j++ ) {
-						missions.Add( (Mission) collectTileMissionsList[ j ] );
+						missions.Add( collectTileMissionsList[ j ] );
 					}
 				}
 			}

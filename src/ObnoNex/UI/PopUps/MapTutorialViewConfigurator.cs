@@ -27,11 +27,11 @@ namespace ObnoNex.UI.PopUps
 				return;
 			// A missing slot leaves the current state untouched, while a present but null, empty
 			// or non-string value hides the helper panel, character and text.
-			if (configuration.parameters.Count > (int)TUTORIAL_TEXT_PARAM_INDEX)
+			if (configuration.parameters.Count > TUTORIAL_TEXT_PARAM_INDEX)
 			{
 				if (this.tutorialText != null)
 				{
-					var tutorialText = configuration.parameters[(int)TUTORIAL_TEXT_PARAM_INDEX] as string;
+					var tutorialText = configuration.parameters[TUTORIAL_TEXT_PARAM_INDEX] as string;
 					if (!string.IsNullOrEmpty(tutorialText))
 					{
 						this.tutorialText.text = tutorialText;
@@ -49,13 +49,13 @@ namespace ObnoNex.UI.PopUps
 					}
 				}
 			}
-			if (configuration.parameters.Count > (int)SECONDARY_TUTORIAL_TEXT_PARAM_INDEX)
+			if (configuration.parameters.Count > SECONDARY_TUTORIAL_TEXT_PARAM_INDEX)
 			{
 				// The secondary block is only touched when both the text and its container are
 				// assigned; otherwise slot 1 is ignored.
 				if (this.secondaryTutorialText != null && this.secondaryTutorialTextContainer != null)
 				{
-					var secondaryTutorialText = configuration.parameters[(int)SECONDARY_TUTORIAL_TEXT_PARAM_INDEX] as string;
+					var secondaryTutorialText = configuration.parameters[SECONDARY_TUTORIAL_TEXT_PARAM_INDEX] as string;
 					if (!string.IsNullOrEmpty(secondaryTutorialText))
 					{
 						this.secondaryTutorialTextContainer.SetActive(true);

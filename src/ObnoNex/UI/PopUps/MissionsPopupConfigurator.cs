@@ -126,9 +126,9 @@ namespace ObnoNex.UI.PopUps
 
 			// Slot 0 must hold a MissionsPopupInfo with a non-null mission list; anything else
 			// leaves the popup as it was.
-			if (configuration.parameters.Count > (int)MISSIONS_ITEMS_INFO_INDEX)
+			if (configuration.parameters.Count > MISSIONS_ITEMS_INFO_INDEX)
 			{
-				var popupInfo = configuration.parameters[(int)MISSIONS_ITEMS_INFO_INDEX] as MissionsPopupInfo;
+				var popupInfo = configuration.parameters[MISSIONS_ITEMS_INFO_INDEX] as MissionsPopupInfo;
 				if (popupInfo == null)
 					return;
 

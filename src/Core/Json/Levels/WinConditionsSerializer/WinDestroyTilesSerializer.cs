@@ -97,7 +97,7 @@ namespace Core.Json.Levels.WinConditionsSerializer
             winDestroyTilesGo.transform.SetParent(multipleWinCondition.transform);
             WinDestroyTiles winDestroyTiles = winDestroyTilesGo.AddComponent<WinDestroyTiles>();
             // A deep copy keeps the goal's pairs separate from the serializer's.
-            winDestroyTiles.destroyTiles = (ListExtensions.CloneList<DestroyTilesPair>(destroyTiles) as List<DestroyTilesPair>).ToArray();
+            winDestroyTiles.destroyTiles = ListExtensions.CloneList<DestroyTilesPair>(destroyTiles).ToArray();
             winDestroyTiles.tilesWillFlyToUI = new bool[tilesWillFlyToUI.Count];
             for (int i = 0; i < tilesWillFlyToUI.Count; i++)
                 winDestroyTiles.tilesWillFlyToUI[i] = tilesWillFlyToUI[i];

@@ -35,7 +35,7 @@ public class TileSpawnRule
 	/// </summary>
 	public bool GetTileToSpawn(out int tileType, out int tileColor, ICollection<int> excludedColors = null)
 	{
-		tileType = (int)TileType.Normal;
+		tileType = TileType.Normal;
 		tileColor = 0;
 		if (!HasEntries)
 		{
