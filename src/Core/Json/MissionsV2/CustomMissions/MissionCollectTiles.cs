@@ -94,24 +94,24 @@ namespace Core.Json.MissionsV2.CustomMissions
 			{
 				return;
 			}
-			global::System.Collections.Generic.List<global::Core.Json.MissionsV2.CustomMissions.CollectTileSlotV2> list2 = (GetMissionSaveGame() as global::Core.Json.MissionsV2.CustomMissions.MissionCollectTilesSaveGame).tileTypesCollected;
+			global::System.Collections.Generic.List<global::Core.Json.MissionsV2.CustomMissions.CollectTileSlotV2> tileTypesCollected = (GetMissionSaveGame() as global::Core.Json.MissionsV2.CustomMissions.MissionCollectTilesSaveGame).tileTypesCollected;
 			// On first use the saved totals are seeded from the goals with every count zeroed, so
 			// later additions only land in slots that match a goal.
-			if (list2 == null || list2.Count == 0)
+			if (tileTypesCollected == null || tileTypesCollected.Count == 0)
 			{
-				list2 = ConvertCollectTileFromMissionDataToSaveGame(tileTypesToCollect);
-				for (int i = 0; i < list2.Count; i++)
+				tileTypesCollected = ConvertCollectTileFromMissionDataToSaveGame(tileTypesToCollect);
+				for (int i = 0; i < tileTypesCollected.Count; i++)
 				{
-					list2[i].count = 0;
+					tileTypesCollected[i].count = 0;
 				}
 			}
 			// Tiles that match no slot are dropped, so only goal tiles are ever counted.
 			for (int j = 0; j < list.Count; j++)
 			{
 				global::Core.Json.MissionsV2.CustomMissions.CollectTileSlotV2 collectTileSlotV = list[j];
-				AddTilesCollectedToTilesCollection(list2, collectTileSlotV.tileType, collectTileSlotV.color, collectTileSlotV.count);
+				AddTilesCollectedToTilesCollection(tileTypesCollected, collectTileSlotV.tileType, collectTileSlotV.color, collectTileSlotV.count);
 			}
-			(GetMissionSaveGame() as global::Core.Json.MissionsV2.CustomMissions.MissionCollectTilesSaveGame).tileTypesCollected = list2;
+			(GetMissionSaveGame() as global::Core.Json.MissionsV2.CustomMissions.MissionCollectTilesSaveGame).tileTypesCollected = tileTypesCollected;
 		}
 
 		public override void InitComponentCustom()
@@ -140,10 +140,10 @@ namespace Core.Json.MissionsV2.CustomMissions
 				}
 				if (missionDict.ContainsKey("tileTypesToCollect") && missionDict["tileTypesToCollect"] is global::System.Collections.Generic.Dictionary<string, object>[])
 				{
-					global::System.Collections.Generic.Dictionary<string, object>[] array2 = missionDict["tileTypesToCollect"] as global::System.Collections.Generic.Dictionary<string, object>[];
-					if (array2 != null)
+					global::System.Collections.Generic.Dictionary<string, object>[] tileTypes = missionDict["tileTypesToCollect"] as global::System.Collections.Generic.Dictionary<string, object>[];
+					if (tileTypes != null)
 					{
-						missionCollectTiles.tileTypesToCollect = DeserializeCollectTileDataList(array2);
+						missionCollectTiles.tileTypesToCollect = DeserializeCollectTileDataList(tileTypes);
 					}
 				}
 			}
@@ -166,7 +166,7 @@ namespace Core.Json.MissionsV2.CustomMissions
 			{
 				return 0f;
 			}
-			float num = 0f;
+			float progressSum = 0f;
 			for (int i = 0; i < list.Count; i++)
 			{
 				global::Core.Json.MissionsV2.CustomMissions.CollectTileData collectTileData = list[i];
@@ -182,11 +182,11 @@ namespace Core.Json.MissionsV2.CustomMissions
 				// while still adding to the divisor.
 				if (count != 0 && collectedTilesInSlotCollection != 0)
 				{
-					num += global::UnityEngine.Mathf.Min((float)collectedTilesInSlotCollection / (float)count, 1f);
+					progressSum += global::UnityEngine.Mathf.Min((float)collectedTilesInSlotCollection / (float)count, 1f);
 				}
 			}
 			// Null goals also stay in the divisor, so they lower the result.
-			float f = num / (float)list.Count;
+			float f = progressSum / (float)list.Count;
 			return global::UnityEngine.Mathf.Min(f, 1f);
 		}
 

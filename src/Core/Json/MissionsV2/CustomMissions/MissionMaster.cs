@@ -31,7 +31,7 @@ namespace Core.Json.MissionsV2.CustomMissions
 			{
 				return 1f;
 			}
-			int num = 0;
+			int mastered = 0;
 			for (int i = 0; i < levelTargetNumbers.Count; i++)
 			{
 				// Targets are stored 1-based, while the level lookup takes a 0-based index.
@@ -39,10 +39,10 @@ namespace Core.Json.MissionsV2.CustomMissions
 				SaveGame.Slots.AbstractLevelSlot levelInfo = global::ElmeNex.Core.Utils.Singleton<global::ObnoNex.AppManager.DordaTo>.Instance.memoryCard.GetProgression.GetLevelInfo(this.Character.chapterId, "coreMemories", levelNumber);
 				if (levelInfo != null && levelInfo.stars >= 3)
 				{
-					num++;
+					mastered++;
 				}
 			}
-			return (float)num / (float)levelTargetNumbers.Count;
+			return (float)mastered / (float)levelTargetNumbers.Count;
 		}
 
 		/// <summary>

@@ -21,25 +21,25 @@ namespace Core.Json.MissionsV2.CustomMissions
 		{
 			// Adding 1 turns the farthest finished index into the 1-based number of the next
 			// level.
-			int num = global::ElmeNex.Core.Utils.Singleton<global::ObnoNex.AppManager.DordaTo>.Instance.memoryCard.GetProgression.FarthestLevelFinished(this.Character.chapterId, "coreMemories") + 1;
+			int nextLevelNumber = global::ElmeNex.Core.Utils.Singleton<global::ObnoNex.AppManager.DordaTo>.Instance.memoryCard.GetProgression.FarthestLevelFinished(this.Character.chapterId, "coreMemories") + 1;
 			float result = 0f;
-			int num2 = 0;
-			int num3 = activationLevelNumber;
-			if (num3 < 0)
+			int levelsPassed = 0;
+			int activationLevel = activationLevelNumber;
+			if (activationLevel < 0)
 			{
-				num3 = 0;
+				activationLevel = 0;
 			}
-			if (num < 0)
+			if (nextLevelNumber < 0)
 			{
 				result = 0f;
 			}
 			else
 			{
-				num2 = num - num3;
+				levelsPassed = nextLevelNumber - activationLevel;
 				// Activation 10, target 20 and next level 15 give 0.5. The value is not clamped.
 				// When the target equals the activation level the float division yields infinity
 				// or NaN.
-				result = (float)num2 / (float)(targetLevelNumber - num3);
+				result = (float)levelsPassed / (float)(targetLevelNumber - activationLevel);
 			}
 			return result;
 		}

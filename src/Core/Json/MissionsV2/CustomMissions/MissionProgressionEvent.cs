@@ -34,8 +34,8 @@ namespace Core.Json.MissionsV2.CustomMissions
 			{
 				return false;
 			}
-			int num = global::ElmeNex.Core.Utils.Singleton<global::ObnoNex.AppManager.DordaTo>.Instance.memoryCard.GetProgression.FarthestLevelFinished(this.Character.chapterId, "coreMemories") + 1;
-			return num >= activationLevelNumber;
+			int nextLevelNumber = global::ElmeNex.Core.Utils.Singleton<global::ObnoNex.AppManager.DordaTo>.Instance.memoryCard.GetProgression.FarthestLevelFinished(this.Character.chapterId, "coreMemories") + 1;
+			return nextLevelNumber >= activationLevelNumber;
 		}
 
 		/// <summary>
@@ -44,22 +44,22 @@ namespace Core.Json.MissionsV2.CustomMissions
 		/// </summary>
 		public override float GetPercentageCompleted()
 		{
-			int num = global::ElmeNex.Core.Utils.Singleton<global::ObnoNex.AppManager.DordaTo>.Instance.memoryCard.GetProgression.FarthestLevelFinished(this.Character.chapterId, "coreMemories") + 1;
+			int nextLevelNumber = global::ElmeNex.Core.Utils.Singleton<global::ObnoNex.AppManager.DordaTo>.Instance.memoryCard.GetProgression.FarthestLevelFinished(this.Character.chapterId, "coreMemories") + 1;
 			float result = 0f;
-			int num2 = 0;
-			int num3 = activationLevelNumber;
-			if (num3 < 0)
+			int levelsPassed = 0;
+			int activationLevel = activationLevelNumber;
+			if (activationLevel < 0)
 			{
-				num3 = 0;
+				activationLevel = 0;
 			}
-			if (num < 0)
+			if (nextLevelNumber < 0)
 			{
 				result = 0f;
 			}
 			else
 			{
-				num2 = num - num3;
-				result = (float)num2 / (float)(targetLevelNumber - num3);
+				levelsPassed = nextLevelNumber - activationLevel;
+				result = (float)levelsPassed / (float)(targetLevelNumber - activationLevel);
 			}
 			return result;
 		}
