@@ -110,22 +110,22 @@ public class FlowManager : MonoBehaviour
 	public void InsertAction(GameObject actionToInsert, Type referenceAction, FlowActionConfiguration configuration, bool insertAsCompleted = true, bool insertAsConditionNotMet = true)
 	{
 		bool flag = true;
-		bool flag2 = this.actionsToProcess.Any((FlowAction a) => a.GetComponent<FlowAction>().GetType() == referenceAction);
-		if (flag2)
+		bool hasReference = this.actionsToProcess.Any((FlowAction a) => a.GetComponent<FlowAction>().GetType() == referenceAction);
+		if (hasReference)
 		{
 			FlowAction flowAction = this.actionsToProcess.Find((FlowAction a) => a.GetComponent<FlowAction>().GetType() == referenceAction);
-			int num = this.actionsToProcess.IndexOf(flowAction);
+			int referenceIndex = this.actionsToProcess.IndexOf(flowAction);
 			// flag is always true, so the new action goes directly after the first action of the
 			// reference type.
-			int num2 = flag ? (num + 1) : num;
+			int insertIndex = flag ? (referenceIndex + 1) : referenceIndex;
 			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(actionToInsert);
 			FlowAction component = gameObject.GetComponent<FlowAction>();
 			component.MarkAsInserted();
 			this.ConfigureAction(component, configuration);
 			gameObject.transform.SetParent(base.transform);
 			// Keeps the hierarchy order the same as the processing order.
-			gameObject.transform.SetSiblingIndex(num2);
-			this.actionsToProcess.Insert(num2, component);
+			gameObject.transform.SetSiblingIndex(insertIndex);
+			this.actionsToProcess.Insert(insertIndex, component);
 			if (insertAsCompleted)
 			{
 				if (!this.originalCompletedJumps.ContainsKey(flowAction))
