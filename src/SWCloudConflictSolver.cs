@@ -33,7 +33,7 @@ public class SWCloudConflictSolver : IConflictSolver
 	/// </summary>
 	public bool HasConflict(string fileContent1, string fileContent2)
 	{
-		bool flag = false;
+		bool conflict = false;
 		SWCloudConflictSolver.conflictFound = false;
 		SWSlot deserializedObjectFromFile = this.GetDeserializedObjectFromFile(fileContent1);
 		SWSlot deserializedObjectFromFile2 = this.GetDeserializedObjectFromFile(fileContent2);
@@ -53,11 +53,11 @@ public class SWCloudConflictSolver : IConflictSolver
 		// cloud date. The first match decides.
 		if (deserializedObjectFromFile.saveGameCloudId != deserializedObjectFromFile2.saveGameCloudId)
 		{
-			flag = true;
+			conflict = true;
 		}
 		else if (deserializedObjectFromFile.deviceId != deserializedObjectFromFile2.deviceId)
 		{
-			flag = true;
+			conflict = true;
 		}
 		else
 		{
@@ -67,15 +67,15 @@ public class SWCloudConflictSolver : IConflictSolver
 			// counts as no conflict.
 			if (dateTime2 > dateTime)
 			{
-				flag = true;
+				conflict = true;
 			}
 		}
 		if (this.logCloud)
 		{
-			Debug.Log("[SWCloudConflictSolver] Has conflict? resut = " + flag);
+			Debug.Log("[SWCloudConflictSolver] Has conflict? resut = " + conflict);
 		}
-		SWCloudConflictSolver.conflictFound = flag;
-		return flag;
+		SWCloudConflictSolver.conflictFound = conflict;
+		return conflict;
 	}
 
 	/// <summary>
@@ -230,7 +230,7 @@ public class SWCloudConflictSolver : IConflictSolver
 		{
 			return 0;
 		}
-		int num = 0;
+		int total = 0;
 		foreach (string text in slot.progression.Keys)
 		{
 			System.Collections.Generic.List<PlanetProgressionSlot> list = slot.progression[text];
@@ -238,23 +238,23 @@ public class SWCloudConflictSolver : IConflictSolver
 			{
 				foreach (PlanetProgressionSlot planetProgressionSlot in list)
 				{
-					int num2 = planetProgressionSlot.farthestLevelFinished + 1;
-					if (num2 > 0)
+					int levelsFinished = planetProgressionSlot.farthestLevelFinished + 1;
+					if (levelsFinished > 0)
 					{
-						num += num2;
+						total += levelsFinished;
 					}
 					if (this.logCloud)
 					{
-						Debug.LogWarning("[SWCloudConflictSolver] Accumulated farthest level for " + text + " = " + num);
+						Debug.LogWarning("[SWCloudConflictSolver] Accumulated farthest level for " + text + " = " + total);
 					}
 				}
 			}
 		}
 		if (this.logCloud)
 		{
-			Debug.LogWarning("[SWCloudConflictSolver] Total farthest level = " + (num + 1));
+			Debug.LogWarning("[SWCloudConflictSolver] Total farthest level = " + (total + 1));
 		}
-		return num;
+		return total;
 	}
 
 	private int GetHardCoins(SWSlot slot)
