@@ -8,19 +8,19 @@ public class InterstitialPopupLogicWrapper : MonoBehaviour
 {
     public void ClosePopupMap()
     {
-        var geh = ElmeNex.Core.Utils.Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.InterstitialPopup).GetWindowComponent<InterstitialPopupConfigurator>();
-        geh.ClosePopupMap();
+        var configurator = ElmeNex.Core.Utils.Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.InterstitialPopup).GetWindowComponent<InterstitialPopupConfigurator>();
+        configurator.ClosePopupMap();
     }
 
     public void NextInterstitial()
     {
         var window = ElmeNex.Core.Utils.Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.InterstitialPopup);
-        var geh = window.GetWindowComponent<InterstitialPopupConfigurator>();
-        geh.NextInterstitial();
+        var configurator = window.GetWindowComponent<InterstitialPopupConfigurator>();
+        configurator.NextInterstitial();
     }
     public void GoToShop()
     {
-        var geh = ElmeNex.Core.Utils.Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.InterstitialPopup).GetWindowComponent<InterstitialPopupConfigurator>();
-        geh.GoToShop();
+        var configurator = ElmeNex.Core.Utils.Singleton<WindowManager>.Instance.GetActiveWindow(WindowId.InterstitialPopup).GetWindowComponent<InterstitialPopupConfigurator>();
+        configurator.GoToShop();
     }
 }
