@@ -109,15 +109,13 @@ public class FlowManager : MonoBehaviour
 
 	public void InsertAction(GameObject actionToInsert, Type referenceAction, FlowActionConfiguration configuration, bool insertAsCompleted = true, bool insertAsConditionNotMet = true)
 	{
-		bool flag = true;
 		bool hasReference = this.actionsToProcess.Any((FlowAction a) => a.GetComponent<FlowAction>().GetType() == referenceAction);
 		if (hasReference)
 		{
 			FlowAction flowAction = this.actionsToProcess.Find((FlowAction a) => a.GetComponent<FlowAction>().GetType() == referenceAction);
 			int referenceIndex = this.actionsToProcess.IndexOf(flowAction);
-			// flag is always true, so the new action goes directly after the first action of the
-			// reference type.
-			int insertIndex = flag ? (referenceIndex + 1) : referenceIndex;
+			// The new action goes directly after the first action of the reference type.
+			int insertIndex = referenceIndex + 1;
 			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(actionToInsert);
 			FlowAction component = gameObject.GetComponent<FlowAction>();
 			component.MarkAsInserted();
