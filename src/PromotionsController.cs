@@ -672,10 +672,9 @@ public class PromotionsController : MonoBehaviour
 			GameObject gameObject = Resources.Load(prefab) as GameObject;
 			if (gameObject != null)
 			{
-				InterstitialPopupConfigurator.InfoPromotionData infoPromotionData = new InterstitialPopupConfigurator.InfoPromotionData();
-				infoPromotionData.name = promotion.uid;
-				infoPromotionData.time = promotion.time;
-				InterstitialPopupConfigurator.InfoPromotionData key = infoPromotionData;
+				InterstitialPopupConfigurator.InfoPromotionData key = new InterstitialPopupConfigurator.InfoPromotionData();
+				key.name = promotion.uid;
+				key.time = promotion.time;
 				if (isInterstitial)
 				{
 					droidBayInterstitial.Add(key, gameObject);
@@ -694,17 +693,16 @@ public class PromotionsController : MonoBehaviour
 			{
 				if (go != null)
 				{
-					InterstitialPopupConfigurator.InfoPromotionData infoPromotionData2 = new InterstitialPopupConfigurator.InfoPromotionData();
-					infoPromotionData2.name = promotion.uid;
-					infoPromotionData2.time = promotion.time;
-					InterstitialPopupConfigurator.InfoPromotionData key2 = infoPromotionData2;
+					InterstitialPopupConfigurator.InfoPromotionData key = new InterstitialPopupConfigurator.InfoPromotionData();
+					key.name = promotion.uid;
+					key.time = promotion.time;
 					if (isInterstitial)
 					{
-						droidBayInterstitial.Add(key2, go);
+						droidBayInterstitial.Add(key, go);
 					}
 					else
 					{
-						droidBayBottomBanner.Add(key2, go);
+						droidBayBottomBanner.Add(key, go);
 					}
 				}
 				droidBayContentToLoad--;
@@ -813,10 +811,9 @@ public class PromotionsController : MonoBehaviour
 			GameObject gameObject = Resources.Load(prefab) as GameObject;
 			if (gameObject != null)
 			{
-				InterstitialPopupConfigurator.InfoPromotionData infoPromotionData = new InterstitialPopupConfigurator.InfoPromotionData();
-				infoPromotionData.name = promotion.uid;
-				infoPromotionData.time = promotion.time;
-				InterstitialPopupConfigurator.InfoPromotionData key = infoPromotionData;
+				InterstitialPopupConfigurator.InfoPromotionData key = new InterstitialPopupConfigurator.InfoPromotionData();
+				key.name = promotion.uid;
+				key.time = promotion.time;
 				if (isInterstitial)
 				{
 					if (logPromotions)
@@ -843,17 +840,16 @@ public class PromotionsController : MonoBehaviour
 			{
 				if (go != null)
 				{
-					InterstitialPopupConfigurator.InfoPromotionData infoPromotionData2 = new InterstitialPopupConfigurator.InfoPromotionData();
-					infoPromotionData2.name = promotion.uid;
-					infoPromotionData2.time = promotion.time;
-					InterstitialPopupConfigurator.InfoPromotionData key2 = infoPromotionData2;
+					InterstitialPopupConfigurator.InfoPromotionData key = new InterstitialPopupConfigurator.InfoPromotionData();
+					key.name = promotion.uid;
+					key.time = promotion.time;
 					if (isInterstitial)
 					{
 						if (logPromotions)
 						{
 							Debug.Log("[PromotionsController] Added in  mapInterstitials promotion = " + promotion.uid);
 						}
-						mapInterstitials.Add(key2, go);
+						mapInterstitials.Add(key, go);
 					}
 					else
 					{
@@ -861,7 +857,7 @@ public class PromotionsController : MonoBehaviour
 						{
 							Debug.Log("[PromotionsController] Added in  mapButtons promotion = " + promotion.uid);
 						}
-						mapButtons.Add(key2, go);
+						mapButtons.Add(key, go);
 					}
 				}
 				MapContentToLoad--;
