@@ -113,10 +113,9 @@ public class ThrowFakeTileAtBaseBehaviourActor : AbstractBaseBehaviourActor {
 
 		if (trailFakeTilePrefab != null) {
 			var trail = Instantiate(trailFakeTilePrefab);
-			trail.transform.localPosition = Vector3.zero;
-			// The trail's localPosition is set before parenting, so it keeps its own world
-			// position rather than the tile's.
+			// Parented first, so the zero localPosition puts the trail on the tile.
 			trail.transform.parent = res.transform;
+			trail.transform.localPosition = Vector3.zero;
 			trail.layer = res.layer;
 		}
 

@@ -19,6 +19,15 @@ namespace Game.Tests
             System.Action<AbstractBaseBehaviour> onAction = b => acted |= b.myCharacterBehaviour == character;
             AbstractBaseBehaviour.OnActionFinished += onAction;
             Ended += () => AbstractBaseBehaviour.OnActionFinished -= onAction;
+            // Given a trail, a tile thrown from off the world's origin carries it on itself.
+            ThrowFakeTileAtBaseBehaviourActor thrower = Object.FindObjectOfType<ThrowFakeTileAtBaseBehaviourActor>();
+            thrower.trailFakeTilePrefab = new GameObject("Trail");
+            thrower.originAnimTransform = new GameObject("Origin").transform;
+            thrower.originAnimTransform.position = new Vector3(1f, 2f, 10f);
+            Vector3? trailOffset = null;
+            System.Action<AbstractBaseBehaviourActor, AbstractBoardPiece> onThrow = (a, p) => { Transform trail = GameObject.Find("Trail(Clone)").transform; trailOffset = trail.position - trail.parent.position; };
+            AbstractBaseBehaviourActor.OnThrowFakeTile += onThrow;
+            Ended += () => AbstractBaseBehaviourActor.OnThrowFakeTile -= onThrow;
 
             // Level 3's character wants three green tiles; then it throws a crystal bomb onto the board.
             while (!acted && Manager.logic.IsPlaying)
@@ -28,6 +37,7 @@ namespace Game.Tests
                 EngineHost.RunUntil(() => acted || Manager.logic.CanPlayerMove(), 30f);
             }
             Assert.True(acted);
+            Assert.Equal(Vector3.zero, trailOffset);
             Until(() => Manager.logic.CanPlayerMove());
             AbstractTile bomb = Board.boardData.GetAllTilesInBoard().FindLast(t => t.tileType == TileType.CrystalBomb);
             Assert.NotNull(bomb);
