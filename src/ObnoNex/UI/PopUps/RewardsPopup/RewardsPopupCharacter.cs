@@ -41,7 +41,7 @@ namespace ObnoNex.UI.PopUps.RewardsPopup
             Sprite characterSprite = null;
 
             // An excluded bundle loads from Resources. If the sprite is missing there, the show
-            // callback is never invoked.
+            // callback still runs, as on the bundle path.
             if (isBundleExcluded)
             {
                 characterSprite = Resources.Load<Sprite>(characterName);
@@ -49,10 +49,10 @@ namespace ObnoNex.UI.PopUps.RewardsPopup
                 {
                     characterReward.InitComponent(rewardsObtained.rewards[0].name, characterSprite);
                     animator.SetTrigger("CharacterRewardEnter");
-                    if (showCallBack != null)
-                    {
-                        showCallBack();
-                    }
+                }
+                if (showCallBack != null)
+                {
+                    showCallBack();
                 }
             }
             else
