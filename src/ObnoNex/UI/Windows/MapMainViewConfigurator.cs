@@ -300,18 +300,17 @@ namespace ObnoNex.UI.Windows
         }
 
         /// <summary>
-        /// Called at the end of the motivator animation. The busy flag is reset only when something
-        /// listens to OnMotivatorEnded; with no listener, isMotivatorWorking stays true.
+        /// Called at the end of the motivator animation. The busy flag is reset whether or not
+        /// something listens to OnMotivatorEnded.
         /// </summary>
         public void MotivatorEnded()
         {
             if(OnMotivatorEnded != null)
             {
                 OnMotivatorEnded(motivatorId);
-                
-                isMotivatorWorking = false;
-                motivatorId = string.Empty;
             }
+            isMotivatorWorking = false;
+            motivatorId = string.Empty;
         }
         
         #endregion
