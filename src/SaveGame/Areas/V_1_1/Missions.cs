@@ -272,13 +272,12 @@ namespace SaveGame.Areas.V_1_1 {
       if (slot == null || slot.missions == null) {
         return;
       }
-      // Throws when the progress list is null, because the lookup below runs before the list is
-      // created.
-      CharacterMissionAnimationProgress characterMissionAnimation = this.GetOrCreateCharacterMissionAnimationProgress(missionId);
-      characterMissionAnimation.actualPercentageProgress = progress;
+      // The progress list is created before the lookup below, which needs it.
       if (slot.missions.characterMissionsAnimationProgress == null) {
         slot.missions.characterMissionsAnimationProgress = new List<CharacterMissionAnimationProgress>();
       }
+      CharacterMissionAnimationProgress characterMissionAnimation = this.GetOrCreateCharacterMissionAnimationProgress(missionId);
+      characterMissionAnimation.actualPercentageProgress = progress;
       // The returned object is either already in the list or new; only a new one is appended, so
       // there is one entry per id.
       if (!this.ExistCharacterMissionAnimationProgress(missionId)) {
@@ -290,11 +289,11 @@ namespace SaveGame.Areas.V_1_1 {
       if (slot == null || slot.missions == null) {
         return;
       }
-      CharacterMissionAnimationProgress characterMissionAnimation = this.GetOrCreateCharacterMissionAnimationProgress(missionId);
-      characterMissionAnimation.hasShownInitialAppear = true;
       if (slot.missions.characterMissionsAnimationProgress == null) {
         slot.missions.characterMissionsAnimationProgress = new List<CharacterMissionAnimationProgress>();
       }
+      CharacterMissionAnimationProgress characterMissionAnimation = this.GetOrCreateCharacterMissionAnimationProgress(missionId);
+      characterMissionAnimation.hasShownInitialAppear = true;
       if (!this.ExistCharacterMissionAnimationProgress(missionId)) {
         slot.missions.characterMissionsAnimationProgress.Add(characterMissionAnimation);
       }
